@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class UIRoot : MonoBehaviour
+{
+    void Awake()
+    {
+        // Keeps the UI root alive across scene loads.
+        DontDestroyOnLoad(gameObject);
+    }
+}
