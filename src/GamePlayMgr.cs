@@ -7,7 +7,6 @@ using CommonAIClient.AIEngine;
 using CommonAIClient.Unity.Battle;
 using CommonAI.AIEngine;
 using StoryGameData;
-using UnityEngine.Events;
 using GameSystem;
 
 /// <summary>
