@@ -84,6 +84,18 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
+            return Clone(original, null, Quaternion.identity);
+        }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            return Clone(original, position, rotation);
+        }
+
+        /// <summary>A GameObject (or a component's GameObject) is copied with its tree into the scene, at
+        /// position if given, then woken; any other object is copied field by field.</summary>
+        static Object Clone(Object original, Vector3? position, Quaternion rotation)
+        {
             GameObject go = original as GameObject ?? (original as Component)?.gameObject;
             if (go == null)
             {
@@ -94,20 +106,13 @@ namespace UnityEngine
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject clone = go.CloneTree(map);
             clone.name = go.name + "(Clone)";
-            clone.Place(null);
-            return map[original];
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object copy = Instantiate(original);
-            Transform t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-            if (t != null)
+            if (position.HasValue)
             {
-                t.position = position;
-                t.rotation = rotation;
+                clone.transform.localPosition = position.Value;
+                clone.transform.localRotation = rotation;
             }
-            return copy;
+            clone.Place();
+            return map[original];
         }
 
         internal virtual void DestroyNow()
@@ -136,7 +141,7 @@ namespace UnityEngine
         /// gives it a RectTransform instead of a Transform.</summary>
         public GameObject(string name, params Type[] components) : this(name, false, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
-            Place(null);
+            Place();
             foreach (Type t in components)
             {
                 if (t != typeof(RectTransform) && t != typeof(Transform))
@@ -198,11 +203,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Attaches this (unattached) object under parent, or as a scene root, and wakes it if it is now active.</summary>
-        internal void Place(Transform parent)
+        /// <summary>Makes this unattached object a scene root and wakes it if it is active.</summary>
+        internal void Place()
         {
             isAsset = false;
-            transform.Attach(parent, -1);
+            transform.Attach(null, -1);
             if (activeInHierarchy)
             {
                 Activated(true);
@@ -379,7 +384,7 @@ namespace UnityEngine
         internal GameObject CloneTree(Dictionary<Object, Object> map)
         {
             List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
-            GameObject clone = CloneObjects(map, pairs);
+            GameObject clone = CloneObjects(null, map, pairs);
             foreach (KeyValuePair<Component, Component> pair in pairs)
             {
                 pair.Key.CopyTo(pair.Value, map);
@@ -387,9 +392,13 @@ namespace UnityEngine
             return clone;
         }
 
-        GameObject CloneObjects(Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs)
+        GameObject CloneObjects(Transform cloneParent, Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs)
         {
-            GameObject clone = new GameObject(name, true, transform is RectTransform);
+            GameObject clone = new GameObject(name, cloneParent == null, transform is RectTransform);
+            if (cloneParent != null)
+            {
+                clone.transform.Attach(cloneParent, -1);
+            }
             clone.layer = layer;
             clone.activeSelfValue = activeSelfValue;
             map[this] = clone;
@@ -401,7 +410,7 @@ namespace UnityEngine
             }
             foreach (Transform child in transform.children)
             {
-                child.gameObject.CloneObjects(map, pairs).transform.Attach(clone.transform, -1);
+                child.gameObject.CloneObjects(clone.transform, map, pairs);
             }
             return clone;
         }
