@@ -6,7 +6,7 @@ using UnityEngine;
 using CommonUnity3D;
 using UnityEngine.UI;
 
-using ZaldaraCommon;
+using TianyuCommon;
 using CommonUI;
 using CommonUI_Unity3D.Impl;
 using CommonUI_Unity3D.Data;

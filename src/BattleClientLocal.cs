@@ -12,7 +12,6 @@ using CommonAI.Zone.Event.Output;
 using Pomelo.DotNetClient;
 using pomelo.connector;
 using TianyuCommon.Pomelo.Client;
-using TianyuAIPlayer;
 using CommonAI.Zone.Event.Input;
 using Assets.Scripts.Setting;
 

@@ -16,7 +16,7 @@ using CommonUI_Unity3D.Impl;
 
 using Assets.Scripts.Setting;
 using TianyuCommon.Plugins;
-using UserDatas;
+using static UserDatas;
 using ResourceManager;
 
 public class BattleClose
@@ -268,7 +268,7 @@ public class BattleClose
 
 		// Battle types None, Local_Fam and NET_PVP skip the whole setup. In those types the
 		// overlay keeps whatever visibility it had before.
-		if(BattleClientData.Instance.BattleType != BattleClientType.None && 
+		if(BattleClientData.Instance.BattleType != BattleClientType.MainCity && 
 			BattleClientData.Instance.BattleType != BattleClientType.Local_Fam &&
 			BattleClientData.Instance.BattleType != BattleClientType.NET_PVP)
 		{

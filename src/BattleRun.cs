@@ -564,7 +564,7 @@ public class BattleRun : MonoBehaviour {
                 mAsyncLocalHandle = null;
             }
             Debugger.Log("联网模式初始化BattleType=" + BattleClientData.Instance.BattleType);
-            if (BattleClientData.Instance.BattleType == BattleClientType.NONE || BattleClientData.Instance.BattleType == BattleClientType.GUILD_MANOR || BattleClientData.Instance.BattleType == BattleClientType.Local_4P)
+            if (BattleClientData.Instance.BattleType == BattleClientType.MainCity || BattleClientData.Instance.BattleType == BattleClientType.GUILD_MANOR || BattleClientData.Instance.BattleType == BattleClientType.Local_4P)
             {
                 mClient = new BattleClientNet_MainCity(TianyuNetManage.Instance.NetClient);
             }

@@ -7,7 +7,7 @@ using Pomelo.DotNetClient;
 using pomelo.area;
 using pomelo.connector;
 using System.Collections.Generic;
-using ZaldaraCommon.Plugins;
+using TianyuCommon.Plugins;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -47,7 +47,7 @@ public class CreateRoleDetails
     // 模型加载
     private int mNowIndex;
     private List<CreatePlayerAvatarInfoNew> info = new List<CreatePlayerAvatarInfoNew>();
-    private List<ZaldaraAvatarInfo> RoleInfoList = new List<ZaldaraAvatarInfo>();
+    private List<TianyuAvatarInfo> RoleInfoList = new List<TianyuAvatarInfo>();
     private UIUnit mUnitAvatar;
     private GameObject mModel;
     private int iconID;
@@ -287,7 +287,7 @@ public class CreateRoleDetails
                 for (int j = 0; j < 3; j++)
                 {
                     int num = 0;
-                    ZaldaraAvatarInfo tempinfo = new ZaldaraAvatarInfo();
+                    TianyuAvatarInfo tempinfo = new TianyuAvatarInfo();
                     // The hair-colour rgb travels to the avatar loader through DefaultName, and
                     // mColorId keeps the colour id that is sent when the role is created.
                     tempinfo.DefaultName = s2c_create_role_model_list[i].head_color_list[touColor].color_rgb;
@@ -315,7 +315,7 @@ public class CreateRoleDetails
                     }
 
                     tempinfo.FileName = s2c_create_role_model_list[i].model_list[j].model_config[num].model_route;
-                    tempinfo.PartTag = (ZaldaraAvatarInfo.ZaldaraAvatar)s2c_create_role_model_list[i].model_list[j].pos;
+                    tempinfo.PartTag = (TianyuAvatarInfo.TianyuAvatar)s2c_create_role_model_list[i].model_list[j].pos;
                     RoleInfoList.Add(tempinfo);
 
                 }

@@ -119,7 +119,7 @@ public class GameGlobal : MFMonoBehaviour
     void Update()
     {
         BattleFactory.Instance.Update(Time.deltaTime);
-        ZaldaraNetManage.Instance.Update(Time.deltaTime);
+        TianyuNetManage.Instance.Update(Time.deltaTime);
 
         InnerUpdateUI.Instance.OnUpdate();
         GCloudVoiceMgr.Instance.Update();
@@ -309,7 +309,7 @@ public class GameGlobal : MFMonoBehaviour
             return;
         }
 
-        ZaldaraBattleSystem.InitInstance(true);
+        TianyuBattleSystem.InitInstance(true);
         // Set last so Update never sees the flag before the battle system instance exists.
         isInitBattleDataOver = true;
     }

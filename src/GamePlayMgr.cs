@@ -1,6 +1,6 @@
 using UnityEngine;
 using Pomelo.DotNetClient;
-using ZaldaraCommon.Plugins;
+using TianyuCommon.Plugins;
 using pomelo.area;
 using CommonAI.Zone;
 using CommonAIClient.AIEngine;
@@ -35,9 +35,9 @@ public class GamePlayMgr
         // buffs are never shown.
         if (!Assets.Scripts.Setting.ProjectSetting.IsStartWithBattleRun)
         {
-            ZaldaraNetManage.Instance.NetClient.GameSocket.onSceneEventPush(OnGamePlayAddNotify);
-            ZaldaraNetManage.Instance.NetClient.GameSocket.onRemoveSceneEventPush(OnGamePlayRemoveNotify);
-            ZaldaraNetManage.Instance.NetClient.GameSocket.onChangeUnitBuffPush(OnChangeBuffNotify);
+            TianyuNetManage.Instance.NetClient.GameSocket.onSceneEventPush(OnGamePlayAddNotify);
+            TianyuNetManage.Instance.NetClient.GameSocket.onRemoveSceneEventPush(OnGamePlayRemoveNotify);
+            TianyuNetManage.Instance.NetClient.GameSocket.onChangeUnitBuffPush(OnChangeBuffNotify);
         }
     }
 
@@ -50,19 +50,19 @@ public class GamePlayMgr
     public void AddEvent(int id, int templateID, string name, byte force, int level, float x, float y, float direction)
     {
         // The template is cloned so name and position changes do not touch the shared template.
-        UnitInfo tempUnit = ZaldaraBattleManager.Templates.getUnit(templateID).Clone() as UnitInfo;
+        UnitInfo tempUnit = TianyuBattleManager.Templates.getUnit(templateID).Clone() as UnitInfo;
         // Pushes may arrive while no battle scene or client exists; in that case the event is
         // dropped.
-        if (tempUnit != null && ZaldaraBattle.Instance != null && ZaldaraBattle.Instance.GetClient() != null)
+        if (tempUnit != null && TianyuBattle.Instance != null && TianyuBattle.Instance.GetClient() != null)
         {
-            ZaldaraBattle.Instance.AddCGUnit((uint)id, tempUnit, name, x, y, direction, force, false);
+            TianyuBattle.Instance.AddCGUnit((uint)id, tempUnit, name, x, y, direction, force, false);
         }
         
     }
 
     public void RemoveEvent(int id)
     {
-        ZaldaraBattle.Instance.RemoveCGUnit((uint)id,false);
+        TianyuBattle.Instance.RemoveCGUnit((uint)id,false);
     }
 
     private void OnGamePlayAddNotify(SceneEventPush msg)
@@ -85,8 +85,8 @@ public class GamePlayMgr
     /// <param name="eventId">Event identifier.</param>
     public void DoCGNPCEvent(CGUnit cgUnit, int eventId)
     {
-        ZaldaraBattle.Instance.StopSeek(true, true);
-        ZaldaraBattle.Instance.StopMove();
+        TianyuBattle.Instance.StopSeek(true, true);
+        TianyuBattle.Instance.StopMove(0, 0);
 
         // The unit and event ids are kept in fields because the CD reply, the bar callbacks and
         // the cancel request all read them later; starting a new event overwrites them.
@@ -113,12 +113,12 @@ public class GamePlayMgr
 
             // The bar lasts exactly as long as the change animation, so the event request follows
             // when the animation ends.
-            RequestJinDuCD(JinDuTiao.JinDuType.Kong,ZaldaraBattle.Instance.Actor.GetAnimLength("f_change01"));
-            ZaldaraBattle.Instance.Actor.ShowFindActor(true);
+            RequestJinDuCD(JinDuTiao.JinDuType.Kong,TianyuBattle.Instance.Actor.GetAnimLength("f_change01"));
+            TianyuBattle.Instance.Actor.ShowFindActor(true);
             SeqAnimExt seq = SeqAnimExt.CreateSeqAnim();
             AnimDataExt data = SeqAnimExt.CreateAnimData();
             data.name = "f_change01";
-            data.duration = ZaldaraBattle.Instance.Actor.GetAnimLength("f_change01");
+            data.duration = TianyuBattle.Instance.Actor.GetAnimLength("f_change01");
             data.crossFade = true;
             data.wrapMode = WrapMode.Once;
             data.speed = 1f;
@@ -127,18 +127,18 @@ public class GamePlayMgr
             // actor may already be gone by the time it finishes.
             seq.OnFinish = delegate(bool suc)
                 {
-                    if (ZaldaraBattle.Instance != null && ZaldaraBattle.Instance.Actor != null)
+                    if (TianyuBattle.Instance != null && TianyuBattle.Instance.Actor != null)
                     {
-                        ZaldaraBattle.Instance.Actor.UnLockAnim();
+                        TianyuBattle.Instance.Actor.UnLockAnim();
                     }
                 };
-            ZaldaraBattle.Instance.Actor.PlaySeqAnim(seq, true);
+            TianyuBattle.Instance.Actor.PlaySeqAnim(seq, true);
         }
     }
 
     public void DoNPCEvent(uint objectID, int eventId)
     {
-        ZaldaraAIUnit actor = ZaldaraBattle.Instance.GetBattleObject(objectID) as ZaldaraAIUnit;
+        TianyuAIUnit actor = TianyuBattle.Instance.GetBattleObject(objectID) as TianyuAIUnit;
 
         if (actor == null)
         {
@@ -150,7 +150,7 @@ public class GamePlayMgr
 
         if (eventId == 50001 || eventId == 50002 || eventId == 60001)
         {
-            ZaldaraBattle.Instance.ExitNpcTalkComplate(null);
+            TianyuBattle.Instance.ExitNpcTalkComplate(null);
 
             RequestJinDuCD();
         }          
@@ -162,24 +162,24 @@ public class GamePlayMgr
         }
         else if (eventId == 60003 || eventId == 50003)
         {
-            ZaldaraBattle.Instance.ExitNpcTalkNew(null);
+            TianyuBattle.Instance.ExitNpcTalkNew(null);
             RequestJinDuCD();
         }
         else if (eventId == 60004)
         {
-            ZaldaraBattle.Instance.ExitNpcTalkNew(null);
+            TianyuBattle.Instance.ExitNpcTalkNew(null);
             // Here the bar uses a fixed 0.7 seconds, not the animation length that DoCGNPCEvent
             // reads.
             RequestJinDuCD(JinDuTiao.JinDuType.Kong,0.7f);
-            if (ZaldaraBattle.Instance != null && ZaldaraBattle.Instance.Actor != null)
+            if (TianyuBattle.Instance != null && TianyuBattle.Instance.Actor != null)
             {
-                ZaldaraBattle.Instance.Actor.ShowFindActor(true);
-                ZaldaraBattle.Instance.Actor.PlayAnim("f_change01",false,WrapMode.Once);
+                TianyuBattle.Instance.Actor.ShowFindActor(true);
+                TianyuBattle.Instance.Actor.PlayAnim("f_change01",false,WrapMode.Once);
             }
         }
         else if (eventId == 70000)
         {
-            ZaldaraBattle.Instance.ExitNpcTalkNew(null);
+            TianyuBattle.Instance.ExitNpcTalkNew(null);
             RequestJinDuCD();
         }
         
@@ -202,7 +202,7 @@ public class GamePlayMgr
         {
             Debugger.Log("申请进入副本2");
 
-            ZaldaraNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onEnterFightRequest((int)mRequestUnitId, delegate(PomeloException ex, eventEnterFightResponse responce)
+            TianyuNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onEnterFightRequest((int)mRequestUnitId, delegate(PomeloException ex, eventEnterFightResponse responce)
             {
                 if (ex != null)
                 {
@@ -222,7 +222,7 @@ public class GamePlayMgr
         else if (eventId == 50020 || eventId == 50002)
         {
             Debugger.Log("申请进入探宝");
-            ZaldaraNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onTreasureEventRequest((int)mRequestUnitId, delegate(PomeloException ex, eventTreasureGetResponse responce)
+            TianyuNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onTreasureEventRequest((int)mRequestUnitId, delegate(PomeloException ex, eventTreasureGetResponse responce)
             {
                 if (ex != null)
                 {
@@ -241,9 +241,9 @@ public class GamePlayMgr
         }
         else if (eventId == 60002 || eventId == 60001 || eventId == 60003 || eventId == 60004)
         {
-            ZaldaraBattle.Instance.StopSeek(true, true);
+            TianyuBattle.Instance.StopSeek(true, true);
             Debugger.Log("申请进入单人副本1");
-            ZaldaraNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onEnterSingleDungeonRequest((int)mRequestUnitId, string.Empty, 0, delegate(PomeloException ex, EventSingleDungeonEnterResponse responce)
+            TianyuNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onEnterSingleDungeonRequest((int)mRequestUnitId, string.Empty, 0, delegate(PomeloException ex, EventSingleDungeonEnterResponse responce)
                 {
                     if (ex != null)
                     {
@@ -264,20 +264,20 @@ public class GamePlayMgr
                         if (ex != null && !string.IsNullOrEmpty(ex.Message))
                         {
                             FloatingTipsU.Instance.ShowFloatingTips(ex.Message);
-                            ZaldaraBattle.Instance.PlayIdle();
+                            TianyuBattle.Instance.PlayIdle();
                         }
                     }
 
-                }, new ZaldaraNetManage.PackExtData(false, false));
+                }, new TianyuNetManage.PackExtData(false, false));
         }
     }
 
     public void DoItemEvent(string itemUid)
     {
-        ZaldaraBattle.Instance.StopSeek(true, true);
+        TianyuBattle.Instance.StopSeek(true, true);
         Debugger.Log("申请进入物品关联地图？");
         // Unit id 0 with an item uid asks for the map linked to the item, not to an event unit.
-        ZaldaraNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onEnterSingleDungeonRequest(0, itemUid, 0, delegate(PomeloException ex, EventSingleDungeonEnterResponse responce)
+        TianyuNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onEnterSingleDungeonRequest(0, itemUid, 0, delegate(PomeloException ex, EventSingleDungeonEnterResponse responce)
         {
             if (ex != null)
             {
@@ -297,10 +297,10 @@ public class GamePlayMgr
     }
     public void EntryDungeonById(int dungeonId)
     {
-        ZaldaraBattle.Instance.StopSeek(true, true);
+        TianyuBattle.Instance.StopSeek(true, true);
         Debugger.Log("申请进入单人副本dungeonId="+dungeonId);
         // Unit id 0 with an empty uid asks for the dungeon by its id alone.
-        ZaldaraNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onEnterSingleDungeonRequest(0, string.Empty, dungeonId, delegate(PomeloException ex, EventSingleDungeonEnterResponse responce)
+        TianyuNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onEnterSingleDungeonRequest(0, string.Empty, dungeonId, delegate(PomeloException ex, EventSingleDungeonEnterResponse responce)
         {
             if (ex != null)
             {
@@ -358,7 +358,7 @@ public class GamePlayMgr
         // Each new request resets the cancel flag, so a cancel only applies to the request that
         // was pending when it was made.
         mCancelJinDu = false;
-        ZaldaraNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onTreasureCDRequest((int)mRequestUnitId, delegate(PomeloException ex, eventTreasureCDResponse re)
+        TianyuNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onTreasureCDRequest((int)mRequestUnitId, delegate(PomeloException ex, eventTreasureCDResponse re)
         {
             if (ex != null)
             {
@@ -375,7 +375,7 @@ public class GamePlayMgr
                         {
                             
 
-                        ZaldaraNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onEventStartCDRequest((int)mRequestUnitId, delegate(PomeloException ex1, eventStartCDResponse re1)
+                        TianyuNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onEventStartCDRequest((int)mRequestUnitId, delegate(PomeloException ex1, eventStartCDResponse re1)
                         {
                             // Only a reply with code 500 is dropped; any other code, including
                             // error codes, goes on to the item check or the progress bar.
@@ -498,7 +498,7 @@ public class GamePlayMgr
         // RequestJinDuCD(type, cd) do not, so closing them sends no cancel request.
         if (mRequestBuffId > 0)
         {
-            ZaldaraNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onCancelTaskEventRequest((int)mRequestUnitId, delegate(PomeloException ex, CancelTaskEventResponse responce)
+            TianyuNetManage.Instance.NetClient.GameSocket.eventActivityHandler.onCancelTaskEventRequest((int)mRequestUnitId, delegate(PomeloException ex, CancelTaskEventResponse responce)
             {
                 if (ex != null)
                 {
@@ -506,9 +506,9 @@ public class GamePlayMgr
                 }
                 else
                 {
-                    if (ZaldaraBattle.Instance != null && ZaldaraBattle.Instance.Actor != null)
+                    if (TianyuBattle.Instance != null && TianyuBattle.Instance.Actor != null)
                     {
-                        ZaldaraBattle.Instance.Actor.RemoveShowBuff(mRequestBuffId);
+                        TianyuBattle.Instance.Actor.RemoveShowBuff(mRequestBuffId);
                     }
                     
                     // The id is cleared only when the server reply carries no exception, so a
@@ -526,7 +526,7 @@ public class GamePlayMgr
     /// <param name="npcUnit">Npc unit.</param>
     public bool JudgeQuick(IUnit npcUnit)
     {
-        ZaldaraUnitProperties npcProperty = npcUnit.Info.Properties as ZaldaraUnitProperties;
+        TianyuUnitProperties npcProperty = npcUnit.Info.Properties as TianyuUnitProperties;
         // Ids 60003, 50003 and 60004 count as quick gathering; 70000 shows the gathering HUD and
         // returns false.
         if (npcProperty.NPC == 60003 || npcProperty.NPC == 50003 || npcProperty.NPC == 60004)
@@ -552,23 +552,23 @@ public class GamePlayMgr
 
     private void OnChangeBuffNotify(ChangeUnitBuffPush msg)
     {
-        ZaldaraAICell tempTarg = ZaldaraBattle.Instance.GetBattleObject((uint)msg.unit_id);
+        TianyuAICell tempTarg = TianyuBattle.Instance.GetBattleObject((uint)msg.unit_id);
         // A unit can be both a battle object and a CG unit, so the buff change is applied to each
         // that matches the id.
-        if (tempTarg != null && tempTarg is ZaldaraAIUnit)
+        if (tempTarg != null && tempTarg is TianyuAIUnit)
         {
             // Any enable value other than 0 or 1 is ignored.
             if (msg.enable==1)
             {
-                (tempTarg as ZaldaraAIUnit).AddShowBuff(msg.buff_id);
+                (tempTarg as TianyuAIUnit).AddShowBuff(msg.buff_id);
             }
             else if (msg.enable == 0)
             {
-                (tempTarg as ZaldaraAIUnit).RemoveShowBuff(msg.buff_id);
+                (tempTarg as TianyuAIUnit).RemoveShowBuff(msg.buff_id);
             }
             
         }
-        CGUnit cgUnit = ZaldaraBattle.Instance.GetCGUnit((uint)msg.unit_id);
+        CGUnit cgUnit = TianyuBattle.Instance.GetCGUnit((uint)msg.unit_id);
         if (cgUnit!=null)
         {
             if (msg.enable == 1)
@@ -584,7 +584,7 @@ public class GamePlayMgr
 
     void DoCaiJi(uint oid, UnitInfo info)
     {
-        ZaldaraUnitProperties tupro = info.Properties as ZaldaraUnitProperties;
+        TianyuUnitProperties tupro = info.Properties as TianyuUnitProperties;
         // The HUD is keyed by object id, so CancelCaiJi must pass the same id to hide it.
         luaFunction.Instance.doLuaFunction("Caiji_ShowHud", true, oid, tupro.HeadIcon);
     }

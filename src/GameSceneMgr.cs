@@ -587,7 +587,7 @@ public class GameSceneMgr : ITianyuNetObserver
         Debugger.Log("释放进度5");
 
         //释放音效资源
-        TianyuSoundManager.GetTianyuInstance().CleanResourceMap(true);
+        TianyuSoundManager.GetTianyuInstance().CleanResourceMap(true, false);
         Debugger.Log("释放音效完成");
         AssetBoundleLoader.CleanCache();
 
@@ -768,7 +768,7 @@ public class GameSceneMgr : ITianyuNetObserver
         //相机不再聚焦英雄快速移动
         BattleCamera.mRunCamera = true;
         HudManager.Instance.HideAllHud(false);
-        HudManager.Instance.TargetInfo.Hide();
+        HudManager.Instance.TargetInfo.Hide(true);
         HudManager.Instance.MainMenuInfo.RefreshMenu(true);
         HudManager.Instance.MainMenuInfo.RefreshModuleTarget();
         AutoTaskHelper.Instance.Dispose();
@@ -843,7 +843,7 @@ public class GameSceneMgr : ITianyuNetObserver
 
         if (TianyuBattle.IsCity && TianyuBattle.Instance.FirstEntryScene())
         {
-            TianyuBattle.Instance.DoFirstEntrySceneCamera();
+            TianyuBattle.Instance.DoFirstEntrySceneCamera(true);
         }
         else
         {
@@ -946,7 +946,7 @@ public class GameSceneMgr : ITianyuNetObserver
             openlua("GameUIFam", false);
             HudManager.Instance.HideAllHud(false);
             HudManager.Instance.HeroInfo.Hide(false);
-            HudManager.Instance.ShowMainMenu();
+            HudManager.Instance.ShowMainMenu(true);
             HudManager.Instance.SmallMap.Visible = true;
             HudManager.Instance.VisibleRocker(false);
         }

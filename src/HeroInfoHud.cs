@@ -20,7 +20,7 @@ using pomelo.area;
 using pomelo.pet;
 
 using Pomelo.DotNetClient;
-using ZaldaraBattleClient;
+using TianyuBattleClient;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -199,7 +199,7 @@ public class HeroInfoHud : IObserver<UserDatas>
     /// </summary>
     private void requestYaoJi()
     {
-        ZaldaraNetManage.Instance.NetClient.GameSocket.playerHandler.lookItemPharmacyInfoRequest((PomeloException ex, ItemPharmacyInfoResponse resp) =>
+        TianyuNetManage.Instance.NetClient.GameSocket.playerHandler.lookItemPharmacyInfoRequest((PomeloException ex, ItemPharmacyInfoResponse resp) =>
                 {
                     // Labels and elapsed time are reset together with the list because
                     // refreshYaoJiTime pairs each info entry with the label at the same index and
@@ -356,7 +356,7 @@ public class HeroInfoHud : IObserver<UserDatas>
         mName.Text = DataMgr.Instance.UserData.Name;
         // Outside the city the power button is always hidden. Inside the city it is only shown
         // when the tutorial flag isOpen allows it.
-        if (ZaldaraBattle.IsCity)
+        if (TianyuBattle.IsCity)
         {
             if (isOpen)
             {
@@ -447,9 +447,9 @@ public class HeroInfoHud : IObserver<UserDatas>
 
         // In replay or spectator mode the head acts as a camera switch to the watched player
         // instead of opening the menu.
-        if (ZaldaraBattle.Instance.IsReplay || ZaldaraBattle.Instance.IsSee)
+        if (TianyuBattle.Instance.IsReplay || TianyuBattle.Instance.IsSee)
         {
-            ZaldaraBattle.Instance.SetCameraByUUId(mViewPlayerUUID);
+            TianyuBattle.Instance.SetCameraByUUId(mViewPlayerUUID);
         }
         else
         {
@@ -465,7 +465,7 @@ public class HeroInfoHud : IObserver<UserDatas>
     }
     public void VipClick(DisplayNode sender, UnityEngine.EventSystems.PointerEventData eventData)
     {
-        if (ZaldaraBattle.IsCity)
+        if (TianyuBattle.IsCity)
         {
             luaFunction.Instance.doLuaFunction("GotoVipPrivilege");
         }
@@ -789,7 +789,7 @@ public class HeroInfoHud : IObserver<UserDatas>
         }
     }
 
-    public void BuffUpdate(ZaldaraAIUnit unit)
+    public void BuffUpdate(TianyuAIUnit unit)
     {
         if (!hasBuff || unit == null)
             return;
@@ -810,7 +810,7 @@ public class HeroInfoHud : IObserver<UserDatas>
                         {
                             ImageSprite icon = mBuffCanvas.GetChildAt(i).GetChildAt(0) as ImageSprite;
                             icon.Graphics.fillAmount = state.CDPercent;
-                            BuffTemplate tpl = ZaldaraBattleManager.Templates.GetBuff(state.BuffID);
+                            BuffTemplate tpl = TianyuBattleManager.Templates.GetBuff(state.BuffID);
                             UETextBox time = mBuffCanvas.GetChildAt(i).GetChildAt(1) as UETextBox;
                             // The remaining time is the template lifetime in seconds times the
                             // unused share of the cooldown. For example, LifeTimeMS 10000 with

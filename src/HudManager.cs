@@ -600,7 +600,7 @@ public class HudManager : DisplayNode
     public void ShowMainMenu(bool isShow)
     {
         // The main menu is switched only in the city. Outside it, calls are ignored.
-        if ((MainMenuInfo != null) && (ZaldaraBattle.IsCity))
+        if ((MainMenuInfo != null) && (TianyuBattle.IsCity))
         {
             MainMenuInfo.Visible = isShow;
         }
@@ -640,16 +640,16 @@ public class HudManager : DisplayNode
     //称号相关接口函数
     public void setActorTitle(string title)
     {
-        if (ZaldaraBattle.Instance != null && ZaldaraBattle.Instance.Actor != null)
+        if (TianyuBattle.Instance != null && TianyuBattle.Instance.Actor != null)
         {
-            ZaldaraBattle.Instance.Actor.InfoBar.SetTitle(title, true);
+            TianyuBattle.Instance.Actor.InfoBar.SetTitle(title, true);
         }
     }
 
     public void takeOffTitle()
     {
-		if (ZaldaraBattle.Instance != null && ZaldaraBattle.Instance.Actor != null) {
-			ZaldaraBattle.Instance.Actor.InfoBar.setTitleActive (false, false);
+		if (TianyuBattle.Instance != null && TianyuBattle.Instance.Actor != null) {
+			TianyuBattle.Instance.Actor.InfoBar.setTitleActive (false, false);
 		}
     }
 }

@@ -291,7 +291,7 @@ public class LoginController : MonoBehaviour
             DataMgr.Instance.LoginData.GetSvrListData(result.username.ToString(), PublicConst.Appid,
                 PublicConst.LogicVersion, (data) =>
                 {
-                    if (data.Result == ResultCode.SUCCESS)
+                    if (data.Result == ResponseResult.OK)
                     {
                         SrvListMessage msg = TianyuHttpMsgUtils.ParseJsonString<SrvListMessage>(data.Content);
                         if (msg.status == 1)

@@ -265,7 +265,7 @@ public class LoginData
         device.data.DeviceData.Instance.SetInfo("childChannel", SdkController.Instance.GetChildChannleID() + "");
         device.data.DeviceData.Instance.SetInfo("version", version+"");
 
-        ZaldaraNetManage.Instance.NetClient.LoginHandler.device = device.data.DeviceData.Instance.device;
+        TianyuNetManage.Instance.NetClient.LoginHandler.device = device.data.DeviceData.Instance.device;
         Debugger.Log("DeviceInfo="+SDKMiniJSON.Json.Serialize(device.data.DeviceData.Instance.device));
     }
 
@@ -277,7 +277,7 @@ public class LoginData
     public EntryResponse GetEntryServerData(string account, string sign, ulong time, int logicSvrId, string ip, int port, string mac, string clientUA, int isLogin, Action<EntryResponse> action, Action<pomelo.gate.QueryEntryResponse> action2, Action<Pomelo.DotNetClient.PomeloException> erroraction)
     {
         PlayerDeviceInfo deviceInfo = DeviceHelper.parseDeviceInfo(SDK.SDKWrapper.Instance.GetDeviceStr());
-        ZaldaraNetManage.Instance.NetClient.LoginHandler.Request_EntryServer(account, sign, time, logicSvrId, ip, port, mac, clientUA, isLogin, PublicConst.Channel, PublicConst.OSType, SdkController.Instance.GetChildChannleID(), deviceInfo, msg =>
+        TianyuNetManage.Instance.NetClient.LoginHandler.Request_EntryServer(account, sign, time, logicSvrId, ip, port, mac, clientUA, isLogin, PublicConst.Channel, PublicConst.OSType, SdkController.Instance.GetChildChannleID(), deviceInfo, msg =>
         {
             if (action != null && msg != null)
             {
@@ -298,32 +298,32 @@ public class LoginData
         }, erroraction);
 
 
-        return ZaldaraNetManage.Instance.NetClient.LoginHandler.LastEntryResponse;
+        return TianyuNetManage.Instance.NetClient.LoginHandler.LastEntryResponse;
     }
 
     public GetRandomNameResponse GetRandomNameData(int sex, Action<GetRandomNameResponse> action, Action<Pomelo.DotNetClient.PomeloException> erroraction)
     {
-		ZaldaraNetManage.Instance.NetClient.LoginHandler.Request_RandomName(sex, msg =>
+		TianyuNetManage.Instance.NetClient.LoginHandler.Request_RandomName(sex, msg =>
         {
             if (action != null && msg != null)
             {
                 action(msg);
             }
         }, erroraction);
-        return ZaldaraNetManage.Instance.NetClient.LoginHandler.LastRandomName;
+        return TianyuNetManage.Instance.NetClient.LoginHandler.LastRandomName;
     }
 
     public CreatePlayerResponse GetCreateRoleData(int weaponid, int sex, string name,int touID,List<CreatePlayerAvatarInfoNew> c2s_avatar_list,int c2_head_id , Action<CreatePlayerResponse> action, Action<Pomelo.DotNetClient.PomeloException> erroraction)
     {
         PlayerDeviceInfoR deviceInfo = DeviceHelper.parseDeviceInfoR(SDK.SDKWrapper.Instance.GetDeviceStr());
-        ZaldaraNetManage.Instance.NetClient.LoginHandler.Request_CreateRole(weaponid, sex, name, touID,c2s_avatar_list,c2_head_id, deviceInfo, msg =>
+        TianyuNetManage.Instance.NetClient.LoginHandler.Request_CreateRole(weaponid, sex, name, touID,c2s_avatar_list,c2_head_id, deviceInfo, msg =>
         {
             if (action != null && msg != null)
             {
                 action(msg);
             }
         }, erroraction);
-        return ZaldaraNetManage.Instance.NetClient.LoginHandler.LastCreateRole;
+        return TianyuNetManage.Instance.NetClient.LoginHandler.LastCreateRole;
     }
 
     public BindPlayerResponse GetBindPlayerData(string playerId, Action<BindPlayerResponse> action, Action<Pomelo.DotNetClient.PomeloException> erroraction)
@@ -331,14 +331,14 @@ public class LoginData
         PlayerDeviceInfo deviceInfo = DeviceHelper.parseDeviceInfo(SDK.SDKWrapper.Instance.GetDeviceStr());
 
         // int.Parse throws on a player ID that is not numeric, before any request is sent.
-        ZaldaraNetManage.Instance.NetClient.LoginHandler.Request_BindPlayer(int.Parse(playerId), deviceInfo,  msg =>
+        TianyuNetManage.Instance.NetClient.LoginHandler.Request_BindPlayer(int.Parse(playerId), deviceInfo,  msg =>
         {
             if (action != null && msg != null)
             {
                 action(msg);
             }
         }, erroraction);
-        return ZaldaraNetManage.Instance.NetClient.LoginHandler.LastBindPlayer;
+        return TianyuNetManage.Instance.NetClient.LoginHandler.LastBindPlayer;
     }
 
 }

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using ZaldaraNewNetClient;
+using TianyuNewNetClient;
 using Pomelo.DotNetClient;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor;
@@ -17,7 +17,7 @@ using Assets.Scripts.Game.Scene.DayActivity;
 using CommonUI;
 using CommonUI.Data;
 using CommonUI_Unity3D.Impl;
-using ZaldaraCommon.Runtime;
+using TianyuCommon.Runtime;
 using CommonUI.Display.Text;
 using UnityEngine.EventSystems;
 public class LoginOfficial{
@@ -112,9 +112,9 @@ public class LoginOfficial{
 		string uuid = PlatformMgr.PluginGetUUID();
 		DataMgr.Instance.LoginData.GetRegisterData (account, password, appid, channel, osType, subChannel, uuid,
 		                              result => {
-			if(result.Result == ResNetCode.OK)
+			if(result.Result == ResponseResult.OK)
 			{
-				RegisterMessage msg = ZaldaraHttpMsgUtils.ParseJsonString<RegisterMessage>(result.Content);
+				RegisterMessage msg = TianyuHttpMsgUtils.ParseJsonString<RegisterMessage>(result.Content);
 				if(msg.status == 1)
 				{
 					//自动登陆
@@ -148,10 +148,10 @@ public class LoginOfficial{
 		DataMgr.Instance.LoginData.GetLoginData (account, password, appid, channel, osType, subChannel, logicVersion, uuid, codeKey, codeStr,
 		                           result => {
 
-			if(result.Result == ResNetCode.OK)
+			if(result.Result == ResponseResult.OK)
 			{
 				string jsonStr = result.Content;
-				LoginMessage msg = ZaldaraHttpMsgUtils.ParseJsonString<LoginMessage>(jsonStr);
+				LoginMessage msg = TianyuHttpMsgUtils.ParseJsonString<LoginMessage>(jsonStr);
 				if(msg.status == 1)
 				{
 					LoginSuccessCB(msg);
@@ -189,9 +189,9 @@ public class LoginOfficial{
 		AccountData.Instance.RechargeToken = msg.rechargeToken;
 		DataMgr.Instance.LoginData.GetSvrListData(msg.username.ToString(), appid, logicVersion,
 				                       result => {
-			if(result.Result == ResNetCode.OK)
+			if(result.Result == ResponseResult.OK)
 			{
-				SrvListMessage srvList = ZaldaraHttpMsgUtils.ParseJsonString<SrvListMessage>(result.Content);
+				SrvListMessage srvList = TianyuHttpMsgUtils.ParseJsonString<SrvListMessage>(result.Content);
 				if(srvList.status == 1)
 				{
 					ServerList serverList = new ServerList(srvList.srvList);

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ZaldaraNewNetClient;
+using TianyuNewNetClient;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor;
 using CommonUnity3D.UGUIEditor.UI;
@@ -51,7 +51,7 @@ public class LoginPaiDui:LoadingInterface
 		UETextButton bt = mRoot.GetUI ("gb") as UETextButton;
 		bt.event_PointerClick = (DisplayNode s, UnityEngine.EventSystems.PointerEventData s2) => 
 		{
-			ZaldaraNetManage.Instance.NetClient.GameSocket.disconnect ();
+			TianyuNetManage.Instance.NetClient.GameSocket.disconnect ();
 			setShow(false);
 		};
 	}

@@ -44,7 +44,7 @@ public class MapUI
     private float _mMapH;
     // 小地图尺寸
     private UnityEngine.Vector2 _mSmallMapSize = UnityEngine.Vector2.zero;
-    private System.Collections.Generic.Dictionary<System.UInt32, ZaldaraAICell> _mUnitList = new System.Collections.Generic.Dictionary<System.UInt32, ZaldaraAICell>();
+    private System.Collections.Generic.Dictionary<System.UInt32, TianyuAICell> _mUnitList = new System.Collections.Generic.Dictionary<System.UInt32, TianyuAICell>();
     private System.Collections.Generic.Dictionary<System.UInt32, CommonUnity3D.UGUIEditor.UI.UECanvas> _mUnitPointList = new System.Collections.Generic.Dictionary<System.UInt32, CommonUnity3D.UGUIEditor.UI.UECanvas>();
     private System.Collections.Generic.Dictionary<string, CommonUnity3D.UGUIEditor.UI.UEImageBox> _mRegionPointList = new System.Collections.Generic.Dictionary<string, CommonUnity3D.UGUIEditor.UI.UEImageBox>();
     private string mMapTitleName = string.Empty;
@@ -247,8 +247,8 @@ public class MapUI
                  else if (autoSeek is CommonAI.Zone.ZoneEditor.UnitData)
                  {
                      CommonAI.Zone.ZoneEditor.UnitData unitData = autoSeek as CommonAI.Zone.ZoneEditor.UnitData;
-                     CommonAI.Zone.UnitInfo unitInfo = ZaldaraBattleManager.Templates.GetUnit(unitData.UnitTemplateID);
-                     int npcFuncId = (unitInfo.Properties as ZaldaraCommon.Plugins.ZaldaraUnitProperties).NPC;
+                     CommonAI.Zone.UnitInfo unitInfo = TianyuBattleManager.Templates.GetUnit(unitData.UnitTemplateID);
+                     int npcFuncId = (unitInfo.Properties as TianyuCommon.Plugins.TianyuUnitProperties).NPC;
                      if (npcFuncId != 0)
                      {
                          string result = luaFunction.Instance.getLuaString("textConfig/NpcIcon", "NPCFUNID_" + npcFuncId);
@@ -314,12 +314,12 @@ public class MapUI
                      if (autoSeek is CommonAI.Zone.ZoneEditor.UnitData)
                      {
                          CommonAI.Zone.ZoneEditor.UnitData unitData = autoSeek as CommonAI.Zone.ZoneEditor.UnitData;
-                         if (ZaldaraBattle.Instance != null)
+                         if (TianyuBattle.Instance != null)
                          {
-                             IUnit unit = ZaldaraBattle.Instance.GetNearestNpcByTempId(unitData.UnitTemplateID);
+                             IUnit unit = TianyuBattle.Instance.GetNearestNpcByTempId(unitData.UnitTemplateID);
                              if (unit == null)
                              {
-                                 ZaldaraBattle.Instance.mSeekNpcId = unitData.UnitTemplateID;
+                                 TianyuBattle.Instance.mSeekNpcId = unitData.UnitTemplateID;
                                  if (!Assets.Scripts.Setting.ProjectSetting.IsStartWithBattleRun)
                                  {
                                      luaFunction.Instance.doLuaFunction("SetIsAutoOpenMenu", true);
@@ -327,17 +327,17 @@ public class MapUI
                              }
                              else
                              {
-                                 if (ZaldaraBattle.Instance != null)
+                                 if (TianyuBattle.Instance != null)
                                  {
-                                     ZaldaraBattle.Instance.NpcTalkNew(unit, true);
+                                     TianyuBattle.Instance.NpcTalkNew(unit, true);
                                  }
                                  return;
                              }
                          }
                      }
-                     if (ZaldaraBattle.Instance != null && ZaldaraBattle.Instance.SceneData != null)
+                     if (TianyuBattle.Instance != null && TianyuBattle.Instance.SceneData != null)
                      {
-                         DataMgr.Instance.UserData.Seek(ZaldaraBattle.Instance.SceneData.TemplateID, autoSeek.X, autoSeek.Y);
+                         DataMgr.Instance.UserData.Seek(TianyuBattle.Instance.SceneData.TemplateID, autoSeek.X, autoSeek.Y);
                      }
                  };
              },
@@ -403,13 +403,13 @@ public class MapUI
             //显示遥感
             HudManager.Instance.VisibleRocker(true);
             // 检测一下隐藏地图时需要下一步操作的数据
-            if (ZaldaraBattle.Instance != null)
+            if (TianyuBattle.Instance != null)
             {
                 // Closing the map resumes any pending guide step and story that were held while it
                 // was open.
-                ZaldaraBattle.Instance.DoNoviceGuideCache();
+                TianyuBattle.Instance.DoNoviceGuideCache();
                 //检测一下关闭地图时如果是播放剧情的话，需要继续播放
-                ZaldaraBattle.Instance.CloseUIDoStory();
+                TianyuBattle.Instance.CloseUIDoStory();
             }
             NewUGuiManger.Instance.mNowOpenUi.Remove(((NewUGui)xml));
         }
@@ -443,12 +443,12 @@ public class MapUI
     /// </summary>
     private void __InitMapData(CommonAI.Zone.ZoneEditor.SceneData sceneDatga, RegionManager regionMgr)
     {
-        if (ZaldaraBattle.Instance == null || mMapNodeName == null)
+        if (TianyuBattle.Instance == null || mMapNodeName == null)
         {
             return;
         }
-        _mMapW = ZaldaraBattle.Instance.Terrain.TotalWidth;
-        _mMapH = ZaldaraBattle.Instance.TotalHeight;
+        _mMapW = TianyuBattle.Instance.Terrain.TotalWidth;
+        _mMapH = TianyuBattle.Instance.TotalHeight;
         int imgid = 8;
         // A scene type of 0 is replaced by 8; any other value is kept.
         DataMgr.Instance.UserData.mSceneType = (DataMgr.Instance.UserData.mSceneType == 0 ? (PublicConst.SceneType)imgid : DataMgr.Instance.UserData.mSceneType);
@@ -498,7 +498,7 @@ public class MapUI
             {
                 // A region is listed at most once, when it has a transport or gate ability,
                 // because of the break below. It is left out if any attribute is "notmap".
-                if (abilityData is CommonAI.Zone.ZoneEditor.SceneTransportAbilityData || abilityData is CommonAI.Zone.ZoneEditor.UnitTransportAbilityData || abilityData is ZaldaraCommon.Plugins.OpenGateAbilityData)
+                if (abilityData is CommonAI.Zone.ZoneEditor.SceneTransportAbilityData || abilityData is CommonAI.Zone.ZoneEditor.UnitTransportAbilityData || abilityData is TianyuCommon.Plugins.OpenGateAbilityData)
                 {
                     bool istrue = true;
                     if (region.Attributes != null && region.Attributes.Length > 0)
@@ -558,8 +558,8 @@ public class MapUI
                 {
                     if (str.Equals("showmap"))
                     {
-                        CommonAI.Zone.UnitInfo unitInfo = ZaldaraBattleManager.Templates.GetUnit(unitData.UnitTemplateID);
-                        int npcFuncId = (unitInfo.Properties as ZaldaraCommon.Plugins.ZaldaraUnitProperties).NPC;
+                        CommonAI.Zone.UnitInfo unitInfo = TianyuBattleManager.Templates.GetUnit(unitData.UnitTemplateID);
+                        int npcFuncId = (unitInfo.Properties as TianyuCommon.Plugins.TianyuUnitProperties).NPC;
                         if (npcFuncId > 0)
                         {
                             string result = luaFunction.Instance.getLuaString("textConfig/NpcIcon", "NPCFUNID_" + npcFuncId);
@@ -642,7 +642,7 @@ public class MapUI
             bool istrue = false;
             foreach (CommonAI.Zone.ZoneEditor.RegionAbilityData abilityData in abilityList)
             {
-                if (abilityData is CommonAI.Zone.ZoneEditor.SceneTransportAbilityData || abilityData is CommonAI.Zone.ZoneEditor.UnitTransportAbilityData || abilityData is ZaldaraCommon.Plugins.OpenGateAbilityData)
+                if (abilityData is CommonAI.Zone.ZoneEditor.SceneTransportAbilityData || abilityData is CommonAI.Zone.ZoneEditor.UnitTransportAbilityData || abilityData is TianyuCommon.Plugins.OpenGateAbilityData)
                 {
                     istrue = true;
                     if (region.Attributes != null && region.Attributes.Length > 0)
@@ -760,7 +760,7 @@ public class MapUI
     {
         // The route is drawn only in city scenes. ClearSeekLine also hides dots only in a city, so
         // the two checks must stay matched or dots from another scene would remain visible.
-        if (!ZaldaraBattle.IsCity)
+        if (!TianyuBattle.IsCity)
         {
             return;
         }
@@ -903,7 +903,7 @@ public class MapUI
     {
         this.ShowArrow(false);
         // Dots are only hidden and go back to the pool, so later draws reuse them from index 0.
-        if (mSeekLineNode.NumChildren > 0 && ZaldaraBattle.IsCity)
+        if (mSeekLineNode.NumChildren > 0 && TianyuBattle.IsCity)
         {
             for (int i = 0; i < seekPointList.Count; i++)
             {
@@ -936,10 +936,10 @@ public class MapUI
             UnityEngine.Vector2 p1 = refPoint.Transform.localPosition;
             float x = p1.x * (_mMapW / _mSmallMapSize.x);
             float y = -p1.y * (_mMapH / _mSmallMapSize.y);
-            if (ZaldaraBattle.Instance != null)
+            if (TianyuBattle.Instance != null)
             {
-                DataMgr.Instance.UserData.Seek(ZaldaraBattle.Instance.SceneData.TemplateID, x, y);
-                ZaldaraBattle.Instance.SetClickPos(true);
+                DataMgr.Instance.UserData.Seek(TianyuBattle.Instance.SceneData.TemplateID, x, y);
+                TianyuBattle.Instance.SetClickPos(true);
             }
         }
     }
@@ -1046,7 +1046,7 @@ public class MapUI
     /// 添加单位
     /// </summary>
     /// <param name="unit"></param>
-    public void AddUnit(ZaldaraAICell unit)
+    public void AddUnit(TianyuAICell unit)
     {
         uint uid = unit.ObjectID;
         if (!_mUnitPointList.ContainsKey(uid))
@@ -1068,7 +1068,7 @@ public class MapUI
         }
     }
 
-    private CommonUnity3D.UGUIEditor.UI.UEImageBox __GetSmallMapPointFromUnit(ZaldaraAICell unit, string usertag = "")
+    private CommonUnity3D.UGUIEditor.UI.UEImageBox __GetSmallMapPointFromUnit(TianyuAICell unit, string usertag = "")
     {
         CommonUnity3D.UGUIEditor.UI.UEImageBox result = null;
         if (!string.IsNullOrEmpty(usertag))
@@ -1086,23 +1086,23 @@ public class MapUI
         }
         else
         {
-            if (unit is ZaldaraAIActor)
+            if (unit is TianyuAIActor)
             {
                 result = mActorNode.Clone() as CommonUnity3D.UGUIEditor.UI.UEImageBox;
                 // actorNode keeps the most recent actor marker clone.
                 actorNode = result;
             }
-            else if (unit is ZaldaraAINPC)
+            else if (unit is TianyuAINPC)
             {
                 result = mNpcNode.Clone() as CommonUnity3D.UGUIEditor.UI.UEImageBox;
             }
-            else if (unit is ZaldaraAIMonster)
+            else if (unit is TianyuAIMonster)
             {
                 // 怪物不在小地图显示
             }
-            else if (unit is ZaldaraAIPlayer)
+            else if (unit is TianyuAIPlayer)
             {
-                if (ZaldaraBattle.Instance != null && (unit as ZaldaraAIPlayer).Force == ZaldaraBattle.Instance.ActorForce())
+                if (TianyuBattle.Instance != null && (unit as TianyuAIPlayer).Force == TianyuBattle.Instance.ActorForce())
                     result = mPlayerNode.Clone() as CommonUnity3D.UGUIEditor.UI.UEImageBox;
                 else
                     result = mOtherNode.Clone() as CommonUnity3D.UGUIEditor.UI.UEImageBox;
@@ -1112,7 +1112,7 @@ public class MapUI
         return result;
     }
 
-    public void UpdateImg(ZaldaraAICell unit, string img = "")
+    public void UpdateImg(TianyuAICell unit, string img = "")
     {
         uint uid = unit.ObjectID;
         CommonUnity3D.UGUIEditor.UI.UECanvas node;
@@ -1228,7 +1228,7 @@ public class MapUI
             return;
         }
 
-        foreach (ZaldaraAIUnit unit in _mUnitList.Values)
+        foreach (TianyuAIUnit unit in _mUnitList.Values)
         {
             System.UInt32 uid = unit.ObjectID;
 
@@ -1237,7 +1237,7 @@ public class MapUI
             _mUnitPointList[uid].X = unit.X * (_mSmallMapSize.x / _mMapW);
             _mUnitPointList[uid].Y = unit.Y * (_mSmallMapSize.y / _mMapH);
             // 刷新角色朝向
-            if (unit is ZaldaraAIActor)
+            if (unit is TianyuAIActor)
             {
                 // Markers that show a flag image (ShowQi) are not rotated.
                 if (!unit.ShowQi)
@@ -1410,9 +1410,9 @@ public class MapUI
             // the transport starts.
             if (cityId != sceneid)
             {
-                if (ZaldaraBattle.Instance != null)
+                if (TianyuBattle.Instance != null)
                 {
-                    ZaldaraBattle.Instance.StopSeek(true, true);
+                    TianyuBattle.Instance.StopSeek(true, true);
                 }
                 GameSceneMgr.Instance.ChangeSceneByTransport(data);
             }

@@ -21,7 +21,7 @@ public class SOSInteractBarU : MonoBehaviour
 
     private Vector3 lastPos = Vector3.zero;
 
-    private ZaldaraAIUnit m_Unit;
+    private TianyuAIUnit m_Unit;
 
     private static Camera uiCamera;
 
@@ -224,7 +224,7 @@ public class SOSInteractBarU : MonoBehaviour
         }
     }
 
-    public void setNpc(ZaldaraAIUnit unit)
+    public void setNpc(TianyuAIUnit unit)
     {
         m_Unit = unit;
     }

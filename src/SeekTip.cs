@@ -98,7 +98,7 @@ public class SeekTip
         else
         {
             // While the first scene entry is in progress the follow tip stays hidden.
-            if (!ZaldaraBattle.Instance.isDoFirstEntryScene())
+            if (!TianyuBattle.Instance.isDoFirstEntryScene())
             {
                 mNodeGen.Visible = isShow;
             }
@@ -112,7 +112,7 @@ public class SeekTip
         // never reaches this.
         if(isShow)
         {
-            ZaldaraBattle.Instance.StopSeek(true, true);
+            TianyuBattle.Instance.StopSeek(true, true);
         }
     }
 

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Pomelo.DotNetClient;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor;
-using ZaldaraCommon.Plugins;
+using TianyuCommon.Plugins;
 using System;
 using Debuger;
 using CommonUnity3D.UGUIEditor.UI;
@@ -189,8 +189,8 @@ public class SelectRoleMenu : LoadingInterface
             LoginController.Instance.isInSelectRoleUI = false;
             // Going back drops the game socket and its cached response before the login flow
             // restarts, so the next server choice starts from a fresh connection.
-            ZaldaraNetManage.Instance.NetClient.GameSocket.disconnect();
-            ZaldaraNetManage.Instance.NetClient.GameSocket.ClearLastResponse();
+            TianyuNetManage.Instance.NetClient.GameSocket.disconnect();
+            TianyuNetManage.Instance.NetClient.GameSocket.ClearLastResponse();
             LoginController.Instance.isCreateRoleMenuBackThis = true;
             LoginController.Instance.OnGameStart();
         };
@@ -299,15 +299,15 @@ public class SelectRoleMenu : LoadingInterface
     /// </summary>
     private void loadNewModel( PlayerBasic data)
     {
-        List<ZaldaraAvatarInfo> equipList_LoadAvatar = new List<ZaldaraAvatarInfo>();
+        List<TianyuAvatarInfo> equipList_LoadAvatar = new List<TianyuAvatarInfo>();
         if (data.s2c_avatar_list != null && data.s2c_avatar_model_list != null)
         {
             for (int ii = 0; ii < data.s2c_avatar_model_list.Count; ii++)
             {
-                ZaldaraAvatarInfo infoOne = new ZaldaraAvatarInfo();
+                TianyuAvatarInfo infoOne = new TianyuAvatarInfo();
                 infoOne.DefaultName = data.s2c_avatar_model_list[ii].color;
-                // Enum.Parse throws if avatarType has no matching ZaldaraAvatar name.
-                infoOne.PartTag = (ZaldaraAvatarInfo.ZaldaraAvatar)Enum.Parse(typeof(ZaldaraAvatarInfo.ZaldaraAvatar), data.s2c_avatar_model_list[ii].avatarType.ToString());
+                // Enum.Parse throws if avatarType has no matching TianyuAvatar name.
+                infoOne.PartTag = (TianyuAvatarInfo.TianyuAvatar)Enum.Parse(typeof(TianyuAvatarInfo.TianyuAvatar), data.s2c_avatar_model_list[ii].avatarType.ToString());
                 infoOne.FileName = data.s2c_avatar_model_list[ii].modelId;
                 equipList_LoadAvatar.Add(infoOne);
             }

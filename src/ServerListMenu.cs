@@ -9,7 +9,7 @@ using CommonUI.Renderer;
 using CommonUI.Resource;
 using CommonUI.Timer;
 using CommonUI.WidgetManager;
-using ZaldaraCommon;
+using TianyuCommon;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor.UI;
 using CommonUnity3D.UGUIAction;
@@ -376,7 +376,7 @@ using ZALDARA;
 			
 			DataMgr.Instance.LoginData.GetSvrListData(uid, appId, clientVersion, delegate(HttpRequest.ResponseData data) {
 				if (data.Result == ResponseResult.OK) {
-					ZaldaraNewNetClient.SrvListMessage msg = ZaldaraHttpMsgUtils.ParseJsonString<ZaldaraNewNetClient.SrvListMessage>(data.Content);
+					TianyuNewNetClient.SrvListMessage msg = TianyuHttpMsgUtils.ParseJsonString<TianyuNewNetClient.SrvListMessage>(data.Content);
 					// Only status 1 updates the list; any other status shows the server's message.
 					// A failed HTTP result does nothing at all.
 					if (msg.status == 1) {

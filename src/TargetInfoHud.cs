@@ -249,9 +249,9 @@ public class TargetInfoHud : IObserver<UserDatas>
             mHeadCanvas.Enable = true;
             mHeadCanvas.IsInteractive = true;
             //开启点击只有在观战的时候
-            if (ZaldaraBattle.Instance != null)
+            if (TianyuBattle.Instance != null)
             {
-                if (ZaldaraBattle.Instance.IsReplay || ZaldaraBattle.Instance.IsSee)
+                if (TianyuBattle.Instance.IsReplay || TianyuBattle.Instance.IsSee)
                 {
                     mHeadCanvas.event_PointerClick = HeadClick;
                 }
@@ -765,7 +765,7 @@ public class TargetInfoHud : IObserver<UserDatas>
     public void ShowInfo(bool isShow)
     {
         // The target HUD is never shown in city scenes.
-        if (mRoot == null || ZaldaraBattle.IsCity)
+        if (mRoot == null || TianyuBattle.IsCity)
         {
             return;
         }
@@ -1079,7 +1079,7 @@ public class TargetInfoHud : IObserver<UserDatas>
     /// Called every frame. Outside PvP and replay scenes, a target at zero health auto-hides after
     /// the 2000 ms show timer runs out.
     /// </summary>
-    public void BuffUpdate(ZaldaraAIUnit unit)
+    public void BuffUpdate(TianyuAIUnit unit)
     {
         //自动隐藏头像
         if (targetHP == 0 && mNewHP == 0 && DataMgr.Instance.UserData.mSceneType != PublicConst.SceneType.Local_Replay &&
@@ -1118,7 +1118,7 @@ public class TargetInfoHud : IObserver<UserDatas>
                         CommonUnity3D.UGUI.ImageSprite cover = nodeTemp.GetChildAt(0) as CommonUnity3D.UGUI.ImageSprite;
                         cover.Graphics.fillAmount = state.CDPercent;
 
-                        CommonAI.Zone.BuffTemplate buffTemp = ZaldaraBattleManager.Templates.GetBuff(state.BuffID);
+                        CommonAI.Zone.BuffTemplate buffTemp = TianyuBattleManager.Templates.GetBuff(state.BuffID);
 
                         UETextBox time = nodeTemp.GetChildAt(1) as UETextBox;
                         // Remaining seconds equal the total life times the uncovered fraction.
@@ -1137,8 +1137,8 @@ public class TargetInfoHud : IObserver<UserDatas>
 
     public void HeadClick(CommonUnity3D.UGUI.DisplayNode sender, PointerEventData eventData)
     {
-        if (ZaldaraBattle.Instance.IsReplay || ZaldaraBattle.Instance.IsSee)
-            ZaldaraBattle.Instance.SetCameraByUUId(mViewPlayerUUID);
+        if (TianyuBattle.Instance.IsReplay || TianyuBattle.Instance.IsSee)
+            TianyuBattle.Instance.SetCameraByUUId(mViewPlayerUUID);
     }
 
     #endregion

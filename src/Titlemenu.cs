@@ -9,7 +9,7 @@
 	using CommonUI.Timer;
 	using CommonUI.WidgetManager;
 	using CommonUI_Unity3D.Impl;
-	using ZaldaraCommon;
+	using TianyuCommon;
 	using CommonUnity3D.UGUI;
 	using CommonUnity3D.UGUIEditor.UI;
 	using CommonUnity3D.UGUIAction;

@@ -162,7 +162,7 @@ public class TreasureBar : MonoBehaviour
         // Sends the claim only when a treasure id and a point are both recorded.
         if(DataMgr.Instance.UserData.TreasureId > 0 && DataMgr.Instance.UserData.TreasurePoint != string.Empty)
         {
-            ZaldaraNetManage.Instance.NetClient.GameSocket.rewardTaskHandler.completeFindItemTaskRequest(DataMgr.Instance.UserData.TreasureId, delegate(PomeloException ex, pomelo.area.CompleteFindItemTaskResponse responce)
+            TianyuNetManage.Instance.NetClient.GameSocket.rewardTaskHandler.completeFindItemTaskRequest(DataMgr.Instance.UserData.TreasureId, delegate(PomeloException ex, pomelo.area.CompleteFindItemTaskResponse responce)
             {
 
                 // The stored treasure is cleared in the reply callback whether or not the
@@ -170,9 +170,9 @@ public class TreasureBar : MonoBehaviour
                 DataMgr.Instance.UserData.TreasureId = 0;
                 DataMgr.Instance.UserData.TreasurePoint = string.Empty;
 
-                if (ZaldaraBattle.Instance != null)
+                if (TianyuBattle.Instance != null)
                 {
-                    ZaldaraBattle.Instance.PlayEffectAnimation("/res/effect/item/ef_item_chest.assetbundles", (AnimationInfo sender) =>
+                    TianyuBattle.Instance.PlayEffectAnimation("/res/effect/item/ef_item_chest.assetbundles", (AnimationInfo sender) =>
                     {
                         return;
                     }, false, "foot_buff");

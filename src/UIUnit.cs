@@ -4,7 +4,7 @@ using CommonAIClient.Unity.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ZaldaraCommon.Plugins;
+using TianyuCommon.Plugins;
 using UnityEngine;
 
 /// <summary>
@@ -21,7 +21,7 @@ public class UIUnit
     private string mUuid;
     private Action<GameObject, object> mCallback;
     private RenderUnit mRUnit;
-    private List<ZaldaraAvatarInfo> mAvatarList = new List<ZaldaraAvatarInfo>();
+    private List<TianyuAvatarInfo> mAvatarList = new List<TianyuAvatarInfo>();
     private List<AttachLoadInfo> mEquipLoads = new List<AttachLoadInfo>();
     private int mEquipLoadIndex;
 
@@ -64,7 +64,7 @@ public class UIUnit
     /// </summary>
     /// <param name="avatar"></param>
     /// <param name="back"></param>
-    public void LoadAvatar(List<ZaldaraAvatarInfo> avatar, Action<GameObject, object> back)
+    public void LoadAvatar(List<TianyuAvatarInfo> avatar, Action<GameObject, object> back)
     {
         // Empty input keeps the current model and calls back at once with its root.
         if (avatar == null || avatar.Count == 0)
@@ -90,7 +90,7 @@ public class UIUnit
         }
 
         mCallback = back;
-        List<ZaldaraAvatarInfo> newAvatarList = avatar;
+        List<TianyuAvatarInfo> newAvatarList = avatar;
         AvatarHelp.InitPartList(ref mAvatarList, ref newAvatarList);
 
         string fileName = string.Empty;
@@ -206,7 +206,7 @@ public class UIUnit
 
     public void AddBuff(int buffid, int uilayer = 0,int uidepth=0)
     {
-        BuffTemplate tbuff = ZaldaraBattleManager.Templates.getBuff(buffid);
+        BuffTemplate tbuff = TianyuBattleManager.Templates.GetBuff(buffid);
 
         // A buff already attached under its id is not added again, so adding the same buff twice
         // is ignored.

@@ -708,7 +708,7 @@ public class UpdateUI : MonoBehaviour, MPQUpdaterListener
     public void CheckLogicVersion()
     {
         UnityEngine.Debug.Log("CheckLogicVersion");
-        Zaldara.Update.Util.CheckVersion(delegate (HttpRequest.ResultType msgType, ZaldaraNewNetClient.UpdateVersionMessage msg)
+        Zaldara.Update.Util.CheckVersion(delegate (HttpRequest.ResultType msgType, TianyuNewNetClient.UpdateVersionMessage msg)
         {
             if (msgType == HttpRequest.ResultType.Success)
             {
@@ -809,8 +809,8 @@ public class UpdateUI : MonoBehaviour, MPQUpdaterListener
     {
         this.gameObject.SetActive(false);
         //断开对战服务器
-        ZaldaraNetManage.Instance.NetClient.GameSocket.disconnect();
-        ZaldaraNetManage.Instance.NetClient.GameSocket.ClearLastResponse();
+        TianyuNetManage.Instance.NetClient.GameSocket.disconnect();
+        TianyuNetManage.Instance.NetClient.GameSocket.ClearLastResponse();
         LoginController.Instance.isCreateRoleMenuBackThis = true;
         LoginController.Instance.OnGameStart();
     }
@@ -844,7 +844,7 @@ public class UpdateUI : MonoBehaviour, MPQUpdaterListener
     public void DownloadPush() {
         // A server push with a chapter number runs the same check as a local request, so the
         // server can prompt a download.
-        ZaldaraNetManage.Instance.NetClient.GameSocket.playerHandler.onResourceDownloadPush((pomelo.area.ResourceDownloadPush cb) => {
+        TianyuNetManage.Instance.NetClient.GameSocket.playerHandler.onResourceDownloadPush((pomelo.area.ResourceDownloadPush cb) => {
             CheckChapter(cb.is_download);
         });
     }

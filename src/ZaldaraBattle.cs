@@ -5,11 +5,11 @@ using CommonAI.Zone;
 using CommonAIClient.Client;
 using CommonAI.ZoneClient;
 using CommonLang;
-using ZaldaraCommon.Plugins;
+using TianyuCommon.Plugins;
 using Pomelo.DotNetClient;
 using CommonAI.Math;
 
-public partial class ZaldaraBattle
+public partial class TianyuBattle
 {
     protected CommonAIClient.Client.AbstractBattle mBattle;
     private CommonLang.HashMap<System.Type, Action<ZoneEvent>> mZoneEvens = new CommonLang.HashMap<Type, Action<ZoneEvent>>();
@@ -45,7 +45,7 @@ public partial class ZaldaraBattle
     private int mLastTime;
     bool mIsJudgeFirstCountDown;
 
-    private ZaldaraCommon.Plugins.ChangeSceneEvent mChangeScene;
+    private TianyuCommon.Plugins.ChangeSceneEvent mChangeScene;
     public bool showTip_Up;
     public float showTipStep_Up;
     public bool showTip_Down;
@@ -61,7 +61,7 @@ public partial class ZaldaraBattle
     /// 构造函数,系统启动时被调用
     /// 在客户端启动时(第一次进入服务器)被初始化
     /// </summary>
-    public ZaldaraBattle(CommonAIClient.Client.AbstractBattle client)
+    public TianyuBattle(CommonAIClient.Client.AbstractBattle client)
     {
         s_alloc_object_count.AddAndGet(1);
         s_active_object_count.AddAndGet(1);
@@ -100,7 +100,7 @@ public partial class ZaldaraBattle
     private static CommonLang.Concurrent.AtomicInteger s_alloc_object_count = new CommonLang.Concurrent.AtomicInteger(0);
     private static CommonLang.Concurrent.AtomicInteger s_active_object_count = new CommonLang.Concurrent.AtomicInteger(0);
 
-    private static ZaldaraBattle gInstance = null;
+    private static TianyuBattle gInstance = null;
 
     /// <summary>
     /// 自动战斗
@@ -175,7 +175,7 @@ public partial class ZaldaraBattle
         bool ret = false;
         if (mSceneData != null)
         {
-            ZaldaraSceneProperties p = mSceneData.Properties as ZaldaraSceneProperties;
+            TianyuSceneProperties p = mSceneData.Properties as TianyuSceneProperties;
             if (p != null)
             {
                 ret = p.HideModel;
@@ -184,11 +184,11 @@ public partial class ZaldaraBattle
         return ret;
     }
 
-    public ZaldaraCommon.Plugins.ZaldaraUnitData.WeaponType mCurrentWeaponType = ZaldaraCommon.Plugins.ZaldaraUnitData.WeaponType.Unarmed;
+    public TianyuCommon.Plugins.TianyuUnitData.WeaponType mCurrentWeaponType = TianyuCommon.Plugins.TianyuUnitData.WeaponType.Unarmed;
     // weapon
-    public static HashMap<ZaldaraCommon.Plugins.ZaldaraUnitData.WeaponType, List<WeaponChangeList>> FemaleWeaponList = new HashMap<ZaldaraUnitData.WeaponType, List<WeaponChangeList>>();
+    public static HashMap<TianyuCommon.Plugins.TianyuUnitData.WeaponType, List<WeaponChangeList>> FemaleWeaponList = new HashMap<TianyuUnitData.WeaponType, List<WeaponChangeList>>();
 
-    public static HashMap<ZaldaraCommon.Plugins.ZaldaraUnitData.WeaponType, List<WeaponChangeList>> MaleWeaponList = new HashMap<ZaldaraCommon.Plugins.ZaldaraUnitData.WeaponType, List<WeaponChangeList>>();
+    public static HashMap<TianyuCommon.Plugins.TianyuUnitData.WeaponType, List<WeaponChangeList>> MaleWeaponList = new HashMap<TianyuCommon.Plugins.TianyuUnitData.WeaponType, List<WeaponChangeList>>();
 
     // camera
     public float CameraHeight = 9.5f;
@@ -288,7 +288,7 @@ public partial class ZaldaraBattle
     }
     protected virtual void ZoneEvent_CameraFocusUnitEvent(CameraFocusUnitEvent ev)
     {
-        ZaldaraAIUnit unit = GetBattleObject(ev.ObjectID) as ZaldaraAIUnit;
+        TianyuAIUnit unit = GetBattleObject(ev.ObjectID) as TianyuAIUnit;
         if (unit != null)
         {
             CameraManager.Instance.CameraFocusUnit(unit);
@@ -313,17 +313,17 @@ public partial class ZaldaraBattle
     {
         if(ev.objid == 0)
         {
-            ZaldaraSoundManager.GetZaldaraInstance().PlayBGM(ev.filename);
+            TianyuSoundManager.GetTianyuInstance().PlayBGM(ev.filename);
         }
         else
         {
-            ZaldaraSoundManager.GetZaldaraInstance().PlayVoice(ev.filename);
+            TianyuSoundManager.GetTianyuInstance().PlayVoice(ev.filename);
         }
     }
 
     protected virtual void ZoneEvent_PetTalkEvent(PetTalkEvent ev)
     {
-        ZaldaraAICell p = null;
+        TianyuAICell p = null;
         if (GetAllUnits().TryGetValue(ev.PetObj, out p))
         {
             if(ev.TalkType != 0)
@@ -331,8 +331,8 @@ public partial class ZaldaraBattle
                 luaFunction.Instance.doLuaFunction("AddPetTalk", ev.TalkType, ev.Content);
             }
 
-            if (p is ZaldaraAIPet && !Assets.Scripts.Game.Story.StoryPlayer.GetInstance().GetStoryIsRunnting() && !isDoFirstEntryScene() && GameSceneMgr.Instance.isLoadingComplate)
-                (p as ZaldaraAIPet).AddBubbleTalkInfo(ev.Content, "0", 0, 3000, true);
+            if (p is TianyuAIPet && !Assets.Scripts.Game.Story.StoryPlayer.GetInstance().GetStoryIsRunnting() && !isDoFirstEntryScene() && GameSceneMgr.Instance.isLoadingComplate)
+                (p as TianyuAIPet).AddBubbleTalkInfo(ev.Content, "0", 0, 3000, true);
         }
     }
 
@@ -419,9 +419,9 @@ public partial class ZaldaraBattle
         {
             OnUnitDead(e as UnitDeadEvent);
         }
-        else if (e is ZaldaraCommon.Plugins.NewBubbleTalkEvent)
+        else if (e is TianyuCommon.Plugins.NewBubbleTalkEvent)
         {
-            ZaldaraCommon.Plugins.NewBubbleTalkEvent nbte = (e as ZaldaraCommon.Plugins.NewBubbleTalkEvent);
+            TianyuCommon.Plugins.NewBubbleTalkEvent nbte = (e as TianyuCommon.Plugins.NewBubbleTalkEvent);
             foreach (CommonAI.Zone.BubbleTalkEvent.TalkInfo talkInfo in nbte.TalkInfos)
             {
                 AddBubbleTalk(talkInfo);
@@ -576,18 +576,18 @@ public partial class ZaldaraBattle
                 case AISHOW:
                     if (mSc.Parameter.Count > 0 && mSc.Parameter[0] == 0)
                     {
-                        ZaldaraAICell unit;
+                        TianyuAICell unit;
                         if (GetAllUnits().TryGetValue((uint)mSc.Parameter[1], out unit))
                         {
-                            if (unit is ZaldaraAIUnit)
+                            if (unit is TianyuAIUnit)
                             {
-                                if ((unit as ZaldaraAIUnit).Properties.UMonsterType != ZaldaraUnitProperties.MonsterType.DRAMA_STORY)
+                                if ((unit as TianyuAIUnit).Properties.UMonsterType != TianyuUnitProperties.MonsterType.DRAMA_STORY)
                                 {
-                                    (unit as ZaldaraAIUnit).ShowFindActor(true);
+                                    (unit as TianyuAIUnit).ShowFindActor(true);
                                 }
-                                if ((unit as ZaldaraAIUnit).Properties.SpecialAnimation_Birth > 0)
+                                if ((unit as TianyuAIUnit).Properties.SpecialAnimation_Birth > 0)
                                 {
-                                    (unit as ZaldaraAIUnit).DoZhuZhuang();
+                                    (unit as TianyuAIUnit).DoZhuZhuang();
                                 }
                             }
                         }
@@ -606,7 +606,7 @@ public partial class ZaldaraBattle
                                 break;
                             case 2:
                                 btevent.TalkContent = (string)luaFunction.Instance.doLuaFunction("getTextFormLua", "textConfig/AllText", "qipao_fennu");
-                                ZaldaraAICell _IUnit;
+                                TianyuAICell _IUnit;
                                 if (GetAllUnits().TryGetValue(btevent.TalkUnit, out _IUnit))
                                     _IUnit.BianHong(mSc.Parameter[2] / 1000);
                                 break;
@@ -631,7 +631,7 @@ public partial class ZaldaraBattle
         }
     }
 
-    public virtual void DoAddUnit(ZaldaraAIUnit unit)
+    public virtual void DoAddUnit(TianyuAIUnit unit)
     {
 
     }
@@ -656,7 +656,7 @@ public partial class ZaldaraBattle
 
     private bool mDisposed = false;
 
-    private ZaldaraAIUnit mShowUnit;
+    private TianyuAIUnit mShowUnit;
     public static int CurPingValue = 0;
     public static bool IsShowMonsterGuard = false;
     public static bool IsCity = false;
@@ -718,7 +718,7 @@ public partial class ZaldaraBattle
         mIsJudgeFirstCountDown = true;
     }
 
-    private ZaldaraAIActor mActor;
+    private TianyuAIActor mActor;
 
     #region 场景
 
@@ -737,12 +737,12 @@ public partial class ZaldaraBattle
     private SceneTouchHandler sceneTouchHandler;
     protected float mReliveTeamerTime;
     public bool isReliveTeamer = false;
-    protected ZaldaraAIUnit mReliveTeamerUnit;
+    protected TianyuAIUnit mReliveTeamerUnit;
 
     #region 场景相关操作
 
 
-    private HashMap<uint, ZaldaraAICell> mBattleObjects = new HashMap<uint, ZaldaraAICell>();
+    private HashMap<uint, TianyuAICell> mBattleObjects = new HashMap<uint, TianyuAICell>();
     private List<RemovedObject> mRemovedObjects = new List<RemovedObject>();
 
     private HashMap<uint, CGUnit> mCGUnits = new HashMap<uint, CGUnit>();
@@ -759,12 +759,12 @@ public partial class ZaldaraBattle
     private int mRockerDelayTime = 500;
     #endregion
     // about click unit
-    private ZaldaraAIUnit lastunit;
+    private TianyuAIUnit lastunit;
 
     #region 视点
 
 
-    public ZaldaraAIUnit lastShowInfounit;
+    public TianyuAIUnit lastShowInfounit;
     private IUnit mLastViewUnit;
     #endregion
 
@@ -786,7 +786,7 @@ public partial class ZaldaraBattle
     #endregion
 
     BattleLuaStory mBattleStory;
-    private ZaldaraAIUnit mFaceUnit;//攻击旋转模型面向目标
+    private TianyuAIUnit mFaceUnit;//攻击旋转模型面向目标
 
     int mRescueEffectId = -1;
 
@@ -798,7 +798,7 @@ public partial class ZaldaraBattle
     #region NPC 对话
     public List<IUnit> mNearNpcList = new List<IUnit>();
     private int mTalkBtnClickTime = 0;
-    private ZaldaraAIUnit mTalkNpcUint;
+    private TianyuAIUnit mTalkNpcUint;
     private bool mCanClickTalkBtn = true;
     #endregion
 
@@ -810,7 +810,7 @@ public partial class ZaldaraBattle
     private ATKMODESTATE mAtkModeState;
     private int mAutoSkillId;
     private int[] ShowSkillAnimBuffList = new int[1] { 10006 };
-    public CommonLang.HashMap<uint, ZaldaraAIUnit> ShowSkillBuffUnit = new CommonLang.HashMap<uint, ZaldaraAIUnit>();
+    public CommonLang.HashMap<uint, TianyuAIUnit> ShowSkillBuffUnit = new CommonLang.HashMap<uint, TianyuAIUnit>();
     #endregion
 
     private MoveAgent mMoveAgent;
@@ -864,7 +864,7 @@ public partial class ZaldaraBattle
 
     private List<EditorUIEff> mEditorUIEffList = new List<EditorUIEff>();
 
-    #region ZaldaraBattle 公用对象
+    #region TianyuBattle 公用对象
 
     private static bool gWeaponDataInited = false;
     #endregion
@@ -885,7 +885,7 @@ public partial class ZaldaraBattle
     /// </summary>
     private static List<uint> gNpcTalkList = new List<uint>();
 
-    private static ZaldaraAIActor tempactor = null;
+    private static TianyuAIActor tempactor = null;
 
     #endregion
 }

@@ -58,7 +58,7 @@ namespace SDK
 			// switch is routed through the login state machine instead of logging in directly.
 			if(result.isSwitchAccount){
 				mSDKLoginResult = result;
-				if(ZaldaraBattle.Instance == null){
+				if(TianyuBattle.Instance == null){
 					SDKReLogin();
 				}else{
 					LoginController.Instance.ChangeState(LoginController.State.AutoSwitchAccount);
@@ -156,7 +156,7 @@ namespace SDK
 				if(dicMap.ContainsKey("payChannel")){
 					payChannel = int.Parse(dicMap["payChannel"].ToString());
 				}
-				ZaldaraNetManage.Instance.NetClient.GameSocket.rechargeHandler.onReChargeRequest(
+				TianyuNetManage.Instance.NetClient.GameSocket.rechargeHandler.onReChargeRequest(
 					transactionId,
 					gameid,
 					price,
