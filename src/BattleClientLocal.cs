@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using CommonAI.Zone.Event.Output;
 using Pomelo.DotNetClient;
 using pomelo.connector;
-using TianyuCommon.Pomelo.Client;
 using CommonAI.Zone.Event.Input;
 using Assets.Scripts.Setting;
 

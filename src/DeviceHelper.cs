@@ -1,18 +1,7 @@
 using UnityEngine;
-using pomelo.task;
-using pomelo.sociality;
-using pomelo.vip;
 using pomelo.player;
-using pomelo.friends;
-using pomelo.items;
-using pomelo.newarena;
 using pomelo.area;
 using pomelo.connector;
-using pomelo.group;
-using pomelo.relic;
-using pomelo.chat;
-using pomelo.sweepstake;
-using pomelo.marry;
 using SDKMiniJSON;
 using cs;
 

@@ -1,13 +1,10 @@
 using UnityEngine;
 using CommonAI.NATIVE;
 using pomelo.area;
-using pomelo.entry;
 using pomelo.connector;
 using pomelo.player;
 using LitJson;
 using System.Collections.Generic;
-using pomelo.Protocol;
-using NetMsg;
 using UnityEngine.UI;
 using Pomelo.DotNetClient;
 using CommonUnity3D.UGUI;

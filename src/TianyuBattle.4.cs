@@ -6,7 +6,6 @@ using System.Linq;
 using UnityEngine;
 
 using pomelo.item;
-using pomelo.strengthen;
 using Assets.Scripts.Game.Item;
 using TianyuCommon;
 using TianyuCommon.Client;

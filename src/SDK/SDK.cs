@@ -1,6 +1,7 @@
 using UnityEngine;
 using SDKMiniJSON;
 using Pomelo.DotNetClient;
+using TianyuNewNetClient;
 using System;
 using System.Collections.Generic;
 using device.data;
