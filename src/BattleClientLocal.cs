@@ -11,8 +11,6 @@ using System.Collections.Generic;
 using CommonAI.Zone.Event.Output;
 using Pomelo.DotNetClient;
 using pomelo.connector;
-using TianyuCommon.Pomelo.Client;
-using TianyuAIPlayer;
 using CommonAI.Zone.Event.Input;
 using Assets.Scripts.Setting;
 
