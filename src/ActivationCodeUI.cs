@@ -9,7 +9,6 @@ using UnityEngine.UI;
 using TianyuCommon;
 using CommonUI;
 using CommonUI_Unity3D.Impl;
-using CommonUI_Unity3D.Data;
 using CommonUI.Gemo;
 using Pomelo.DotNetClient;
 using CommonUI.Data;

@@ -17,7 +17,6 @@ using ResourceManager;
 using TianyuCommon.Plugins;
 using TianyuDefine.ManagerProto;
 using TianyuCommon.Common;
-using CommonUnity3D.UGUIEditor.TS;
 using CommonUnity3D.UGUIAction;
 using TianyuDefine.Utils;
 using Assets.Scripts.Game.GameMenu.Login;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UI_Unity3D.Impl;
 using ResourceManager;
 using UI;
 using System;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.Setting;
 using ForceRefSys;
-using CommonUI_Unity3D.Skin;
 using CommonUnity3D.MFUnity;
 using CommonUnity3D.MFUnity.DebugUtil;
 using CommonUnity3D.MFUnity.LoadUtil;

@@ -12,7 +12,6 @@ using CommonUI_Unity3D.Impl;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor;
 using CommonUnity3D.UGUIEditor.UI;
-using CommonUnity3D.UnitySample;
 
 
 using pomelo;

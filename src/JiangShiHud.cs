@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 using UI;
-using UI_Unity3D.Impl;
 using CommonUI_Unity3D.Impl;
 using CommonUI;
 using CommonUI.Gemo;

@@ -10,7 +10,6 @@ using Assets.Scripts.BattleLogic;
 using CommonUnity3D;
 using Assets.Scripts.Game.GameVideo;
 using P2s;
-using CommonUnity3D.UGUIEditor.UI.Res;
 using CommonAI;
 using Assets.Scripts.Setting;
 using Assets.Scripts.Game.Scene.DayActivity;

@@ -7,7 +7,6 @@ using Assets.Scripts.BattleLogic;
 using CommonUnity3D;
 using Assets.Scripts.Game.GameVideo;
 using P2s;
-using CommonUnity3D.UGUIEditor.UI.Res;
 using CommonAI;
 using Assets.Scripts.Setting;
 using CommonUI_Unity3D.Impl;

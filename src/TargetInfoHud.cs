@@ -1,5 +1,7 @@
 using UnityEngine;
+using CommonUnity3D.UGUIEditor;
 using CommonUnity3D.UGUIEditor.UI;
+using CommonUI_Unity3D.Impl;
 using CommonAI.Zone;
 using Assets.Scripts;
 using UnityEngine.EventSystems;

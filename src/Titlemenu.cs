@@ -4,10 +4,6 @@
 	using CommonAI;
 	using CommonUI.Data;
 	using CommonUI.Gemo;
-	using CommonUI.Renderer;
-	using CommonUI.Resource;
-	using CommonUI.Timer;
-	using CommonUI.WidgetManager;
 	using CommonUI_Unity3D.Impl;
 	using TianyuCommon;
 	using CommonUnity3D.UGUI;

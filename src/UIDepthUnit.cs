@@ -1,7 +1,6 @@
 using System;
 using Debuger;
 using UnityEngine;
-using UIEngineU3D;
 using UnityEngine.UI;
 
 

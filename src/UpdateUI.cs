@@ -9,7 +9,6 @@ using System.IO;
 using System.Collections.Generic;
 using CommonUI_Unity3D.Impl;
 using CommonUI;
-using CommonUI.Fonts;
 using Zaldara.Update.Configuration;
 using Zaldara.CDN.DataDownload;
 using Zaldara.Update;

@@ -1,4 +1,3 @@
-using CommonUI.WidgetManager;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor;
 using CommonUnity3D.UGUIEditor.UI;

@@ -1,4 +1,3 @@
-using CommonUnity3D.UGUI.OXML;
 using UnityEngine.UI;
 using CommonUI.Cell;
 

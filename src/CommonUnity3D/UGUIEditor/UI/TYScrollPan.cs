@@ -1,0 +1,51 @@
+using System;
+using CommonUnity3D.UGUI;
+using UnityEngine;
+
+namespace CommonUnity3D.UGUIEditor.UI
+{
+    /// <summary>
+    /// Scroll pane of equal cells cloned from a template node. Each reset rebuilds the cells, row by
+    /// row, and hands every new cell to the cell callback with its column and row.
+    /// </summary>
+    public class TYScrollPan : UEScrollPan
+    {
+        private float mCellWidth;
+        private float mCellHeight;
+        private UEFileNode mTemplate;
+        private Action<int, int, DisplayNode> mCellCreater;
+
+        public TYScrollPan()
+            : base()
+        {
+        }
+
+        public void Initialize(float cellWidth, float cellHeight, int rows, int columns, UEFileNode template, Action<int, int, DisplayNode> cellCreater)
+        {
+            mCellWidth = cellWidth;
+            mCellHeight = cellHeight;
+            mTemplate = template;
+            mCellCreater = cellCreater;
+            ResetRowsAndColumns(rows, columns);
+        }
+
+        public void ResetRowsAndColumns(int rows, int columns)
+        {
+            // The old cells are disposed; the template itself lives outside the pane.
+            ContainerPanel.RemoveAllChildren(true);
+            for (int gy = 0; gy < rows; gy++)
+            {
+                for (int gx = 0; gx < columns; gx++)
+                {
+                    DisplayNode cell = mTemplate.Clone();
+                    cell.Position2D = new Vector2(gx * mCellWidth, gy * mCellHeight);
+                    ContainerPanel.AddChild(cell);
+                    if (mCellCreater != null)
+                    {
+                        mCellCreater(gx, gy, cell);
+                    }
+                }
+            }
+        }
+    }
+}
