@@ -365,6 +365,11 @@ namespace UnityEngine
             Call<object>(methodName, args);
         }
 
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            return Call<T>(methodName, args);
+        }
+
         public T GetStatic<T>(string fieldName)
         {
             return Call<T>(fieldName);
