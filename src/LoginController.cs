@@ -6,8 +6,6 @@ using Assets.Scripts.Setting;
 using CommonAIClient;
 using CommonUnity3D.MFUnity.Res;
 using CommonUnity3D.UGUI;
-using GCloud.MConference;
-using GCloud.MVoice;
 using Pomelo.DotNetClient;
 using pomelo.connector;
 using pomelo.gate;

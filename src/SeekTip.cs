@@ -2,7 +2,6 @@ using CommonUnity3D.UGUI;
 using UnityEngine;
 using UnityEngine.UI;
 using CommonUI.Cell.Game;
-using SDK.Lib;
 
 /// <summary>
 /// Screen-centred tip sprites for auto-pathing and for following the team leader; both start

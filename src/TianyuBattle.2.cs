@@ -11,7 +11,6 @@ using CommonLang;
 using CommonAI.ZoneClient;
 using Assets.Scripts.Setting;
 using CommonAIClient.Unity.Utils;
-using XLua;
 using ExcelTable;
 using CommonAIClient.Unity.Manager;
 using CommonAIClient;

@@ -21,7 +21,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using CommonUnity3D.MFUnity.LoadUtil;
 using CommonUnity3D.MFUnity;
-using vp_FPSExample;
 using ObjectEvent = CommonAI.Zone.ObjectEvent;
 using Object = UnityEngine.Object;
 using TianyuCommon.Plugins;

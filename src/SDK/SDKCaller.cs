@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Scripts.Game;
-using Assets.Scripts.Game.Platform;
 
 //后继所有SDK逻辑将会通过此进行回调
 namespace SDK

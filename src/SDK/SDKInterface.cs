@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Game.Platform;
 
 #region 结构定义
 namespace SDK
