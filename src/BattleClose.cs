@@ -18,6 +18,7 @@ using Assets.Scripts.Setting;
 using TianyuCommon.Plugins;
 using static UserDatas;
 using ResourceManager;
+using Assets.Scripts.Game.GameMenu;
 
 public class BattleClose
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using gcloud_voice;
+using Assets.Scripts.Game.GameMenu;
 
 /// <summary>
 /// Lazily created singleton around the voice engine. init must run before any call except Update

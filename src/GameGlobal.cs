@@ -24,6 +24,7 @@ using CommonLang.Log;
 using CommonLang.Net;
 using CommonUnity3D.UGUI;
 using UnityEngine.EventSystems;
+using Assets.Scripts.Game.GameMenu;
 
 // ReSharper disable once CheckNamespace
 //游戏入口

@@ -8,6 +8,7 @@ using CommonAIClient.Unity.Battle;
 using CommonAI.AIEngine;
 using StoryGameData;
 using GameSystem;
+using Assets.Scripts.Game.GameMenu;
 
 /// <summary>
 /// 场景玩法管理.

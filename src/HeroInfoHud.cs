@@ -26,6 +26,7 @@ using UnityEngine.UI;
 
 
 using Image = UnityEngine.UI.Image;
+using Assets.Scripts.Game.GameMenu;
 
 /// <summary>
 /// HUD,头像、BUFF

@@ -5,8 +5,6 @@ using UnityEngine.EventSystems;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor;
 using CommonUnity3D.UGUIEditor.UI;
-using Assets.Scripts.GUIScripts;
-using Assets.Scripts.Data;
 
 
 // 游戏UI管理类

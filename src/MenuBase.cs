@@ -28,3 +28,13 @@ public interface SubMenuUListener
     void OnSubMenuAdd(MenuBase menu);
     void OnSubMenuRemove(MenuBase menu);
 }
+
+/// <summary>
+/// The base of the game's menus: a panel on the UI layer that SubMenuUListener hears about.
+/// </summary>
+public abstract class MenuBase : NewUGui
+{
+    protected MenuBase(string path, int tag) : base(path, UILayer.UI, 1, tag)
+    {
+    }
+}

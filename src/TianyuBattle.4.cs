@@ -17,6 +17,7 @@ using CommonAI.Zone.ZoneEditor;
 using CommonTianyu.Lang;
 using CommonAI.Zone;
 using CommonAI.ZoneClient;
+using Assets.Scripts.Game.GameMenu;
 
 public partial class TianyuBattle
 {
