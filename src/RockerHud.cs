@@ -81,7 +81,7 @@ public class RockerHud : HudBehaviour
         {
             return;
         }
-        Vector2 knob = offset.magnitude > RADIUS ? offset.normalized * RADIUS : offset;
+        Vector2 knob = offset.magnitude > RADIUS ? offset * (RADIUS / offset.magnitude) : offset;
         mKnob.Position2D = new Vector2(mKnobHome.x + knob.x, mKnobHome.y - knob.y);
         if (TianyuBattle.Instance != null)
         {

@@ -16,7 +16,6 @@ using CommonAI.ZoneClient.Battle.Components;
 using CommonLang;
 using TianyuCommon.Plugins;
 using TianyuCommon.Skills;
-using Assets.Scripts.UI.HUD;
 
 public partial class TianyuBattle
 {
