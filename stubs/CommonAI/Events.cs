@@ -74,12 +74,6 @@ namespace CommonAI.Zone
         public uint target_obj_id;
     }
 
-    public class PlayerCDEvent : ObjectEvent
-    {
-        public bool is_all;
-        public int skill_template_id;
-    }
-
     // ---- zone events ----
 
     public class BubbleTalkEvent : ZoneEvent

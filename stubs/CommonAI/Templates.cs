@@ -251,6 +251,12 @@ namespace CommonAI.Zone
         public int LifeTimeMS;
         public bool IsOverlay;
         public LaunchEffect BindingEffect;
+        public List<LaunchEffect> BindingEffectList = new List<LaunchEffect>();
+        /// <summary>The effect of each overlay level (level 1 first).</summary>
+        public List<LaunchEffect> OverlayBindingEffect = new List<LaunchEffect>();
+        /// <summary>Whether the buff changes the unit's model (to UnitFileName).</summary>
+        public bool MakeAvatar;
+        public string UnitFileName;
         public object Properties;
 
         public int TemplateID

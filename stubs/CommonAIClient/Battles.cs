@@ -253,3 +253,109 @@ namespace CommonAIClient.Replay
         }
     }
 }
+
+namespace CommonAIClient.Client
+{
+    /// <summary>
+    /// Finds the actor's way to a point of the scene (a straight line: the stand-in has no
+    /// navigation mesh) and tells the battle when the walk ends (it reached the point, or the seek
+    /// was stopped).
+    /// </summary>
+    public class MoveAgent
+    {
+        /// <summary>arrived: the actor reached the point (else the seek was stopped).</summary>
+        public delegate void UpdateAction(bool arrived);
+
+        public const float ArriveDistance = 0.5f;
+
+        private readonly UpdateAction mOnEnd;
+
+        public int SceneTemplateID { get; private set; }
+        public bool IsActive { get; private set; }
+        /// <summary>Whether the seek was started by a tap on the ground.</summary>
+        public bool isClickPos;
+        public UnityEngine.Vector2 Target { get; private set; }
+
+        public MoveAgent(int sceneTemplateId, UpdateAction onEnd)
+        {
+            SceneTemplateID = sceneTemplateId;
+            mOnEnd = onEnd;
+        }
+
+        /// <summary>The way from (x, y) to (targetX, targetY): its points, the start first.</summary>
+        public List<UnityEngine.Vector2> StartSeek(float x, float y, float targetX, float targetY, float speed)
+        {
+            Target = new UnityEngine.Vector2(targetX, targetY);
+            IsActive = true;
+            return new List<UnityEngine.Vector2> { new UnityEngine.Vector2(x, y), Target };
+        }
+
+        /// <summary>Where the actor stands now; the walk ends when it is at the point.</summary>
+        public void Update(float x, float y)
+        {
+            if (IsActive && UnityEngine.Vector2.Distance(new UnityEngine.Vector2(x, y), Target) <= ArriveDistance)
+            {
+                IsActive = false;
+                if (mOnEnd != null)
+                {
+                    mOnEnd(true);
+                }
+            }
+        }
+
+        public void StopSeek(bool stopAutoSeek)
+        {
+            if (IsActive)
+            {
+                IsActive = false;
+                if (mOnEnd != null)
+                {
+                    mOnEnd(false);
+                }
+            }
+        }
+    }
+
+    /// <summary>The scene's decorations in the 3D scene: one object each, shown while the zone has it on.</summary>
+    public class DecorationMgr
+    {
+        private readonly SceneData mData;
+        private readonly Dictionary<string, UnityEngine.GameObject> mObjects = new Dictionary<string, UnityEngine.GameObject>();
+
+        public DecorationMgr(SceneData data)
+        {
+            mData = data;
+            foreach (DecorationData d in data.Decorations)
+            {
+                UnityEngine.GameObject obj = new UnityEngine.GameObject("Decoration_" + d.Name);
+                obj.SetActive(d.Enable);
+                mObjects[d.Name] = obj;
+            }
+            CorrectPos();
+        }
+
+        public UnityEngine.GameObject GetObject(string name)
+        {
+            UnityEngine.GameObject obj;
+            return mObjects.TryGetValue(name, out obj) ? obj : null;
+        }
+
+        /// <summary>Puts every decoration on the ground at its place (once the map is in).</summary>
+        public void CorrectPos()
+        {
+            foreach (DecorationData d in mData.Decorations)
+            {
+                mObjects[d.Name].transform.position = CommonAIClient.Unity.Utils.Extensions.ZonePos2NavPos(mData.Terrain.TotalHeight, d.X, d.Y);
+            }
+        }
+
+        public void OnStateChange(ZoneEditorDecoration ed)
+        {
+            UnityEngine.GameObject obj = GetObject(ed.Data.Name);
+            if (obj != null)
+            {
+                obj.SetActive(ed.Enable);
+            }
+        }
+    }
+}

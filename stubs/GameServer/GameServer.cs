@@ -1,8 +1,9 @@
 // Stand-in for the game server (gate, connector and area servers); see README. It runs in the
 // host's process: a Pomelo client stand-in that connects to the address in its settings
 // (gameserver.json) reaches it, and it answers each request from that request's values and a
-// small state of its own (accounts' roles, the bound role and its scene). Requests it has no rule
-// for answer a plain success. The host and tests start, stop and reset it and send pushes.
+// small state of its own (accounts' roles, the bound role and its scene, the zone of the scene it
+// entered: ZoneServer.cs). Requests it has no rule for answer a plain success. The host and
+// tests start, stop and reset it and send pushes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,7 +48,7 @@ namespace StandIns
         }
     }
 
-    public class GameServer
+    public partial class GameServer
     {
         private static readonly object sLock = new object();
         private static GameServer sRunning;
@@ -197,6 +198,9 @@ namespace StandIns
                         // The only player here is this one, so everyone is ready at once.
                         session.PushAfterAnswer("onPvpPlayerReadyPush", new PvpPlayerReadyPush { all_ready = 1 });
                         return null;
+                    case CommonAIClient.Client.NetBattle.ActionRoute:
+                        ZoneAction(session, msg);
+                        return null;
                 }
                 if (route == "area.playerHandler.enterScene" || route == "area.playerHandler.changeArea" || route == "area.playerHandler.changeCity"
                     || route.EndsWith("leaveSingleDungeon") || route.EndsWith("leaveDungeon") || route == "area.exploreHandler.closeExplore")
@@ -301,6 +305,7 @@ namespace StandIns
             }
             if (route == "area.playerHandler.enterScene")
             {
+                EnterZone(session);
                 return new EnterSceneResponse { s2c_instanceId = role.SceneId + "_" + Settings.lineIndex, s2c_lineIndex = Settings.lineIndex };
             }
             if (route == "area.playerHandler.changeArea")
@@ -372,7 +377,7 @@ namespace StandIns
         }
 
         /// <summary>One client connection and what the server knows about it.</summary>
-        public class Session
+        public partial class Session
         {
             private readonly GameServer mServer;
             private readonly List<KeyValuePair<string, object>> mAfterAnswer = new List<KeyValuePair<string, object>>();
