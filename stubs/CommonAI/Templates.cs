@@ -54,7 +54,8 @@ namespace CommonAI.Zone
             foreach (XmlNode n in e.ChildNodes)
             {
                 XmlElement c = n as XmlElement;
-                FieldInfo f = c == null ? null : type.GetField(c.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                // <properties> is the game's plug-in part: the template's reader fills it apart.
+                FieldInfo f = c == null || c.Name == "properties" ? null : type.GetField(c.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                 if (f == null)
                 {
                     continue;

@@ -102,10 +102,13 @@ namespace CommonAIClient.Client
             Zone = new EditorScene(dataRoot.Templates, data);
         }
 
-        /// <summary>Puts an event into the zone, as if the zone had raised it (it reaches the layer at the next Update).</summary>
+        /// <summary>
+        /// An event the local zone raises for the client, handed to the layer at once (a
+        /// LockActorEvent for a unit just placed makes it enter as the actor).
+        /// </summary>
         public void onEventHandler(ZoneEvent e)
         {
-            Zone.Post(e);
+            Layer.ProcessMessage(e);
         }
 
         protected override void SendAction(IMessage action)

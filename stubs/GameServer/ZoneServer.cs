@@ -83,7 +83,11 @@ namespace StandIns
                 player_uuid = role.Basic.rid.ToString(),
                 visible_info = visible,
             });
-            zone.Post(new LockActorEvent { GameServerProp = (IUnitProperties)props.Clone(), UnitData = actor.GenSyncUnitInfo(false), Skills = actor.GetSkillEvent() });
+            // The lock goes before the actor's unit, so the client's layer makes it its actor as it enters.
+            List<IMessage> messages = zone.TakeMessages();
+            messages.Insert(messages.FindIndex(m => m is AddUnitB2C && ((AddUnitB2C)m).Info.ObjectID == actor.ID),
+                new LockActorEvent { GameServerProp = (IUnitProperties)props.Clone(), UnitData = actor.GenSyncUnitInfo(false), Skills = actor.GetSkillEvent() });
+            messages.ForEach(zone.Post);
             session.Zone = zone;
             session.PushZone(true);
         }
