@@ -8,10 +8,8 @@ using CommonAI.Zone.Instance;
 using CommonAIClient.Client;
 using TianyuCommon.Plugins;
 using System.Collections.Generic;
-using CommonAI.Zone.Event.Output;
 using Pomelo.DotNetClient;
 using pomelo.connector;
-using CommonAI.Zone.Event.Input;
 using Assets.Scripts.Setting;
 
 /// <summary>

@@ -16,7 +16,6 @@ using pomelo.connector;
 using ResourceManager;
 using TianyuCommon.Plugins;
 using TianyuDefine.ManagerProto;
-using TianyuCommon.Common;
 using CommonUnity3D.UGUIEditor.TS;
 using CommonUnity3D.UGUIAction;
 using TianyuDefine.Utils;

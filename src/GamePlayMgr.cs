@@ -3,9 +3,7 @@ using Pomelo.DotNetClient;
 using TianyuCommon.Plugins;
 using pomelo.area;
 using CommonAI.Zone;
-using CommonAIClient.AIEngine;
 using CommonAIClient.Unity.Battle;
-using CommonAI.AIEngine;
 using StoryGameData;
 using GameSystem;
 

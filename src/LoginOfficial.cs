@@ -17,7 +17,6 @@ using Assets.Scripts.Game.Scene.DayActivity;
 using CommonUI;
 using CommonUI.Data;
 using CommonUI_Unity3D.Impl;
-using TianyuCommon.Runtime;
 using CommonUI.Display.Text;
 using UnityEngine.EventSystems;
 public class LoginOfficial{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CommonAI.NATIVE;
 using pomelo.area;
 using pomelo.connector;
 using pomelo.player;

@@ -7,12 +7,7 @@ using CommonAI.ZoneClient;
 using TianyuCommon.Plugins;
 using CommonAIClient;
 using CommonAIClient.Unity;
-using CommonAIClient.Unity.Effect;
-using CommonAIClient.Unity.Plugins;
 using CommonAIClient.Unity.Battle;
-using CommonAIClient.Unity.Plugins.Cell;
-using CommonAIClient.Unity.Plugins.Skill;
-using CommonAIClient.Unity.Plugins.PathFinding;
 using CommonAIClient.Unity.Utils;
 using System.IO;
 

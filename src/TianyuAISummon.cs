@@ -8,8 +8,6 @@ using TianyuCommon.Plugins;
 using CommonAIClient;
 using CommonAIClient.Unity;
 using CommonAIClient.Unity.Battle;
-using CommonAIClient.Unity.Plugins;
-using CommonAIClient.Unity.Plugins.Cell;
 using CommonAIClient.Unity.Utils;
 using System.IO;
 

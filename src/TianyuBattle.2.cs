@@ -12,7 +12,6 @@ using CommonAI.ZoneClient;
 using Assets.Scripts.Setting;
 using CommonAIClient.Unity.Utils;
 using ExcelTable;
-using CommonAIClient.Unity.Manager;
 using CommonAIClient;
 using Assets.Scripts.Game.Story;
 

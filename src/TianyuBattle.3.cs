@@ -6,16 +6,12 @@ using CommonAIClient.Client;
 using CommonAIClient.Unity;
 using CommonAIClient.Unity.Utils;
 using CommonAIClient.Unity.Battle;
-using CommonAIClient.Unity.Battle.SeqAnim;
 using CommonAI;
 using CommonAI.Zone;
 using CommonAI.ZoneClient;
-using CommonAI.Battle.Components;
 using CommonAI.Zone.ZoneEditor;
-using CommonAI.ZoneClient.Battle.Components;
 using CommonLang;
 using TianyuCommon.Plugins;
-using TianyuCommon.Skills;
 using Assets.Scripts.UI.HUD;
 
 public partial class TianyuBattle

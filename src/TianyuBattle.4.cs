@@ -8,8 +8,6 @@ using UnityEngine;
 using pomelo.item;
 using Assets.Scripts.Game.Item;
 using TianyuCommon;
-using TianyuCommon.Client;
-using TianyuCommon.Client.Battle;
 using pomelo.area;
 using pomelo.common;
 

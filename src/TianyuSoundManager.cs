@@ -1,4 +1,3 @@
-using CommonAI.Point;
 using CommonMPQ;
 using CommonUI.Sound;
 using CommonUnity3D.MFUnity.LoadUtil;

@@ -7,7 +7,6 @@ using CommonAI.ZoneClient;
 using CommonLang;
 using TianyuCommon.Plugins;
 using Pomelo.DotNetClient;
-using CommonAI.Math;
 
 public partial class TianyuBattle
 {
