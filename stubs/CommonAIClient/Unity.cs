@@ -191,7 +191,7 @@ namespace CommonAIClient.Unity.Battle
     /// to play. There are no clips: every animation a loaded model is asked for is taken as one
     /// second long (AnimLengthSEC).
     /// </summary>
-    public class RenderUnit : DisplayCell
+    public partial class RenderUnit : DisplayCell
     {
         public const float AnimLengthSEC = 1f;
 
@@ -433,7 +433,7 @@ namespace CommonAIClient.Unity.Battle
     /// Makes the battle's display cells and holds the loaders. The game's factory derives from it;
     /// making one makes it the Instance.
     /// </summary>
-    public class BattleFactory
+    public partial class BattleFactory
     {
         public static BattleFactory Instance { get; private set; }
 
