@@ -212,11 +212,33 @@ namespace CommonAI.ZoneClient
         }
     }
 
-    /// <summary>The client's own unit: its actions go to the zone.</summary>
+    /// <summary>
+    /// The client's own unit: its actions go to the zone. When the client moves its actor
+    /// (SyncMode.ForceByClient) it walks along the direction of its last axis action here and
+    /// tells the zone where it is.
+    /// </summary>
     public class ZoneActor : ZoneUnit
     {
+        private float mAxisX;
+        private float mAxisY;
+
         internal ZoneActor(ZoneLayer layer, SyncUnitInfo info) : base(layer, info)
         {
+        }
+
+        internal void Walk(int intervalMS)
+        {
+            if ((mAxisX == 0 && mAxisY == 0) || IsDead)
+            {
+                return;
+            }
+            float len = (float)Math.Sqrt(mAxisX * mAxisX + mAxisY * mAxisY);
+            float step = MoveSpeedSEC * intervalMS / 1000f;
+            X += mAxisX / len * step;
+            Y += mAxisY / len * step;
+            Direction = (float)Math.Atan2(mAxisY, mAxisX);
+            CurrentState = UnitActionStatus.Move;
+            Layer.SendAction(new UnitMoveToAction(ObjectID, X, Y));
         }
 
         /// <summary>Sends an action of this unit to the zone (a skill launch also starts its cool-down here).</summary>
@@ -230,6 +252,19 @@ namespace CommonAI.ZoneClient
             if (launch != null)
             {
                 StartSkillCD(launch.SkillID);
+            }
+            if (action is UnitAxisAction)
+            {
+                mAxisX = ((UnitAxisAction)action).dx;
+                mAxisY = ((UnitAxisAction)action).dy;
+            }
+            else if (action is UnitStopMoveAction)
+            {
+                mAxisX = mAxisY = 0;
+                if (!IsDead)
+                {
+                    CurrentState = UnitActionStatus.Idle;
+                }
             }
             Layer.SendAction(action);
         }
@@ -356,9 +391,13 @@ namespace CommonAI.ZoneClient
             }
         }
 
-        /// <summary>Moves the clock of the units' cool-downs and buffs on.</summary>
+        /// <summary>Moves the clock of the units' cool-downs and buffs on (and the client's walking actor).</summary>
         public void Update(int intervalMS)
         {
+            if (Actor != null && ActorSyncMode == SyncMode.ForceByClient)
+            {
+                Actor.Walk(intervalMS);
+            }
             foreach (ZoneObject o in mObjects.Values)
             {
                 ZoneUnit u = o as ZoneUnit;
@@ -377,7 +416,8 @@ namespace CommonAI.ZoneClient
                 SceneInitB2C init = (SceneInitB2C)msg;
                 SceneID = init.SceneID;
                 ServerTimeMS = init.ServerTimeMS;
-                Data = DataRoot.LoadScene(init.SceneID);
+                // The layer's own copy: what happens in the zone (regions switched ...) stays in this battle.
+                Data = DataRoot.LoadScene(init.SceneID, false);
                 if (Data == null)
                 {
                     throw new InvalidOperationException("no data for scene " + init.SceneID);
@@ -417,7 +457,8 @@ namespace CommonAI.ZoneClient
             {
                 ObjectPositionB2C pos = (ObjectPositionB2C)msg;
                 ZoneObject o = GetObject(pos.ObjectID);
-                if (o != null)
+                // An actor the client moves stands where the client put it.
+                if (o != null && !(o == Actor && ActorSyncMode == SyncMode.ForceByClient))
                 {
                     o.X = pos.X;
                     o.Y = pos.Y;

@@ -1,7 +1,7 @@
 // Stand-in for the maker's zone client library (CommonAIClient.Client, CommonAIClient.Replay): the
 // battles that feed a client zone layer, from a zone run on the client (LocalBattle), from the game
 // server over the net client (NetBattle) or from a battle record (ReplayBattle, BattleRecordPlayer);
-// see README.
+// the actor's way finder (MoveAgent) and the scene's decorations (DecorationMgr); see README.
 using System;
 using System.Collections.Generic;
 using System.IO;
