@@ -110,7 +110,13 @@ namespace CommonAI.ZoneClient
                 info.MaxMP = info.MP = Info.MaxMP;
             }
             CurrentState = UnitActionStatus.Idle;
-            SetSkills(Info.Skills);
+            List<LaunchSkill> skills = new List<LaunchSkill>();
+            if (Info.BaseSkillID != null && Info.BaseSkillID.SkillID != 0)
+            {
+                skills.Add(Info.BaseSkillID);
+            }
+            skills.AddRange(Info.Skills);
+            SetSkills(skills);
         }
 
         public string Name { get { return SyncInfo.Name ?? Info.Name; } }
