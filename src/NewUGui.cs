@@ -30,7 +30,7 @@ public class NewUGui : DisplayNode
 
     /// <summary>The root of the layout.</summary>
     public UIComponent mRoot;
-    public int Tag;
+    public new int Tag;
     /// <summary>1 for a panel of the UI layer (the ones CloseAllMenu closes).</summary>
     public int InUiLayer;
     public int CountIndex;
