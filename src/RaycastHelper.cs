@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Finds what lies under a screen point, once per frame for the points asked for: the unit of the
 /// battle whose position shows nearest the point (within PICK_RADIUS pixels), and the point of the
-/// ground (y = 0) seen there through the main camera.
+/// ground (y = 0) seen there through the scene's camera ("MainCamera").
 /// </summary>
 public class RaycastHelper
 {
@@ -50,7 +50,11 @@ public class RaycastHelper
         }
         Request[] requests = mRequests.ToArray();
         mRequests.Clear();
-        Camera camera = Camera.main;
+        Camera camera = GameSceneMgr.Instance.SceneCamera;
+        if (camera == null)
+        {
+            camera = Camera.main;
+        }
         if (camera == null)
         {
             return;
