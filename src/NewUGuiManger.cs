@@ -842,7 +842,7 @@ public class NewUGuiManger : UIEditor
     public void RemoveAllMenuListByTag(int tag)
     {
         //移除slist
-        for (int i=mAllMenuList.Count-1;i>0;i--)
+        for (int i=mAllMenuList.Count-1;i>=0;i--)
         {
             if (mAllMenuList[i].Tag == tag)
             {
