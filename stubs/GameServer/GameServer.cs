@@ -25,6 +25,10 @@ namespace StandIns
         public int startSceneId;
         public int startSceneType;
         public int dungeonSceneType;
+        /// <summary>The gate type (1 plain, 2 boss ...) and the reward of a dungeon entered.</summary>
+        public int dungeonGateType;
+        public int dungeonGold;
+        public int dungeonAP;
         public int lineIndex;
         public string[] familyNames;
         /// <summary>Given names by sex (0, 1).</summary>
@@ -190,10 +194,10 @@ namespace StandIns
                     case "area.rechargeHandler.onReCharge":
                         return ConfirmRecharge ? new OnReChargeResponse { s2c_transaction = msg["transactionId"].ToString() } : (object)Error("order not paid");
                     case "area.dungeonHandler.enterSingleDungeonByID":
-                        return new SingleDungeonEnterByIDResponse { s2c_enter_id = (int)msg["dungeonId"], scene_type = Settings.dungeonSceneType };
+                        return Dungeon(new SingleDungeonEnterByIDResponse(), (int)msg["dungeonId"]);
                     case "area.eventActivityHandler.enterSingleDungeon":
                         int dungeonId = (int)msg["dungeonId"];
-                        return dungeonId > 0 ? new EventSingleDungeonEnterResponse { s2c_enter_id = dungeonId, scene_type = Settings.dungeonSceneType } : null;
+                        return dungeonId > 0 ? Dungeon(new EventSingleDungeonEnterResponse(), dungeonId) : null;
                     case "area.pvpHandler.pvpPlayerReady":
                         // The only player here is this one, so everyone is ready at once.
                         session.PushAfterAnswer("onPvpPlayerReadyPush", new PvpPlayerReadyPush { all_ready = 1 });
@@ -209,6 +213,16 @@ namespace StandIns
                 }
                 return null;
             }
+        }
+
+        private SingleDungeonEnterResponse Dungeon(SingleDungeonEnterResponse answer, int dungeonId)
+        {
+            answer.s2c_enter_id = dungeonId;
+            answer.scene_type = Settings.dungeonSceneType;
+            answer.s2c_gate_type = Settings.dungeonGateType;
+            answer.s2c_gold = Settings.dungeonGold;
+            answer.s2c_ap = Settings.dungeonAP;
+            return answer;
         }
 
         private object Enter(Session session, string route, string uid, int logicServerId)

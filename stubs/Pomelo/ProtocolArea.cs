@@ -164,10 +164,18 @@ namespace pomelo.area
     {
     }
 
+    /// <summary>
+    /// The dungeon entered: its scene, its gate type and what winning it gives (gold, AP, goods),
+    /// which the offline battle drops from the monsters.
+    /// </summary>
     public class SingleDungeonEnterResponse : Response
     {
         public int s2c_enter_id;
         public int scene_type;
+        public int s2c_gate_type;
+        public int s2c_gold;
+        public int s2c_ap;
+        public List<pomelo.item.ItemDetailInfoNew> s2c_items = new List<pomelo.item.ItemDetailInfoNew>();
     }
 
     public class SingleDungeonEnterByIDResponse : SingleDungeonEnterResponse

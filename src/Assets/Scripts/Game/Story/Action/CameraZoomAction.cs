@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using oto;
 using Debuger;
 using Ghost.Utils;
 using LuaInterface;

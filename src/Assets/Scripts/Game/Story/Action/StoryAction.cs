@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Assets.Scripts.GUILogic;
 using UnityEngine;
-using oto;
 using Debuger;
 using Ghost.Utils;
 using LuaInterface;
-using Assets.Scripts.GUILogic.UI;
 
 namespace Assets.Scripts.Game.Story.Action
 {
