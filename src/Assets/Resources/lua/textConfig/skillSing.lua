@@ -1,0 +1,5 @@
+-- Cast bar texts: SKILL_NAME_<skill>, SKILL_SING_<skill> / SKILL_DO_<skill> (cast and channel
+-- time, ms), SKILL_SHUTDOWN_<skill> (1 = cannot be interrupted); SECOND is the seconds suffix.
+return {
+    SECOND = "s",
+}
