@@ -1,29 +1,26 @@
-using UnityEngine;
-
 /// <summary>
-/// The update screen's notice (scene object lua_UGUI/Updatenotice): keeps the account service's
-/// version answer, whose maintenance and system notices the login screen shows once.
+/// Keeps the account service's version answer (kept by the version check), whose maintenance
+/// and system notices the login screen shows once.
 /// </summary>
-public class UpdateNotice : MonoBehaviour
+public class UpdateNotice
 {
-    public static UpdateNotice Instance { get; private set; }
+    private static UpdateNotice mInstance;
+
+    public static UpdateNotice Instance
+    {
+        get
+        {
+            if (mInstance == null)
+            {
+                mInstance = new UpdateNotice();
+            }
+            return mInstance;
+        }
+    }
 
     /// <summary>The version check's answer (UpdateVersionMessage JSON); empty once dismissed.</summary>
     public string YHTContent = string.Empty;
 
     /// <summary>Set once the login screen has shown the notice.</summary>
     public bool is_show_Notice;
-
-    void Awake()
-    {
-        Instance = this;
-    }
-
-    void OnDestroy()
-    {
-        if (Instance == this)
-        {
-            Instance = null;
-        }
-    }
 }
