@@ -2,4 +2,5 @@
 -- time, ms), SKILL_SHUTDOWN_<skill> (1 = cannot be interrupted); SECOND is the seconds suffix.
 return {
     SECOND = "s",
+    SKILL_NAME_5001 = "Bite",
 }
