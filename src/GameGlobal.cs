@@ -16,7 +16,6 @@ using Pomelo.DotNetClient;
 using System.Threading;
 using Zaldara;
 using CommonUI_Unity3D.Impl;
-using NetWork;
 using UnityEngine;
 using CardSpace;
 using CommonAIClient.Unity.Battle;

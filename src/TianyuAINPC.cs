@@ -12,7 +12,6 @@ using System.IO;
 using Debuger;
 using Assets.Scripts.Game.Story;
 using Assets.Scripts.Game.EffectLogic;
-using Assets.Scripts.NetWork;
 
 /// <summary>
 /// AINPC(闲置动作 任务NPC)

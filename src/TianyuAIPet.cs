@@ -8,7 +8,6 @@ using TianyuCommon.Plugins.Skill;
 using TianyuCommon.Message;
 using Assets.Scripts.Game.EffectLogic;
 using TianyuCommon.PlayerVisibleData;
-using Assets.Scripts.NetWork;
 using Pomelo.DotNetClient;
 using TianyuCommon.Plugins.TianyuVirtual;
 using Assets.Scripts.Game.Story;

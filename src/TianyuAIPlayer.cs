@@ -13,7 +13,6 @@ using Debuger;
 using TianyuCommon.Plugins.TianyuVirtual;
 using Assets.Scripts.Game.Story;
 using TianyuCommon.Plugins.Skill;
-using Assets.Scripts.NetWork;
 using Assets.Scripts.Game.EffectLogic;
 using Assets.Scripts.Setting;
 
