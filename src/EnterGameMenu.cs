@@ -2,14 +2,12 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AssetBoundleLoader;
 using Assets.Scripts.Setting;
 using CommonUI.Data;
 using CommonUI_Unity3D.Impl;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor;
 using CommonUnity3D.UGUIEditor.UI;
-using ResCollectLibrary;
 using ResourceManager;
 using UnityEngine.EventSystems;
 public class EnterGameMenu

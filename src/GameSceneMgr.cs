@@ -8,8 +8,6 @@ using CommonAI.Zone.ZoneEditor;
 using CommonAIClient;
 using CommonLang.IO;
 using CommonNetwork.Http;
-using CommonUnity.Assets;
-using CommonUnity.IO;
 using ICSharpCode.SharpZipLib.GZip;
 using CommonUnity3D;
 using CommonUnity3D.UGUI;

@@ -2,9 +2,6 @@ using UnityEngine;
 
 using MPQ;
 using CommonUI_Unity3D.Impl;
-using MPQ.Updater;
-using MPQ.Config.Impl;
-using Updater;
 
 
 /// <summary>

@@ -3,11 +3,8 @@ using UnityEngine;
 using System.IO;
 using System.Collections;
 
-using MPQ;
 using CommonUI_Unity3D.Impl;
 using MPQ.Updater;
-using MPQ.Config.Impl;
-using Updater;
 
 
 /// <summary>

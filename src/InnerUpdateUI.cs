@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
-using MPQ;
 using MPQ.Updater;
-using MPQ.Config.Impl;
 using CommonUI_Unity3D.Impl;
-using Updater;
 using System.IO;
 
 /// <summary>

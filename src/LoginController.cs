@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using Assets.Scripts.Setting;
 using CommonAIClient;
-using CommonUnity3D.MFUnity.Res;
 using CommonUnity3D.UGUI;
 using GCloud.MConference;
 using GCloud.MVoice;

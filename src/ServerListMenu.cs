@@ -13,7 +13,6 @@ using TianyuCommon;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor.UI;
 using CommonUnity3D.UGUIAction;
-using ZALDARA;
 
 	/// <summary>
 	/// Server picker for the login flow. Zone buttons on one side, a two-column server list on the

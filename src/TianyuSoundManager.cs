@@ -1,5 +1,4 @@
 using CommonAI.Point;
-using CommonMPQ;
 using CommonUI.Sound;
 using CommonUnity3D.MFUnity.LoadUtil;
 using Debuger;

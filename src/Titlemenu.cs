@@ -13,7 +13,6 @@
 	using CommonUnity3D.UGUI;
 	using CommonUnity3D.UGUIEditor.UI;
 	using CommonUnity3D.UGUIAction;
-	using ZALDARA;
 
 	/// <summary>
 	/// Title screen. Tapping anywhere calls GameStart, and a prompt label fades in and out until

@@ -10,9 +10,7 @@ using System.Collections.Generic;
 using CommonUI_Unity3D.Impl;
 using CommonUI;
 using CommonUI.Fonts;
-using Zaldara.Update.Configuration;
 using Zaldara.CDN.DataDownload;
-using Zaldara.Update;
 
 /// <summary>
 /// 下载更新界面
