@@ -5,8 +5,6 @@ using System.Text;
 using Assets.Scripts.Setting;
 using CommonAIClient;
 using CommonUnity3D.UGUI;
-using GCloud.MConference;
-using GCloud.MVoice;
 using Pomelo.DotNetClient;
 using pomelo.connector;
 using pomelo.gate;
