@@ -13,12 +13,14 @@ namespace Zaldara.Update
     /// </summary>
     public static class Util
     {
+        private const int CHECK_TIMEOUT = 10;
+
         private static bool mFileSystemInit = false;
 
         /// <summary>
         /// Posts a CheckVersion request to LoginUrl. The reply text is kept as the notice text
-        /// (UpdateNotice.YHTContent) and handed back parsed; a failed request hands back Error and
-        /// null.
+        /// (UpdateNotice.YHTContent) and handed back parsed; a request that fails or gets no answer
+        /// in CHECK_TIMEOUT seconds hands back Error or TimeOut and null.
         /// </summary>
         public static void CheckVersion(Action<HttpRequest.ResultType, UpdateVersionMessage> callback)
         {
@@ -30,12 +32,12 @@ namespace Zaldara.Update
             parameters.Add("version", PublicConst.LogicVersion + string.Empty);
 
             HttpRequest httpRequest = GameGlobal.Instance.gameObject.AddComponent<HttpRequest>();
-            httpRequest.RequestPost(DataMgr.Instance.LoginData.LoginUrl, parameters, type, (result) =>
+            httpRequest.RequestPost(DataMgr.Instance.LoginData.LoginUrl, parameters, CHECK_TIMEOUT, (result) =>
             {
                 httpRequest.Destroy();
                 if (result.Result != ResponseResult.OK)
                 {
-                    callback(HttpRequest.ResultType.Error, null);
+                    callback(result.Result == ResponseResult.TimeOut ? HttpRequest.ResultType.TimeOut : HttpRequest.ResultType.Error, null);
                     return;
                 }
                 UpdateNotice.Instance.YHTContent = result.Content;
