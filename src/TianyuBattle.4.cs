@@ -8,8 +8,6 @@ using UnityEngine;
 using pomelo.item;
 using Assets.Scripts.Game.Item;
 using TianyuCommon;
-using TianyuCommon.Client;
-using TianyuCommon.Client.Battle;
 using pomelo.area;
 using pomelo.common;
 
@@ -17,6 +15,7 @@ using CommonAI.Zone.ZoneEditor;
 using CommonTianyu.Lang;
 using CommonAI.Zone;
 using CommonAI.ZoneClient;
+using Assets.Scripts.Game.GameMenu;
 
 public partial class TianyuBattle
 {
