@@ -9,11 +9,9 @@ using Debuger;
 using MFUGUI;
 using ResourceManager;
 using TSku;
-using Zaldara.MPQ.File;
 using Zaldara.Update;
 using Pomelo.DotNetClient;
 using System.Threading;
-using Zaldara;
 using CommonUI_Unity3D.Impl;
 using UnityEngine;
 using CardSpace;
@@ -23,6 +21,7 @@ using CommonLang.Log;
 using CommonLang.Net;
 using CommonUnity3D.UGUI;
 using UnityEngine.EventSystems;
+using Assets.Scripts.Game.GameMenu;
 
 // ReSharper disable once CheckNamespace
 //游戏入口

@@ -3,11 +3,10 @@ using Pomelo.DotNetClient;
 using TianyuCommon.Plugins;
 using pomelo.area;
 using CommonAI.Zone;
-using CommonAIClient.AIEngine;
 using CommonAIClient.Unity.Battle;
-using CommonAI.AIEngine;
 using StoryGameData;
 using GameSystem;
+using Assets.Scripts.Game.GameMenu;
 
 /// <summary>
 /// 场景玩法管理.

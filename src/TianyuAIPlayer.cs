@@ -10,9 +10,7 @@ using TianyuCommon.Message;
 using TianyuCommon.PlayerVisibleData;
 using Pomelo.DotNetClient;
 using Debuger;
-using TianyuCommon.Plugins.TianyuVirtual;
 using Assets.Scripts.Game.Story;
-using TianyuCommon.Plugins.Skill;
 using Assets.Scripts.Game.EffectLogic;
 using Assets.Scripts.Setting;
 
