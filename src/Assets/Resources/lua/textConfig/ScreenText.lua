@@ -1,8 +1,10 @@
 -- First-visit scene texts, per scene template id: the camera tour (0 turns it off), its voice,
 -- caption lines TEXT_<id>_1..TEXT_LINE_<id> and the two title lines; the dream cameras
 -- (Camera01 ..) use TEXT_DREAM_<n>_*, and the first dream TITLE_DREAM_*.
+-- The tour needs the map's "Move" camera path and Lua's novice guide (IsDoneNoviceGuide), which
+-- this build has not: it is off ("0"); the scene 10001 entries are what it shows when on.
 return {
-    IS_OPEN_LOOK_SCENE = "1",
+    IS_OPEN_LOOK_SCENE = "0",
     SOUND_DELAYTIME_10001 = "1.5",
     SOUND_PATH_10001 = "/res/sound/dynamic/voice/scene_10001.assetBundles",
     TEXT_LINE_10001 = "2",
