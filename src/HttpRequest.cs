@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -27,54 +26,49 @@ public class HttpRequest : MonoBehaviour
 
     public delegate void Response(ResponseData data);
 
-    private static readonly HttpClient sClient = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+    /// <summary>A request with no answer by then ends as TimeOut.</summary>
+    public const int TIMEOUT_SEC = 10;
+
+    private static readonly HttpClient sClient = new HttpClient { Timeout = TimeSpan.FromSeconds(TIMEOUT_SEC) };
 
     private readonly object mLock = new object();
     private readonly List<KeyValuePair<Response, ResponseData>> mAnswered = new List<KeyValuePair<Response, ResponseData>>();
 
     /// <summary>
-    /// Posts the fields form-urlencoded to url; timeout is in seconds, 0 or less waits as long as
-    /// the answer takes.
+    /// Posts the fields form-urlencoded to url; type is the request's type, named in the log.
     /// </summary>
-    public void RequestPost(string url, Dictionary<string, string> fields, int timeout, Response callback)
+    public void RequestPost(string url, Dictionary<string, string> fields, int type, Response callback)
     {
-        Task.Run(() => Post(url, fields, timeout, callback));
+        Task.Run(() => Post(url, fields, type, callback));
     }
 
-    private async Task Post(string url, Dictionary<string, string> fields, int timeout, Response callback)
+    private async Task Post(string url, Dictionary<string, string> fields, int type, Response callback)
     {
         ResponseData data = new ResponseData();
-        using (CancellationTokenSource cancel = new CancellationTokenSource())
+        try
         {
-            if (timeout > 0)
+            HttpResponseMessage reply = await sClient.PostAsync(url, new FormUrlEncodedContent(fields));
+            string body = await reply.Content.ReadAsStringAsync();
+            if (reply.IsSuccessStatusCode)
             {
-                cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
+                data.Result = ResponseResult.OK;
+                data.Content = body;
             }
-            try
-            {
-                HttpResponseMessage reply = await sClient.PostAsync(url, new FormUrlEncodedContent(fields), cancel.Token);
-                string body = await reply.Content.ReadAsStringAsync(cancel.Token);
-                if (reply.IsSuccessStatusCode)
-                {
-                    data.Result = ResponseResult.OK;
-                    data.Content = body;
-                }
-                else
-                {
-                    data.Result = ResponseResult.Error;
-                    Debug.LogWarning("HttpRequest " + url + ": " + (int)reply.StatusCode + " " + reply.ReasonPhrase);
-                }
-            }
-            catch (OperationCanceledException)
-            {
-                data.Result = ResponseResult.TimeOut;
-                Debug.LogWarning("HttpRequest " + url + ": no answer in " + timeout + " s");
-            }
-            catch (Exception e)
+            else
             {
                 data.Result = ResponseResult.Error;
-                Debug.LogWarning("HttpRequest " + url + ": " + e.Message);
+                Debug.LogWarning("HttpRequest " + url + " type " + type + ": " + (int)reply.StatusCode + " " + reply.ReasonPhrase);
             }
+        }
+        catch (OperationCanceledException)
+        {
+            data.Result = ResponseResult.TimeOut;
+            Debug.LogWarning("HttpRequest " + url + " type " + type + ": no answer in " + TIMEOUT_SEC + " s");
+        }
+        catch (Exception e)
+        {
+            data.Result = ResponseResult.Error;
+            Debug.LogWarning("HttpRequest " + url + " type " + type + ": " + e.Message);
         }
         lock (mLock)
         {

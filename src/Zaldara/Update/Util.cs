@@ -13,14 +13,12 @@ namespace Zaldara.Update
     /// </summary>
     public static class Util
     {
-        private const int CHECK_TIMEOUT = 10;
-
         private static bool mFileSystemInit = false;
 
         /// <summary>
         /// Posts a CheckVersion request to LoginUrl. The reply text is kept as the notice text
         /// (UpdateNotice.YHTContent) and handed back parsed; a request that fails or gets no answer
-        /// in CHECK_TIMEOUT seconds hands back Error or TimeOut and null.
+        /// in HttpRequest.TIMEOUT_SEC seconds hands back Error or TimeOut and null.
         /// </summary>
         public static void CheckVersion(Action<HttpRequest.ResultType, UpdateVersionMessage> callback)
         {
@@ -32,7 +30,7 @@ namespace Zaldara.Update
             parameters.Add("version", PublicConst.LogicVersion + string.Empty);
 
             HttpRequest httpRequest = GameGlobal.Instance.gameObject.AddComponent<HttpRequest>();
-            httpRequest.RequestPost(DataMgr.Instance.LoginData.LoginUrl, parameters, CHECK_TIMEOUT, (result) =>
+            httpRequest.RequestPost(DataMgr.Instance.LoginData.LoginUrl, parameters, type, (result) =>
             {
                 httpRequest.Destroy();
                 if (result.Result != ResponseResult.OK)
