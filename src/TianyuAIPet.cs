@@ -7,7 +7,6 @@ using TianyuCommon.Plugins;
 using TianyuCommon.Message;
 using Assets.Scripts.Game.EffectLogic;
 using TianyuCommon.PlayerVisibleData;
-using Assets.Scripts.NetWork;
 using Pomelo.DotNetClient;
 using Assets.Scripts.Game.Story;
 using Assets.Scripts.Game.PublicClass;

@@ -11,7 +11,6 @@ using TianyuCommon.PlayerVisibleData;
 using Pomelo.DotNetClient;
 using Debuger;
 using Assets.Scripts.Game.Story;
-using Assets.Scripts.NetWork;
 using Assets.Scripts.Game.EffectLogic;
 using Assets.Scripts.Setting;
 

@@ -1,4 +1,3 @@
-using CommonMPQ;
 using CommonUI.Sound;
 using CommonUnity3D.MFUnity.LoadUtil;
 using Debuger;

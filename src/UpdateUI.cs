@@ -9,9 +9,7 @@ using System.IO;
 using System.Collections.Generic;
 using CommonUI_Unity3D.Impl;
 using CommonUI;
-using Zaldara.Update.Configuration;
 using Zaldara.CDN.DataDownload;
-using Zaldara.Update;
 
 /// <summary>
 /// 下载更新界面
