@@ -54,15 +54,16 @@ public class BattleCamera : MonoBehaviour
     /// <summary>The turn the camera keeps (or is moving to), in degrees.</summary>
     public float Yaw { get; private set; }
 
+    /// <summary>The unit the camera follows (null: a point or the actor).</summary>
+    public AssetCellUnit FocusUnit
+    {
+        get { return mFocusUnit; }
+    }
+
     /// <summary>The point of the ground at zone position (x, y), height z above it.</summary>
     public static Vector3 ZoneToWorld(float x, float y, float z = 0)
     {
-        float totalHeight = 0;
-        if (TianyuBattle.Instance != null && TianyuBattle.Instance.Battle != null && TianyuBattle.Instance.Battle.Layer.Terrain != null)
-        {
-            totalHeight = TianyuBattle.Instance.Battle.Layer.Terrain.TotalHeight;
-        }
-        return Extensions.ZonePos2NavPos(totalHeight, x, y, z);
+        return TianyuBattle.Instance != null ? TianyuBattle.Instance.ZonePos2NavPos(x, y, z) : Extensions.ZonePos2NavPos(0, x, y, z);
     }
 
     /// <summary>

@@ -107,9 +107,7 @@ public class BattleStoryManager
         {
             return cg;
         }
-        TianyuAICell cell;
-        TianyuBattle.GetAllUnits().TryGetValue(unitId, out cell);
-        return cell;
+        return TianyuBattle.Instance.GetBattleObject(unitId);
     }
 
     /// <summary>
@@ -128,7 +126,7 @@ public class BattleStoryManager
         {
             mStoryActors.Add(id);
         }
-        TianyuBattle.Instance.AddCGUnit(id, info.Clone() as UnitInfo, info.Name, pos.x, pos.y, direction, 0, true);
+        TianyuBattle.Instance.AddCGUnit(id, info.Clone() as UnitInfo, info.Name, pos.x, pos.y, direction, 0, false);
         mStoryObjects.Add(id);
         if (onAdded != null)
         {
@@ -147,7 +145,7 @@ public class BattleStoryManager
         {
             foreach (uint id in mStoryObjects)
             {
-                TianyuBattle.Instance.RemoveCGUnit(id, true);
+                TianyuBattle.Instance.RemoveCGUnit(id, false);
             }
         }
         mStoryObjects.Clear();

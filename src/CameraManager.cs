@@ -70,12 +70,7 @@ public class CameraManager
 
     private static AssetCellUnit GetUnit(uint objectId)
     {
-        TianyuAICell cell = null;
-        if (TianyuBattle.Instance != null)
-        {
-            TianyuBattle.GetAllUnits().TryGetValue(objectId, out cell);
-        }
-        return cell;
+        return TianyuBattle.Instance != null ? TianyuBattle.Instance.GetBattleObject(objectId) : null;
     }
 
     /// <summary>Back to the actor at the usual distance and turn; smooth: over RESET_TIME.</summary>
@@ -100,9 +95,13 @@ public class CameraManager
         BattleCamera.Turn(BattleCamera.Distance, angle, time);
     }
 
-    /// <summary>Follows the unit.</summary>
+    /// <summary>Follows the unit (a unit followed already is kept as it is).</summary>
     public void CameraFocusUnit(TianyuAIUnit unit)
     {
+        if (BattleCamera.FocusUnit == unit)
+        {
+            return;
+        }
         BattleCamera.MoveTo(unit, null, Vector3.zero, BattleCamera.Distance, BattleCamera.Yaw, FOCUS_TIME, null);
     }
 
