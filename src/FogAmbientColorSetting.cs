@@ -4,7 +4,7 @@ using UnityEngine;
 public class FogAmbientColorSetting : MonoBehaviour
 {
     public bool fog;
-    public Color fogColor = Color.gray;
+    public Color fogColor;
     public float fogDensity = 0.01f;
     public FogMode fogMode = FogMode.Linear;
 }

@@ -55,8 +55,7 @@ public class ItemDropUnitManager
         {
             Drop drop = new Drop();
             drop.Item = item;
-            Vector2 spread = Random.insideUnitCircle * item.BodySize;
-            drop.Position = item.Position + new Vector3(spread.x, 0, spread.y);
+            drop.Position = item.Position + new Vector3(Random.Range(-item.BodySize, item.BodySize), 0, Random.Range(-item.BodySize, item.BodySize));
             mDrops.Add(drop);
             ResourceManager.ResourceMgr.Instance.RequestUnitInstance(item.item.FileName, delegate (string url, GameObject obj, object data)
             {

@@ -4,5 +4,5 @@ using UnityEngine;
 public class LightmapParam : MonoBehaviour
 {
     public int lightmapIndex = -1;
-    public Vector4 lightmapScaleOffset = new Vector4(1, 1, 0, 0);
+    public Vector4 lightmapScaleOffset;
 }

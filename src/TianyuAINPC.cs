@@ -7,12 +7,9 @@ using CommonAIClient.Unity.Utils;
 using TianyuCommon.Plugins;
 using TianyuCommon.Message;
 using TianyuCommon.PlayerVisibleData;
-using Assets.Scripts.Game.PublicClass;
 using System.IO;
 using Debuger;
 using Assets.Scripts.Game.Story;
-using Assets.Scripts.Game.EffectLogic;
-using Assets.Scripts.NetWork;
 
 /// <summary>
 /// AINPC(闲置动作 任务NPC)

@@ -5,12 +5,9 @@ using CommonAI.ZoneClient;
 using UnityEngine;
 using TianyuCommon.Plugins;
 using TianyuCommon.Message;
-using Assets.Scripts.Game.EffectLogic;
 using TianyuCommon.PlayerVisibleData;
-using Assets.Scripts.NetWork;
 using Pomelo.DotNetClient;
 using Assets.Scripts.Game.Story;
-using Assets.Scripts.Game.PublicClass;
 using Assets.Scripts.Setting;
 
 /// <summary>

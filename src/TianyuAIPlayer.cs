@@ -11,8 +11,6 @@ using TianyuCommon.PlayerVisibleData;
 using Pomelo.DotNetClient;
 using Debuger;
 using Assets.Scripts.Game.Story;
-using Assets.Scripts.NetWork;
-using Assets.Scripts.Game.EffectLogic;
 using Assets.Scripts.Setting;
 
 /// <summary>
@@ -238,6 +236,17 @@ public class TianyuAIPlayer : TianyuAIUnit
             RUnit.EnableRender(true);
             PlayerShow(true);
         }
+    }
+
+    /// <summary>Whether the player wears the groom's (bride's) wedding buff.</summary>
+    public bool isWeddingMainBuff
+    {
+        get { return HasBuff(p => p.IsWeddingMain); }
+    }
+
+    public bool isWeddingWifeBuff
+    {
+        get { return HasBuff(p => p.IsWeddingWife); }
     }
 
     public void ChangeAnimation()

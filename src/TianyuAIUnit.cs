@@ -283,6 +283,15 @@ public class TianyuAIUnit : TianyuAICell, IUnit
         RegistObjectEvent<UnitDeadEvent>(OnDead);
     }
 
+    /// <summary>A unit's cast timing shown on the target panel (monsters show theirs).</summary>
+    protected virtual void ShowSkillTime(int skillId)
+    {
+    }
+
+    protected virtual void UpdateSkillShowTime(float deltaTime)
+    {
+    }
+
     protected virtual void OnDead(UnitDeadEvent me)
     {
         ActionChange(ZUnit, UnitActionStatus.Dead, null);
@@ -469,7 +478,7 @@ public class TianyuAIUnit : TianyuAICell, IUnit
                 PlayAnim(RUN_ANIM, true, WrapMode.Loop);
                 break;
             case UnitActionStatus.Dead:
-                PlayAnim(DEAD_ANIM, true, WrapMode.ClampForever);
+                PlayAnim(DEAD_ANIM, true, WrapMode.Once);
                 break;
             case UnitActionStatus.Skill:
                 break;

@@ -2,7 +2,6 @@ using UnityEngine;
 using CommonAIClient.Client;
 using TianyuCommon.Message;
 using CommonAIClient.Unity;
-using Assets.Scripts.GameSystem;
 using System.Collections.Generic;
 using System;
 using TianyuCommon.Plugins;
@@ -11,7 +10,6 @@ using CommonLang;
 using CommonAI.ZoneClient;
 using Assets.Scripts.Setting;
 using CommonAIClient.Unity.Utils;
-using ExcelTable;
 using CommonAIClient;
 using Assets.Scripts.Game.Story;
 

@@ -6,13 +6,11 @@ using System.Linq;
 using UnityEngine;
 
 using pomelo.item;
-using Assets.Scripts.Game.Item;
 using TianyuCommon;
 using pomelo.area;
 using pomelo.common;
 
 using CommonAI.Zone.ZoneEditor;
-using CommonTianyu.Lang;
 using CommonAI.Zone;
 using CommonAI.ZoneClient;
 using Assets.Scripts.Game.GameMenu;
@@ -226,7 +224,7 @@ public partial class TianyuBattle
         if (!Assets.Scripts.Setting.ProjectSetting.IsStartWithBattleRun)
         {
             bool needNotice = true;
-            if (this.IsCity)
+            if (IsCity)
             {
                 needNotice = false;
             }

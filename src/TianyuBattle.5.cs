@@ -1027,8 +1027,8 @@ public partial class TianyuBattle
         gWeaponDataInited = true;
         foreach (TianyuUnitData.WeaponType type in Enum.GetValues(typeof(TianyuUnitData.WeaponType)))
         {
-            FemaleWeaponList.Put(type, WeaponsOf("female", type));
-            MaleWeaponList.Put(type, WeaponsOf("male", type));
+            FemaleWeaponList[type] = WeaponsOf("female", type);
+            MaleWeaponList[type] = WeaponsOf("male", type);
         }
     }
 

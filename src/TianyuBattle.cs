@@ -11,7 +11,6 @@ using CommonAI.Zone.ZoneEditor;
 using CommonAI.ZoneClient;
 using CommonLang.Protocol;
 using CommonLang;
-using Nb.Proto;
 using UnityEngine;
 using UnityEngine.UI;
 using CommonUnity3D.MFUnity.LoadUtil;
@@ -19,7 +18,6 @@ using CommonUnity3D.MFUnity;
 using ObjectEvent = CommonAI.Zone.ObjectEvent;
 using Object = UnityEngine.Object;
 using TianyuCommon.Plugins;
-using Assets.Scripts.AI;
 using Assets.Scripts.Setting;
 
 public partial class TianyuBattle

@@ -376,6 +376,17 @@ namespace CommonAI.Zone
         }
     }
 
+    /// <summary>Pick up an item lying in the zone.</summary>
+    public class UnitPickObjectAction : ObjectAction
+    {
+        public uint ItemObjectID;
+
+        public UnitPickObjectAction(uint objectId, uint itemObjectId) : base(objectId)
+        {
+            ItemObjectID = itemObjectId;
+        }
+    }
+
     public class UnitLaunchSkillAction : ObjectAction
     {
         public int SkillID;

@@ -406,5 +406,11 @@ namespace CommonAI.Zone
         public float Width;
         public float Height;
         public float TotalHeight;
+
+        /// <summary>The map's size along zone x (the map panel scales by it).</summary>
+        public float TotalWidth
+        {
+            get { return Width; }
+        }
     }
 }

@@ -352,6 +352,14 @@ namespace CommonAIClient.Client
             }
         }
 
+        /// <summary>Whether the decorations' name bars show (they hide while a story or a talk runs).</summary>
+        public bool InfoBarVisible { get; private set; } = true;
+
+        public void SetVisibleInfoBar(bool visible)
+        {
+            InfoBarVisible = visible;
+        }
+
         public void OnStateChange(ZoneEditorDecoration ed)
         {
             UnityEngine.GameObject obj = GetObject(ed.Data.Name);

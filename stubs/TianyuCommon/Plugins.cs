@@ -132,6 +132,11 @@ namespace TianyuCommon.Plugins
     public class TianyuBuffProperties
     {
         public bool ShowIcon = true;
+        /// <summary>The buff forbids its unit's skills.</summary>
+        public bool IsSilent;
+        /// <summary>The wedding buffs of the groom and of the bride.</summary>
+        public bool IsWeddingMain;
+        public bool IsWeddingWife;
     }
 
     public class TianyuItemProperties
