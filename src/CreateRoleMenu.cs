@@ -15,9 +15,7 @@ using Pomelo.DotNetClient;
 using pomelo.connector;
 using ResourceManager;
 using TianyuCommon.Plugins;
-using TianyuDefine.ManagerProto;
 using CommonUnity3D.UGUIAction;
-using TianyuDefine.Utils;
 using Assets.Scripts.Game.GameMenu.Login;
 public class CreateRoleMenu : LoadingInterface
 {

@@ -137,11 +137,7 @@ public class TianyuAISpell : TianyuAICell
     public void ShowSpell(bool _isShow) {
         this.isShow = _isShow;
         if (ObjectRoot != null) {
-            if (!_isShow) {
-                // This only runs when hiding, and isShow was just set to false, so this always
-                // picks layer 11.
-                UIDepthUnit.SetLayer(ObjectRoot, isShow ? 8 : 11);
-            }
+            UIDepthUnit.SetLayer(ObjectRoot, isShow ? 8 : 11);
         }
     }
 

@@ -58,7 +58,7 @@ public class TianyuAIUnit : TianyuAICell, IUnit
 
     private const int LAYER_SHOW = TianyuCommon.Scene.TianyuRenderLayer.LAYER_3D_ACTOR;
     private const int LAYER_HIDE = TianyuCommon.Scene.TianyuRenderLayer.LAYER_3D_HIDE;
-    /// <summary>A dead unit's body stays this long after the zone removed it.</summary>
+    /// <summary>A dead unit's body stays this long after its death.</summary>
     private const int DEAD_DISPOSE_DELAY_MS = 2000;
     private const string SELECT_CIRCLE = "/res/effect/ef_marquee_blue.assetbundles";
     private const string FOOT_CIRCLE_FRIEND = "/res/effect/ef_marquee_blue.assetbundles";
@@ -95,7 +95,6 @@ public class TianyuAIUnit : TianyuAICell, IUnit
         : base(battleScene, unit, string.Format("UNIT_{0}({1})", unit.Info.Name, unit.ObjectID))
     {
         OnPositonChange = MapPointCallBack;
-        mObjectName = unit.Name;
         mLastHP = unit.HP;
         mLastMP = unit.MP;
         mLastX = unit.X;
@@ -180,10 +179,10 @@ public class TianyuAIUnit : TianyuAICell, IUnit
         get { return ZUnit.MoveSpeedSEC; }
     }
 
-    /// <summary>The name over the unit (a pet can be renamed).</summary>
+    /// <summary>The name over the unit: the zone's, unless the unit was renamed (a pet).</summary>
     public string ObjectName
     {
-        get { return mObjectName; }
+        get { return mObjectName ?? ZUnit.Name; }
         set
         {
             mObjectName = value;
@@ -295,6 +294,8 @@ public class TianyuAIUnit : TianyuAICell, IUnit
     protected virtual void OnDead(UnitDeadEvent me)
     {
         ActionChange(ZUnit, UnitActionStatus.Dead, null);
+        // The body lies this long from its death (the delay runs down with the unit's updates).
+        DisposeDelayMS = DEAD_DISPOSE_DELAY_MS;
         ShowSOSButton(false);
         ShowFindActor(false);
     }
@@ -359,6 +360,12 @@ public class TianyuAIUnit : TianyuAICell, IUnit
             if (mNumberBar != null)
             {
                 mNumberBar.Show(HP - old);
+            }
+            // A hit on the actor's target goes on with the actor's combo.
+            TianyuAIActor actor = Actor;
+            if (HP < old && actor != null && actor != this && actor.Target.TargetId == ObjectID)
+            {
+                ComboInfo.getInstance().AddHit();
             }
             if (OnHPChange != null)
             {
@@ -532,13 +539,6 @@ public class TianyuAIUnit : TianyuAICell, IUnit
         UpdateDebugGuard();
         UpdateDebugBody();
         UpdateDebugAttack();
-    }
-
-    public override void OnRemoved()
-    {
-        // A dead body lies a while before it goes.
-        DisposeDelayMS = IsDead ? DEAD_DISPOSE_DELAY_MS : 0;
-        base.OnRemoved();
     }
 
     protected override void OnDispose()

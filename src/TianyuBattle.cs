@@ -211,7 +211,6 @@ public partial class TianyuBattle
             var ro = mRemovedObjects[i];
             ro.removedObject.Update(deltaTime);
             ro.delayTime -= deltaTime;
-            ro.removedObject.Update(deltaTime);
             if (ro.delayTime <= 0)
             {
                 mRemovedObjects.RemoveAt(i);
@@ -632,7 +631,6 @@ public partial class TianyuBattle
             var ro = mRemovedObjects[i];
             ro.removedObject.Update(deltaTime);
             ro.delayTime -= deltaTime;
-            ro.removedObject.Update(deltaTime);
             if (ro.delayTime <= 0)
             {
                 mRemovedObjects.RemoveAt(i);
