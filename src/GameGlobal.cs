@@ -13,7 +13,6 @@ using Zaldara.Update;
 using Pomelo.DotNetClient;
 using System.Threading;
 using CommonUI_Unity3D.Impl;
-using NetWork;
 using UnityEngine;
 using CardSpace;
 using CommonAIClient.Unity.Battle;
