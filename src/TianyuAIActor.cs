@@ -109,14 +109,19 @@ public class TianyuAIActor : TianyuAIUnit
         }
     }
 
+    /// <summary>Whether the actor walks where the game leads it (a seek), not where the player steers.</summary>
+    public bool IsAutoMoving { get; private set; }
+
     /// <summary>Walks along (dx, dy); auto tells a walk the game drives (a seek) from the player's stick.</summary>
     public void SendUnitAxis(float dx, float dy, bool auto)
     {
+        IsAutoMoving = auto;
         SendAction(new UnitAxisAction(ObjectID, dx, dy));
     }
 
     public void SendUnitStopMove()
     {
+        IsAutoMoving = false;
         SendAction(new UnitStopMoveAction(ObjectID));
     }
 

@@ -681,7 +681,8 @@ public partial class TianyuBattle
         {
             ActorMode = ACTIONMODE.NORMALMODE;
         }
-        if (mActor != null)
+        // The walk stops only if the seek led it: a stick that stopped the seek goes on steering.
+        if (mActor != null && mActor.IsAutoMoving)
         {
             mActor.SendUnitStopMove();
         }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TianyuCommon;
 using TianyuCommon.Message;
-using TianyuBattleClient;
 using System;
 using CommonAI;
 using CommonAIClient.Client;
