@@ -146,7 +146,7 @@ public class TianyuAIActor : TianyuAIUnit
     /// <summary>The actor's skills (as the lock gave them) go on the skill bar.</summary>
     public void initSkillbar(UnitSkillsInfo skills)
     {
-        if (BattleScene != null && Properties != null && !Assets.Scripts.Setting.ProjectSetting.IsStartWithBattleRun)
+        if (BattleScene != null && Properties != null && HudManager.Instance.SkillBar != null)
         {
             BattleScene.InitSkillBar(Properties, this);
         }
