@@ -210,6 +210,7 @@ public partial class TianyuBattle
             var ro = mRemovedObjects[i];
             ro.removedObject.Update(deltaTime);
             ro.delayTime -= deltaTime;
+            ro.removedObject.Update(deltaTime);
             if (ro.delayTime <= 0)
             {
                 mRemovedObjects.RemoveAt(i);
@@ -630,6 +631,7 @@ public partial class TianyuBattle
             var ro = mRemovedObjects[i];
             ro.removedObject.Update(deltaTime);
             ro.delayTime -= deltaTime;
+            ro.removedObject.Update(deltaTime);
             if (ro.delayTime <= 0)
             {
                 mRemovedObjects.RemoveAt(i);
