@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TianyuCommon;
 using TianyuCommon.Message;
-using TianyuBattleClient;
 using System;
 using CommonAI;
 using CommonAIClient.Client;
@@ -11,7 +10,6 @@ using CommonAI.Zone.ZoneEditor;
 using CommonAI.ZoneClient;
 using CommonLang.Protocol;
 using CommonLang;
-using Nb.Proto;
 using UnityEngine;
 using UnityEngine.UI;
 using CommonUnity3D.MFUnity.LoadUtil;
@@ -19,7 +17,6 @@ using CommonUnity3D.MFUnity;
 using ObjectEvent = CommonAI.Zone.ObjectEvent;
 using Object = UnityEngine.Object;
 using TianyuCommon.Plugins;
-using Assets.Scripts.AI;
 using Assets.Scripts.Setting;
 
 public partial class TianyuBattle
