@@ -7,7 +7,6 @@ using Assets.Scripts.Game.Battle.BattleClient;
 using Assets.Scripts.Setting;
 using CommonAI.Zone.ZoneEditor;
 using CommonAIClient.Replay;
-using Assets.Scripts.Lua;
 
 /// <summary>
 /// 战斗模块入口
