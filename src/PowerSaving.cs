@@ -41,7 +41,10 @@ public class PowerSaving : MonoBehaviour, FingerHandlerInterface
     {
         mRunning = true;
         mIdleTime = 0;
-        GameGlobal.Instance.FGCtrl.AddFingerHandler(this);
+        if (GameGlobal.Instance != null)
+        {
+            GameGlobal.Instance.FGCtrl.AddFingerHandler(this);
+        }
     }
 
     public void closeTimer()
