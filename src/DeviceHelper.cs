@@ -3,7 +3,6 @@ using pomelo.player;
 using pomelo.area;
 using pomelo.connector;
 using SDKMiniJSON;
-using cs;
 
 /// <summary>
 /// Static helpers that turn the platform's device JSON into the three request shapes the server

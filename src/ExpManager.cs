@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ResourceManager;
-using UI;
 using System;
 using System.IO;
 using CommonUnity3D.UGUI;

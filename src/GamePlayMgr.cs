@@ -4,8 +4,6 @@ using TianyuCommon.Plugins;
 using pomelo.area;
 using CommonAI.Zone;
 using CommonAIClient.Unity.Battle;
-using StoryGameData;
-using GameSystem;
 using Assets.Scripts.Game.GameMenu;
 
 /// <summary>

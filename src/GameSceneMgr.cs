@@ -12,7 +12,6 @@ using ICSharpCode.SharpZipLib.GZip;
 using CommonUnity3D;
 using CommonUnity3D.UGUI;
 using Pomelo.DotNetClient;
-using public_config;
 using pomelo.area;
 using TianyuCommon.Plugins;
 using UnityEngine;

@@ -19,7 +19,6 @@ using pomelo.area;
 using pomelo.pet;
 
 using Pomelo.DotNetClient;
-using TianyuBattleClient;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,13 +1,11 @@
 using System;
 
 using UnityEngine;
-using UI;
 using CommonUI_Unity3D.Impl;
 using CommonUI;
 using CommonUI.Gemo;
 using ResourceManager;
 using System.IO;
-using uEmu;
 using CommonUnity3D.UGUIEditor.UI;
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ResourceManager;
-using Assets.Scripts.Game.Event;
 
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using TianyuCommon.Plugins;
 using System;
 using Debuger;
 using CommonUnity3D.UGUIEditor.UI;
-using Swift;
 using CommonUI.Gemo;
 using CommonUI_Unity3D.Impl;
 using System.Linq;

@@ -21,6 +21,7 @@ namespace pomelo
     public class AttributeList
     {
         public AttributeData[] valueArray = new AttributeData[0];
+        public AttributeData[] percentArray = new AttributeData[0];
     }
 }
 

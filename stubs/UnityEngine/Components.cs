@@ -207,6 +207,7 @@ namespace UnityEngine
 
     public enum ParticleSystemScalingMode
     {
+        Hierarchy = 0,
         Local = 1,
     }
 

@@ -132,6 +132,7 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool isStatic { get; set; }
         public Transform transform { get; private set; }
+        public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("New Game Object")
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using CommonUnity3D.UGUI;
 using UnityEngine;
 
@@ -14,14 +15,17 @@ namespace CommonUnity3D.UGUIEditor.UI
         private float mCellHeight;
         private UEFileNode mTemplate;
         private Action<int, int, DisplayNode> mCellCreater;
+        private Action<int, int, DisplayNode> mCellDisposer;
+        private int mColumns;
 
         public TYScrollPan()
             : base()
         {
         }
 
-        public void Initialize(float cellWidth, float cellHeight, int rows, int columns, UEFileNode template, Action<int, int, DisplayNode> cellCreater)
+        public void Initialize(float cellWidth, float cellHeight, int rows, int columns, UEFileNode template, Action<int, int, DisplayNode> cellCreater, Action<int, int, DisplayNode> cellDisposer = null)
         {
+            mCellDisposer = cellDisposer;
             mCellWidth = cellWidth;
             mCellHeight = cellHeight;
             mTemplate = template;
@@ -31,8 +35,18 @@ namespace CommonUnity3D.UGUIEditor.UI
 
         public void ResetRowsAndColumns(int rows, int columns)
         {
-            // The old cells are disposed; the template itself lives outside the pane.
+            // The old cells are handed to the disposer, then disposed; the template itself lives
+            // outside the pane.
+            if (mCellDisposer != null)
+            {
+                List<DisplayNode> cells = ContainerPanel.AllChildren;
+                for (int i = 0; i < cells.Count; i++)
+                {
+                    mCellDisposer(i % mColumns, i / mColumns, cells[i]);
+                }
+            }
             ContainerPanel.RemoveAllChildren(true);
+            mColumns = columns;
             for (int gy = 0; gy < rows; gy++)
             {
                 for (int gx = 0; gx < columns; gx++)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Game.Event;
 using CommonUI_Unity3D.Impl;
 using System;
 using System.Xml.Serialization;

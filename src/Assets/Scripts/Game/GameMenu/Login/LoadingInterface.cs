@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Game.Event;
 
 namespace Assets.Scripts.Game.GameMenu.Login
 {
