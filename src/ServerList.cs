@@ -96,9 +96,7 @@ public class ServerList
         {
             return 1;
         }
-        // Returns only -1 or 0 and never 1, so the order that List.Sort produces is not guaranteed
-        // to be consistent.
-        return a.ServerSort < b.ServerSort ? -1 : 0;
+        return a.ServerSort.CompareTo(b.ServerSort);
     }
 
     //排序函数
@@ -108,7 +106,7 @@ public class ServerList
         {
             return -1;
         }
-        return 0;
+        return a.ZoneIndex > b.ZoneIndex ? 1 : 0;
     }
 
     /// <summary>
