@@ -211,7 +211,7 @@ public class NewUGui : DisplayNode
             mMask.Enable = true;
             mMask.IsInteractive = true;
             mMask.Layout = UILayout.CreateUILayoutColor(new Color(0, 0, 0, 0.5f), new Color(0, 0, 0, 0));
-            AddChildAt(mMask, 0);
+            mRoot.AddChildAt(mMask, 0);
         }
         NewUGuiManger.Instance.SetUIDepth(mMask.UnityObject, depth - 1);
     }

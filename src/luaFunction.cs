@@ -9,7 +9,8 @@ using UnityEngine;
 /// <summary>
 /// The C# side of the game's Lua: one Lua state, whose scripts are found under
 /// ProjectSetting.GetLUAResPath() ("require 'textConfig/AllText'" reads textConfig/AllText.lua).
-/// Calls made before or without the script that defines a function return null and are logged.
+/// Calls made before or without the script that defines a function return null and are logged
+/// (the first call of each name).
 /// </summary>
 public class luaFunction
 {
@@ -37,6 +38,7 @@ public class luaFunction
 
     private readonly Lua mLua;
     private readonly HashSet<string> mMissingTables = new HashSet<string>();
+    private readonly HashSet<string> mMissingFunctions = new HashSet<string>();
     private bool mMainStarted;
 
     private luaFunction()
@@ -87,7 +89,10 @@ public class luaFunction
         if (mLua.GetGlobal(name) != LuaType.Function)
         {
             mLua.SetTop(top);
-            Debug.LogWarning("luaFunction: Lua has no function " + name);
+            if (mMissingFunctions.Add(name))
+            {
+                Debug.LogWarning("luaFunction: Lua has no function " + name);
+            }
             return null;
         }
         if (args == null)

@@ -80,7 +80,7 @@ namespace CommonAI.Zone.Instance
             Force = add.force;
             Level = add.level > 0 ? add.level : add.info.Level;
             PlayerUUID = add.player_uuid;
-            VisibleInfo = add.visible_info;
+            VisibleInfo = add.visible_info ?? zone.Templates.Factory.CreateUnitVisibleInfo(add.info, Level);
             X = add.pos.x;
             Y = add.pos.y;
             Direction = add.direction;

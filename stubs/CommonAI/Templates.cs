@@ -31,6 +31,8 @@ namespace CommonAI.Zone
         public virtual ZoneEditor.RegionAbilityData CreateRegionAbility(string name) { return null; }
         /// <summary>The game's extra settings (the &lt;config&gt; element of the data file).</summary>
         public virtual object CreateExtConfig() { return null; }
+        /// <summary>What clients see of a unit placed with none given (its name, level, looks), or null.</summary>
+        public virtual object CreateUnitVisibleInfo(UnitInfo info, int level) { return null; }
     }
 
     /// <summary>Fills public fields of an object from an XML element's attributes and children.</summary>

@@ -1,6 +1,7 @@
 // Not part of the maker's UI library: the host's way (the example's, a test's) to see and use the UI of
 // the stand-in. A node is shown when it is under a DisplayRoot and it and its ancestors are Visible
-// (its GameObject is active in the hierarchy). See README.
+// (its GameObject is active in the hierarchy); the list and Find leave out what lies wholly off the
+// screen. See README.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -24,7 +25,7 @@ namespace CommonUnity3D.UGUI
 
         static void List(DisplayNode node, int depth, StringBuilder sb)
         {
-            if (!node.UnityObject.activeInHierarchy || node.IsPart)
+            if (!node.UnityObject.activeInHierarchy || node.IsPart || OffScreen(node))
             {
                 return;
             }
@@ -95,7 +96,7 @@ namespace CommonUnity3D.UGUI
 
         static void Collect(DisplayNode node, string name, List<DisplayNode> found)
         {
-            if (!node.UnityObject.activeInHierarchy || node.IsPart)
+            if (!node.UnityObject.activeInHierarchy || node.IsPart || OffScreen(node))
             {
                 return;
             }
@@ -202,6 +203,15 @@ namespace CommonUnity3D.UGUI
             UnityHost.SetAxis("Mouse Y", 0);
             node.event_PointerUp?.Invoke(node, new PointerEventData { position = end });
             return true;
+        }
+
+        /// <summary>Whether the node lies wholly outside the screen (a panel parked far away is not
+        /// seen, nor is what it holds).</summary>
+        static bool OffScreen(DisplayNode node)
+        {
+            Vector2 centre = ScreenPosition(node);
+            Vector2 half = node.Size2D / 2;
+            return centre.x + half.x < 0 || centre.x - half.x > Screen.width || centre.y + half.y < 0 || centre.y - half.y > Screen.height;
         }
 
         /// <summary>The centre of the node in screen pixels, from the bottom left as Unity's pointer

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using CommonAI.Zone;
 using CommonAI.Zone.ZoneEditor;
 using CommonLang.Protocol;
+using TianyuCommon.PlayerVisibleData;
 
 namespace TianyuCommon.Plugins
 {
@@ -23,6 +24,23 @@ namespace TianyuCommon.Plugins
         public override RegionAbilityData CreateRegionAbility(string name)
         {
             return name == "openGate" ? new OpenGateAbilityData() : null;
+        }
+
+        /// <summary>A unit of the scene (an NPC, a monster): its base info with its name and level.</summary>
+        public override object CreateUnitVisibleInfo(UnitInfo info, int level)
+        {
+            TianyuUnitProperties props = info.Properties as TianyuUnitProperties;
+            PlayerVisibleDataB2C visible = new PlayerVisibleDataB2C();
+            if (props != null)
+            {
+                visible.BaseInfo = (TianyuUnitBaseInfo)XmlFields.DeepCopy(props.ServerData.BaseInfo);
+            }
+            if (string.IsNullOrEmpty(visible.BaseInfo.name))
+            {
+                visible.BaseInfo.name = info.Name;
+            }
+            visible.BaseInfo.UnitLv = level;
+            return visible;
         }
     }
 

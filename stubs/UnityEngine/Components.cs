@@ -340,7 +340,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A Java object of the Android platform: there is none here, so calls log and return defaults.</summary>
+    /// <summary>A Java object of the Android platform: there is none here, so calls log and return defaults
+    /// (an object asked for is one more such stand-in, named after the call).</summary>
     public class AndroidJavaObject : IDisposable
     {
         protected readonly string className;
@@ -353,7 +354,7 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args)
         {
             Debug.Log("AndroidJavaObject " + className + "." + methodName + " (no Android platform)");
-            return default(T);
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + methodName) : default(T);
         }
 
         public void Call(string methodName, params object[] args)

@@ -129,6 +129,7 @@ namespace UnityEngine
             activeScene = string.Empty;
             QuitRequested = false;
             PlayerPrefs.values.Clear();
+            Application.DeletePersistentData();
             Time.Reset();
             Input.Reset();
             SetScreenSize(1136, 640);
@@ -394,14 +395,33 @@ namespace UnityEngine
             get { return dataPath + "/StreamingAssets"; }
         }
 
-        /// <summary>A folder under the system temp folder, made on first use.</summary>
+        static string persistent;
+
+        /// <summary>A new folder under the system temp folder for each world (as PlayerPrefs, the data
+        /// of a fresh install), made on first use; UnityHost.Reset and the end of the process delete it.</summary>
         public static string persistentDataPath
         {
             get
             {
-                string path = Path.Combine(Path.GetTempPath(), "GamePersistentData");
-                Directory.CreateDirectory(path);
-                return path;
+                if (persistent == null)
+                {
+                    string path = persistent = Directory.CreateTempSubdirectory("GamePersistentData").FullName;
+                    AppDomain.CurrentDomain.ProcessExit += (sender, e) => DeletePersistentData(path);
+                }
+                return persistent;
+            }
+        }
+
+        internal static void DeletePersistentData(string path = null)
+        {
+            path = path ?? persistent;
+            if (path == persistent)
+            {
+                persistent = null;
+            }
+            if (path != null && Directory.Exists(path))
+            {
+                Directory.Delete(path, true);
             }
         }
 
