@@ -41,9 +41,9 @@ public static class Scenes
         loadingUI.mTips = Text(loading, "Tips");
         Child(ui, "WaterLoadingNode", typeof(RectTransform));
         Child(ui, "LuaMain", typeof(luaMain)).SetActive(false);
-        GameObject mask = Child(ui, "MaskLayer");
+        Child(ui, "MaskLayer");
         Child(ui, "UICamera", typeof(Camera));
-        Child(ui, "UIRootCamera", typeof(Camera), typeof(MaskLayer)).GetComponent<MaskLayer>().maskobject = mask;
+        Child(ui, "UIRootCamera", typeof(Camera), typeof(MaskLayer));
         GameObject updateScreen = Child(ui, "UpdateUI", typeof(RectTransform), typeof(Canvas));
         UpdateUI update = updateScreen.AddComponent<UpdateUI>();
         update.bg = Child(updateScreen, "bg", typeof(Image)).GetComponent<Image>();
@@ -200,6 +200,8 @@ public static class Program
             string verb = words[0];
             string arg = words.Length > 1 ? words[1] : string.Empty;
             string note = string.Empty;
+            KeyCode key;
+            int frames;
             if (verb == "quit")
             {
                 break;
@@ -212,19 +214,19 @@ public static class Program
             {
                 note = UIHost.Type(arg, words.Length > 2 ? words[2] : string.Empty) ? string.Empty : " (no such input)";
             }
-            else if (verb == "key")
+            else if (verb == "key" && Enum.TryParse(arg, out key))
             {
-                UnityHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+                UnityHost.PressKey(key);
                 Run(1);
-                UnityHost.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+                UnityHost.ReleaseKey(key);
             }
-            else if (verb == "wait")
+            else if (verb == "wait" && int.TryParse(arg, out frames))
             {
-                Run(int.Parse(arg));
+                Run(frames);
             }
             else
             {
-                note = " (unknown action: click NODE, type NODE TEXT, key KEY, wait N, quit)";
+                note = " (not an action: click NODE, type NODE TEXT, key KEY, wait N, quit)";
             }
             if (verb != "wait")
             {
