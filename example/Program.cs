@@ -12,7 +12,8 @@ using UnityEngine.UI;
 /// name and the scripts they carry.</summary>
 public static class Scenes
 {
-    /// <summary>The first scene: the updater, the update screen, the game's global object and the UI root.</summary>
+    /// <summary>The first scene: the updater, the update screen, the game's global object, the UI root and
+    /// the cameras.</summary>
     public const string First = "Start";
 
     /// <summary>The update and loading screens: their texts and bars are Unity UI, not the maker's UI library.</summary>
@@ -59,6 +60,8 @@ public static class Scenes
         UnityScreens.Add(updateScreen);
         UnityScreens.Add(loading);
 
+        GameObject camera = Root("Main Camera", typeof(Camera));
+        camera.tag = "MainCamera";
         GameObject uiRoot = Root("__UIROOT", typeof(RectTransform), typeof(Canvas), typeof(UIRoot));
         GameObject global = Root("GameGlobal");
         GameGlobal game = global.AddComponent<GameGlobal>();
@@ -66,6 +69,7 @@ public static class Scenes
         game.Lng.Add(Resources.Load<TextAsset>("Lng/ShitNotice"));
         GameObject updater = Root("GameUpdater", typeof(GameUpdater));
 
+        camera.SetActive(true);
         ui.SetActive(true);
         uiRoot.SetActive(true);
         global.SetActive(true);
@@ -86,6 +90,7 @@ public static class Scenes
     static void BuildBattleRun()
     {
         GameObject camera = Root("MainCamera", typeof(Camera));
+        camera.tag = "MainCamera";
         GameObject hongPing = Root("HongPing", typeof(BattleHongPing));
 
         GameObject ui = Root("UGUI_ROOT", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler), typeof(CanvasGroup), typeof(UGUI_ROOT), typeof(GameScale));

@@ -10,7 +10,8 @@ namespace UnityEngine
         Depth = 3,
     }
 
-    /// <summary>Camera.main is the first enabled camera active in the scene. The screen projection is a
+    /// <summary>Camera.main is the first enabled camera active in the scene whose object is tagged
+    /// "MainCamera" (as a scene sets it). The screen projection is a
     /// plain pinhole (or orthographic) projection of the camera's local space.</summary>
     public sealed class Camera : Behaviour
     {
@@ -30,7 +31,7 @@ namespace UnityEngine
                 {
                     foreach (Camera c in root.GetComponentsInChildren<Camera>())
                     {
-                        if (c.enabled)
+                        if (c.enabled && c.gameObject.tag == "MainCamera")
                         {
                             return c;
                         }

@@ -130,6 +130,7 @@ namespace UnityEngine
         internal bool isAsset;
 
         public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
         public bool isStatic { get; set; }
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
@@ -401,6 +402,7 @@ namespace UnityEngine
                 clone.transform.Attach(cloneParent, -1);
             }
             clone.layer = layer;
+            clone.tag = tag;
             clone.activeSelfValue = activeSelfValue;
             map[this] = clone;
             foreach (Component c in components)
