@@ -10,7 +10,8 @@ namespace UnityEngine
         Depth = 3,
     }
 
-    /// <summary>Camera.main is the first enabled camera active in the scene. The screen projection is a
+    /// <summary>Camera.main is the first enabled camera active in the scene whose object is tagged
+    /// "MainCamera" (as a scene sets it). The screen projection is a
     /// plain pinhole (or orthographic) projection of the camera's local space.</summary>
     public sealed class Camera : Behaviour
     {
@@ -30,7 +31,7 @@ namespace UnityEngine
                 {
                     foreach (Camera c in root.GetComponentsInChildren<Camera>())
                     {
-                        if (c.enabled)
+                        if (c.enabled && c.gameObject.tag == "MainCamera")
                         {
                             return c;
                         }
@@ -340,7 +341,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A Java object of the Android platform: there is none here, so calls log and return defaults.</summary>
+    /// <summary>A Java object of the Android platform: there is none here, so calls log and return defaults
+    /// (an object asked for is one more such stand-in, named after the call).</summary>
     public class AndroidJavaObject : IDisposable
     {
         protected readonly string className;
@@ -353,7 +355,7 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args)
         {
             Debug.Log("AndroidJavaObject " + className + "." + methodName + " (no Android platform)");
-            return default(T);
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + methodName) : default(T);
         }
 
         public void Call(string methodName, params object[] args)
