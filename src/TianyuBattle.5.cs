@@ -261,6 +261,7 @@ public partial class TianyuBattle
         if (u == mActor)
         {
             InitActorHud();
+            DataMgr.Instance.RegionManager.BindActor(obj);
         }
         else if (u is TianyuAIPlayer && u.isMineTeamer)
         {

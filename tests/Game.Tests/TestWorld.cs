@@ -1,26 +1,30 @@
 using System;
-using System.IO;
+using System.Diagnostics;
+using System.Threading;
+using CommonUnity3D.UGUI;
+using StandIns;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// A fresh Unity stand-in world for each test, the game's files in a folder of this test run, and
-/// the scene object the game's UI hangs on ("lua_UGUI" and the panels it moves onto its tip layer).
+/// A fresh Unity stand-in world for each test: the scene object the game's UI hangs on ("lua_UGUI"
+/// and the panels it moves onto its tip layer), or the example's start played into the city.
 /// </summary>
 public static class TestWorld
 {
     static bool sUiRoot;
-
-    static TestWorld()
-    {
-        string temp = Path.Combine(Path.GetTempPath(), "GameTests" + Environment.ProcessId);
-        Directory.CreateDirectory(temp);
-        Environment.SetEnvironmentVariable("TMPDIR", temp);
-    }
+    static bool sCity;
 
     public static void Fresh()
     {
+        if (sCity)
+        {
+            GameSceneMgr.Instance.ExitGame();
+            GameServer.Stop();
+            AccountService.Stop();
+            sCity = false;
+        }
         if (sUiRoot)
         {
             NewUGuiManger.Instance.Release();
@@ -39,5 +43,51 @@ public static class TestWorld
         }
         root.AddComponent<UGUIMgr>();
         sUiRoot = true;
+    }
+
+    /// <summary>The example's start played as a new player: update, account, warrior "Aldren", city.</summary>
+    public static TianyuBattle City()
+    {
+        sUiRoot = sCity = true;
+        AccountService.Start();
+        GameServer.Start();
+        Scenes.Register();
+        UnityHost.LoadScene(Scenes.First);
+        Act(() => UIHost.Click("bt_ok"));
+        Act(() => UIHost.Type("yonghumingshurukuang", "player1"));
+        Act(() => UIHost.Type("mimashurukuang", "secret1"));
+        Act(() => UIHost.Click("zhuce"));
+        Act(() => UIHost.Click("bt_login"));
+        Act(() => UIHost.Click("a1/bt_warrior1"));
+        Act(() => UIHost.Click("ccj"));
+        Act(() => UIHost.Type("man", "Aldren"));
+        Act(() => UIHost.Click("ccj"));
+        Until(() => TianyuBattle.Instance != null && TianyuBattle.Instance.Actor != null && !LoadingUI.Instance.Visible);
+        return TianyuBattle.Instance;
+    }
+
+    /// <summary>A player's action once the game offers it, then a second of frames.</summary>
+    static void Act(Func<bool> action)
+    {
+        Until(action);
+        for (int i = 0; i < 30; i++)
+        {
+            UnityHost.Frame();
+        }
+    }
+
+    /// <summary>Runs frames (the servers answer in real time) until done holds; 10 s at most.</summary>
+    public static void Until(Func<bool> done)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.ElapsedMilliseconds > 10000)
+            {
+                throw new TimeoutException("the game didn't get there");
+            }
+            UnityHost.Frame();
+            Thread.Sleep(1);
+        }
     }
 }
