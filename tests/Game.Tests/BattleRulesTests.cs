@@ -132,6 +132,24 @@ public class BattleRulesTests : IDisposable
         TestWorld.Until(() => TianyuBattle.Instance != null && TianyuBattle.Instance.SceneData != null && TianyuBattle.Instance.SceneData.ID == 20001);
     }
 
+    // G21: a red point shows on its menu button; cleaning a child zeroes it and hides the dot.
+    [Fact]
+    public void CleanedRedPointHidesTheMenuDot()
+    {
+        int bag = UITAG.GetTag("GameUIBagPack");
+        UIRedPointManager redPoints = DataMgr.Instance.RedPointManager;
+        redPoints.UpdateUITag(bag, 7, 2);
+        Assert.True(UIHost.IsShown(UIHost.Find("bt_bag/hd")));
+        Assert.True(UIHost.IsShown(UIHost.Find("hd_top")));
+
+        redPoints.CleanRedPoint(bag, 7);
+
+        Assert.Null(UIHost.Find("bt_bag/hd"));
+        Assert.Null(UIHost.Find("hd_top"));
+        Assert.Equal(0, redPoints.GetRedPoint(bag, 7));
+        Assert.Equal("7,", redPoints.GetAllRedPoint(bag));
+    }
+
     // F2: a locked sequence plays its clips in turn, on time or at a clip's end, then reports done.
     [Fact]
     public void AnimationSequencePlaysInTurn()
