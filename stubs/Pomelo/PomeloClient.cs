@@ -68,8 +68,8 @@ namespace Pomelo.DotNetClient
         }
 
         /// <summary>
-        /// The callback gets the handshake result; a refused connection gives one holding s2c_code
-        /// and s2c_msg, and raises OnError.
+        /// The callback gets the handshake result at the next Update, as a socket's would come; a
+        /// refused connection gives one holding s2c_code and s2c_msg, and raises OnError.
         /// </summary>
         public void connect(string host, int port, int timeout, Action<Dictionary<string, object>> callback)
         {
@@ -100,7 +100,7 @@ namespace Pomelo.DotNetClient
             }
             if (callback != null)
             {
-                callback(result);
+                Enqueue(() => callback(result));
             }
         }
 

@@ -66,6 +66,29 @@ public static class TestWorld
         return TianyuBattle.Instance;
     }
 
+    /// <summary>The example's start played to the test build's sign-in panel (the update accepted).
+    /// The servers run until the test stops them.</summary>
+    public static LoginController LoginScene()
+    {
+        AccountService.Start();
+        GameServer.Start();
+        Scenes.Register();
+        UnityHost.LoadScene(Scenes.First);
+        sUiRoot = true;
+        Act(() => UIHost.Click("bt_ok"));
+        Until(() => UIHost.Find("zhuce") != null);
+        return LoginController.Instance;
+    }
+
+    /// <summary>Registers account (or signs in again) on the sign-in panel: the start panel follows.</summary>
+    public static void SignIn(string account, bool register = true)
+    {
+        Act(() => UIHost.Type("yonghumingshurukuang", account));
+        Act(() => UIHost.Type("mimashurukuang", "secret1"));
+        Act(() => UIHost.Click(register ? "zhuce" : "denglu"));
+        Until(() => UIHost.Find("bt_login") != null);
+    }
+
     /// <summary>A player's action once the game offers it, then a second of frames.</summary>
     static void Act(Func<bool> action)
     {
