@@ -384,4 +384,127 @@ public class LoginFlowTests : IDisposable
         Assert.False(TianyuNetManage.Instance.NetClient.GameSocket.IsConnected);
         Assert.Null(UIHost.Find("rs"));
     }
+
+    // B13: a system notice of the version check shows the text of its last CDATA; OK closes it
+    // and leaves the login to the platform kit (no agreement is asked for after).
+    [Theory]
+    [InlineData("<![CDATA[Servers open at noon]]>")]
+    [InlineData("<![CDATA[Old news]]><![CDATA[Servers open at noon]]>")]
+    public void SystemNoticeShowsItsText(string content)
+    {
+        StartAccountService(s =>
+        {
+            s.version.sys_notice_state = 1;
+            s.version.sys_content = content;
+        });
+        UpdateNotice.Instance.is_show_Notice = false;
+        LoginController login = TestWorld.LoginScene();
+
+        Assert.Contains("(RichTextPan) \"Servers open at noon\"", UIHost.ListScreen());
+        UIHost.Click("qd");
+        UpdateNotice.Instance.YHTContent = "{\"status\":1}";
+        login.DoAction();
+
+        Assert.Null(NewUGuiManger.Instance.GetUIByName("denglu_fox/ui_.gonggao.gui.xml"));
+        Assert.Null(NewUGuiManger.Instance.GetUIByName("denglu_fox/ui_yonghuxieyi.gui.xml"));
+        Assert.False(UnityHost.QuitRequested);
+    }
+
+    // B13: a maintenance notice quits the game: its OK after a confirm, its close at once.
+    [Theory]
+    [InlineData("qd", true)]
+    [InlineData("gb", false)]
+    public void MaintenanceNoticeQuits(string button, bool confirm)
+    {
+        StartAccountService(s =>
+        {
+            s.version.repair_notice_state = 1;
+            s.version.repair_content = "<![CDATA[Maintenance until 6]]>";
+        });
+        UpdateNotice.Instance.is_show_Notice = false;
+        TestWorld.LoginScene();
+
+        UIHost.Click(button);
+        if (confirm)
+        {
+            Assert.Equal("The game is under maintenance. Quit now?", Text("lb_text"));
+            Assert.False(UnityHost.QuitRequested);
+            UIHost.Click("bt_ok");
+        }
+
+        Assert.True(UnityHost.QuitRequested);
+        UIHost.Click("gb");
+    }
+
+    // B14: an account that must be activated gets the code panel; the code is refused, by the
+    // panel and by the service: no sign-in follows.
+    [Fact]
+    public void ActivationCodeIsRefused()
+    {
+        StartAccountService(s => s.activationRequired = true);
+        TestWorld.LoginScene();
+        UIHost.Type("yonghumingshurukuang", "player1");
+        UIHost.Type("mimashurukuang", "secret1");
+        UIHost.Click("zhuce");
+        TestWorld.Until(() => UIHost.Find("cxz2") != null);
+
+        Assert.True(UIHost.Type("sj", "ABC123"));
+        Assert.True(UIHost.Click("gb"));
+        HttpRequest.ResponseData reply = null;
+        DataMgr.Instance.LoginData.GetActivationCodeVerify("player1", PublicConst.Appid, PublicConst.Channel, "ABC123", r => reply = r);
+        TestWorld.Until(() => reply != null);
+        Frames(30);
+
+        Assert.Equal(0, TianyuHttpMsgUtils.ParseJsonString<Pomelo.DotNetClient.LoginMessage>(reply.Content).status);
+        Assert.Null(UIHost.Find("bt_login"));
+        Assert.NotNull(UIHost.Find("zhuce"));
+    }
+
+    // B14: the code panel's address opens as a web page; its close button closes it.
+    [Fact]
+    public void ActivationPanelOpensTheSiteAndCloses()
+    {
+        TestWorld.LoginScene();
+        LoginController.Instance.openActivationCodeUI(new Pomelo.DotNetClient.LoginMessage());
+
+        UIHost.Click("cxz2");
+        UIHost.Click("bt_return");
+
+        Assert.Contains("Application.OpenURL: http://127.0.0.1", mLogs);
+        Assert.Null(UIHost.Find("cxz2"));
+    }
+
+    // B15: the title screen's prompt fades out and in every 1.5 s; a tap anywhere starts the game
+    // and closes the screen.
+    [Fact]
+    public void TitleTapStartsTheGame()
+    {
+        TestWorld.UiRoot();
+        Titlemenu title = Titlemenu.Create();
+        int started = 0;
+        title.GameStart = () => started++;
+        DisplayNode prompt = UIHost.Find("lb_dianjijinru");
+
+        Frames(45);
+        Assert.Equal(0f, prompt.Alpha, 2);
+        Frames(46);
+        Assert.Equal(1f, prompt.Alpha, 2);
+        UIHost.Click(prompt.Parent.AllChildren.Find(n => n.IsInteractive), new Vector2(900, 100));
+
+        Assert.Equal(1, started);
+        Assert.Null(UIHost.Find("lb_dianjijinru"));
+    }
+
+    // B15: with no one to start the game, a tap leaves the title screen up.
+    [Fact]
+    public void TitleTapWithoutListenerStays()
+    {
+        TestWorld.UiRoot();
+        Titlemenu.Create();
+        DisplayNode prompt = UIHost.Find("lb_dianjijinru");
+
+        Assert.True(UIHost.Click(prompt.Parent.AllChildren.Find(n => n.IsInteractive), new Vector2(900, 100)));
+
+        Assert.NotNull(UIHost.Find("lb_dianjijinru"));
+    }
 }
