@@ -72,12 +72,18 @@ public static class TestWorld
     {
         AccountService.Start();
         GameServer.Start();
-        Scenes.Register();
-        UnityHost.LoadScene(Scenes.First);
-        sUiRoot = true;
+        FirstScene();
         Act(() => UIHost.Click("bt_ok"));
         Until(() => UIHost.Find("zhuce") != null);
         return LoginController.Instance;
+    }
+
+    /// <summary>The example's first scene loaded (the updater, the update screen, the global object).</summary>
+    public static void FirstScene()
+    {
+        Scenes.Register();
+        UnityHost.LoadScene(Scenes.First);
+        sUiRoot = true;
     }
 
     /// <summary>Registers account (or signs in again) on the sign-in panel: the start panel follows.</summary>
