@@ -81,6 +81,8 @@ public static class TestWorld
     /// <summary>The example's first scene loaded (the updater, the update screen, the global object).</summary>
     public static void FirstScene()
     {
+        // A connection an earlier world dropped is not this one's to report.
+        TianyuNetManage.Instance.mShowDisconnectPopup = false;
         Scenes.Register();
         UnityHost.LoadScene(Scenes.First);
         sUiRoot = true;
