@@ -15,9 +15,9 @@ public class AssetObject : MonoBehaviour
 
 /// <summary>
 /// Loads instances of the prefab of a bundle (the asset named after the bundle file). Loads wait for
-/// Update (called each frame), which answers them while loadState is Normal; OnlyDel holds them back
-/// while a scene is torn down. Instances given back by RemoveObject are kept inactive and handed out
-/// again for the same bundle. The loader keeps a reference on each bundle it opened until CleanCache.
+/// Update (called each frame), which answers them. Instances given back by RemoveObject are kept
+/// inactive and handed out again for the same bundle, except while loadState is OnlyDel (a scene
+/// torn down): then they are destroyed. The loader keeps a reference on each bundle it opened until CleanCache.
 /// </summary>
 public class AssetBoundleLoader
 {
@@ -33,6 +33,17 @@ public class AssetBoundleLoader
     static readonly Dictionary<string, Stack<GameObject>> sPool = new Dictionary<string, Stack<GameObject>>();
     static readonly HashSet<string> sOpened = new HashSet<string>();
     static GameObject sPoolRoot;
+
+    static AssetBoundleLoader()
+    {
+        UnityHost.WorldReset += delegate ()
+        {
+            sPending.Clear();
+            sPool.Clear();
+            sOpened.Clear();
+            GameObjectAdapter.DropQueue();
+        };
+    }
 
     /// <summary>
     /// callback gets the new instance (null when the bundle has no asset of that name) and userdata.
@@ -67,10 +78,6 @@ public class AssetBoundleLoader
     /// <summary>Answers the loads that wait, in the order they were asked.</summary>
     public static void Update(float deltaTime)
     {
-        if (loadState != LoadState.Normal)
-        {
-            return;
-        }
         Action[] due = sPending.ToArray();
         sPending.Clear();
         foreach (Action a in due)
@@ -80,13 +87,18 @@ public class AssetBoundleLoader
         GameObjectAdapter.UpdateQueue();
     }
 
-    /// <summary>Gives an instance back to the pool: it leaves the scene, inactive, until asked for again.
-    /// An object the loader did not make is left as it is.</summary>
+    /// <summary>Gives an instance back to the pool: it leaves the scene, inactive, until asked for again
+    /// (destroyed under OnlyDel). An object the loader did not make is left as it is.</summary>
     public static void RemoveObject(GameObject obj)
     {
         AssetObject mark = obj != null ? obj.GetComponent<AssetObject>() : null;
         if (mark == null)
         {
+            return;
+        }
+        if (loadState == LoadState.OnlyDel)
+        {
+            Object.Destroy(obj);
             return;
         }
         if (sPoolRoot == null)

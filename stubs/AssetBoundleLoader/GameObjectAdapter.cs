@@ -102,6 +102,11 @@ public class GameObjectAdapter
         }
     }
 
+    internal static void DropQueue()
+    {
+        sQueue.Clear();
+    }
+
     /// <summary>Answers the loads the queued tasks hold now; tasks left empty leave the queue.</summary>
     internal static void UpdateQueue()
     {

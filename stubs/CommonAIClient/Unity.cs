@@ -189,7 +189,8 @@ namespace CommonAIClient.Unity.Battle
     /// <summary>
     /// A unit's model with its parts (other cells hung on its attach points) and what it is asked
     /// to play. There are no clips: every animation a loaded model is asked for is taken as one
-    /// second long (AnimLengthSEC).
+    /// second long (AnimLengthSEC), and it plays by itself on the engine's clock (Time), as a
+    /// model's animation does.
     /// </summary>
     public partial class RenderUnit : DisplayCell
     {
@@ -197,7 +198,8 @@ namespace CommonAIClient.Unity.Battle
 
         private readonly Dictionary<string, DisplayCell> mParts = new Dictionary<string, DisplayCell>();
         private GameObject mModel;
-        private float mAnimTime;
+        private float mAnimStart;
+        private float mHeldAt;
 
         public string FileName { get; private set; }
         public string CurrentAnim { get; private set; }
@@ -303,7 +305,7 @@ namespace CommonAIClient.Unity.Battle
             CurrentAnim = name;
             CurrentWrapMode = wrapMode;
             AnimSpeed = speed;
-            mAnimTime = 0;
+            mAnimStart = Time.time;
             IsAnimStopped = false;
             return HasAnim(name);
         }
@@ -314,7 +316,8 @@ namespace CommonAIClient.Unity.Battle
             {
                 return false;
             }
-            return CurrentWrapMode == WrapMode.Loop || mAnimTime * AnimSpeed < AnimLengthSEC;
+            float played = (IsAnimStopped ? mHeldAt : Time.time) - mAnimStart;
+            return CurrentWrapMode == WrapMode.Loop || played * AnimSpeed < AnimLengthSEC;
         }
 
         public void StopAnim(string name)
@@ -328,20 +331,24 @@ namespace CommonAIClient.Unity.Battle
         /// <summary>Holds the animation (the frame of a hit); resumeActionFrame lets it go on.</summary>
         public void stopActionFrame(float seconds)
         {
-            IsAnimStopped = true;
+            if (!IsAnimStopped)
+            {
+                IsAnimStopped = true;
+                mHeldAt = Time.time;
+            }
         }
 
         public void resumeActionFrame()
         {
-            IsAnimStopped = false;
+            if (IsAnimStopped)
+            {
+                IsAnimStopped = false;
+                mAnimStart += Time.time - mHeldAt;
+            }
         }
 
         public void Update(float deltaTime)
         {
-            if (!IsAnimStopped)
-            {
-                mAnimTime += deltaTime;
-            }
             RedTime = Math.Max(0, RedTime - deltaTime);
         }
 

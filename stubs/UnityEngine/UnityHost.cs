@@ -30,6 +30,10 @@ namespace UnityEngine
         /// <summary>Every Debug.Log/LogWarning/LogError/LogException, with its text.</summary>
         public static event Action<LogType, string> LogMessage;
 
+        /// <summary>Raised at the end of Reset: the other stand-ins drop the work they hold for the old
+        /// world (pending loads, pooled instances).</summary>
+        internal static event Action WorldReset;
+
         /// <summary>Set once the game calls Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
@@ -129,11 +133,12 @@ namespace UnityEngine
             activeScene = string.Empty;
             QuitRequested = false;
             PlayerPrefs.values.Clear();
-            Application.DeletePersistentData();
+            Application.ClearPersistentData();
             Time.Reset();
             Input.Reset();
             SetScreenSize(1136, 640);
             Random.Source = new System.Random();
+            WorldReset?.Invoke();
         }
 
         /// <summary>The key goes down on the next frame (GetKeyDown, then GetKey until released).</summary>
@@ -397,8 +402,9 @@ namespace UnityEngine
 
         static string persistent;
 
-        /// <summary>A new folder under the system temp folder for each world (as PlayerPrefs, the data
-        /// of a fresh install), made on first use; UnityHost.Reset and the end of the process delete it.</summary>
+        /// <summary>A folder under the system temp folder, made on first use and kept for the process as a
+        /// device keeps an app's; UnityHost.Reset empties it (as PlayerPrefs, the data of a fresh install)
+        /// and the end of the process deletes it.</summary>
         public static string persistentDataPath
         {
             get
@@ -406,22 +412,24 @@ namespace UnityEngine
                 if (persistent == null)
                 {
                     string path = persistent = Directory.CreateTempSubdirectory("GamePersistentData").FullName;
-                    AppDomain.CurrentDomain.ProcessExit += (sender, e) => DeletePersistentData(path);
+                    AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(path, true);
                 }
                 return persistent;
             }
         }
 
-        internal static void DeletePersistentData(string path = null)
+        internal static void ClearPersistentData()
         {
-            path = path ?? persistent;
-            if (path == persistent)
+            if (persistent != null && Directory.Exists(persistent))
             {
-                persistent = null;
-            }
-            if (path != null && Directory.Exists(path))
-            {
-                Directory.Delete(path, true);
+                foreach (string folder in Directory.GetDirectories(persistent))
+                {
+                    Directory.Delete(folder, true);
+                }
+                foreach (string file in Directory.GetFiles(persistent))
+                {
+                    File.Delete(file);
+                }
             }
         }
 

@@ -21,10 +21,16 @@ public static class TestWorld
         if (sCity)
         {
             GameSceneMgr.Instance.ExitGame();
-            GameServer.Stop();
-            AccountService.Stop();
             sCity = false;
         }
+        // The game's connections close before the servers go, so nothing of this world reaches the next.
+        if (TianyuNetManage.Instance.NetClient != null)
+        {
+            TianyuNetManage.Instance.NetClient.GateSocket.disconnect();
+            TianyuNetManage.Instance.NetClient.GameSocket.disconnect();
+        }
+        GameServer.Stop();
+        AccountService.Stop();
         if (sUiRoot)
         {
             NewUGuiManger.Instance.Release();
@@ -95,6 +101,14 @@ public static class TestWorld
         Act(() => UIHost.Type("mimashurukuang", "secret1"));
         Act(() => UIHost.Click(register ? "zhuce" : "denglu"));
         Until(() => UIHost.Find("bt_login") != null);
+    }
+
+    /// <summary>Runs frames until the game that was entered is in the city; Fresh leaves it then.</summary>
+    public static TianyuBattle InCity()
+    {
+        sCity = true;
+        Until(() => TianyuBattle.Instance != null && TianyuBattle.Instance.Actor != null && !LoadingUI.Instance.Visible);
+        return TianyuBattle.Instance;
     }
 
     /// <summary>A player's action once the game offers it, then a second of frames.</summary>
