@@ -141,10 +141,18 @@ namespace StandIns
                     }
                 }
                 byte[] body = Encoding.UTF8.GetBytes(reply);
-                context.Response.ContentType = "application/json; charset=utf-8";
-                context.Response.ContentLength64 = body.Length;
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
+                try
+                {
+                    context.Response.ContentType = "application/json; charset=utf-8";
+                    context.Response.ContentLength64 = body.Length;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+                catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException)
+                {
+                    // The service was stopped while it answered: the request goes unanswered.
+                    return;
+                }
             }
         }
 

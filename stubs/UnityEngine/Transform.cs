@@ -11,7 +11,18 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        Quaternion localRotationValue = Quaternion.identity;
+
+        /// <summary>Kept normalized, as Unity keeps it: a quaternion of no length becomes the identity.</summary>
+        public Quaternion localRotation
+        {
+            get { return localRotationValue; }
+            set
+            {
+                float length = (float)System.Math.Sqrt(value.x * value.x + value.y * value.y + value.z * value.z + value.w * value.w);
+                localRotationValue = length < 1e-6f ? Quaternion.identity : new Quaternion(value.x / length, value.y / length, value.z / length, value.w / length);
+            }
+        }
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent

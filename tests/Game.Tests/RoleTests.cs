@@ -252,4 +252,151 @@ public class RoleTests : IDisposable
 
         Assert.Equal(new[] { "n_show1", "n_idle1", "n_show1", "n_idle1" }, played);
     }
+
+    /// <summary>Class 3 picked and the next step taken: the appearance and name panel.</summary>
+    void DetailsPanel()
+    {
+        CreateMenu();
+        UIHost.Click("a3/bt_warrior1");
+        Frames(2);
+        UIHost.Click("ccj");
+        Frames(5);
+    }
+
+    // C4: the face, outfit and hair colour picked change the preview's parts and colour.
+    [Fact]
+    public void AppearanceChangesThePreview()
+    {
+        DetailsPanel();
+        Assert.Equal("role_0_3_3_1(Clone)", Model(Preview("2", 2)));
+
+        UIHost.Click("txx2");
+        UIHost.Click("szs3");
+        UIHost.Click("fxs3");
+        Frames(3);
+
+        CommonAIClient.Unity.Battle.RenderUnit preview = Preview("2", 2);
+        Assert.Equal("role_0_3_3_3(Clone)", Model(preview));
+        Assert.Equal("role_0_3_1_2(Clone)", Model((CommonAIClient.Unity.Battle.RenderUnit)preview.GetPart("face_buff")));
+        Assert.Equal("#8c5a3c", preview.MatColor);
+        Assert.True(((UEToggleButton)UIHost.Find("txx2")).IsChecked);
+        Assert.False(((UEToggleButton)UIHost.Find("txx1")).IsChecked);
+    }
+
+    // C4: a drag over the model turns it.
+    [Fact]
+    public void DragTurnsTheModel()
+    {
+        DetailsPanel();
+        Transform model = Preview("2", 2).ObjectRoot.transform;
+        Quaternion before = model.localRotation;
+
+        Assert.True(UIHost.Drag("drw", 30, 0));
+
+        Assert.NotEqual(before, model.localRotation);
+    }
+
+    // C4: going back closes the panel, its preview and name, and shows the class choice again.
+    [Fact]
+    public void BackFromAppearanceShowsTheClasses()
+    {
+        DetailsPanel();
+
+        UIHost.Click("bt_return");
+
+        Assert.Null(UIHost.Find("man"));
+        Assert.Equal(LoginText("destop2"), Text("zhy"));
+    }
+
+    // C5: the panel opens with a random name of the server's for the sex; "random" asks again.
+    [Fact]
+    public void NameStartsRandom()
+    {
+        DetailsPanel();
+        GameServerSettings settings = GameServer.Running.Settings;
+        string name = ((UETextInput)UIHost.Find("man")).Input.Text;
+
+        Assert.Contains(name.Substring(0, 1), settings.familyNames);
+        Assert.Contains(name.Substring(1), settings.givenNames[0]);
+        UIHost.Click("sz");
+        Frames(2);
+        Assert.Equal(2, mRoutes.FindAll(r => r == "connector.roleHandler.getRandomName").Count);
+    }
+
+    // C5: a typed name keeps its first six characters.
+    [Fact]
+    public void NameKeepsSixCharacters()
+    {
+        DetailsPanel();
+
+        UIHost.Type("man", "Aldrenwood");
+
+        Assert.Equal("Aldren", ((UETextInput)UIHost.Find("man")).Input.Text);
+    }
+
+    // C5: the role is created with the name and looks chosen, and the game entered with it.
+    [Fact]
+    public void CreatedRoleEntersTheGame()
+    {
+        DetailsPanel();
+        UIHost.Click("szs2");
+        UIHost.Type("man", "Aldren");
+
+        UIHost.Click("ccj");
+        TestWorld.InCity();
+
+        Assert.Equal("Aldren", DataMgr.Instance.UserData.Name);
+        Assert.Contains(mLogs, l => l.StartsWith("SDKExtraGameData... {\"dataType\":2,\"roleID\":\"1001\",\"roleName\":\"Aldren\""));
+        pomelo.player.PlayerBasic role = TianyuNetManage.Instance.NetClient.LoginHandler.LastCreateRole.s2c_player;
+        Assert.Equal(3, role.weapon_type);
+        Assert.Contains(role.s2c_avatar_model_list, m => m.modelId == "/res/unit/role_0_3_3_2.assetbundles");
+    }
+
+    // C5: a name the server refuses brings a new random name, and the panel stays.
+    [Fact]
+    public void RefusedNameGetsANewOne()
+    {
+        DetailsPanel();
+        DataMgr.Instance.LoginData.GetCreateRoleData(1, 0, "Hero", 1, null, 1, null, null);
+        UIHost.Type("man", "Hero");
+
+        UIHost.Click("ccj");
+        Frames(3);
+
+        Assert.Contains("name taken", mLogs);
+        Assert.NotEqual("Hero", ((UETextInput)UIHost.Find("man")).Input.Text);
+        Assert.Null(TianyuBattle.Instance);
+    }
+
+    // C6: entering binds the role: its data, the platform kit's reports, the voice, the battle scene.
+    [Fact]
+    public void EnteringBindsTheRole()
+    {
+        TestWorld.City();
+
+        Assert.Equal("BattleRun", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("1001", DataMgr.Instance.UserData.RoleID);
+        Assert.Equal("Aldren", DataMgr.Instance.UserData.Name);
+        int start = mLogs.FindIndex(l => l.StartsWith("SDKExtraGameData... {\"dataType\":8,"));
+        int enter = mLogs.FindIndex(l => l.StartsWith("SDKExtraGameData... {\"dataType\":3,"));
+        Assert.True(start >= 0 && start < enter);
+        Assert.Contains(mLogs, l => l.EndsWith("GCloudVoice init======1001"));
+    }
+
+    // C6: a role the server will not bind brings the connection-lost alert and frees the select
+    // screen's button.
+    [Fact]
+    public void RefusedBindAlertsAndFreesTheButton()
+    {
+        SelectMenu((0, 1, "Hero"));
+        UETextButton enter = (UETextButton)UIHost.Find("denglu");
+        enter.IsInteractive = false;
+
+        LoginController.Instance.OnEnterScene("4242", "0");
+        TestWorld.Until(() => UIHost.Find("lb_text") != null);
+
+        Assert.Equal(ConfigMgr.Instance.GameCfg.GetTextByKey(GameConfig.Type.LocalText, "SERVERCONNECTLOST"), Text("lb_text"));
+        Assert.True(enter.IsInteractive);
+        Assert.Equal("Login", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
 }
