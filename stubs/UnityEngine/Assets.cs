@@ -2,6 +2,7 @@
 // WWW, AssetBundle, and art (textures, sprites, fonts, shaders, materials, audio clips) as blank
 // placeholders that only hold their values; see README.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -264,11 +265,20 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Draws nothing; shader properties set on it are not kept.</summary>
+    /// <summary>Draws nothing; it holds the shader properties set on it.</summary>
     public class Material : Object
     {
+        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+
         public void SetFloat(string name, float value)
         {
+            floats[name] = value;
+        }
+
+        public float GetFloat(string name)
+        {
+            float value;
+            return floats.TryGetValue(name, out value) ? value : 0f;
         }
     }
 
