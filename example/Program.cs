@@ -43,7 +43,11 @@ public static class Scenes
         Child(ui, "WaterLoadingNode", typeof(RectTransform));
         Child(ui, "LuaMain", typeof(luaMain)).SetActive(false);
         Child(ui, "MaskLayer");
-        Child(ui, "UICamera", typeof(Camera));
+        // The UI camera looks straight at the UI canvas: orthographic, a unit a pixel, centred on the screen.
+        Camera uiCamera = Child(ui, "UICamera", typeof(Camera)).GetComponent<Camera>();
+        uiCamera.orthographic = true;
+        uiCamera.orthographicSize = Screen.height / 2f;
+        uiCamera.transform.localPosition = new Vector3(Screen.width / 2f, -Screen.height / 2f, -1000);
         Child(ui, "UIRootCamera", typeof(Camera), typeof(MaskLayer));
         GameObject updateScreen = Child(ui, "UpdateUI", typeof(RectTransform), typeof(Canvas));
         UpdateUI update = updateScreen.AddComponent<UpdateUI>();
@@ -112,6 +116,11 @@ public static class Scenes
         sosBar.SOSButton2 = Image(sos, "SOSButton2");
         GameObject npc = Child(ui, "NpcInteractBar", typeof(RectTransform));
         npc.AddComponent<NpcInteractBarU>().talkButton = Image(npc, "talkButton");
+        Child(ui, "TreasureBar", typeof(RectTransform), typeof(TreasureBar));
+        GameObject labels = Child(ui, "TextLabel", typeof(RectTransform));
+        GameObject label = Child(labels, "Label", typeof(RectTransform), typeof(Text), typeof(Outline), typeof(UIFollowTarget));
+        label.SetActive(false);
+        labels.AddComponent<TextLabel>().prefabObj = label;
 
         GameObject skills = Root("SkillManager", typeof(SkillBarHud));
         GameObject changeTarget = Root("ChangeTargetManager", typeof(ChangeTargetHud));
