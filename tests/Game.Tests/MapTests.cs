@@ -69,12 +69,13 @@ public class MapTests : IDisposable
         TestWorld.Until(() => TianyuBattle.Instance != null && TianyuBattle.Instance.SceneData != null && TianyuBattle.Instance.SceneData.ID == 20001);
     }
 
-    // G14: a place of the list walks the actor there; closing the map gives the joystick back.
+    // G14, G3: a place of the list walks the actor there; the back key closes the open map, which
+    // gives the joystick back.
     [Fact]
-    public void PlaceOfTheListWalksThereAndCloseGivesTheJoystickBack()
+    public void PlaceOfTheListWalksThereAndBackClosesTheMap()
     {
         UIHost.Click("hdk/an");
-        UIHost.Click("close");
+        NewUGuiManger.Instance.CloseNowUi();
 
         Assert.False(UIHost.IsShown(Panel));
         Assert.True(HudManager.Instance.Rocker.Visible);

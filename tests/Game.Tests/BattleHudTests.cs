@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.Setting;
+using CommonAI.Zone;
+using CommonUnity3D.UGUI;
+using CommonUnity3D.UGUIEditor.UI;
+using pomelo.area;
+using StandIns;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The battle overlay and the target panel in a team dungeon: the player walks from the city into
+/// Wolf Valley (20001, 300 s) and the server starts the team dungeon there. The overlay is shown
+/// as the battle clients show it (BattleClientLocal.InitUI; for a net battle the Lua side does).
+/// </summary>
+public class BattleHudTests : IDisposable
+{
+    readonly List<string> mRoutes = new List<string>();
+    readonly TianyuBattle mBattle;
+
+    public BattleHudTests()
+    {
+        TestWorld.Fresh();
+        TestWorld.City();
+        GameSceneMgr.Instance.ChangeSceneByTransport("20001");
+        TestWorld.Until(() => Entered(PublicConst.SceneType.MainCity));
+        GameServer.Push("onChangeAreaPush", new ChangeAreaPush { s2c_sceneId = 20001, s2c_sceneType = (int)PublicConst.SceneType.Dungeon_Team, s2c_dayOrNight = 1 });
+        TestWorld.Until(() => Entered(PublicConst.SceneType.Dungeon_Team));
+        mBattle = TianyuBattle.Instance;
+        TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent += (route, option) => mRoutes.Add(route);
+    }
+
+    public void Dispose()
+    {
+        ProjectSetting.SetGameSetting(14, 0);
+        TestWorld.Fresh();
+    }
+
+    static bool Entered(PublicConst.SceneType type)
+    {
+        return DataMgr.Instance.UserData.mSceneType == type && TianyuBattle.Instance != null && TianyuBattle.Instance.SceneData != null
+            && TianyuBattle.Instance.SceneData.ID == 20001 && TianyuBattle.Instance.Actor != null && GameSceneMgr.Instance.isLoadingComplate;
+    }
+
+    static BattleClose Overlay
+    {
+        get { return HudManager.Instance.CloseHud; }
+    }
+
+    static NewUGui TargetPanel
+    {
+        get { return (NewUGui)NewUGuiManger.Instance.GetUIByName("kung_fox/ui_zjm_tou2.gui.xml"); }
+    }
+
+    static UEToggleButton AutoButton
+    {
+        get { return (UEToggleButton)Overlay.mRoot.GetUI("auto"); }
+    }
+
+    static string Text(string node)
+    {
+        return ((UELabel)UIHost.Find(node)).Text;
+    }
+
+    static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            UnityHost.Frame();
+        }
+    }
+
+    bool? Guard()
+    {
+        UnitGuardAction guard = GameServer.Zone().ReceivedActions.OfType<UnitGuardAction>().LastOrDefault();
+        return guard == null ? (bool?)null : guard.guard;
+    }
+
+    // G9, G12: the overlay of a dungeon: exit, auto and auction buttons (its module open);
+    // the dungeon's time runs down on it as "mm:ss".
+    [Fact]
+    public void OverlayShowsItsButtonsAndTheTimeLeft()
+    {
+        Overlay.Show();
+        Frames(40);
+
+        Assert.True(UIHost.IsShown(UIHost.Find("close")));
+        Assert.True(UIHost.IsShown(AutoButton));
+        Assert.False(AutoButton.IsChecked);
+        Assert.True(UIHost.IsShown(UIHost.Find("sz")));
+        Assert.Matches("^04:5[89]$", Text("sjs"));
+        GameObject hourglass = Overlay.mRoot.GetUI("shalou").Transform.Find("ef_ui_hourglass(Clone)").gameObject;
+        Assert.True(hourglass.activeSelf);
+    }
+
+    // G9: the saved auto setting turns auto on at the start, except in team and PvP battles; the
+    // trial panel shows in a trial.
+    [Theory]
+    [InlineData(PublicConst.SceneType.Dungeon_Team, 1, false, false)]
+    [InlineData(PublicConst.SceneType.Normal, 1, true, false)]
+    [InlineData(PublicConst.SceneType.Normal, 0, false, false)]
+    [InlineData(PublicConst.SceneType.HeroShiLian, 1, true, true)]
+    public void SavedAutoSettingAppliesOutsideTeamBattles(PublicConst.SceneType scene, int setting, bool auto, bool trial)
+    {
+        DataMgr.Instance.UserData.mSceneType = scene;
+        BattleClientData.Instance.InitBattleType();
+        ProjectSetting.SetGameSetting(14, setting);
+
+        Overlay.Show();
+
+        Assert.Equal(auto, AutoButton.IsChecked);
+        Assert.Equal(auto ? true : (bool?)null, Guard());
+        Assert.Equal(trial, UIHost.IsShown(Overlay.mRoot.GetUI("hero")));
+    }
+
+    // G10: the auto button turns auto battle on and keeps the setting; the "hang" effect shows;
+    // in a team battle auto counts as enabled once chosen.
+    [Fact]
+    public void AutoButtonTurnsAutoBattleOnAndKeepsTheSetting()
+    {
+        Overlay.Show();
+        Frames(2);
+        Assert.False(Overlay.isEnableAutoBattle());
+
+        UIHost.Click("auto");
+
+        Assert.True(AutoButton.IsChecked);
+        Assert.True(Guard());
+        Assert.Equal(1, ProjectSetting.GetGameSetting(14));
+        Assert.Equal('1', PlayerPrefs.GetString("GameSetting").Split(',')[14][0]);
+        Assert.True(AutoButton.Transform.Find("ef_ui_hang(Clone)").gameObject.activeSelf);
+        Assert.True(Overlay.isEnableAutoBattle());
+        UIHost.Click("auto");
+        Assert.False(Guard());
+        Assert.Equal(0, ProjectSetting.GetGameSetting(14));
+    }
+
+    // G10: while the battle takes no orders the button springs back and the setting stays off.
+    [Fact]
+    public void AutoButtonSpringsBackWhileTheBattleTakesNoOrders()
+    {
+        Overlay.Show();
+        mBattle.SetCanOperate(false);
+
+        UIHost.Click("auto");
+
+        Assert.False(AutoButton.IsChecked);
+        Assert.Null(Guard());
+        Assert.Equal(0, ProjectSetting.GetGameSetting(14));
+    }
+
+    // G11: the exit button asks first; confirmed, the team dungeon is left for the city.
+    [Fact]
+    public void ExitAsksThenLeavesForTheCity()
+    {
+        Overlay.Show();
+
+        UIHost.Click("close");
+        Assert.Empty(mRoutes);
+        Assert.True(PopupBox.Instance.IsShow);
+        UIHost.Click("bt_ok");
+
+        Assert.Equal(new[] { "area.teamDungeonHandler.leaveDungeon" }, mRoutes);
+        TestWorld.Until(() => Entered(PublicConst.SceneType.MainCity));
+    }
+
+    // G11, G12: a result shows the win panel, which fades out in 1.5 s and leaves the exit effect;
+    // after a result the exit button leaves at once.
+    [Fact]
+    public void ResultFadesAndThenExitLeavesAtOnce()
+    {
+        Overlay.Show();
+        Frames(2);
+
+        GateMgr.Instance.ShowWinEffect(true);
+        Assert.True(UIHost.IsShown(Overlay.mRoot.GetUI("win")));
+        Assert.False(UIHost.IsShown(Overlay.mRoot.GetUI("lose")));
+        Frames(50);
+        Assert.False(UIHost.IsShown(Overlay.mRoot.GetUI("win")));
+        Assert.True(Overlay.mRoot.GetUI("close").Transform.Find("ef_ui_exit(Clone)").gameObject.activeSelf);
+
+        UIHost.Click("close");
+        Assert.False(PopupBox.Instance.IsShow);
+        Assert.Equal(new[] { "area.teamDungeonHandler.leaveDungeon" }, mRoutes);
+    }
+
+    // G12: seconds as "mm:ss", minutes kept under an hour; none left shows the exit text.
+    [Theory]
+    [InlineData(125, "02:05")]
+    [InlineData(3700, "01:40")]
+    [InlineData(0, "")]
+    public void TimeLeftFormat(int seconds, string text)
+    {
+        Overlay.Show();
+        ((UELabel)Overlay.mRoot.GetUI("sjs")).Text = "x";
+
+        Overlay.ShowTime(seconds);
+
+        Assert.Equal(text, ((UELabel)Overlay.mRoot.GetUI("sjs")).Text);
+    }
+
+    // G12: the rainbow race time is "mm:ss:cc", red with a big countdown digit in its last 10 s.
+    [Fact]
+    public void RaceTimeTurnsRedForTheLastTenSeconds()
+    {
+        Overlay.Show();
+        UELabel time = (UELabel)Overlay.mRoot.GetUI("sxz1");
+
+        Overlay.ShowCaiHongTime(75000);
+        Assert.Equal("01:15:00", time.Text);
+        Assert.Equal(Color.white, time.FontColor);
+        Assert.False(Overlay.mRoot.GetUI("dao").Visible);
+
+        Overlay.ShowCaiHongTime(9345);
+        Assert.Equal("00:09:45", time.Text);
+        Assert.Equal(Color.red, time.FontColor);
+        Assert.True(Overlay.mRoot.GetUI("dao").Visible);
+        Frames(10);
+        Assert.False(Overlay.mRoot.GetUI("dao").Visible);
+    }
+
+    // G8: the boss coming into view fills the target panel: name, level, "hp/max(p%)", its buffs;
+    // a blow eases the bar down.
+    [Fact]
+    public void BossInViewShowsTheTargetPanel()
+    {
+        TianyuAIUnit boss = mBattle.GetBattleObject(GameServer.Zone().Units.First(u => u.Info.TemplateID == 20102).ID) as TianyuAIUnit;
+        GameServer.Zone().Post(new UnitBuffB2C { ObjectID = boss.ObjectID, BuffID = 10006, Enable = true });
+        GameServer.PushZone();
+        Frames(2);
+
+        mBattle.ShowTargetInfoUI(boss);
+
+        Assert.True(UIHost.IsShown(TargetPanel));
+        Assert.Equal("Wolf King", Text("mz"));
+        Assert.Equal("5", Text("dengji"));
+        Assert.Equal("3000/3000(100%)", Text("gvh"));
+        Assert.Single(TargetPanel.GetUI("bfff").AllChildren);
+        GameServer.Zone().Post(new UnitValuesB2C { ObjectID = boss.ObjectID, HP = 1500, MaxHP = 3000 });
+        GameServer.PushZone();
+        TestWorld.Until(() => Text("gvh") == "1500/3000(50%)");
+    }
+
+    // G8: the text rounds the percent up; below zero shows 0, above the maximum stays at 100%.
+    [Theory]
+    [InlineData(37, 120, "37/120(31%)")]
+    [InlineData(-5, 120, "0/120(0%)")]
+    [InlineData(130, 120, "130/120(100%)")]
+    public void TargetHpText(int hp, int max, string text)
+    {
+        HudManager.Instance.TargetInfo.SetTargetHP(hp, max);
+
+        Assert.Equal(text, ((UELabel)TargetPanel.GetUI("gvh")).Text);
+    }
+}
