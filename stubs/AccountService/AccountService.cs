@@ -58,6 +58,7 @@ namespace StandIns
 
         private readonly HttpListener mListener = new HttpListener();
         private readonly Dictionary<string, Account> mAccounts = new Dictionary<string, Account>();
+        private readonly List<KeyValuePair<string, NameValueCollection>> mReports = new List<KeyValuePair<string, NameValueCollection>>();
         private int mNextUid = 100001;
 
         public AccountServiceSettings Settings { get; private set; }
@@ -71,6 +72,18 @@ namespace StandIns
         private AccountService(AccountServiceSettings settings)
         {
             Settings = settings;
+        }
+
+        /// <summary>The reports the game sent (chat monitoring ...), each with its path, oldest first.</summary>
+        public KeyValuePair<string, NameValueCollection>[] Reports
+        {
+            get
+            {
+                lock (mAccounts)
+                {
+                    return mReports.ToArray();
+                }
+            }
         }
 
         public static AccountService Running
@@ -172,7 +185,8 @@ namespace StandIns
             {
                 return Json(Settings.version);
             }
-            // Reports the game sends (chat monitoring ...) are taken without an answer of note.
+            // Reports the game sends (chat monitoring ...) are kept, without an answer of note.
+            mReports.Add(new KeyValuePair<string, NameValueCollection>(path, form));
             return "{\"status\":1}";
         }
 

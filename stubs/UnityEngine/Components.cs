@@ -262,8 +262,10 @@ namespace UnityEngine
             isPlaying = clip != null;
         }
 
+        /// <summary>Plays the clip over whatever plays: the source is playing.</summary>
         public void PlayOneShot(AudioClip clip)
         {
+            isPlaying |= clip != null;
         }
 
         public void Pause()
