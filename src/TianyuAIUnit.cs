@@ -701,6 +701,11 @@ public class TianyuAIUnit : TianyuAICell, IUnit
         if (mSOSBar != null)
         {
             mSOSBar.gameObject.SetActive(isShow && IsDead);
+            // A bar put away forgets its unit (OnDisable), so a shown one is bound to it again.
+            if (isShow && IsDead)
+            {
+                mSOSBar.setNpc(this);
+            }
         }
     }
 

@@ -254,4 +254,27 @@ public class BattleHudTests : IDisposable
 
         Assert.Equal(text, ((UELabel)TargetPanel.GetUI("gvh")).Text);
     }
+
+    // G20: in battle a dead teammate calling for help shows its rescue button; the actor's tap asks
+    // the server to revive it.
+    [Fact]
+    public void RescueButtonOfADeadTeammate()
+    {
+        UnitInfo warrior = (UnitInfo)GameServer.Zone().Templates.getUnit(2).Clone();
+        uint mateId = GameServer.Zone().AddUnit(new CommonAI.Zone.Instance.AddUnit { info = warrior, editor_name = "mate", force = 0, player_uuid = "2002", pos = new CommonLang.Vector.Vector2(104, 44) }).ID;
+        GameServer.Zone().Post(new UnitValuesB2C { ObjectID = mateId, HP = 0, MaxHP = warrior.MaxHP });
+        GameServer.Zone().Post(new UnitDeadEvent { object_id = mateId });
+        GameServer.PushZone();
+        Frames(2);
+        SOSInteractBarU rescue = GameObject.Find("SOSBarShowNode").GetComponentsInChildren<SOSInteractBarU>(true).Single();
+        Assert.False(rescue.gameObject.activeSelf);
+
+        GameServer.Push("onSosPush", new SOSPush { playerId = 2002 });
+        Frames(2);
+        Assert.True(rescue.gameObject.activeSelf);
+        rescue.onPointUp();
+
+        Assert.False(rescue.gameObject.activeSelf);
+        Assert.Equal(new[] { "area.battleHandler.processHelpRelive" }, mRoutes);
+    }
 }
