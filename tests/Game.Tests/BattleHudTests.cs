@@ -186,6 +186,24 @@ public class BattleHudTests : IDisposable
         Assert.Equal(new[] { "area.teamDungeonHandler.leaveDungeon" }, mRoutes);
     }
 
+    // G12: the boss warning flashes and fades out in 3 s; the trial tip shows its text.
+    [Fact]
+    public void BossWarningFadesAndTrialTipShows()
+    {
+        Overlay.Show();
+
+        GateMgr.Instance.ShowBossTip();
+        GateMgr.Instance.ShowShiLianTip("Wave 2 of 5");
+
+        DisplayNode warning = Overlay.mRoot.GetUI("effect");
+        Assert.True(UIHost.IsShown(warning));
+        Assert.Equal("Wave 2 of 5", ((UELabel)UIHost.Find("shiliantip")).Text);
+        Frames(45);
+        Assert.InRange(warning.Alpha, 0.4f, 0.6f);
+        Frames(47);
+        Assert.False(UIHost.IsShown(warning));
+    }
+
     // G12: seconds as "mm:ss", minutes kept under an hour; none left shows the exit text.
     [Theory]
     [InlineData(125, "02:05")]

@@ -58,8 +58,9 @@ public class HudTests : IDisposable
         Frames(2);
     }
 
-    // G5, G1: the battle scene's HUD: the hero, joystick and menus on the HUD layer; the scene's own
-    // canvas drawn by the UI camera and fitted to the screen; all of it hides and comes back.
+    // G5, G1, G7: the battle scene's HUD: the hero (name, clock, network) and the joystick on the
+    // HUD layer; the scene's own canvas drawn by the UI camera and fitted to the screen; all of it
+    // hides and comes back.
     [Fact]
     public void HudHidesAndComesBack()
     {
@@ -68,6 +69,8 @@ public class HudTests : IDisposable
         Assert.Same(UGUIMgr.Instance.UICamera, sceneCanvas.worldCamera);
         Assert.Equal(1, sceneCanvas.GetComponent<UnityEngine.UI.CanvasScaler>().matchWidthOrHeight);
         Assert.Equal("Aldren", Text(Hero, "xzmn1"));
+        Assert.Matches("^[0-2][0-9]:[0-5][0-9]$", Text(Hero, "sj"));
+        Assert.True(UIHost.IsShown(Hero.GetUI("xh5")));
         Assert.True(UIHost.IsShown(Panel("kung_fox/ui_yaogan.gui.xml")));
 
         hud.HideAllHud(true);
@@ -359,8 +362,8 @@ public class HudTests : IDisposable
         Assert.Equal("Merchant", label.GetComponent<UnityEngine.UI.Text>().text);
     }
 
-    // G22: a look-at event points the arrows at the place from the actor, on the place's side;
-    // they go once the actor is within 5 of it.
+    // G22: a look-at event points the blinking arrows at the place from the actor, on the place's
+    // side; they go once the actor is within 5 of it.
     [Fact]
     public void ArrowsPointAtThePlace()
     {
@@ -369,6 +372,9 @@ public class HudTests : IDisposable
 
         Assert.True(look.UIRoot.activeSelf);
         Assert.Equal(100, look.UIRoot.transform.localPosition.x);
+        string lit = string.Concat(look.JianTou.Select(a => a.enabled ? 1 : 0));
+        Frames(7);
+        Assert.NotEqual(lit, string.Concat(look.JianTou.Select(a => a.enabled ? 1 : 0)));
         Vector2 away = new Vector2(100, 40 - mBattle.Actor.Info.BodyHeight) - new Vector2(160, 100);
         Assert.Equal(360 - Vector2.Angle(Vector2.up, away), look.UIZhuan.transform.localEulerAngles.z, 2);
 
