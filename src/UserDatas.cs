@@ -104,7 +104,7 @@ public class UserDatas
     }
 
     /// <summary>
-    /// Takes the role the server bound: name, level, look and the scene it stands in. As with
+    /// Takes the role the server bound: name, level, class, look and the scene it stands in. As with
     /// SetAttribute, notify tells the observers of the changed attributes at once.
     /// </summary>
     public void initConnect(BindPlayerResponse msg, bool notify)
@@ -115,6 +115,8 @@ public class UserDatas
         {
             RoleID = player.rid.ToString();
             Name = player.name;
+            // The role's class is its actor's unit template (offline battles build the actor from it).
+            TemplateId = player.weapon_type;
             mSuit = player.suit;
             changed |= SetAttribute(NotiFyStatus.LEVEL, player.level, false);
         }

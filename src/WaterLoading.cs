@@ -2,7 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// The ripple over the screen during a seamless scene change, on the scene object
-/// "WaterLoadingNode": shown for SHOW_TIME seconds, then hidden again.
+/// "WaterLoadingNode": it shows while the new scene loads under it. GameSceneMgr holds the client
+/// still once that load is over (WeiMianLoadingComplate; a reconnect's load is not held); after
+/// SHOW_TIME seconds at least, the ripple then ends the change: the scene is set up
+/// (DoLoadingComplate) and the client runs again.
 /// </summary>
 public class WaterLoading : MonoBehaviour
 {
@@ -28,19 +31,24 @@ public class WaterLoading : MonoBehaviour
     }
 
     private float mLeft;
+    private bool mReconnect;
 
     public void ShowWaterLoading()
     {
         mLeft = SHOW_TIME;
+        mReconnect = GameSceneMgr.Instance.mIsReconnect;
         gameObject.SetActive(true);
     }
 
     void Update()
     {
         mLeft -= Time.deltaTime;
-        if (mLeft <= 0)
+        bool loaded = mReconnect ? !GameSceneMgr.Instance.mIsReconnect : BattleRun.PauseClient;
+        if (mLeft <= 0 && loaded)
         {
             gameObject.SetActive(false);
+            GameSceneMgr.Instance.DoLoadingComplate();
+            BattleRun.PauseClient = false;
         }
     }
 }

@@ -225,7 +225,16 @@ namespace CommonAIClient.Replay
                     continue;
                 }
                 int time = e.HasAttribute("time") ? int.Parse(e.GetAttribute("time")) : 0;
-                mMessages.Add(new KeyValuePair<int, IMessage>(time, (IMessage)XmlFields.Fill(Activator.CreateInstance(type), e)));
+                IMessage msg = (IMessage)XmlFields.Fill(Activator.CreateInstance(type), e);
+                // A unit's visible data (an object the record's attributes can't spell) is what the
+                // zone gives a unit of its template.
+                AddUnitB2C add = msg as AddUnitB2C;
+                UnitInfo info = add != null && add.Info.VisibleInfo == null ? templates.getUnit(add.Info.TemplateID) : null;
+                if (info != null)
+                {
+                    add.Info.VisibleInfo = templates.Factory.CreateUnitVisibleInfo(info, add.Info.Level > 0 ? add.Info.Level : info.Level);
+                }
+                mMessages.Add(new KeyValuePair<int, IMessage>(time, msg));
             }
             // A stable sort: messages of the same time keep the record's order.
             mMessages = mMessages.OrderBy(m => m.Key).ToList();

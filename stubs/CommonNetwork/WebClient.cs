@@ -11,6 +11,7 @@ namespace CommonNetwork.Http
     {
         private static readonly HttpClient sHttp = new HttpClient();
         private HttpResponseMessage mMessage;
+        private Stream mFile;
 
         public WebRequest Request { get; private set; }
         /// <summary>Null until a connection has answered.</summary>
@@ -21,9 +22,16 @@ namespace CommonNetwork.Http
             Request = new WebRequest(url);
         }
 
-        /// <summary>Sends the request and returns the body as a stream; Response holds the status.</summary>
+        /// <summary>Sends the request and returns the body as a stream; Response holds the status. A
+        /// file URL reads the file, 404 when there is none.</summary>
         public Stream Connect()
         {
+            if (Request.Url.IsFile)
+            {
+                mFile = File.Exists(Request.Url.LocalPath) ? File.OpenRead(Request.Url.LocalPath) : Stream.Null;
+                Response = new WebResponse(mFile == Stream.Null ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK", mFile);
+                return mFile;
+            }
             HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(Request.Method), Request.Url);
             if (!string.IsNullOrEmpty(Request.Referer))
             {
@@ -62,6 +70,11 @@ namespace CommonNetwork.Http
 
         public void Dispose()
         {
+            if (mFile != null)
+            {
+                mFile.Dispose();
+                mFile = null;
+            }
             if (mMessage != null)
             {
                 mMessage.Dispose();

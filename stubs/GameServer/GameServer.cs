@@ -29,6 +29,8 @@ namespace StandIns
         public int dungeonGateType;
         public int dungeonGold;
         public int dungeonAP;
+        /// <summary>The dungeon of each gate: chapter, section, dungeon ID.</summary>
+        public int[][] gates;
         public int lineIndex;
         public string[] familyNames;
         /// <summary>Given names by sex (0, 1).</summary>
@@ -100,6 +102,20 @@ namespace StandIns
                 server = sRunning;
                 sRunning = null;
             }
+            if (server != null)
+            {
+                foreach (Session session in server.OpenSessions())
+                {
+                    session.Drop();
+                }
+            }
+        }
+
+        /// <summary>Closes every connection as a cut network does (the clients see them drop); the
+        /// server keeps its roles, so the clients can come back.</summary>
+        public static void DropConnections()
+        {
+            GameServer server = sRunning;
             if (server != null)
             {
                 foreach (Session session in server.OpenSessions())
@@ -195,9 +211,12 @@ namespace StandIns
                         return ConfirmRecharge ? new OnReChargeResponse { s2c_transaction = msg["transactionId"].ToString() } : (object)Error("order not paid");
                     case "area.dungeonHandler.enterSingleDungeonByID":
                         return Dungeon(new SingleDungeonEnterByIDResponse(), (int)msg["dungeonId"]);
+                    case "area.dungeonHandler.enterSingleDungeon":
+                        int[] gate = Settings.gates.FirstOrDefault(g => g[0] == (int)msg["chapterId"] && g[1] == (int)msg["sectionId"]);
+                        return gate != null ? Dungeon(new SingleDungeonEnterResponse(), gate[2]) : (object)Error("no such gate");
                     case "area.eventActivityHandler.enterSingleDungeon":
                         int dungeonId = (int)msg["dungeonId"];
-                        return dungeonId > 0 ? Dungeon(new EventSingleDungeonEnterResponse(), dungeonId) : null;
+                        return dungeonId > 0 ? Dungeon(new EventSingleDungeonEnterResponse(), dungeonId) : (object)Error("no dungeon for this event");
                     case "area.pvpHandler.pvpPlayerReady":
                         // The only player here is this one, so everyone is ready at once.
                         session.PushAfterAnswer("onPvpPlayerReadyPush", new PvpPlayerReadyPush { all_ready = 1 });

@@ -68,8 +68,8 @@ namespace Pomelo.DotNetClient
         }
 
         /// <summary>
-        /// The callback gets the handshake result; a refused connection gives one holding s2c_code
-        /// and s2c_msg, and raises OnError.
+        /// The callback gets the handshake result at the next Update, as the answers do; a refused
+        /// connection gives one holding s2c_code and s2c_msg, and raises OnError first.
         /// </summary>
         public void connect(string host, int port, int timeout, Action<Dictionary<string, object>> callback)
         {
@@ -80,16 +80,13 @@ namespace Pomelo.DotNetClient
             NetWorkState = NetWorkState.CONNECTING;
             GameServer server = GameServer.Find(host, port);
             Dictionary<string, object> result = new Dictionary<string, object>();
+            PomeloException refused = null;
             if (server == null)
             {
                 NetWorkState = NetWorkState.ERROR;
-                PomeloException refused = new PomeloException(PomeloException.CodeClosed, "connection refused: " + host + ":" + port);
+                refused = new PomeloException(PomeloException.CodeClosed, "connection refused: " + host + ":" + port);
                 result["s2c_code"] = refused.Code;
                 result["s2c_msg"] = refused.Message;
-                if (OnError != null)
-                {
-                    OnError(refused);
-                }
             }
             else
             {
@@ -98,10 +95,17 @@ namespace Pomelo.DotNetClient
                 result["host"] = host;
                 result["port"] = port;
             }
-            if (callback != null)
+            Enqueue(() =>
             {
-                callback(result);
-            }
+                if (refused != null && OnError != null)
+                {
+                    OnError(refused);
+                }
+                if (callback != null)
+                {
+                    callback(result);
+                }
+            });
         }
 
         public void disconnect()

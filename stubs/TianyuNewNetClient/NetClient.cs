@@ -217,9 +217,15 @@ namespace TianyuNewNetClient
             Send<CreatePlayerResponse>("connector.roleHandler.createPlayer", msg, response => LastCreateRole = response, action, errorAction);
         }
 
+        /// <summary>Binds the role; from then on the game socket is in the game (CONNECTED, no longer
+        /// the login's GateServerGameServerConnected).</summary>
         public void Request_BindPlayer(int playerId, PlayerDeviceInfo deviceInfo, Action<BindPlayerResponse> action, Action<PomeloException> errorAction)
         {
-            Send<BindPlayerResponse>("connector.roleHandler.bindPlayer", PomeloClient.Message("playerId", playerId, "device", deviceInfo), response => LastBindPlayer = response, action, errorAction);
+            Send<BindPlayerResponse>("connector.roleHandler.bindPlayer", PomeloClient.Message("playerId", playerId, "device", deviceInfo), response =>
+            {
+                LastBindPlayer = response;
+                mClient.GameSocket.NetWorkState = NetWorkState.CONNECTED;
+            }, action, errorAction);
         }
 
         public void Request_EnterScene(Action<EnterSceneResponse> action, Action<PomeloException> errorAction)

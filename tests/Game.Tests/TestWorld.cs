@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using CommonUnity3D.UGUI;
 using StandIns;
@@ -20,7 +22,10 @@ public static class TestWorld
     {
         if (sCity)
         {
-            GameSceneMgr.Instance.ExitGame();
+            if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BattleRun")
+            {
+                GameSceneMgr.Instance.ExitGame();
+            }
             GameServer.Stop();
             AccountService.Stop();
             sCity = false;
@@ -63,6 +68,47 @@ public static class TestWorld
         Act(() => UIHost.Type("man", "Aldren"));
         Act(() => UIHost.Click("ccj"));
         Until(() => TianyuBattle.Instance != null && TianyuBattle.Instance.Actor != null && !LoadingUI.Instance.Visible);
+        return TianyuBattle.Instance;
+    }
+
+    /// <summary>Plays a part of the game's Lua side: runs code in the game's Lua state (its globals
+    /// stay for the whole run).</summary>
+    public static void Lua(string code)
+    {
+        string path = Path.Combine(Path.GetTempPath(), "lua-side-" + Guid.NewGuid().ToString("N") + ".lua");
+        File.WriteAllText(path, code);
+        luaFunction.Instance.doLuaFunction("dofile", path);
+        File.Delete(path);
+    }
+
+    /// <summary>Lua functions of these names that note each call as "name arg arg"; LuaCalls() hands
+    /// out the notes since the last time.</summary>
+    public static void LuaRecord(params string[] names)
+    {
+        Lua("lua_calls = {}\n"
+            + "function lua_record(name) _G[name] = function(...) local t = { name } "
+            + "for i = 1, select('#', ...) do t[#t + 1] = tostring((select(i, ...))) end "
+            + "lua_calls[#lua_calls + 1] = table.concat(t, ' ') end end\n"
+            + "function lua_take_calls() local s = table.concat(lua_calls, '\\n') lua_calls = {} return s end");
+        foreach (string name in names)
+        {
+            luaFunction.Instance.doLuaFunction("lua_record", name);
+        }
+    }
+
+    public static List<string> LuaCalls()
+    {
+        string calls = (string)luaFunction.Instance.doLuaFunction("lua_take_calls");
+        return new List<string>(calls.Split('\n', StringSplitOptions.RemoveEmptyEntries));
+    }
+
+    /// <summary>From the city into the dungeon 20001 (an offline battle), the way the Lua side enters
+    /// it; the Lua side's LoadConfig names the template of the dark-matter unit (0: none).</summary>
+    public static TianyuBattle Dungeon(int darkMatterTemplate = 0)
+    {
+        Lua("function LoadConfig(name, sceneId) return '" + darkMatterTemplate + "' end");
+        GateMgr.Instance.EnterGateByDungeonId(20001);
+        Until(() => TianyuBattle.Instance is BattleClientLocal && TianyuBattle.Instance.Actor != null && GameSceneMgr.Instance.isLoadingComplate);
         return TianyuBattle.Instance;
     }
 
