@@ -89,7 +89,7 @@ public static class Scenes
     /// (the battle loader makes "MapNode"; the loading screen is the first scene's).</summary>
     static void BuildBattleRun()
     {
-        GameObject camera = Root("MainCamera", typeof(Camera));
+        GameObject camera = Root("MainCamera", typeof(Camera), typeof(BattleCamera));
         camera.tag = "MainCamera";
         GameObject hongPing = Root("HongPing", typeof(BattleHongPing));
 

@@ -9,7 +9,8 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// The skill buttons (on "SkillManager"): slot i is the button "skill&lt;i&gt;" with its cooldown
 /// cover "cd&lt;i&gt;", seconds "time&lt;i&gt;" and effect "eff&lt;i&gt;". A tap casts the slot's skill;
-/// holding a button casts it again on every battle tick until released.
+/// holding a button casts it again on every battle tick until released. The keyboard's skill keys
+/// go to the battle while the bar shows.
 /// </summary>
 public class SkillBarHud : HudBehaviour
 {
@@ -86,6 +87,15 @@ public class SkillBarHud : HudBehaviour
         if (slot != null && slot.SkillId != 0 && slot.Enabled && slot.ScriptEnable && TianyuBattle.Instance != null)
         {
             TianyuBattle.Instance.OnSkillKeyTouch(index);
+        }
+    }
+
+    /// <summary>While the skill bar shows, the keyboard's skill keys act as its buttons.</summary>
+    void Update()
+    {
+        if (TianyuBattle.Instance != null && Visible)
+        {
+            TianyuBattle.Instance.UpdateKeyboard();
         }
     }
 

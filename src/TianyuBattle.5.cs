@@ -675,6 +675,21 @@ public partial class TianyuBattle
         DoSkill(skillId);
     }
 
+    private static readonly KeyCode[] gSkillKeys = { KeyCode.J, KeyCode.K, KeyCode.L, KeyCode.Semicolon, KeyCode.H, KeyCode.Tab, KeyCode.F };
+
+    /// <summary>The keyboard's keys that went down this frame go to the key handler (J K L ; H the
+    /// skill slots, F the roll).</summary>
+    public void UpdateKeyboard()
+    {
+        foreach (KeyCode key in gSkillKeys)
+        {
+            if (Input.GetKeyDown(key))
+            {
+                OnKeyboardEvent(key);
+            }
+        }
+    }
+
     /// <summary>The way finder tells that the actor's seek is over (arrived, or stopped).</summary>
     public void EndActorPosition(bool arrived)
     {

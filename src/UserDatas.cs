@@ -149,6 +149,9 @@ public class UserDatas
         mSceneType = 0;
         mlastSceneType = 0;
         mSeekSceneId = 0;
+        // Only scene changes set whether seeking is allowed; a new session's first scene comes in
+        // without one, so the last session's rule must not stay.
+        TianyuBattle.CanSeek = true;
         mTaskUnitId = 0;
         mCityScence = string.Empty;
         mStoryList = new List<string>();
