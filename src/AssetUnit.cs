@@ -147,9 +147,8 @@ public class AssetUnit : AssetCellUnit
                     }
                     else
                     {
-                        // A lower-ranked avatar finished loading, so the top one's cell is hidden
-                        // here.
-                        mAvatarStack[0].DisplayCell.activeSelf = false;
+                        // A lower-ranked avatar finished loading: it stays hidden under the top one.
+                        info.DisplayCell.activeSelf = false;
                     }
                 }
             }, true, true);

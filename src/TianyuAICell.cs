@@ -285,7 +285,12 @@ public class TianyuAIItem:TianyuAICell
 
     protected override void SyncState()
     {
-        this.OnSyncPosition();
+        // A picked item flies from where it is to its picker, no longer put back on its zone
+        // position.
+        if (mTarget == null)
+        {
+            this.OnSyncPosition();
+        }
     }
 
     private void OnSyncPosition()

@@ -280,6 +280,7 @@ public class TianyuAIUnit : TianyuAICell, IUnit
     {
         base.RegistAllObjectEvent();
         RegistObjectEvent<UnitDeadEvent>(OnDead);
+        RegistObjectEvent<UnitLaunchSkillEvent>(e => ShowSkillTime(e.SkillID));
     }
 
     /// <summary>A unit's cast timing shown on the target panel (monsters show theirs).</summary>

@@ -59,6 +59,12 @@ namespace CommonAI.Zone
         public uint AttackerID;
     }
 
+    /// <summary>A unit starts casting a skill.</summary>
+    public class UnitLaunchSkillEvent : ObjectEvent
+    {
+        public int SkillID;
+    }
+
     public class UnitGotInstanceItemEvent : ObjectEvent
     {
         public uint ItemObjectID;

@@ -218,7 +218,7 @@ namespace CommonAI.Zone.Instance
             }
         }
 
-        /// <summary>An action of the client's unit: walking and guard are taken, everything is recorded.</summary>
+        /// <summary>An action of the client's unit: walking, guard and a skill's start are taken, everything is recorded.</summary>
         public void ProcessAction(IMessage action)
         {
             mActions.Add(action);
@@ -248,6 +248,10 @@ namespace CommonAI.Zone.Instance
             else if (action is UnitGuardAction)
             {
                 u.IsGuard = ((UnitGuardAction)action).guard;
+            }
+            else if (action is UnitLaunchSkillAction)
+            {
+                Post(new UnitLaunchSkillEvent { object_id = u.ID, SkillID = ((UnitLaunchSkillAction)action).SkillID });
             }
         }
 

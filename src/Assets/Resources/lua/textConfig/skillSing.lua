@@ -3,4 +3,5 @@
 return {
     SECOND = "s",
     SKILL_NAME_5001 = "Bite",
+    SKILL_SING_5001 = "600",
 }
