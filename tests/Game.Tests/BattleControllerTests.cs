@@ -73,11 +73,6 @@ public class BattleControllerTests : IDisposable
         return ((BattleLocal)battle.Battle).Zone;
     }
 
-    void WalkUntil(Func<bool> done)
-    {
-        TestWorld.Until(done);
-    }
-
     // E1: the Lua side's "Event.SeekPoint" walks the actor to the named point of the scene.
     [Fact]
     public void SeekPointEventWalksThere()

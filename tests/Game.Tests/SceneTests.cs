@@ -6,7 +6,6 @@ using System.Text;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor.UI;
 using pomelo.area;
-using Pomelo.DotNetClient;
 using StandIns;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -168,6 +167,27 @@ public class SceneTests : IDisposable
             UIHost.Click("bt_ok");
         }
         TestWorld.Until(() => SceneManager.GetActiveScene().name == "Login");
+    }
+
+    // D4: back from a pause at least the Lua side's HOLD_BACKGROUND_TIME long, the game leaves to
+    // the login scene; a shorter one keeps it.
+    [Theory]
+    [InlineData("300", "BattleRun")]
+    [InlineData("0", "Login")]
+    public void LongPauseLeavesTheGame(string holdSeconds, string scene)
+    {
+        TestWorld.Lua("require('textConfig/System').HOLD_BACKGROUND_TIME = '" + holdSeconds + "'");
+        try
+        {
+            UnityHost.SetFocus(false);
+            UnityHost.SetFocus(true);
+            Frames(2);
+            Assert.Equal(scene, SceneManager.GetActiveScene().name);
+        }
+        finally
+        {
+            TestWorld.Lua("require('textConfig/System').HOLD_BACKGROUND_TIME = '300'");
+        }
     }
 
     // D5: the scene type decides whether the player may seek there.

@@ -53,9 +53,9 @@ public static class TestWorld
     /// <summary>The example's start played as a new player: update, account, warrior "Aldren", city.</summary>
     public static TianyuBattle City()
     {
-        sUiRoot = sCity = true;
         AccountService.Start();
         GameServer.Start();
+        sUiRoot = sCity = true;
         Scenes.Register();
         UnityHost.LoadScene(Scenes.First);
         Act(() => UIHost.Click("bt_ok"));
