@@ -280,6 +280,7 @@ public class TianyuAIUnit : TianyuAICell, IUnit
     {
         base.RegistAllObjectEvent();
         RegistObjectEvent<UnitDeadEvent>(OnDead);
+        RegistObjectEvent<UnitLaunchSkillEvent>(e => ShowSkillTime(e.SkillID));
     }
 
     /// <summary>A unit's cast timing shown on the target panel (monsters show theirs).</summary>
@@ -701,6 +702,11 @@ public class TianyuAIUnit : TianyuAICell, IUnit
         if (mSOSBar != null)
         {
             mSOSBar.gameObject.SetActive(isShow && IsDead);
+            // A bar put away forgets its unit (OnDisable), so a shown one is bound to it again.
+            if (isShow && IsDead)
+            {
+                mSOSBar.setNpc(this);
+            }
         }
     }
 

@@ -23,41 +23,7 @@ public class PlatformTests : IDisposable
     {
         UnityHost.LogMessage -= OnLog;
         GameServer.ConfirmRecharge = false;
-        if (mLuaSide.Count > 0)
-        {
-            RunLua(string.Join("\n", mLuaSide.ConvertAll(name => name + " = nil")));
-        }
         TestWorld.Fresh();
-    }
-
-    readonly List<string> mLuaSide = new List<string>();
-
-    static void RunLua(string code)
-    {
-        string file = System.IO.Path.GetTempFileName();
-        System.IO.File.WriteAllText(file, code);
-        luaFunction.Instance.doLuaFunction("dofile", file);
-        System.IO.File.Delete(file);
-    }
-
-    /// <summary>The Lua side's functions of these names, standing in for the game's scripts until
-    /// the test ends: each keeps how often it was called and its last arguments.</summary>
-    void LuaSide(params string[] names)
-    {
-        string code = "luaCalls = {}\nfunction luaCallsOf(name) local c = luaCalls[name] return c and (c.count .. \":\" .. c.args) or \"0:\" end\n";
-        foreach (string name in names)
-        {
-            mLuaSide.Add(name);
-            code += "function " + name + "(...) local c = luaCalls." + name + " or { count = 0 } c.count = c.count + 1 "
-                + "c.args = table.concat({...}, \",\") luaCalls." + name + " = c end\n";
-        }
-        RunLua(code);
-    }
-
-    /// <summary>"count:last arguments" of a Lua side function.</summary>
-    static string LuaCalls(string name)
-    {
-        return (string)luaFunction.Instance.doLuaFunction("luaCallsOf", name);
     }
 
     void OnLog(LogType type, string text)
@@ -173,11 +139,11 @@ public class PlatformTests : IDisposable
     {
         TestWorld.City();
         LoginController.isChangeAccount = true;
-        LuaSide("ChangeAccount");
+        TestWorld.LuaRecord("ChangeAccount");
 
         Native("OnAuthSuc", "{\"status\":\"1\",\"username\":100008,\"sign\":\"abc\",\"time\":\"1700000000\",\"switchAccount\":\"true\"}");
 
-        Assert.Equal("1:", LuaCalls("ChangeAccount"));
+        Assert.Equal(new[] { "ChangeAccount" }, TestWorld.LuaCalls());
         Assert.False(LoginController.isChangeAccount);
         Assert.NotEqual(100008, AccountData.Instance.Uid);
     }
@@ -218,14 +184,14 @@ public class PlatformTests : IDisposable
     {
         TestWorld.City();
         GameServer.ConfirmRecharge = confirmed;
-        LuaSide("updateFirstRechargeUi");
+        TestWorld.LuaRecord("updateFirstRechargeUi");
         SdkController.Instance.pay(new SDKPayParams { productId = "p6", price = 6, orderID = "42", roleId = "1001", serverId = "1" });
 
         Native("OnPay", "{\"transactionReceipt\":\"receipt-1\"}");
         Frames(3);
 
         Assert.Equal(confirmed, mLogs.Contains("on onReChargeRequest id=42"));
-        Assert.Equal(confirmed ? "1:" : "0:", LuaCalls("updateFirstRechargeUi"));
+        Assert.Equal(confirmed, TestWorld.LuaCalls().Contains("updateFirstRechargeUi"));
         Assert.Equal(!confirmed, mLogs.Exists(l => l.StartsWith("order not paid")));
     }
 
@@ -294,7 +260,7 @@ public class PlatformTests : IDisposable
     public void ServicesPassThrough()
     {
         SdkController.Instance.Init();
-        LuaSide("openUIByScheme", "iosToUnity");
+        TestWorld.LuaRecord("openUIByScheme", "iosToUnity");
 
         SdkController.Instance.PlatformSharing(1, "Come and play", "Title", string.Empty, "http://127.0.0.1/share");
         SdkController.Instance.SetBrightness(80);
@@ -305,7 +271,6 @@ public class PlatformTests : IDisposable
         Assert.Contains(mLogs, l => l.EndsWith(".share (no Android platform)"));
         Assert.Contains(mLogs, l => l.EndsWith(".setBrightness (no Android platform)"));
         Assert.Contains("Application.OpenURL: http://127.0.0.1/help", mLogs);
-        Assert.Equal("1:game://bag", LuaCalls("openUIByScheme"));
-        Assert.Equal("1:1,1", LuaCalls("iosToUnity"));
+        Assert.Equal(new[] { "openUIByScheme game://bag", "iosToUnity 1 1" }, TestWorld.LuaCalls());
     }
 }
