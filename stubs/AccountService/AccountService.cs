@@ -161,7 +161,7 @@ namespace StandIns
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }
-                catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException)
+                catch (Exception) when (!mListener.IsListening)
                 {
                     // The service was stopped while it answered: the request goes unanswered.
                     return;

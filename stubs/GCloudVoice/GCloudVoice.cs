@@ -9,7 +9,12 @@ namespace gcloud_voice
     {
         private static IGCloudVoice engine;
 
-        /// <summary>The one engine of the process.</summary>
+        static GCloudVoice()
+        {
+            UnityEngine.UnityHost.WorldReset += () => engine = null;
+        }
+
+        /// <summary>The one engine of the process (of the world: a reset world gets a new one).</summary>
         public static IGCloudVoice GetEngine()
         {
             if (engine == null)

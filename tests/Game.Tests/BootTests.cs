@@ -26,8 +26,6 @@ public class BootTests : IDisposable
     {
         UnityHost.LogMessage -= OnLog;
         TestWorld.Fresh();
-        GameServer.Stop();
-        AccountService.Stop();
     }
 
     void OnLog(LogType type, string text)

@@ -27,8 +27,7 @@ public class LoginFlowTests : IDisposable
         {
             TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent -= OnRequest;
         }
-        GameServer.Stop();
-        AccountService.Stop();
+        TestWorld.Fresh();
     }
 
     void OnLog(LogType type, string text)

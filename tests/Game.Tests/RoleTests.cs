@@ -27,8 +27,6 @@ public class RoleTests : IDisposable
             TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent -= OnRequest;
         }
         TestWorld.Fresh();
-        GameServer.Stop();
-        AccountService.Stop();
     }
 
     void OnLog(LogType type, string text)
