@@ -177,7 +177,7 @@ public class BootTests : IDisposable
         Assert.Null(UIHost.Find("lb_text"));
     }
 
-    // A4: a refused check shows the service's message; a failed one offers to check again.
+    // A4: a refused check shows the service's message and goes no further.
     [Fact]
     public void RefusedCheckShowsTheMessage()
     {
@@ -209,8 +209,8 @@ public class BootTests : IDisposable
         Assert.StartsWith("Network: ", Text("lb_text"));
     }
 
-    // A5: the packs' size is asked about; once accepted they are fetched and unpacked, the pack file
-    // system mounted and the login scene loaded.
+    // A5: the packs' size is asked about; once accepted they are fetched and unpacked, and the login
+    // scene loaded.
     [Fact]
     public void AcceptedPacksLeadToTheLoginScene()
     {
