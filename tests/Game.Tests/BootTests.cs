@@ -51,14 +51,6 @@ public class BootTests : IDisposable
         }
     }
 
-    /// <summary>The account service started on its usual address with its version answer changed.</summary>
-    static void StartAccountService(Action<TianyuNewNetClient.UpdateVersionMessage> change)
-    {
-        AccountServiceSettings settings = StandInSettings.Load<AccountServiceSettings>("accountservice.json");
-        change(settings.version);
-        AccountService.Start(settings);
-    }
-
     // A1: the global object reads the word tables it is given, makes the battle factory and turns
     // a tap on a node that takes no touches into the "tap inside" tip.
     [Fact]
@@ -164,10 +156,10 @@ public class BootTests : IDisposable
     [Fact]
     public void ClientUpdateGoesToTheKit()
     {
-        StartAccountService(v =>
+        TestWorld.StartAccountService(s =>
         {
-            v.isupdate = 1;
-            v.updateurl = "http://127.0.0.1:18080/client.apk";
+            s.version.isupdate = 1;
+            s.version.updateurl = "http://127.0.0.1:18080/client.apk";
         });
 
         TestWorld.FirstScene();
@@ -181,10 +173,10 @@ public class BootTests : IDisposable
     [Fact]
     public void RefusedCheckShowsTheMessage()
     {
-        StartAccountService(v =>
+        TestWorld.StartAccountService(s =>
         {
-            v.status = 0;
-            v.message = "Closed for the night";
+            s.version.status = 0;
+            s.version.message = "Closed for the night";
         });
 
         TestWorld.FirstScene();

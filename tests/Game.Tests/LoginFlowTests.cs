@@ -62,14 +62,6 @@ public class LoginFlowTests : IDisposable
         }
     }
 
-    /// <summary>The account service started on its usual address with its settings changed.</summary>
-    static void StartAccountService(Action<AccountServiceSettings> change)
-    {
-        AccountServiceSettings settings = StandInSettings.Load<AccountServiceSettings>("accountservice.json");
-        change(settings);
-        AccountService.Start(settings);
-    }
-
     // B1: the login scene applies the sound switches, plays the login music, makes its menus (the
     // start panel and the role screens hidden) and starts the sign-in.
     [Fact]
@@ -391,7 +383,7 @@ public class LoginFlowTests : IDisposable
     [InlineData("<![CDATA[Old news]]><![CDATA[Servers open at noon]]>")]
     public void SystemNoticeShowsItsText(string content)
     {
-        StartAccountService(s =>
+        TestWorld.StartAccountService(s =>
         {
             s.version.sys_notice_state = 1;
             s.version.sys_content = content;
@@ -415,7 +407,7 @@ public class LoginFlowTests : IDisposable
     [InlineData("gb", false)]
     public void MaintenanceNoticeQuits(string button, bool confirm)
     {
-        StartAccountService(s =>
+        TestWorld.StartAccountService(s =>
         {
             s.version.repair_notice_state = 1;
             s.version.repair_content = "<![CDATA[Maintenance until 6]]>";
@@ -440,7 +432,7 @@ public class LoginFlowTests : IDisposable
     [Fact]
     public void ActivationCodeIsRefused()
     {
-        StartAccountService(s => s.activationRequired = true);
+        TestWorld.StartAccountService(s => s.activationRequired = true);
         TestWorld.LoginScene();
         UIHost.Type("yonghumingshurukuang", "player1");
         UIHost.Type("mimashurukuang", "secret1");

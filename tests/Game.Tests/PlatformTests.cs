@@ -78,9 +78,7 @@ public class PlatformTests : IDisposable
     [Fact]
     public void KitAnswersFillTheDeviceAndGoOn()
     {
-        AccountServiceSettings settings = StandInSettings.Load<AccountServiceSettings>("accountservice.json");
-        settings.version.isupdate = 1;
-        AccountService.Start(settings);
+        TestWorld.StartAccountService(s => s.version.isupdate = 1);
         TestWorld.FirstScene();
         TestWorld.Until(() => mLogs.Exists(l => l.EndsWith(".updateVersion (no Android platform)")));
 

@@ -89,6 +89,14 @@ public static class TestWorld
         return LoginController.Instance;
     }
 
+    /// <summary>The account service started on its usual address with its settings changed.</summary>
+    public static void StartAccountService(Action<AccountServiceSettings> change)
+    {
+        AccountServiceSettings settings = StandInSettings.Load<AccountServiceSettings>("accountservice.json");
+        change(settings);
+        AccountService.Start(settings);
+    }
+
     /// <summary>The example's first scene loaded (the updater, the update screen, the global object).</summary>
     public static void FirstScene()
     {
