@@ -17,7 +17,8 @@ public class AssetObject : MonoBehaviour
 /// Loads instances of the prefab of a bundle (the asset named after the bundle file). Loads wait for
 /// Update (called each frame), which answers them. Instances given back by RemoveObject are kept
 /// inactive and handed out again for the same bundle, except while loadState is OnlyDel (a scene
-/// torn down): then they are destroyed. The loader keeps a reference on each bundle it opened until CleanCache.
+/// torn down): then they are destroyed. The loader keeps a reference on each bundle it opened until
+/// CleanCache.
 /// </summary>
 public class AssetBoundleLoader
 {

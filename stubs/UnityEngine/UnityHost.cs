@@ -30,8 +30,8 @@ namespace UnityEngine
         /// <summary>Every Debug.Log/LogWarning/LogError/LogException, with its text.</summary>
         public static event Action<LogType, string> LogMessage;
 
-        /// <summary>Raised at the end of Reset: the other stand-ins drop the work they hold for the old
-        /// world (pending loads, pooled instances).</summary>
+        /// <summary>Raised at the end of Reset: the other stand-ins drop what they hold for the old world
+        /// (pending loads, pooled instances, the voice engine).</summary>
         internal static event Action WorldReset;
 
         /// <summary>Set once the game calls Application.Quit.</summary>
