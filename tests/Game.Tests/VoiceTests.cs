@@ -76,10 +76,8 @@ public class VoiceTests : IDisposable
         Assert.Empty(ChatReports());
 
         TestWorld.Until(() => ChatReports().Length > 0);
-        // Every entry into a scene adds the voice manager's handlers to the one engine of the process
-        // again, so after earlier entries the message goes out once for each.
-        Assert.All(ChatReports(), report => Assert.Equal("</font>", report["talkTxt"]));
-        Assert.All(ChatReports(), report => Assert.Equal("3", report["talkType"]));
+        Assert.Equal("</font>", ChatReports().Single()["talkTxt"]);
+        Assert.Equal("3", ChatReports().Single()["talkType"]);
         Assert.False(string.IsNullOrEmpty(GCloudVoiceMgr.Instance.FileID));
     }
 
