@@ -1,17 +1,11 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The bar over a unit (its HP and name), made by the battle for each unit. Clear destroys all of
 /// them when the scene is released.
 /// </summary>
-public class BattleInfoBarU : MonoBehaviour
+public class BattleInfoBarU : BattleBarU<BattleInfoBarU>
 {
-    private static readonly List<BattleInfoBarU> mAll = new List<BattleInfoBarU>();
-
-    private Transform mTarget;
-    private Vector3 mOffset;
-
     public string Name { get; private set; }
     public string Title { get; private set; }
     public bool NameActive { get; private set; }
@@ -22,11 +16,7 @@ public class BattleInfoBarU : MonoBehaviour
     /// <summary>A bar that follows the target (a unit's root) at the offset above it.</summary>
     public static BattleInfoBarU AddInfoBar(Transform target, Vector3 offset)
     {
-        GameObject go = new GameObject("BattleInfoBar", typeof(RectTransform));
-        BarManager.Instance.AddBarShowNode(go.transform, 1);
-        BattleInfoBarU bar = go.AddComponent<BattleInfoBarU>();
-        bar.mTarget = target;
-        bar.mOffset = offset;
+        BattleInfoBarU bar = AddBar("BattleInfoBar", target, offset);
         bar.NameActive = true;
         return bar;
     }
@@ -67,35 +57,5 @@ public class BattleInfoBarU : MonoBehaviour
     {
         HP = hp;
         MaxHP = maxHP;
-    }
-
-    void LateUpdate()
-    {
-        if (mTarget != null && Camera.main != null)
-        {
-            transform.position = Camera.main.WorldToScreenPoint(mTarget.position + mOffset);
-        }
-    }
-
-    void Awake()
-    {
-        mAll.Add(this);
-    }
-
-    void OnDestroy()
-    {
-        mAll.Remove(this);
-    }
-
-    public static void Clear()
-    {
-        foreach (BattleInfoBarU bar in mAll.ToArray())
-        {
-            if (bar != null)
-            {
-                Destroy(bar.gameObject);
-            }
-        }
-        mAll.Clear();
     }
 }
