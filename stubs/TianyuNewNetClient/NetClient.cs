@@ -187,19 +187,8 @@ namespace TianyuNewNetClient
                             return;
                         }
                         game.NetWorkState = NetWorkState.GateServerGameServerConnected;
-                        game.entryHandler.entryRequest(account, sign, logicSvrId, time.ToString(), clientUA, mac, isLogin, channel, osType, childChannel, deviceInfo, (entryError, response) =>
-                        {
-                            if (entryError != null)
-                            {
-                                Fail(entryError, errorAction);
-                                return;
-                            }
-                            LastEntryResponse = response;
-                            if (action != null)
-                            {
-                                action(response);
-                            }
-                        }, null);
+                        game.entryHandler.entryRequest(account, sign, logicSvrId, time.ToString(), clientUA, mac, isLogin, channel, osType, childChannel, deviceInfo,
+                            Answer<EntryResponse>(response => LastEntryResponse = response, action, errorAction), null);
                     });
                 }, null);
             });
@@ -252,7 +241,13 @@ namespace TianyuNewNetClient
 
         private void Send<T>(string route, Dictionary<string, object> msg, Action<T> keep, Action<T> action, Action<PomeloException> errorAction) where T : pomelo.Response, new()
         {
-            mClient.GameSocket.request<T>(route, msg, (error, response) =>
+            mClient.GameSocket.request<T>(route, msg, Answer(keep, action, errorAction), null);
+        }
+
+        /// <summary>The callback of a step: an error goes to errorAction, an answer is kept, then handed to action.</summary>
+        private static Action<PomeloException, T> Answer<T>(Action<T> keep, Action<T> action, Action<PomeloException> errorAction)
+        {
+            return (error, response) =>
             {
                 if (error != null)
                 {
@@ -267,7 +262,7 @@ namespace TianyuNewNetClient
                 {
                     action(response);
                 }
-            }, null);
+            };
         }
 
         private static void Fail(Dictionary<string, object> connectResult, Action<PomeloException> errorAction)
