@@ -102,20 +102,18 @@ namespace StandIns
                 server = sRunning;
                 sRunning = null;
             }
-            if (server != null)
-            {
-                foreach (Session session in server.OpenSessions())
-                {
-                    session.Drop();
-                }
-            }
+            DropConnections(server);
         }
 
         /// <summary>Closes every connection as a cut network does (the clients see them drop); the
         /// server keeps its roles, so the clients can come back.</summary>
         public static void DropConnections()
         {
-            GameServer server = sRunning;
+            DropConnections(sRunning);
+        }
+
+        private static void DropConnections(GameServer server)
+        {
             if (server != null)
             {
                 foreach (Session session in server.OpenSessions())
