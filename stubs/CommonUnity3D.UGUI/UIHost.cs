@@ -25,7 +25,7 @@ namespace CommonUnity3D.UGUI
 
         static void List(DisplayNode node, int depth, StringBuilder sb)
         {
-            if (!node.UnityObject.activeInHierarchy || node.IsPart || OffScreen(node))
+            if (!Listed(node))
             {
                 return;
             }
@@ -77,26 +77,16 @@ namespace CommonUnity3D.UGUI
                 name = name.Substring(0, hash);
             }
             List<DisplayNode> found = new List<DisplayNode>();
-            if (top == null)
+            foreach (DisplayNode node in top == null ? (IEnumerable<DisplayNode>)DisplayRoot.Roots : top.AllChildren)
             {
-                foreach (DisplayRoot root in DisplayRoot.Roots)
-                {
-                    Collect(root, name, found);
-                }
-            }
-            else
-            {
-                foreach (DisplayNode child in top.AllChildren)
-                {
-                    Collect(child, name, found);
-                }
+                Collect(node, name, found);
             }
             return nth >= 1 && nth <= found.Count ? found[nth - 1] : null;
         }
 
         static void Collect(DisplayNode node, string name, List<DisplayNode> found)
         {
-            if (!node.UnityObject.activeInHierarchy || node.IsPart || OffScreen(node))
+            if (!Listed(node))
             {
                 return;
             }
@@ -117,11 +107,7 @@ namespace CommonUnity3D.UGUI
             {
                 return false;
             }
-            while (node.Parent != null)
-            {
-                node = node.Parent;
-            }
-            return node is DisplayRoot;
+            return Root(node) is DisplayRoot;
         }
 
         /// <summary>Whether a touch reaches the node: it is Enable and IsInteractive and no node above
@@ -205,6 +191,22 @@ namespace CommonUnity3D.UGUI
             return true;
         }
 
+        /// <summary>Whether the list and Find see the node: active in the hierarchy, not a part of a
+        /// widget, on the screen.</summary>
+        static bool Listed(DisplayNode node)
+        {
+            return node.UnityObject.activeInHierarchy && !node.IsPart && !OffScreen(node);
+        }
+
+        static DisplayNode Root(DisplayNode node)
+        {
+            while (node.Parent != null)
+            {
+                node = node.Parent;
+            }
+            return node;
+        }
+
         /// <summary>Whether the node lies wholly outside the screen (a panel parked far away is not
         /// seen, nor is what it holds).</summary>
         static bool OffScreen(DisplayNode node)
@@ -218,13 +220,8 @@ namespace CommonUnity3D.UGUI
         /// (the root's top left is the screen's).</summary>
         public static Vector2 ScreenPosition(DisplayNode node)
         {
-            DisplayNode root = node;
-            while (root.Parent != null)
-            {
-                root = root.Parent;
-            }
             Vector2 size = node.Size2D;
-            Vector3 centre = node.Transform.TransformPoint(new Vector3(size.x / 2, -size.y / 2, 0)) - root.Transform.position;
+            Vector3 centre = node.Transform.TransformPoint(new Vector3(size.x / 2, -size.y / 2, 0)) - Root(node).Transform.position;
             return new Vector2(centre.x, Screen.height + centre.y);
         }
     }
