@@ -10,32 +10,24 @@ using StandIns;
 using TianyuCommon.Plugins;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The battle controller (group E) in the city a new warrior enters (scene 10001, actor at
 /// 100,40; the elder at 95,60) and in the dungeon 20001 (offline, actor at 20,20).</summary>
-public class BattleControllerTests : IDisposable
+public class BattleControllerTests : WorldTest
 {
     readonly TianyuBattle mCity;
 
     public BattleControllerTests()
     {
-        TestWorld.Fresh();
         mCity = TestWorld.City();
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         Time.timeScale = 1;
         ProjectSetting.SetGameSetting(14, 0);
-        TestWorld.Fresh();
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
+        base.Dispose();
     }
 
     static void Push(IMessage msg)
@@ -43,11 +35,6 @@ public class BattleControllerTests : IDisposable
         GameServer.Zone().Post(msg);
         GameServer.PushZone();
         Frames(1);
-    }
-
-    static string Text(string node)
-    {
-        return ((UELabel)UIHost.Find(node)).Text;
     }
 
     static bool Shown(string node)

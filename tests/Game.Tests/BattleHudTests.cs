@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Setting;
 using CommonAI.Zone;
@@ -9,33 +7,32 @@ using pomelo.area;
 using StandIns;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>
 /// The battle overlay and the target panel in a team dungeon: the player walks from the city into
 /// Wolf Valley (20001, 300 s) and the server starts the team dungeon there. The overlay is shown
 /// as the battle clients show it (BattleClientLocal.InitUI; for a net battle the Lua side does).
 /// </summary>
-public class BattleHudTests : IDisposable
+public class BattleHudTests : WorldTest
 {
-    readonly List<string> mRoutes = new List<string>();
     readonly TianyuBattle mBattle;
 
     public BattleHudTests()
     {
-        TestWorld.Fresh();
         TestWorld.City();
         GameSceneMgr.Instance.ChangeSceneByTransport("20001");
         TestWorld.Until(() => Entered(PublicConst.SceneType.MainCity));
         GameServer.Push("onChangeAreaPush", new ChangeAreaPush { s2c_sceneId = 20001, s2c_sceneType = (int)PublicConst.SceneType.Dungeon_Team, s2c_dayOrNight = 1 });
         TestWorld.Until(() => Entered(PublicConst.SceneType.Dungeon_Team));
         mBattle = TianyuBattle.Instance;
-        TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent += (route, option) => mRoutes.Add(route);
+        RecordRequests();
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         ProjectSetting.SetGameSetting(14, 0);
-        TestWorld.Fresh();
+        base.Dispose();
     }
 
     static bool Entered(PublicConst.SceneType type)
@@ -57,19 +54,6 @@ public class BattleHudTests : IDisposable
     static UEToggleButton AutoButton
     {
         get { return (UEToggleButton)Overlay.mRoot.GetUI("auto"); }
-    }
-
-    static string Text(string node)
-    {
-        return ((UELabel)UIHost.Find(node)).Text;
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
     }
 
     bool? Guard()

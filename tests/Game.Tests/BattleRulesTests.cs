@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using CommonAI.Zone;
 using CommonUnity3D.UGUI;
@@ -6,37 +5,17 @@ using CommonUnity3D.UGUIEditor.UI;
 using StandIns;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>Rules of the battle in the city a new warrior enters (scene 10001, actor at 100,40).</summary>
-public class BattleRulesTests : IDisposable
+public class BattleRulesTests : WorldTest
 {
     readonly TianyuBattle mBattle;
-    readonly List<string> mRoutes = new List<string>();
 
     public BattleRulesTests()
     {
-        TestWorld.Fresh();
         mBattle = TestWorld.City();
-        TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent += OnRequest;
-    }
-
-    public void Dispose()
-    {
-        TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent -= OnRequest;
-        TestWorld.Fresh();
-    }
-
-    void OnRequest(string route, object msg)
-    {
-        mRoutes.Add(route);
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
+        RecordRequests();
     }
 
     List<string> BarTexts(string label, int hp, int mp, int frames)

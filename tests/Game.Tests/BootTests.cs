@@ -1,54 +1,20 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using Assets.Scripts.Setting;
 using CommonAIClient.Unity.Battle;
 using CommonUnity3D.MFUnity.LoadUtil;
 using CommonUnity3D.UGUI;
-using CommonUnity3D.UGUIEditor.UI;
 using StandIns;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The program's start in the example's first scene: the global object, the updater,
 /// the version check, the packs and the battle templates; the global tick and chapter downloads.</summary>
-public class BootTests : IDisposable
+public class BootTests : WorldTest
 {
-    readonly List<string> mLogs = new List<string>();
-
-    public BootTests()
-    {
-        TestWorld.Fresh();
-        UnityHost.LogMessage += OnLog;
-    }
-
-    public void Dispose()
-    {
-        UnityHost.LogMessage -= OnLog;
-        TestWorld.Fresh();
-    }
-
-    void OnLog(LogType type, string text)
-    {
-        mLogs.Add(text);
-    }
-
-    static string Text(string node)
-    {
-        return ((UELabel)UIHost.Find(node)).Text;
-    }
-
     static string LocalText(string key)
     {
         return ConfigMgr.Instance.GameCfg.GetTextByKey(GameConfig.Type.LocalText, key);
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
     }
 
     // A1: the global object reads the word tables it is given, makes the battle factory and turns

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonAI.Zone;
@@ -9,23 +8,17 @@ using pomelo.area;
 using StandIns;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The HUD of the city a new warrior enters (scene 10001, actor at 100,40, 1000 HP).</summary>
-public class HudTests : IDisposable
+public class HudTests : WorldTest
 {
     readonly TianyuBattle mBattle;
-    readonly List<string> mRoutes = new List<string>();
 
     public HudTests()
     {
-        TestWorld.Fresh();
         mBattle = TestWorld.City();
-        TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent += (route, option) => mRoutes.Add(route);
-    }
-
-    public void Dispose()
-    {
-        TestWorld.Fresh();
+        RecordRequests();
     }
 
     static NewUGui Panel(string path)
@@ -41,14 +34,6 @@ public class HudTests : IDisposable
     static string Text(NewUGui panel, string node)
     {
         return ((UELabel)panel.GetUI(node)).Text;
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
     }
 
     static void Push(IMessage message)

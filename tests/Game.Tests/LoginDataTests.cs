@@ -1,37 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor.UI;
 using StandIns;
 using UnityEngine;
 using Xunit;
 
-public class LoginDataTests : IDisposable
+public class LoginDataTests : WorldTest
 {
-    readonly List<string> mLogs = new List<string>();
-
-    public LoginDataTests()
-    {
-        TestWorld.Fresh();
-        UnityHost.LogMessage += OnLog;
-    }
-
-    public void Dispose()
-    {
-        UnityHost.LogMessage -= OnLog;
-        AccountService.Stop();
-        GameServer.Stop();
-    }
-
-    void OnLog(LogType type, string text)
-    {
-        mLogs.Add(text);
-    }
-
     /// <summary>The login scene started as after the update screen: the notice text is in.</summary>
     static LoginController StartLogin(string notice)
     {
@@ -48,17 +24,6 @@ public class LoginDataTests : IDisposable
     static void Click(DisplayNode button)
     {
         Assert.True(UIHost.Click(button, Vector2.zero));
-    }
-
-    static void FramesUntil(Func<bool> done)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!done() && clock.ElapsedMilliseconds < 10000)
-        {
-            UnityHost.Frame();
-            Thread.Sleep(5);
-        }
-        Assert.True(done());
     }
 
     // Fields: zone, icon, server, logic, state, type, name, public, host, port, sort, 4 unused,
@@ -211,7 +176,7 @@ public class LoginDataTests : IDisposable
         ((UETextInput)controller.login.mRoot.GetUI("mimashurukuang")).Input.Text = "secret1";
 
         Click(controller.login.mRoot.GetUI("zhuce"));
-        FramesUntil(() => signedIn != null);
+        TestWorld.Until(() => signedIn != null);
         Assert.Empty(signedIn.malreadyServerList);
 
         int created = 0;
@@ -223,13 +188,13 @@ public class LoginDataTests : IDisposable
                     DataMgr.Instance.LoginData.GetCreateRoleData(1, 0, "Hero" + i, 1, null, 0, role => created++, null);
                 }
             }, gate => { }, null);
-        FramesUntil(() => created == 2);
+        TestWorld.Until(() => created == 2);
 
         signedIn = null;
         controller.OnGameStart();
         controller.login.LoginSuccess = list => signedIn = list;
         Click(controller.login.mRoot.GetUI("denglu"));
-        FramesUntil(() => signedIn != null);
+        TestWorld.Until(() => signedIn != null);
 
         ServerInfo own = Assert.Single(signedIn.malreadyServerList);
         Assert.Equal(1, own.ZoneId);

@@ -1,65 +1,22 @@
-using System;
-using System.Collections.Generic;
 using Assets.Scripts.Setting;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor.UI;
 using StandIns;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The login scene as the example's start reaches it: sign-in, start panel, server
 /// picker, entering a server, the queue, the notice and the activation code.</summary>
-public class LoginFlowTests : IDisposable
+public class LoginFlowTests : WorldTest
 {
-    readonly List<string> mLogs = new List<string>();
-    readonly List<string> mRoutes = new List<string>();
-
-    public LoginFlowTests()
-    {
-        TestWorld.Fresh();
-        UnityHost.LogMessage += OnLog;
-    }
-
-    public void Dispose()
-    {
-        UnityHost.LogMessage -= OnLog;
-        if (TianyuNetManage.Instance.NetClient != null)
-        {
-            TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent -= OnRequest;
-        }
-        TestWorld.Fresh();
-    }
-
-    void OnLog(LogType type, string text)
-    {
-        mLogs.Add(text);
-    }
-
-    void OnRequest(string route, object msg)
-    {
-        mRoutes.Add(route);
-    }
-
     /// <summary>Signed in as player1: the start panel, the game socket's requests recorded.</summary>
     LoginController StartPanel()
     {
         LoginController login = TestWorld.LoginScene();
         TestWorld.SignIn("player1");
-        TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent += OnRequest;
+        RecordRequests();
         return login;
-    }
-
-    static string Text(string node)
-    {
-        return ((UELabel)UIHost.Find(node)).Text;
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
     }
 
     // B1: the login scene applies the sound switches, plays the login music, makes its menus (the

@@ -5,26 +5,20 @@ using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor.UI;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The map panel of the city (scene 10001, 200 x 200; its map art 400 x 400 px, centred at
 /// (600, 320) of the screen, so a scene point (x, y) is on the screen at (400 + 2x, 520 - 2y)).</summary>
-public class MapTests : IDisposable
+public class MapTests : WorldTest
 {
     readonly TianyuBattle mBattle;
-    readonly List<string> mRoutes = new List<string>();
 
     public MapTests()
     {
-        TestWorld.Fresh();
         mBattle = TestWorld.City();
-        TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent += (route, option) => mRoutes.Add(route);
+        RecordRequests();
         UIHost.Click("map");
         UnityHost.Frame();
-    }
-
-    public void Dispose()
-    {
-        TestWorld.Fresh();
     }
 
     static NewUGui Panel
@@ -35,14 +29,6 @@ public class MapTests : IDisposable
     static List<DisplayNode> RouteDots()
     {
         return Panel.GetUI("wdc").AllChildren[0].AllChildren.Where(n => n.Name == "point" && n.Visible).ToList();
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
     }
 
     // G14: the small map's button opens the map of the scene: its name, the places to go, a dot for

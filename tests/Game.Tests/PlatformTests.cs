@@ -1,47 +1,19 @@
 using System;
-using System.Collections.Generic;
 using CommonUnity3D.UGUI;
-using CommonUnity3D.UGUIEditor.UI;
 using SDK;
 using StandIns;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The platform kit's side: start-up, sign-in and payment callbacks as the native side sends
 /// them, the back key, the build's identity and the pass-through services.</summary>
-public class PlatformTests : IDisposable
+public class PlatformTests : WorldTest
 {
-    readonly List<string> mLogs = new List<string>();
-
-    public PlatformTests()
+    public override void Dispose()
     {
-        TestWorld.Fresh();
-        UnityHost.LogMessage += OnLog;
-    }
-
-    public void Dispose()
-    {
-        UnityHost.LogMessage -= OnLog;
         GameServer.ConfirmRecharge = false;
-        TestWorld.Fresh();
-    }
-
-    void OnLog(LogType type, string text)
-    {
-        mLogs.Add(text);
-    }
-
-    static string Text(string node)
-    {
-        return ((UELabel)UIHost.Find(node)).Text;
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
+        base.Dispose();
     }
 
     /// <summary>A message of the kit's native side, sent as it sends them: to the method of that name

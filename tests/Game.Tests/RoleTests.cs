@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIEditor.UI;
@@ -6,55 +5,14 @@ using pomelo.connector;
 using StandIns;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>Role select and creation in the login scene, and entering the game with a role.</summary>
-public class RoleTests : IDisposable
+public class RoleTests : WorldTest
 {
-    readonly List<string> mLogs = new List<string>();
-    readonly List<string> mRoutes = new List<string>();
-
-    public RoleTests()
-    {
-        TestWorld.Fresh();
-        UnityHost.LogMessage += OnLog;
-    }
-
-    public void Dispose()
-    {
-        UnityHost.LogMessage -= OnLog;
-        if (TianyuNetManage.Instance.NetClient != null)
-        {
-            TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent -= OnRequest;
-        }
-        TestWorld.Fresh();
-    }
-
-    void OnLog(LogType type, string text)
-    {
-        mLogs.Add(text);
-    }
-
-    void OnRequest(string route, object msg)
-    {
-        mRoutes.Add(route);
-    }
-
-    static string Text(string node)
-    {
-        return ((UELabel)UIHost.Find(node)).Text;
-    }
-
     static string LoginText(string key)
     {
         return ConfigMgr.Instance.TxtCfg.GetTextByKey(TextConfig.Type.LOGIN, key);
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
     }
 
     /// <summary>The preview of a key as the avatar manager holds it (a load of no parts keeps it).</summary>
@@ -75,7 +33,7 @@ public class RoleTests : IDisposable
     {
         TestWorld.LoginScene();
         TestWorld.SignIn("player1");
-        TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent += OnRequest;
+        RecordRequests();
         UIHost.Click("bt_login");
         TestWorld.Until(() => UIHost.Find("zhy") != null);
         Frames(2);

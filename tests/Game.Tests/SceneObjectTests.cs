@@ -4,6 +4,7 @@ using CommonAIClient.Unity.Battle;
 using TianyuCommon.Plugins;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>Scene objects (hit flash, lights, path camera, scene animations), the UI preview model and
 /// the Lua enum tables.</summary>
@@ -12,14 +13,6 @@ public class SceneObjectTests
     public SceneObjectTests()
     {
         TestWorld.Fresh();
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
     }
 
     /// <summary>An object of the scene as a scene file holds it: built inactive, its scripts woken when

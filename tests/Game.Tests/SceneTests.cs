@@ -10,45 +10,20 @@ using StandIns;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The battle scene around the battle: boot, pushes, loading, reconnect, scene changes,
 /// leaving, replays, gates and scene events (group D), from the city a new warrior enters.</summary>
-public class SceneTests : IDisposable
+public class SceneTests : WorldTest
 {
     readonly TianyuBattle mCity;
-    readonly List<string> mRoutes = new List<string>();
 
     public SceneTests()
     {
-        TestWorld.Fresh();
         // A GM kick's mark stays for the whole run of the program; each test is a new session.
         GameSceneMgr.Instance.isGMKick = false;
         mCity = TestWorld.City();
-        TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent += OnRequest;
-    }
-
-    public void Dispose()
-    {
-        TianyuNetManage.Instance.NetClient.GameSocket.RequestStartEvent -= OnRequest;
-        TestWorld.Fresh();
-    }
-
-    void OnRequest(string route, object msg)
-    {
-        mRoutes.Add(route);
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
-    }
-
-    static string Text(string node)
-    {
-        return ((UELabel)UIHost.Find(node)).Text;
+        RecordRequests();
     }
 
     // D1: the battle scene boots into the city: the net client of the city, the HUD with the role,

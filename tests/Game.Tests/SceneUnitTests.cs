@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Assets.Scripts.Setting;
 using CommonAI.Zone;
@@ -10,31 +9,23 @@ using TianyuCommon.Plugins;
 using TianyuCommon.PlayerVisibleData;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The views of the zone's objects (group F), put into the city a new warrior enters
 /// (actor at 100,40) the way the game server's zone sends them.</summary>
-public class SceneUnitTests : IDisposable
+public class SceneUnitTests : WorldTest
 {
     readonly TianyuBattle mCity;
 
     public SceneUnitTests()
     {
-        TestWorld.Fresh();
         mCity = TestWorld.City();
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         ProjectSetting.SetGameSetting(7, 0);
-        TestWorld.Fresh();
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
+        base.Dispose();
     }
 
     /// <summary>A unit the server's zone places and sends the client.</summary>

@@ -6,6 +6,7 @@ using CommonAI.Zone;
 using StandIns;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 public class SoundTests
 {
@@ -183,13 +184,5 @@ public class SoundTests
         GameServer.Zone().Post(new PlaySoundEvent { filename = file, objid = unit });
         GameServer.PushZone();
         Frames(2);
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
     }
 }

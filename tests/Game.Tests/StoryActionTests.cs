@@ -9,25 +9,20 @@ using StandIns;
 using TianyuCommon.Plugins;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 /// <summary>
 /// Story steps in the city, played as a story plays: the zone's script event starts the battle's
 /// story, whose Lua side (PlayStory) adds the steps to the story player at once; the battle scene
 /// ticks the player every frame.
 /// </summary>
-public class StoryActionTests : IDisposable
+public class StoryActionTests : WorldTest
 {
     readonly TianyuBattle mBattle;
 
     public StoryActionTests()
     {
-        TestWorld.Fresh();
         mBattle = TestWorld.City();
-    }
-
-    public void Dispose()
-    {
-        TestWorld.Fresh();
     }
 
     static StoryPlayer Player
@@ -53,14 +48,6 @@ public class StoryActionTests : IDisposable
             set(step);
         }
         return step;
-    }
-
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            UnityHost.Frame();
-        }
     }
 
     static DisplayNode Panel(StoryEngineBase.Style style)

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using CommonUnity3D.UGUI;
+using CommonUnity3D.UGUIEditor.UI;
 using StandIns;
 using UnityEngine;
 
@@ -163,6 +164,20 @@ public static class TestWorld
         GateMgr.Instance.EnterGateByDungeonId(20001);
         Until(() => TianyuBattle.Instance is BattleClientLocal && TianyuBattle.Instance.Actor != null && GameSceneMgr.Instance.isLoadingComplate);
         return TianyuBattle.Instance;
+    }
+
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            UnityHost.Frame();
+        }
+    }
+
+    /// <summary>The text of the shown label of that name.</summary>
+    public static string Text(string node)
+    {
+        return ((UELabel)UIHost.Find(node)).Text;
     }
 
     /// <summary>A player's action once the game offers it, then a second of frames.</summary>

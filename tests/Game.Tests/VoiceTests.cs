@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using StandIns;
@@ -8,29 +6,11 @@ using Xunit;
 
 /// <summary>Voice and chat once in the city: the voice engine is the GCloud stand-in, which answers
 /// each request through its events at the next Poll (GameGlobal polls it every frame).</summary>
-public class VoiceTests : IDisposable
+public class VoiceTests : WorldTest
 {
-    readonly List<string> mLogs = new List<string>();
-
     public VoiceTests()
     {
-        TestWorld.Fresh();
-        UnityHost.LogMessage += OnLog;
         TestWorld.City();
-    }
-
-    public void Dispose()
-    {
-        UnityHost.LogMessage -= OnLog;
-        TestWorld.Fresh();
-    }
-
-    void OnLog(LogType type, string text)
-    {
-        lock (mLogs)
-        {
-            mLogs.Add(text);
-        }
     }
 
     bool Logged(string text)
