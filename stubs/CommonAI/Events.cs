@@ -33,16 +33,6 @@ namespace CommonAI.Zone
     {
         public float x;
         public float y;
-
-        public ZonePoint()
-        {
-        }
-
-        public ZonePoint(float x, float y)
-        {
-            this.x = x;
-            this.y = y;
-        }
     }
 
     public enum ChatMessageType

@@ -239,11 +239,6 @@ namespace CommonAI.Zone
         public float ParabolaHeight;
         public MotionType MType = MotionType.Straight;
         public Shape BodyShape = Shape.Round;
-
-        public int TemplateID
-        {
-            get { return ID; }
-        }
     }
 
     public class BuffTemplate
@@ -276,11 +271,6 @@ namespace CommonAI.Zone
         public bool Pickable = true;
         public float BodySize = 1f;
         public object Properties;
-
-        public int TemplateID
-        {
-            get { return ID; }
-        }
     }
 
     /// <summary>
@@ -371,11 +361,6 @@ namespace CommonAI.Zone
         {
             SkillTemplate s;
             return mSkills.TryGetValue(id, out s) ? s : null;
-        }
-
-        public SkillTemplate GetSkill(int id)
-        {
-            return getSkill(id);
         }
 
         public SpellTemplate getSpell(int id)

@@ -120,7 +120,6 @@ namespace CommonAI.ZoneClient
         }
 
         public string Name { get { return SyncInfo.Name ?? Info.Name; } }
-        public int Level { get { return SyncInfo.Level; } }
         public byte Force { get { return SyncInfo.Force; } }
         public string PlayerUUID { get { return SyncInfo.PlayerUUID; } }
         public int HP { get { return SyncInfo.HP; } }
@@ -360,16 +359,6 @@ namespace CommonAI.ZoneClient
         {
             DataRoot = dataRoot;
             ActorSyncMode = SyncMode.ForceByClient;
-        }
-
-        public IEnumerable<ZoneObject> Objects
-        {
-            get { return new List<ZoneObject>(mObjects.Values); }
-        }
-
-        public IEnumerable<ZoneEditorDecoration> Decorations
-        {
-            get { return mDecorations.Values; }
         }
 
         public ZoneObject GetObject(uint id)

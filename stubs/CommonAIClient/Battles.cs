@@ -205,11 +205,6 @@ namespace CommonAIClient.Replay
         public int PassTimeMS { get; private set; }
         public TemplateManager Templates { get; private set; }
 
-        public bool IsEnd
-        {
-            get { return mNext >= mMessages.Count; }
-        }
-
         public BattleRecordPlayer(TemplateManager templates, Stream stream)
         {
             Templates = templates;

@@ -66,11 +66,6 @@ namespace CommonAIClient.Unity.Utils
             obj.transform.position = pos;
         }
 
-        public static Quaternion Rotation(this GameObject obj)
-        {
-            return obj.transform.rotation;
-        }
-
         public static void Rotation(this GameObject obj, Quaternion rot)
         {
             obj.transform.rotation = rot;
@@ -97,32 +92,10 @@ namespace CommonAIClient.Unity.Utils
         }
     }
 
-    /// <summary>A sound the battle plays (a loop keeps playing until it is stopped).</summary>
+    /// <summary>A sound the battle plays in a loop until it is stopped.</summary>
     public class Audio
     {
-        public string Name { get; private set; }
-        public bool IsLoop { get; private set; }
         public bool IsPlaying { get; internal set; }
-
-        public Audio(string name, bool loop)
-        {
-            Name = name;
-            IsLoop = loop;
-            IsPlaying = true;
-        }
-    }
-
-    /// <summary>Debug drawing of the zone's shapes; there is no screen, so it only keeps the last shape asked for.</summary>
-    public static class GLGizmos
-    {
-        public static Vector3 LastCenter { get; private set; }
-        public static float LastRadius { get; private set; }
-
-        public static void DrawSphere(Vector3 center, float radius, Color color)
-        {
-            LastCenter = center;
-            LastRadius = radius;
-        }
     }
 }
 
@@ -414,24 +387,14 @@ namespace CommonAIClient.Unity.Battle
         public string fileColor;
     }
 
-    /// <summary>Plays and stops the battle's sounds.</summary>
+    /// <summary>Stops the battle's looping sounds.</summary>
     public class SoundAdapter
     {
-        private readonly List<Audio> mLoops = new List<Audio>();
-
-        public Audio PlaySoundLoop(string name)
-        {
-            Audio audio = new Audio(name, true);
-            mLoops.Add(audio);
-            return audio;
-        }
-
         public void StopSoundLoop(Audio audio)
         {
             if (audio != null)
             {
                 audio.IsPlaying = false;
-                mLoops.Remove(audio);
             }
         }
     }
@@ -474,11 +437,6 @@ namespace CommonAIClient.Unity.Battle
 
         public Func<string, bool, WrapMode, float, bool> PlayAnim;
 
-        public bool IsDisposed
-        {
-            get { return mDisposed; }
-        }
-
         public void AddAnim(AnimDataExt data)
         {
             mSeqAnim.Add(data);
@@ -518,11 +476,6 @@ namespace CommonAIClient.Unity.Battle
         private float mSpeed;
 
         public Transform EndTrans { get; private set; }
-
-        public bool IsEnd
-        {
-            get { return Vector3.Distance(mPos, EndTrans != null ? EndTrans.position : mEnd) < 0.01f; }
-        }
 
         public void Init(Vector3 start, Vector3 end, Transform endTrans, float speedSEC)
         {
@@ -581,11 +534,6 @@ public class ComAIEffectPlayer : IDisposable
     public ComAIEffectPlayer(object root)
     {
         Root = root;
-    }
-
-    public int Count
-    {
-        get { return mPlaying.Count; }
     }
 
     /// <summary>Called with an effect's object before the effect is removed.</summary>

@@ -22,21 +22,6 @@ namespace CommonLang
     {
         private readonly Queue<T> mFree = new Queue<T>();
 
-        public int Count()
-        {
-            return mFree.Count;
-        }
-
-        public void Enqueue(T item)
-        {
-            mFree.Enqueue(item);
-        }
-
-        public T Dequeue()
-        {
-            return mFree.Dequeue();
-        }
-
         public T Get()
         {
             return mFree.Count > 0 ? mFree.Dequeue() : Activator.CreateInstance<T>();

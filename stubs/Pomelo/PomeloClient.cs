@@ -15,7 +15,6 @@ namespace Pomelo.DotNetClient
         CONNECTED,
         GateServerGameServerConnected,
         DISCONNECTED,
-        TIMEOUT,
         ERROR,
     }
 

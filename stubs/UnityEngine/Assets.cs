@@ -86,11 +86,6 @@ namespace UnityEngine
             this.data = data;
         }
 
-        public byte[] bytes
-        {
-            get { return data; }
-        }
-
         public string text
         {
             get { return Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); }
@@ -166,11 +161,6 @@ namespace UnityEngine
         public bool isDone
         {
             get { return done; }
-        }
-
-        public byte[] bytes
-        {
-            get { return data; }
         }
 
         public string text

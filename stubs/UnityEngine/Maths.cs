@@ -50,9 +50,7 @@ namespace UnityEngine
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
         public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).magnitude < 1E-05f; }
         public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
@@ -312,7 +310,6 @@ namespace UnityEngine
         public static int Max(int a, int b) { return Math.Max(a, b); }
         public static float Max(float a, float b) { return Math.Max(a, b); }
         public static int Min(int a, int b) { return Math.Min(a, b); }
-        public static float Min(float a, float b) { return Math.Min(a, b); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Atan(float f) { return (float)Math.Atan(f); }
@@ -321,7 +318,6 @@ namespace UnityEngine
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static float Clamp01(float value) { return Clamp(value, 0, 1); }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
-        public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
     }
 
     public static class Random

@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine): MonoBehaviour with its life cycle, coroutines and Invoke, and the
+// Stand-in for Unity (UnityEngine): MonoBehaviour with its life cycle and coroutines, and the
 // yield instructions; UnityHost.Frame runs them. See README.
 using System;
 using System.Collections;
@@ -53,7 +53,6 @@ namespace UnityEngine
                 UnityHost.Call(this, "OnDestroy");
             }
             StopAllCoroutines();
-            CancelInvoke();
             UnityHost.behaviours.Remove(this);
         }
 
@@ -85,22 +84,6 @@ namespace UnityEngine
                     c.done = true;
                 }
             }
-        }
-
-        /// <summary>Calls the named method of this script time seconds later (in the frame's Update phase).</summary>
-        public void Invoke(string methodName, float time)
-        {
-            UnityHost.invokes.Add(new UnityHost.Invocation(this, methodName, Time.timeDouble + time));
-        }
-
-        public void CancelInvoke()
-        {
-            UnityHost.invokes.RemoveAll(i => i.Owner == this);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            UnityHost.invokes.RemoveAll(i => i.Owner == this && i.Method == methodName);
         }
     }
 

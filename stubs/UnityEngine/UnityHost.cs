@@ -14,7 +14,6 @@ namespace UnityEngine
         internal static readonly List<Transform> rootTransforms = new List<Transform>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly List<KeyValuePair<Object, double>> destroys = new List<KeyValuePair<Object, double>>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly List<KeyValuePair<string, AsyncOperation>> loads = new List<KeyValuePair<string, AsyncOperation>>();
@@ -63,7 +62,7 @@ namespace UnityEngine
         }
 
         /// <summary>One frame: time advances, input events apply, pending scene loads run, then Start of
-        /// new scripts, FixedUpdate, Update, coroutines, due Invokes, LateUpdate, end-of-frame
+        /// new scripts, FixedUpdate, Update, coroutines, LateUpdate, end-of-frame
         /// coroutines and due Destroys.</summary>
         public static void Frame()
         {
@@ -88,13 +87,6 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToArray())
             {
                 c.Resume(false);
-            }
-            foreach (Invocation i in invokes.ToArray())
-            {
-                if (i.At <= Time.timeDouble && invokes.Remove(i))
-                {
-                    Call(i.Owner, i.Method);
-                }
             }
             Run("LateUpdate");
             foreach (Coroutine c in coroutines.ToArray())
@@ -126,7 +118,6 @@ namespace UnityEngine
             rootTransforms.Clear();
             behaviours.Clear();
             coroutines.Clear();
-            invokes.Clear();
             destroys.Clear();
             scenes.Clear();
             loads.Clear();
@@ -141,7 +132,7 @@ namespace UnityEngine
             WorldReset?.Invoke();
         }
 
-        /// <summary>The key goes down on the next frame (GetKeyDown, then GetKey until released).</summary>
+        /// <summary>The key goes down on the next frame (GetKeyDown; it stays held until released).</summary>
         public static void PressKey(KeyCode key)
         {
             Input.queued.Add(new KeyValuePair<KeyCode, bool>(key, true));
@@ -253,20 +244,6 @@ namespace UnityEngine
             }
             LogMessage?.Invoke(type, text);
         }
-
-        internal sealed class Invocation
-        {
-            public readonly MonoBehaviour Owner;
-            public readonly string Method;
-            public readonly double At;
-
-            public Invocation(MonoBehaviour owner, string method, double at)
-            {
-                Owner = owner;
-                Method = method;
-                At = at;
-            }
-        }
     }
 
     /// <summary>Frame time: each UnityHost.Frame() adds UnityHost.DeltaTime * timeScale.</summary>
@@ -322,11 +299,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
-
-        public static bool GetKey(KeyCode key)
-        {
-            return held.Contains(key);
-        }
 
         public static bool GetKeyDown(KeyCode key)
         {
@@ -486,7 +458,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4,
