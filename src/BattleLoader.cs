@@ -18,8 +18,6 @@ public class BattleLoader
     private readonly string mFileName;
     private bool mStarted;
 
-    public int SceneID { get; private set; }
-    public int ActorTemplateID { get; private set; }
     public bool loadFinish { get; private set; }
     public System.Action OnMapInited;
 
@@ -31,8 +29,6 @@ public class BattleLoader
 
     public BattleLoader(int sceneId, int actorTemplateId, SceneData data)
     {
-        SceneID = sceneId;
-        ActorTemplateID = actorTemplateId;
         string res = DataMgr.Instance.UserData.specialSceneRes;
         mFileName = "/res/scene/" + (string.IsNullOrEmpty(res) ? data.TemplateID.ToString() : res) + ".assetbundles";
     }

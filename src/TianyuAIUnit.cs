@@ -236,11 +236,6 @@ public class TianyuAIUnit : TianyuAICell, IUnit
         mAvatarList = avatarList != null ? new List<TianyuAvatarInfo>(avatarList) : new List<TianyuAvatarInfo>();
     }
 
-    protected List<TianyuAvatarInfo> AvatarList
-    {
-        get { return mAvatarList; }
-    }
-
     /// <summary>A queued body load ends: a unit disposed meanwhile gives the model back.</summary>
     protected void OnQueueLoadFinish(bool succ, AssetObjectExt aoe)
     {
