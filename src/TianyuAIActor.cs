@@ -193,18 +193,7 @@ public class TianyuAIActor : TianyuAIUnit
     /// <summary>The mark that shows which way the actor faces (off while it fights by itself).</summary>
     public void ShowActorTowardEff(bool isShow)
     {
-        if (isShow && mTowardEffect < 0)
-        {
-            LaunchEffect effect = new LaunchEffect();
-            effect.Name = TOWARD_EFFECT;
-            effect.BindBody = true;
-            mTowardEffect = PlayCustomEffectReturnId(effect);
-        }
-        else if (!isShow && mTowardEffect >= 0)
-        {
-            StopEffectById(mTowardEffect);
-            mTowardEffect = -1;
-        }
+        ShowBodyMark(TOWARD_EFFECT, isShow, ref mTowardEffect);
     }
 
     #endregion

@@ -888,17 +888,24 @@ public class TianyuAIUnit : TianyuAICell, IUnit
     /// <summary>The mark of a unit that has spotted the actor (or of the actor busy with a gather).</summary>
     public void ShowFindActor(bool isShow)
     {
-        if (isShow && mFindActorEffect < 0)
+        ShowBodyMark(FIND_ACTOR_EFFECT, isShow, ref mFindActorEffect);
+    }
+
+    /// <summary>Plays the mark on the body once while it shows, and stops it; effectId is the ID of the
+    /// playing mark (-1: none).</summary>
+    protected void ShowBodyMark(string name, bool isShow, ref int effectId)
+    {
+        if (isShow && effectId < 0)
         {
             LaunchEffect effect = new LaunchEffect();
-            effect.Name = FIND_ACTOR_EFFECT;
+            effect.Name = name;
             effect.BindBody = true;
-            mFindActorEffect = PlayCustomEffectReturnId(effect);
+            effectId = PlayCustomEffectReturnId(effect);
         }
-        else if (!isShow && mFindActorEffect >= 0)
+        else if (!isShow && effectId >= 0)
         {
-            StopEffectById(mFindActorEffect);
-            mFindActorEffect = -1;
+            StopEffectById(effectId);
+            effectId = -1;
         }
     }
 
