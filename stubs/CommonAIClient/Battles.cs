@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml;
 using CommonAI.Zone;
 using CommonAI.Zone.ZoneEditor;

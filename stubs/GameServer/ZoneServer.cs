@@ -4,7 +4,6 @@
 // zone's init, the scene's units, the actor and its lock) on the route "onZonePush"; the client's
 // actions (route "area.battleHandler.zoneAction") go into the zone, which records them. The host
 // and tests reach a session's zone with GameServer.Zone() and push what it sends with PushZone().
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonAI.Zone;

@@ -2,11 +2,9 @@
 // TianyuCommon.PlayerVisibleData, TianyuCommon.Scene): the game's properties of units, skills, buffs,
 // items and scenes in the zone data, its visible data of units, its extra zone events and actions,
 // and the TemplateFactory that makes them for the zone engine; see README.
-using System;
 using System.Collections.Generic;
 using CommonAI.Zone;
 using CommonAI.Zone.ZoneEditor;
-using CommonLang.Protocol;
 using TianyuCommon.PlayerVisibleData;
 
 namespace TianyuCommon.Plugins
