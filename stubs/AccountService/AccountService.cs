@@ -220,7 +220,8 @@ namespace StandIns
             {
                 return new LoginMessage { status = 0, message = "wrong account or password" };
             }
-            if (Settings.activationRequired && !account.Activated)
+            // The activation code is always refused, so no account is ever activated.
+            if (Settings.activationRequired)
             {
                 return new LoginMessage { status = 208, message = "activation code required", username = account.Uid, channelName = name };
             }
@@ -296,7 +297,6 @@ namespace StandIns
         {
             public int Uid;
             public string Password;
-            public bool Activated;
         }
     }
 }
