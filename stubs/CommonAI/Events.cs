@@ -46,7 +46,6 @@ namespace CommonAI.Zone
 
     public class UnitDeadEvent : ObjectEvent
     {
-        public uint AttackerID;
     }
 
     /// <summary>A unit starts casting a skill.</summary>

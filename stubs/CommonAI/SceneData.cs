@@ -33,13 +33,11 @@ namespace CommonAI.Zone.ZoneEditor
     public class SceneTransportAbilityData : RegionAbilityData
     {
         public int NextSceneID;
-        public string NextRegionName;
     }
 
     /// <summary>Entering the region moves the unit to another region of the scene (&lt;unitTransport/&gt;).</summary>
     public class UnitTransportAbilityData : RegionAbilityData
     {
-        public string NextRegionName;
     }
 
     /// <summary>A rectangle of the scene, X/Y its centre, W/H its size.</summary>
@@ -53,8 +51,6 @@ namespace CommonAI.Zone.ZoneEditor
 
     public class PointData : SceneObjectData
     {
-        /// <summary>Name of the next point of a path, or empty.</summary>
-        public string NextName;
     }
 
     /// <summary>A unit placed in the scene by the editor.</summary>

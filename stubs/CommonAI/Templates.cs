@@ -137,9 +137,6 @@ namespace CommonAI.Zone
         public string Name;
         public bool BindBody;
         public string BindPartName;
-        public int EffectTimeMS;
-        public bool IsLoop;
-        public string SoundName;
     }
 
     /// <summary>A skill a unit template can launch.</summary>

@@ -83,7 +83,6 @@ namespace TianyuCommon.Plugins
 
     public class TianyuTimeBuffTemplate
     {
-        public int BuffTemplateID;
         public int LeftTime;
     }
 
@@ -147,7 +146,6 @@ namespace TianyuCommon.Plugins
 
     public class TianyuBuffProperties
     {
-        public bool ShowIcon = true;
         /// <summary>The buff forbids its unit's skills.</summary>
         public bool IsSilent;
         /// <summary>The wedding buffs of the groom and of the bride.</summary>
@@ -248,8 +246,6 @@ namespace TianyuCommon.Plugins
     public class ChangeSceneEvent : ZoneEvent
     {
         public int SceneID;
-        public float X;
-        public float Y;
     }
 
     public class NewBubbleTalkEvent : ObjectEvent
