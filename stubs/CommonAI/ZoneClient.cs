@@ -23,19 +23,16 @@ namespace CommonAI.ZoneClient
     {
         public ZoneLayer Layer { get; private set; }
         public uint ObjectID { get; private set; }
-        public int TemplateID { get; protected set; }
         public float X { get; internal set; }
         public float Y { get; internal set; }
         public float Z { get; internal set; }
         public float Direction { get; internal set; }
         public bool IsEnable { get; internal set; }
-        public bool IsDisposed { get; private set; }
 
         internal ZoneObject(ZoneLayer layer, SyncObjectInfo info)
         {
             Layer = layer;
             ObjectID = info.ObjectID;
-            TemplateID = info.TemplateID;
             X = info.X;
             Y = info.Y;
             Z = info.Z;
@@ -48,9 +45,9 @@ namespace CommonAI.ZoneClient
             get { return Layer.Templates; }
         }
 
+        /// <summary>A zone object of the stand-in holds nothing to let go.</summary>
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 
@@ -346,8 +343,6 @@ namespace CommonAI.ZoneClient
         public int SceneID { get; private set; }
         public long ServerTimeMS { get; private set; }
         public SyncMode ActorSyncMode { get; set; }
-        public bool IsInited { get; private set; }
-        public bool IsOver { get; private set; }
         public ZoneActor Actor { get; private set; }
 
         public ZoneInfo Terrain
@@ -421,7 +416,6 @@ namespace CommonAI.ZoneClient
                 {
                     mDecorations[d.Name] = new ZoneEditorDecoration(d);
                 }
-                IsInited = true;
                 if (LayerInit != null)
                 {
                     LayerInit(this);
@@ -502,7 +496,6 @@ namespace CommonAI.ZoneClient
             else if (msg is GameOverB2C)
             {
                 GameOverB2C over = (GameOverB2C)msg;
-                IsOver = true;
                 if (LayerOver != null)
                 {
                     LayerOver(this, Actor != null && Actor.Force == over.WinForce, over.Message);
