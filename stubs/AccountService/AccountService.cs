@@ -144,27 +144,27 @@ namespace StandIns
                 {
                     return;
                 }
-                string reply;
-                using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                {
-                    NameValueCollection form = HttpUtility.ParseQueryString(reader.ReadToEnd());
-                    lock (mAccounts)
-                    {
-                        reply = Answer(context.Request.Url.AbsolutePath, form);
-                    }
-                }
-                byte[] body = Encoding.UTF8.GetBytes(reply);
                 try
                 {
+                    string reply;
+                    using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                    {
+                        NameValueCollection form = HttpUtility.ParseQueryString(reader.ReadToEnd());
+                        lock (mAccounts)
+                        {
+                            reply = Answer(context.Request.Url.AbsolutePath, form);
+                        }
+                    }
+                    byte[] body = Encoding.UTF8.GetBytes(reply);
                     context.Response.ContentType = "application/json; charset=utf-8";
                     context.Response.ContentLength64 = body.Length;
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }
-                catch (Exception) when (!mListener.IsListening)
+                catch (Exception e) when (e is HttpListenerException || e is IOException || e is InvalidOperationException || e is ObjectDisposedException)
                 {
-                    // The service was stopped while it answered: the request goes unanswered.
-                    return;
+                    // The client went away or the service was stopped while it answered: the
+                    // request goes unanswered.
                 }
             }
         }
