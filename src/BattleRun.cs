@@ -905,9 +905,10 @@ public class BattleRun : MonoBehaviour {
                 Debugger.Log("绑定角色完成");
                 DataMgr.Instance.UserData.initConnect(msg, false);
                 GameSceneMgr.Instance.ReConnect();
-                // The attempt counter is reset only after the role is bound again, not when the
-                // socket connects.
+                // The attempt counter and the reconnect mark are reset only after the role is bound
+                // again, not when the socket connects, so a later loss is noticed again.
                 mReconnectCount = 0;
+                TianyuNetManage.Instance.mClickReconnect = false;
             },
             (exception) => {
                 PopupReconnectNotice();

@@ -102,17 +102,23 @@ public class SceneTests : WorldTest
         Assert.False(LoadingUI.Instance.Visible);
     }
 
-    // D4: a lost connection is taken up again: the wait indicator, then the scene reloaded online.
+    // D4: a lost connection is taken up again: the wait indicator, then the scene reloaded online;
+    // a second loss after that is noticed and taken up too.
     [Fact]
     public void LostConnectionReconnects()
     {
-        GameServer.DropConnections();
-        Frames(2);
-        TestWorld.Until(() => TianyuBattle.Instance != null && TianyuBattle.Instance != mCity && TianyuBattle.Instance.Actor != null && GameSceneMgr.Instance.isLoadingComplate);
-        Assert.Contains("connector.entryHandler.reconnect", mRoutes);
-        Assert.Contains("connector.roleHandler.bindPlayer", mRoutes);
-        Assert.NotNull(GameServer.Zone());
-        Assert.False(BattleRun.PauseClient);
+        TianyuBattle before = mCity;
+        for (int drop = 1; drop <= 2; drop++)
+        {
+            GameServer.DropConnections();
+            Frames(2);
+            TestWorld.Until(() => TianyuBattle.Instance != null && TianyuBattle.Instance != before && TianyuBattle.Instance.Actor != null && GameSceneMgr.Instance.isLoadingComplate);
+            before = TianyuBattle.Instance;
+            Assert.Equal(drop, mRoutes.FindAll(r => r == "connector.entryHandler.reconnect").Count);
+            Assert.Equal(drop, mRoutes.FindAll(r => r == "connector.roleHandler.bindPlayer").Count);
+            Assert.NotNull(GameServer.Zone());
+            Assert.False(BattleRun.PauseClient);
+        }
     }
 
     // D4: with the server gone, ten tries fail, then an alert takes the player back to login.
