@@ -80,7 +80,8 @@ public class SceneTests : WorldTest
         Assert.True(UIHost.IsShown(UIHost.Find("bt_bag/hd")));
     }
 
-    // D3: the loading bar rises by 0.5% a frame until the scene is in, then shows 100% and goes.
+    // D3: the loading bar rises by 0.5% a frame (added up in floats, as the game does) until the
+    // scene is in, then shows 100% and goes.
     [Fact]
     public void LoadingBarRisesAFrameAtATime()
     {
@@ -94,9 +95,11 @@ public class SceneTests : WorldTest
         }
         int full = shown.IndexOf("100%");
         Assert.True(full > 2);
+        float bar = 0f;
         for (int i = 0; i < full; i++)
         {
-            Assert.Equal((int)Math.Ceiling(i * 0.5) + "%", shown[i]);
+            Assert.Equal(Mathf.CeilToInt(bar * 100) + "%", shown[i]);
+            bar += 0.005f;
         }
         Assert.Equal("0%", shown[full + 1]);
         Assert.False(LoadingUI.Instance.Visible);
