@@ -75,16 +75,21 @@ public class VoiceTests : WorldTest
         Assert.True(Logged("OnPlayRecordFilComplete filepath=" + file));
     }
 
-    // I7: the team room is joined in real time and left again.
+    // I7, I8: the server's voice push makes the Android bridge; the team room is then joined in
+    // real time and left again through it.
     [Fact]
     public void TeamRoomIsJoinedAndLeft()
     {
-        GCloudVoiceMgr.Instance.JoinTeamRoom("42");
+        GameServer.Push("onTimPush", new pomelo.area.TimPush { identifier = "1", sign = "s", account_type = "t", sdk_appid = "a" });
+        UnityHost.Frame();
+        Assert.True(Logged("AndroidJavaObject com.branoren.fox.Record.initVoice (no Android platform)"));
+
+        PlatformVoiceMgr.joinChanne(42);
         UnityHost.Frame();
         Assert.True(Logged("OnJoinRoomComplete" + gcloud_voice.IGCloudVoice.GCloudVoiceCompleteCode.GV_ON_JOINROOM_SUCC));
         Assert.True(Logged("OnJoinRoomComplete roomName====42"));
 
-        GCloudVoiceMgr.Instance.QuitRoom();
+        PlatformVoiceMgr.leaveChannel();
         UnityHost.Frame();
         Assert.True(Logged("OnQuitRoomComplete roomName====42"));
     }
