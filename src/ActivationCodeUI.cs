@@ -105,6 +105,7 @@ public class ActivationCodeUI
 
 	public void ShowUI(object msg)
 	{
+		LoginObject = msg;
 	}
 
 	private void CloseUI()
@@ -118,6 +119,22 @@ public class ActivationCodeUI
 	/// <param name="cdkey"></param>
 	private void RequestActivationCode(string cdkey)
 	{
+		DataMgr.Instance.LoginData.GetActivationCodeVerify(mLoginMessage.channelName, PublicConst.Appid, PublicConst.Channel, cdkey, result =>
+		{
+			if (result.Result == ResponseResult.OK)
+			{
+				LoginMessage msg = TianyuHttpMsgUtils.ParseJsonString<LoginMessage>(result.Content);
+				if (msg.status == 1)
+				{
+					LoginController.Instance.OnActivationSuccess(msg);
+					CloseUI();
+				}
+				else
+				{
+					GameAlertManager.Instance.ShowNotify(msg.message);
+				}
+			}
+		});
 	}
 
 	private void OnClose_Click(DisplayNode sender, UnityEngine.EventSystems.PointerEventData e)

@@ -384,8 +384,9 @@ public class LoginFlowTests : WorldTest
         UIHost.Click("gb");
     }
 
-    // B14: an account that must be activated gets the code panel; the code is refused, by the
-    // panel and by the service: no sign-in follows.
+    // B14: an account that must be activated gets the code panel; an empty code is not sent, a
+    // typed one is sent for the account and the service's refusal shows: the panel stays for
+    // another try and no sign-in follows.
     [Fact]
     public void ActivationCodeIsRefused()
     {
@@ -396,16 +397,16 @@ public class LoginFlowTests : WorldTest
         UIHost.Click("zhuce");
         TestWorld.Until(() => UIHost.Find("cxz2") != null);
 
-        Assert.True(UIHost.Type("sj", "ABC123"));
         Assert.True(UIHost.Click("gb"));
-        HttpRequest.ResponseData reply = null;
-        DataMgr.Instance.LoginData.GetActivationCodeVerify("player1", PublicConst.Appid, PublicConst.Channel, "ABC123", r => reply = r);
-        TestWorld.Until(() => reply != null);
-        Frames(30);
+        Assert.DoesNotContain(mLogs, l => l.StartsWith("Requet GetActivationCodeVerify"));
+        UIHost.Type("sj", "ABC123");
+        UIHost.Click("gb");
+        TestWorld.Until(() => UIHost.Find("lb_notify") != null);
 
-        Assert.Equal(0, TianyuHttpMsgUtils.ParseJsonString<Pomelo.DotNetClient.LoginMessage>(reply.Content).status);
+        Assert.Contains("Requet GetActivationCodeVerify account=player1 appid=1 channel=" + PublicConst.Channel + " activation=ABC123", mLogs);
+        Assert.Equal("activation code refused", Text("lb_notify"));
+        Assert.NotNull(UIHost.Find("cxz2"));
         Assert.Null(UIHost.Find("bt_login"));
-        Assert.NotNull(UIHost.Find("zhuce"));
     }
 
     // B14: the code panel's address opens as a web page; its close button closes it.
