@@ -88,6 +88,7 @@ public class GameGlobal : MFMonoBehaviour
         GameConfig.IsInitWord = true;
         LoggerFactory.SetFactory(new UnityLogFactory());
         UnityDriver.SetDirver();
+        new GameUpdateDriver();
 
         mAudio = this.gameObject.GetComponent<AudioListener>();
         if (mAudio == null)

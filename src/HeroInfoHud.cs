@@ -520,6 +520,7 @@ public class HeroInfoHud : IObserver<UserDatas>
         // -10.
         targetHP += newHP - oldHP;
         BattleClientTarget.Instance.DoHP(newHP, maxHP);
+        BattleHongPingMgr.Instance.ShowHongPing(newHP * 100f / maxHP);
 
         DataMgr.Instance.UserData.SetAttribute(UserDatas.NotiFyStatus.HP, newHP);
     }

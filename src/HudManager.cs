@@ -308,6 +308,10 @@ public class HudManager : DisplayNode
 
     void InitJangShiHud()
     {
+        if (JiangShi == null)
+        {
+            JiangShi = new JiangShiHud();
+        }
     }
 
     void InitPowerHud()
@@ -590,6 +594,7 @@ public class HudManager : DisplayNode
 
 		JinDuHud = null;
 
+        JiangShi = null;
 
         // 清除唯一静态对象
         mInstance = null;

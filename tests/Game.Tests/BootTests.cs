@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using Assets.Scripts.Setting;
 using CommonAIClient.Unity.Battle;
 using CommonUnity3D.MFUnity.LoadUtil;
@@ -168,7 +169,7 @@ public class BootTests : WorldTest
     }
 
     // A5: the packs' size is asked about; once accepted they are fetched and unpacked, and the login
-    // scene loaded.
+    // scene loaded. The updater asks the game's driver (PlatformMgr's disk space) for room.
     [Fact]
     public void AcceptedPacksLeadToTheLoginScene()
     {
@@ -184,6 +185,7 @@ public class BootTests : WorldTest
         Assert.True(File.Exists(saved + ProjectSetting.UPDATE_FILE_NAME));
         Assert.True(File.Exists(saved + "res/base_pack20240101.mpq"));
         Assert.True(File.Exists(saved + "res/wild_pack20240102.mpq"));
+        Assert.IsType<GameUpdateDriver>(typeof(MPQ.MPQDirver).GetField("Current", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
     }
 
     // A5: declining the download quits.

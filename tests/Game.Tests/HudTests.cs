@@ -68,16 +68,18 @@ public class HudTests : WorldTest
         Assert.True(hud.Rocker.Visible);
     }
 
-    // G5: the red screen shows only while 0 < hp < 10.
+    // G5: the red screen shows only while the hero's HP, as the zone sends it, is above 0 and
+    // below 10%.
     [Theory]
-    [InlineData(5f, true)]
-    [InlineData(0f, false)]
-    [InlineData(10f, false)]
-    public void RedScreenBelowTenHp(float hp, bool shown)
+    [InlineData(50, true)]
+    [InlineData(0, false)]
+    [InlineData(100, false)]
+    public void RedScreenBelowTenPercentHp(int hp, bool shown)
     {
-        BattleHongPingMgr.Instance.ShowHongPing(5);
+        Push(new UnitValuesB2C { ObjectID = mBattle.Actor.ObjectID, HP = 50, MaxHP = 1000 });
+        Assert.NotNull(GameObject.Find("HongPing"));
 
-        BattleHongPingMgr.Instance.ShowHongPing(hp);
+        Push(new UnitValuesB2C { ObjectID = mBattle.Actor.ObjectID, HP = hp, MaxHP = 1000 });
 
         Assert.Equal(shown, GameObject.Find("HongPing") != null);
     }
@@ -254,12 +256,12 @@ public class HudTests : WorldTest
         }
     }
 
-    // G17: the zombie-match panel shows both counts and the time as "mm:ss"; an effect stays for
-    // five seconds of match time.
+    // G17: the battle HUD's zombie-match panel shows both counts and the time as "mm:ss"; an
+    // effect stays for five seconds of match time.
     [Fact]
     public void ZombieHudShowsCountsTimeAndEffect()
     {
-        JiangShiHud hud = new JiangShiHud();
+        JiangShiHud hud = HudManager.Instance.JiangShi;
         hud.Show(true);
 
         hud.UpdateData(3, 5, 3725);
