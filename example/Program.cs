@@ -41,7 +41,8 @@ public static class Scenes
         loadingUI.mProgressText = Text(loading, "ProgressText");
         loadingUI.mTips = Text(loading, "Tips");
         Child(ui, "WaterLoadingNode", typeof(RectTransform));
-        Child(ui, "LuaMain", typeof(luaMain)).SetActive(false);
+        // The game's Lua starts with the first scene: the login scene already calls it.
+        Child(ui, "LuaMain", typeof(luaMain));
         Child(ui, "MaskLayer");
         // The UI camera looks straight at the UI canvas: orthographic, a unit a pixel, centred on the screen.
         Camera uiCamera = Child(ui, "UICamera", typeof(Camera)).GetComponent<Camera>();

@@ -210,12 +210,14 @@ public class BattleControllerTests : WorldTest
         Assert.Equal(60, mCity.Actor.Y, 0);
     }
 
-    // E11: a local fight starts auto battle when the setting asks for it (never in the city).
+    // E11: a local fight starts auto battle when the setting asks for it (never in the city), for
+    // a role of the level that unlocks it.
     [Theory]
     [InlineData(1, true)]
     [InlineData(0, false)]
     public void LocalFightAutoBattles(int setting, bool guard)
     {
+        DataMgr.Instance.UserData.SetAttribute(UserDatas.NotiFyStatus.LEVEL, 18, false);
         ProjectSetting.SetGameSetting(14, 1);
         Assert.False(mCity.canAutoBattle());
         ProjectSetting.SetGameSetting(14, setting);

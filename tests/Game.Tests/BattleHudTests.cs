@@ -12,7 +12,8 @@ using static TestWorld;
 /// <summary>
 /// The battle overlay and the target panel in a team dungeon: the player walks from the city into
 /// Wolf Valley (20001, 300 s) and the server starts the team dungeon there. The overlay is shown
-/// as the battle clients show it (BattleClientLocal.InitUI; for a net battle the Lua side does).
+/// as the battle clients show it (BattleClientLocal.InitUI; for a net battle the Lua side does),
+/// to a role of the level that unlocks auto battle (textConfig/GameConfig Auto_Lv).
 /// </summary>
 public class BattleHudTests : WorldTest
 {
@@ -26,6 +27,7 @@ public class BattleHudTests : WorldTest
         GameServer.Push("onChangeAreaPush", new ChangeAreaPush { s2c_sceneId = 20001, s2c_sceneType = (int)PublicConst.SceneType.Dungeon_Team, s2c_dayOrNight = 1 });
         TestWorld.Until(() => Entered(PublicConst.SceneType.Dungeon_Team));
         mBattle = TianyuBattle.Instance;
+        DataMgr.Instance.UserData.SetAttribute(UserDatas.NotiFyStatus.LEVEL, 18, false);
         RecordRequests();
     }
 
@@ -99,6 +101,20 @@ public class BattleHudTests : WorldTest
         Assert.Equal(trial, UIHost.IsShown(Overlay.mRoot.GetUI("hero")));
     }
 
+    // G9: below the level of Auto_Lv the auto button gives way to its lock, whatever the setting.
+    [Fact]
+    public void AutoBattleLockedBelowItsLevel()
+    {
+        DataMgr.Instance.UserData.SetAttribute(UserDatas.NotiFyStatus.LEVEL, 17, false);
+        ProjectSetting.SetGameSetting(14, 1);
+
+        Overlay.Show();
+
+        Assert.False(UIHost.IsShown(AutoButton));
+        Assert.True(UIHost.IsShown(Overlay.mRoot.GetUI("autolv")));
+        Assert.Null(Guard());
+    }
+
     // G10: the auto button turns auto battle on and keeps the setting; the "hang" effect shows;
     // in a team battle auto counts as enabled once chosen.
     [Fact]
@@ -143,7 +159,7 @@ public class BattleHudTests : WorldTest
 
         UIHost.Click("close");
         Assert.Empty(mRoutes);
-        Assert.True(PopupBox.Instance.IsShow);
+        Assert.Equal("<size=22><color=white>Leave the dungeon and go back to the city?</color></size>", Text("lb_text"));
         UIHost.Click("bt_ok");
 
         Assert.Equal(new[] { "area.teamDungeonHandler.leaveDungeon" }, mRoutes);
@@ -188,11 +204,11 @@ public class BattleHudTests : WorldTest
         Assert.False(UIHost.IsShown(warning));
     }
 
-    // G12: seconds as "mm:ss", minutes kept under an hour; none left shows the exit text.
+    // G12: seconds as "mm:ss", minutes kept under an hour; none left shows the time-over text.
     [Theory]
     [InlineData(125, "02:05")]
     [InlineData(3700, "01:40")]
-    [InlineData(0, "")]
+    [InlineData(0, "Time is up")]
     public void TimeLeftFormat(int seconds, string text)
     {
         Overlay.Show();

@@ -27,7 +27,7 @@ public class SceneTests : WorldTest
     }
 
     // D1: the battle scene boots into the city: the net client of the city, the HUD with the role,
-    // the loading screen gone, the Lua main script started.
+    // the loading screen gone, the Lua main script started (its gate dungeon 0 until set).
     [Fact]
     public void BattleSceneBootsIntoTheCity()
     {
@@ -36,6 +36,7 @@ public class SceneTests : WorldTest
         Assert.Equal("Aldren", Text("xzmn1"));
         Assert.False(LoadingUI.Instance.Visible);
         Assert.True(UGUIMgr.Instance.LuaMain.GetComponent<luaMain>().enabled);
+        Assert.Equal(0.0, luaFunction.Instance.doLuaFunction("GetOpenDungeonId"));
     }
 
     // D2: the guild battle icon comes with its time left and goes on type 0; other types change nothing.
@@ -86,7 +87,6 @@ public class SceneTests : WorldTest
     public void LoadingBarRisesAFrameAtATime()
     {
         List<string> shown = new List<string>();
-        TestWorld.Lua("function LoadConfig(name, sceneId) return '0' end");
         GameSceneMgr.Instance.ChangeSceneById(20001, (int)PublicConst.SceneType.Dungeon);
         while (!GameSceneMgr.Instance.isLoadingComplate)
         {
@@ -190,7 +190,6 @@ public class SceneTests : WorldTest
     [Fact]
     public void WorldMapLoadsSeamless()
     {
-        TestWorld.Lua("function LoadConfig(name, sceneId) return '0' end");
         List<bool> loadingScreen = new List<bool>();
         foreach (PublicConst.SceneType type in new[] { PublicConst.SceneType.ShiJian_New, PublicConst.SceneType.Dungeon, PublicConst.SceneType.Dungeon })
         {
@@ -228,7 +227,6 @@ public class SceneTests : WorldTest
     [Fact]
     public void PvpWaitsForEveryoneReady()
     {
-        TestWorld.Lua("function LoadConfig(name, sceneId) return '0' end");
         GameSceneMgr.Instance.ChangeSceneById(20001, (int)PublicConst.SceneType.PVP);
         TestWorld.Until(() => GameSceneMgr.Instance.isLoadingComplate);
         Assert.Contains("area.pvpHandler.pvpPlayerReady", mRoutes);
@@ -298,16 +296,16 @@ public class SceneTests : WorldTest
 
         GameServer.Push("onCallbackPush", new CallbackPush());
         Frames(1);
+        Assert.Equal("<size=22><color=white>The guild chest has appeared. Enter the guild battle?</color></size>", Text("lb_text"));
         UIHost.Click("bt_ok");
         Assert.Contains("area.guildBattleHandler.enterBattleScene", mRoutes);
         Assert.Equal("01:02:05", GateMgr.Instance.GetTimeString(3725));
     }
 
-    // D10: a gate region opens the gate panel through the Lua side.
+    // D10: a gate region asks the Lua side's gate panel for its gate, at the dungeon Lua holds.
     [Fact]
     public void GateRegionOpensTheGatePanel()
     {
-        TestWorld.Lua("function GetOpenDungeonId() return 0 end");
         TestWorld.LuaRecord("RequestGateInfo");
         DataMgr.Instance.UserData.Seek(10001, 160, 100);
         TestWorld.Until(() => TestWorld.LuaCalls().Contains("RequestGateInfo 1 1 1"));
@@ -320,7 +318,6 @@ public class SceneTests : WorldTest
     [InlineData(9, 10001, true)]
     public void EnterGateOfAChapter(int section, int scene, bool online)
     {
-        TestWorld.Lua("function LoadConfig(name, sceneId) return '0' end");
         GateMgr.Instance.EnterGate(1, 1, section, 0);
         Frames(2);
         TestWorld.Until(() => GameSceneMgr.Instance.isLoadingComplate);
@@ -390,16 +387,24 @@ public class SceneTests : WorldTest
     }
 
     // D15: a monster killed offline drops its share of the dungeon's gold for the actor; with a
-    // dark-matter unit (the Lua side's LoadConfig names its template) a dark-matter drop for it too.
+    // dark-matter unit (the Lua config names its template by scene) a dark-matter drop for it too.
     [Theory]
-    [InlineData(0, 1)]
-    [InlineData(20102, 2)]
-    public void OfflineKillDrops(int darkMatter, int drops)
+    [InlineData("0", 1)]
+    [InlineData("20102", 2)]
+    public void OfflineKillDrops(string darkMatter, int drops)
     {
-        TianyuBattle dungeon = TestWorld.Dungeon(darkMatter);
-        int before = ItemDropUnitManager.Instance.Count;
-        ((BattleLocal)dungeon.Battle).Zone.Post(new CommonAI.Zone.UnitDeadEvent { object_id = dungeon.GetFirstBattleUnitByTemplate(20101).ObjectID });
-        Frames(1);
-        Assert.Equal(drops, ItemDropUnitManager.Instance.Count - before);
+        TestWorld.Lua("require('textConfig/DarkMatterConfig')[20001] = '" + darkMatter + "'");
+        try
+        {
+            TianyuBattle dungeon = TestWorld.Dungeon();
+            int before = ItemDropUnitManager.Instance.Count;
+            ((BattleLocal)dungeon.Battle).Zone.Post(new CommonAI.Zone.UnitDeadEvent { object_id = dungeon.GetFirstBattleUnitByTemplate(20101).ObjectID });
+            Frames(1);
+            Assert.Equal(drops, ItemDropUnitManager.Instance.Count - before);
+        }
+        finally
+        {
+            TestWorld.Lua("require('textConfig/DarkMatterConfig')[20001] = '0'");
+        }
     }
 }

@@ -157,10 +157,9 @@ public static class TestWorld
     }
 
     /// <summary>From the city into the dungeon 20001 (an offline battle), the way the Lua side enters
-    /// it; the Lua side's LoadConfig names the template of the dark-matter unit (0: none).</summary>
-    public static TianyuBattle Dungeon(int darkMatterTemplate = 0)
+    /// it.</summary>
+    public static TianyuBattle Dungeon()
     {
-        Lua("function LoadConfig(name, sceneId) return '" + darkMatterTemplate + "' end");
         GateMgr.Instance.EnterGateByDungeonId(20001);
         Until(() => TianyuBattle.Instance is BattleClientLocal && TianyuBattle.Instance.Actor != null && GameSceneMgr.Instance.isLoadingComplate);
         return TianyuBattle.Instance;

@@ -20,4 +20,22 @@ return {
     STORY_SKIP = "Skip",
     STORY_SKIP_TIP = "Tap to skip",
     noticeMessageTip = "The game is under maintenance. Quit now?",
+    -- Battle overlay: the floor ({0}), the end of the time, revives left ({0}), the exit confirms,
+    -- a level ({0}) and the trial's count ({0} of {1}).
+    mokucengshu = "Floor {0}",
+    jijiangtuichu = "Time is up",
+    fuhuocishu = "Revives left: {0}",
+    gatequittip = "Leave the dungeon?",
+    gatequittip_team = "Leave the dungeon and go back to the city?",
+    COMMON_TEXT_LV1 = "Lv.{0}",
+    hero_count = "{0}/{1}",
+    GongHuiBaoxiang = "The guild chest has appeared. Enter the guild battle?",
+    -- pet_head_<pet template id>: the pet's head tile in the chongwu atlas.
+    pet_head_30101 = "1",
+    -- Monster bubbles: fleeing, angry, calling for help, charging, frenzied.
+    qipao_taopao = "Run!",
+    qipao_fennu = "You made me angry!",
+    qipao_hujiu = "Help me!",
+    qipao_chongfeng = "Charge!",
+    qipao_fakuang = "Aaargh!",
 }
