@@ -1,9 +1,9 @@
 // Stand-in for the game server (gate, connector and area servers); see README. It runs in the
 // host's process: a Pomelo client stand-in that connects to the address in its settings
 // (gameserver.json) reaches it, and it answers each request from that request's values and a
-// small state of its own (accounts' roles, the bound role and its scene, the zone of the scene it
-// entered: ZoneServer.cs). Requests it has no rule for answer a plain success. The host and
-// tests start, stop and reset it and send pushes.
+// small state of its own (accounts' roles, the bound role and its scene, of the type the scene's
+// data names, the zone of the scene it entered: ZoneServer.cs). Requests it has no rule for answer
+// a plain success. The host and tests start, stop and reset it and send pushes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,7 +23,8 @@ namespace StandIns
         public int port;
         public int maxRolesPerServer;
         public int startSceneId;
-        public int startSceneType;
+        /// <summary>The protocol's scene type of each scene type the scene data names (mSceneType).</summary>
+        public Dictionary<string, int> sceneTypes;
         public int dungeonSceneType;
         /// <summary>The gate type (1 plain, 2 boss ...) and the reward of a dungeon entered.</summary>
         public int dungeonGateType;
@@ -311,7 +312,7 @@ namespace StandIns
                 basic.s2c_avatar_list.Add(new CreatePlayerAvatarInfoNew { id = part.id, pos = part.pos });
                 basic.s2c_avatar_model_list.Add(new AvatarModelInfo { avatarType = part.pos, modelId = model.model_route, color = color });
             }
-            mRoles.Add(new Role { Uid = session.Uid, LogicServerId = session.LogicServerId, Basic = basic, SceneId = Settings.startSceneId, SceneType = Settings.startSceneType });
+            mRoles.Add(new Role { Uid = session.Uid, LogicServerId = session.LogicServerId, Basic = basic, SceneId = Settings.startSceneId });
             return new CreatePlayerResponse { s2c_player = basic };
         }
 
@@ -323,6 +324,7 @@ namespace StandIns
                 return Error("no such role");
             }
             session.Role = role;
+            role.SceneType = SceneTypeOf(role.SceneId);
             return new BindPlayerResponse { s2c_player = role.Basic, s2c_sceneId = role.SceneId, s2c_sceneType = role.SceneType };
         }
 
@@ -341,8 +343,18 @@ namespace StandIns
             }
             if (route == "area.playerHandler.changeArea")
             {
+                if (ZoneData.LoadScene((int)msg["areaId"]) == null)
+                {
+                    return Error("no such scene");
+                }
                 role.SceneId = (int)msg["areaId"];
             }
+            else
+            {
+                // Leaving a dungeon (or the guild's grounds, or exploring) goes back to the city.
+                role.SceneId = Settings.startSceneId;
+            }
+            role.SceneType = SceneTypeOf(role.SceneId);
             session.PushAfterAnswer("onChangeAreaPush", new ChangeAreaPush { s2c_sceneId = role.SceneId, s2c_sceneType = role.SceneType, s2c_dayOrNight = 1 });
             return null;
         }

@@ -27,6 +27,12 @@ namespace StandIns
             get { return mZoneData ?? (mZoneData = new DataRoot(new TianyuTemplateFactory())); }
         }
 
+        /// <summary>The protocol's type of a scene: the one its scene data names.</summary>
+        private int SceneTypeOf(int sceneId)
+        {
+            return Settings.sceneTypes[((TianyuSceneProperties)ZoneData.LoadScene(sceneId).Properties).mSceneType.ToString()];
+        }
+
         /// <summary>The zone the first open connection's role is in (null when none).</summary>
         public static EditorScene Zone()
         {

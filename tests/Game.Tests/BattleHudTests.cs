@@ -23,7 +23,7 @@ public class BattleHudTests : WorldTest
     {
         TestWorld.City();
         GameSceneMgr.Instance.ChangeSceneByTransport("20001");
-        TestWorld.Until(() => Entered(PublicConst.SceneType.MainCity));
+        TestWorld.Until(() => Entered(PublicConst.SceneType.Dungeon));
         GameServer.Push("onChangeAreaPush", new ChangeAreaPush { s2c_sceneId = 20001, s2c_sceneType = (int)PublicConst.SceneType.Dungeon_Team, s2c_dayOrNight = 1 });
         TestWorld.Until(() => Entered(PublicConst.SceneType.Dungeon_Team));
         mBattle = TianyuBattle.Instance;
@@ -37,10 +37,10 @@ public class BattleHudTests : WorldTest
         base.Dispose();
     }
 
-    static bool Entered(PublicConst.SceneType type)
+    static bool Entered(PublicConst.SceneType type, int scene = 20001)
     {
         return DataMgr.Instance.UserData.mSceneType == type && TianyuBattle.Instance != null && TianyuBattle.Instance.SceneData != null
-            && TianyuBattle.Instance.SceneData.ID == 20001 && TianyuBattle.Instance.Actor != null && GameSceneMgr.Instance.isLoadingComplate;
+            && TianyuBattle.Instance.SceneData.ID == scene && TianyuBattle.Instance.Actor != null && GameSceneMgr.Instance.isLoadingComplate;
     }
 
     static BattleClose Overlay
@@ -163,7 +163,7 @@ public class BattleHudTests : WorldTest
         UIHost.Click("bt_ok");
 
         Assert.Equal(new[] { "area.teamDungeonHandler.leaveDungeon" }, mRoutes);
-        TestWorld.Until(() => Entered(PublicConst.SceneType.MainCity));
+        TestWorld.Until(() => Entered(PublicConst.SceneType.MainCity, 10001));
     }
 
     // G11, G12: a result shows the win panel, which fades out in 1.5 s and leaves the exit effect;

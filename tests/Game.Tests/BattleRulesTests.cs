@@ -97,7 +97,9 @@ public class BattleRulesTests : WorldTest
         Assert.True(TianyuNetManage.Instance.IsNet);
     }
 
-    // D14: the actor entering a transport region, within (W+H)/4 of its centre, asks to go.
+    // D14: the actor entering a transport region, within (W+H)/4 of its centre, asks to go. Wolf
+    // Valley is a dungeon by its scene data: the server runs it as one, under the battle HUD (skills,
+    // no city menu), and leaving it goes back to the city.
     [Fact]
     public void TransportRegionSendsTheActorOn()
     {
@@ -108,7 +110,22 @@ public class BattleRulesTests : WorldTest
 
         DataMgr.Instance.UserData.Seek(10001, 96f, 185);
         TestWorld.Until(() => mRoutes.Contains("area.playerHandler.changeArea"));
-        TestWorld.Until(() => TianyuBattle.Instance != null && TianyuBattle.Instance.SceneData != null && TianyuBattle.Instance.SceneData.ID == 20001);
+        TestWorld.Until(() => InScene(20001));
+        Assert.Equal(PublicConst.SceneType.Dungeon, DataMgr.Instance.UserData.mSceneType);
+        Assert.Equal(BattleClientType.Local, BattleClientData.Instance.BattleType);
+        Assert.True(UIHost.IsShown(UIHost.Find("skill0")));
+        Assert.Null(UIHost.Find("bt_bag"));
+
+        GateMgr.Instance.EnterCity();
+        TestWorld.Until(() => InScene(10001));
+        Assert.Equal(PublicConst.SceneType.MainCity, DataMgr.Instance.UserData.mSceneType);
+        Assert.NotNull(UIHost.Find("bt_bag"));
+    }
+
+    static bool InScene(int scene)
+    {
+        return TianyuBattle.Instance != null && TianyuBattle.Instance.SceneData != null && TianyuBattle.Instance.SceneData.ID == scene
+            && TianyuBattle.Instance.Actor != null && GameSceneMgr.Instance.isLoadingComplate;
     }
 
     // G21: a red point shows on its menu button; cleaning a child zeroes it and hides the dot.
