@@ -185,6 +185,8 @@ namespace Assets.Scripts.Game.Story.Action
                 _type = Action;
             else if (all)
                 _type = All;
+            else
+                _type = Time;
         }
         public override void OnStart(StoryPlayer sp)
         {
