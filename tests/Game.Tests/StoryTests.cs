@@ -55,7 +55,8 @@ public class StoryTests
         Assert.False(again.IsEnd());
     }
 
-    // H3: names filled in, image and expression tags rewritten, the text wrapped in its font size.
+    // H3: names filled in, image and expression tags rewritten, other tags (a colour among them)
+    // kept, the text wrapped in its font size.
     [Fact]
     public void TalkRewritesItsText()
     {
@@ -63,14 +64,14 @@ public class StoryTests
         DataMgr.Instance.UserData.StoryPetName = "Cat";
         Talk talk = StoryAction.PopStoryAction<Talk>();
         talk.name = "<name>";
-        talk.content = "hi<#abc_12> <@face_3><b>";
+        talk.content = "hi<#abc_12> <@face_3><b><color=#f00>";
         talk.fontSize = 20;
 
         talk.OnStart(StoryPlayer.GetInstance());
 
         Assert.Equal("Hero", talk.name);
         Assert.Equal("<font size='20'>hi<h img=\"#abc/output/abc.xml,abc,12\">T</h> "
-            + "<h spr=\"static/dynamic_expression/face/effect.xml,face,3\">H</h><b></font>", talk.content);
+            + "<h spr=\"static/dynamic_expression/face/effect.xml,face,3\">H</h><b><color=#f00></font>", talk.content);
 
         Talk pet = StoryAction.PopStoryAction<Talk>();
         pet.name = "my <pet>";

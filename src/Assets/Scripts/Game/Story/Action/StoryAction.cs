@@ -149,14 +149,18 @@ namespace Assets.Scripts.Game.Story.Action
             // Tags with '#' become static images and tags with '@' become dynamic expressions; '#'
             // is checked first. The text after the two leading characters and before the first '_'
             // is the name, and the rest up to '>' is the second value. Example: "<#abc_12>" gives
-            // "abc" and "12". A tag without '_' makes Substring throw. Other tags are left as they
-            // are.
+            // "abc" and "12". A '#' tag without '_' is left as it is; an '@' tag without '_' makes
+            // Substring throw. Other tags are left as they are.
             MatchCollection matches = Regex.Matches(content, _pattern);
             foreach (Match m in matches)
             {
                 if (m.Value.Contains("#"))
                 {
                     int indexP = m.Value.IndexOf('_');
+                    if (indexP < 0)
+                    {
+                        continue;
+                    }
                     string name = m.Value.Substring(2, indexP - 2);
                     string path = m.Value.Substring(indexP + 1, m.Value.LastIndexOf('>') - indexP - 1);
                     content = content.Replace(m.Value, String.Format(_staticPattern, name, path));
