@@ -637,9 +637,9 @@ public class BattleRun : MonoBehaviour {
         {
             if (mAsyncLocalHandle != null)
             {
-                // A pending build is dropped only when both the scene id and the battle type
-                // differ. If only one of them differs, the existing handle is kept and reused.
-                if (mAsyncLocalHandle.SceneID != UserDatas.SceneID && mAsyncLocalHandle.SceneType != BattleClientData.Instance.BattleType)
+                // A pending build is dropped when either the scene id or the battle type
+                // differs. Only a handle matching both is kept and reused.
+                if (mAsyncLocalHandle.SceneID != UserDatas.SceneID || mAsyncLocalHandle.SceneType != BattleClientData.Instance.BattleType)
                 {
                     mAsyncLocalHandle.IsDispose = true;
                     if (mAsyncLocalHandle.LocalPlay != null)
