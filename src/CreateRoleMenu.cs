@@ -753,6 +753,10 @@ public class CreateRoleMenu : LoadingInterface
     {
         TianyuNetManage.Instance.NetClient.GameSocket.roleHandler.onGetCreatePlayerConfigRequest((PomeloException ex, OnGetCreatePlayerConfigResponse data) =>
         {
+            if (ex != null || data == null)
+            {
+                return;
+            }
             Debug.Log("getCreateData---" + data.weapon_type);
             s2c_create_role_model_list = data.s2c_create_role_model_list;
             // The server sends 99 to mean "no preferred class". Any other value is used directly
