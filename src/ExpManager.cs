@@ -260,7 +260,7 @@ public class ExpManager : MonoBehaviour
         float maxExp = DataMgr.Instance.UserData.TryToGetIntAttribute(UserDatas.NotiFyStatus.MAXEXP, 0);
         // Experience lower than before with no level change shown to the bar: jump straight to the
         // new percent without animating.
-        if (cExp < exp)
+        if (cExp < exp && lastLevel >= cLevel)
         {
             float percent = (float)cExp / (float)mExp;
             m_bBatStart = false;

@@ -85,7 +85,7 @@ public class HudTests : WorldTest
     }
 
     // G5, G7: the level, VIP and power pushes reach the hero panel; a new level fills the exp bar,
-    // then plays the level-up.
+    // then plays the level-up, also when the new level starts with less exp than before.
     [Fact]
     public void LevelVipAndPowerPushes()
     {
@@ -96,6 +96,7 @@ public class HudTests : WorldTest
         Assert.Equal(1200, DataMgr.Instance.UserData.TryToGetIntAttribute(UserDatas.NotiFyStatus.FIGHTPOWER, 0));
 
         TianyuSoundManager.GetTianyuInstance().stopPlaySound();
+        HudManager.Instance.LevelExpPush(1, 1, 30, 200);
         HudManager.Instance.LevelExpPush(1, 2, 10, 200);
 
         Assert.Equal("2", Text(Hero, "dj1"));
