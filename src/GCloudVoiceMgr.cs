@@ -402,6 +402,12 @@ public class GCloudVoiceMgr
             DataMgr.Instance.LoginData.SendChatMessage(mSendData.mChanle, result + "</font>", mSendData.mFaName, FileID, 0,
             mSendData.mToRid, time, mSendData.mResponse);
         }
+        else
+        {
+            FloatingTipsU.Instance.ShowFloatingTips(luaFunction.Instance.getLuaString("textConfig/AllText", "chat_tips6"));
+
+            luaFunction.Instance.doLuaFunction("iosToUnity", "fasong", "chenggong");
+        }
     }
 
     /// <summary>
