@@ -128,7 +128,7 @@ public class HeroInfoHud : IObserver<UserDatas>
         UECanvas bxz = mRoot.GetUI("bxz") as UECanvas;
         NewUGuiManger.Instance.InitAnchorLayer(bxz, 12);
         UECanvas gnk1 = mRoot.GetUI("gnk1") as UECanvas;
-        NewUGuiManger.Instance.InitAnchorLayer(bxz, 1);
+        NewUGuiManger.Instance.InitAnchorLayer(gnk1, 1);
 
         mName = mRoot.GetUI("xzmn1") as UELabel;
         mLockHP = mRoot.GetUI("st") as UEImageBox;
@@ -232,7 +232,16 @@ public class HeroInfoHud : IObserver<UserDatas>
            label1.Text = luaFunction.Instance.getLuaString("textConfig/ItemText", "attrName"+thisInfo.attrs.percentArray[0].id)+"+"+thisInfo.attrs.percentArray[0].value;
        }
        label2.Text = luaFunction.Instance.getLuaString("textConfig/AllText", "activityBuy_shengyu") +thisInfo.surplusTime+ luaFunction.Instance.getLuaString("textConfig/AllText", "redtips18");
-       yaojiTimeLabelList.Add(label2);
+       int oldRow = yaojiTimeLabelList.IndexOf(label2);
+       if (oldRow >= 0)
+       {
+           yaojiTimeLabelList[oldRow] = null;
+       }
+       while (yaojiTimeLabelList.Count <= obj.UserTag)
+       {
+           yaojiTimeLabelList.Add(null);
+       }
+       yaojiTimeLabelList[obj.UserTag] = label2;
     }
     /// <summary>
     /// 刷新药剂时间
@@ -247,7 +256,7 @@ public class HeroInfoHud : IObserver<UserDatas>
             // after 30.5 elapsed seconds shows 89.
             if (yaojiTime <= thisInfo.surplusTime)
             {
-               UELabel label = yaojiTimeLabelList[i];
+               UELabel label = i < yaojiTimeLabelList.Count ? yaojiTimeLabelList[i] : null;
                if (label != null)
                {
                    int time = (int)(thisInfo.surplusTime - yaojiTime);
@@ -691,8 +700,8 @@ public class HeroInfoHud : IObserver<UserDatas>
         }
 
 
-        AddBuffIcon(buff.IconName);
         buffList.Add(buff);
+        AddBuffIcon(buff.IconName);
 
     }
 
