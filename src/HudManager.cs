@@ -484,11 +484,14 @@ public class HudManager : DisplayNode
     }
 
     /// <summary>
-    /// HeroInfo is used without a null check here, unlike the other push methods.
+    /// HeroInfo is checked for null here, like in the other push methods.
     /// </summary>
     public void addVipExpPush(int level) 
     {
-        HeroInfo.updateVip(level);
+        if (HeroInfo != null)
+        {
+            HeroInfo.updateVip(level);
+        }
     }
 
     /// <summary>
