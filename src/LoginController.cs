@@ -183,9 +183,9 @@ public class LoginController : MonoBehaviour
 
         string s = UpdateNotice.Instance.YHTContent;
         UpdateVersionMessage msg = TianyuHttpMsgUtils.ParseJsonString<UpdateVersionMessage>(s);
-        // msg is read in the branch and after it without a null check. An empty or unparsable
-        // YHTContent makes msg null, and the SubmitGameData call below then throws.
-        if (s.Length > 0 && !UpdateNotice.Instance.is_show_Notice)
+        // An empty or unparsable YHTContent makes msg null. The notice and the SubmitGameData
+        // call below are then skipped.
+        if (msg != null && s.Length > 0 && !UpdateNotice.Instance.is_show_Notice)
         {
             if (msg.repair_notice_state == 1)
             {
@@ -206,7 +206,10 @@ public class LoginController : MonoBehaviour
         }
 
         //index3  roleName 一键注册(1、是，0、否)
-        SdkController.Instance.SubmitGameData(SDKEvent.SDKCreateRole, "" + msg.isQuickReg, string.Empty);
+        if (msg != null)
+        {
+            SdkController.Instance.SubmitGameData(SDKEvent.SDKCreateRole, "" + msg.isQuickReg, string.Empty);
+        }
     }
 
     public void switchStart()
