@@ -67,7 +67,7 @@ public class LoginOfficial{
 		mAccountInput.Input.Text = acc;
 		mPasswordInput.Input.Text = pas;
 		mAccountInput.Input.contentType = UnityEngine.UI.InputField.ContentType.Alphanumeric;
-		mPasswordInput.Input.contentType = UnityEngine.UI.InputField.ContentType.Alphanumeric;
+		mPasswordInput.Input.contentType = UnityEngine.UI.InputField.ContentType.Password;
 		UEImageBox mask = mRoot.GetUI("img_mask") as UEImageBox;
 		var logoSpr = GameUtil.CreateUnityImage("loginbg_" + PublicConst.Channel, "/big_picture/", ".png");
 		if (logoSpr!=null)

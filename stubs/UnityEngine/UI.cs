@@ -71,6 +71,7 @@ namespace UnityEngine.UI
         public enum ContentType
         {
             Alphanumeric = 2,
+            Password = 7,
         }
     }
 
