@@ -167,7 +167,7 @@ public class LookAtTarget : MonoBehaviour
             }
             UIZhuan.transform.localEulerAngles = new Vector3(0, 0, aw);
         }
-        else
+        else if (mIsShow)
         {
             DoEnd();
         }

@@ -351,7 +351,7 @@ public class HudTests : WorldTest
     }
 
     // G22: a look-at event points the blinking arrows at the place from the actor, on the place's
-    // side; they go once the actor is within 5 of it.
+    // side; hidden a while, they come back; they go once the actor is within 5 of it.
     [Fact]
     public void ArrowsPointAtThePlace()
     {
@@ -365,6 +365,11 @@ public class HudTests : WorldTest
         Assert.NotEqual(lit, string.Concat(look.JianTou.Select(a => a.enabled ? 1 : 0)));
         Vector2 away = new Vector2(100, 40 - mBattle.Actor.Info.BodyHeight) - new Vector2(160, 100);
         Assert.Equal(360 - Vector2.Angle(Vector2.up, away), look.UIZhuan.transform.localEulerAngles.z, 2);
+
+        look.Hide(true);
+        Frames(1);
+        look.Hide(false);
+        Assert.True(look.UIRoot.activeSelf);
 
         Push(new LookAtEvent { target = string.Empty, x = 101, y = 42 });
         Frames(1);
