@@ -1052,6 +1052,10 @@ public class MapUI
         if (!_mUnitPointList.ContainsKey(uid))
         {
             CommonUnity3D.UGUIEditor.UI.UEImageBox pointNode = __GetSmallMapPointFromUnit(unit, string.Empty);
+            if (pointNode == null)
+            {
+                return;
+            }
             CommonUnity3D.UGUIEditor.UI.UECanvas node = new CommonUnity3D.UGUIEditor.UI.UECanvas();
             node.Name = "pointNode";
             //绕中心点旋转
@@ -1119,6 +1123,10 @@ public class MapUI
         if (_mUnitPointList.TryGetValue(uid, out node))
         {
             CommonUnity3D.UGUIEditor.UI.UEImageBox pointNode = __GetSmallMapPointFromUnit(unit, img);
+            if (pointNode == null)
+            {
+                return;
+            }
             pointNode.Position2D = UnityEngine.Vector2.zero;
             node.Size2D = pointNode.Size2D;
             node.RemoveAllChildren(true);
@@ -1128,6 +1136,10 @@ public class MapUI
         else
         {
             CommonUnity3D.UGUIEditor.UI.UEImageBox pointNode = __GetSmallMapPointFromUnit(unit, img);
+            if (pointNode == null)
+            {
+                return;
+            }
             node = new CommonUnity3D.UGUIEditor.UI.UECanvas();
             node.Transform.pivot = new UnityEngine.Vector2(0.5f, 0.5f);
             pointNode.Position2D = UnityEngine.Vector2.zero;
