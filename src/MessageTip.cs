@@ -157,9 +157,17 @@ public class MessageTip
         luaFunction.Instance.doLuaFunction("showMessageTipButton", enableSubscript, count);
     }
 
+    // An answered tip leaves the queue, so the corner button does not show it again.
+    private void RemoveAnswered(TipType type, int id)
+    {
+        mListData.RemoveAll(d => d.type == type && d.id == id);
+        updateSubscript();
+    }
+
     // 好友请求
     public void RequestFriends(bool okOrCancel, int id)
     {
+        RemoveAnswered(TipType.Message_Friends, id);
         if( okOrCancel )
         {
             // 5 accepts and 6 declines; the Lua FriendsInvite side reads these codes.
@@ -173,6 +181,7 @@ public class MessageTip
     // 关卡请求
     public void RequestTeam(bool okOrCancel, int id)
     {
+        RemoveAnswered(TipType.Message_Team, id);
         if (okOrCancel)
         {
             // Declining a team invite sends nothing.
@@ -185,6 +194,7 @@ public class MessageTip
     // 序章请求
     public void RequestMoku(bool okOrCancel, int id)
     {
+        RemoveAnswered(TipType.Message_Moku, id);
         if(okOrCancel)
         {
             luaFunction.Instance.doLuaFunction("AgreeMokuInvite", id);
@@ -204,12 +214,14 @@ public class MessageTip
     // 家族请求
     public void RequestFamily(bool okOrCancel, int id)
     {
+        RemoveAnswered(TipType.Message_Family, id);
         // Family uses 0 for accept and 1 for decline, the opposite order to the friends codes.
         luaFunction.Instance.doLuaFunction("FamilyInvite", id, okOrCancel ? 0 : 1);
     }
     // 军团请求
     public void RequestGuild(bool okOrCancel, int id)
     {
+        RemoveAnswered(TipType.Message_Guild, id);
         // Declining a guild invite sends nothing.
         if( okOrCancel )
         {

@@ -305,7 +305,7 @@ public class HudTests : WorldTest
     }
 
     // G19: an invitation opens a confirm; declining a dungeon invitation tells the server; the badge
-    // button shows the queued ones oldest first.
+    // button shows the queued ones oldest first, and an answered one leaves the queue.
     [Fact]
     public void InvitationsConfirmAndQueue()
     {
@@ -320,6 +320,10 @@ public class HudTests : WorldTest
         UIHost.Click("bt_cancel");
 
         Assert.Equal(new[] { "area.mokuDungeonHandler.inviteAgree" }, mRoutes);
+        Assert.Equal(new[] { 8 }, MessageTip.Instance.mListData.Select(d => d.id));
+
+        MessageTip.Instance.InsertData(MessageTip.TipType.Message_Team, "Join the team?", 9);
+        UIHost.Click("bt_ok");
         Assert.Equal(new[] { 8 }, MessageTip.Instance.mListData.Select(d => d.id));
     }
 
