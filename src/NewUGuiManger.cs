@@ -825,7 +825,7 @@ public class NewUGuiManger : UIEditor
     /// </summary>
     public bool IsUiLayerAllShow()
     {
-        for (int i=mAllMenuList.Count-1;i>0;i--)
+        for (int i=mAllMenuList.Count-1;i>=0;i--)
         {
             if (mAllMenuList[i].InUiLayer == 1 && mAllMenuList[i].Visible && mAllMenuList[i].mRoot.Visible)
             {

@@ -78,7 +78,8 @@ public class UiManagerTests
         Assert.Equal(5, effect.transform.GetChild(0).gameObject.layer);
     }
 
-    // G3: a cached panel is made once for its tag; the scene change hides the cached panels.
+    // G3: a cached panel is made once for its tag; the scene change hides the cached panels. While a
+    // UI-layer panel is shown, even the only one, the scene is masked.
     [Fact]
     public void CachedPanelIsMadeOnce()
     {
@@ -88,8 +89,10 @@ public class UiManagerTests
 
         Assert.Same(panel, NewUGui.CreateCS("common_fox/ui_alert.gui.xml", NewUGui.UILayer.UI, 0, tag, true));
         Assert.Same(panel, NewUGuiManger.Instance.GetUiByTagId(tag));
+        Assert.True(NewUGuiManger.Instance.IsUiLayerAllShow());
         NewUGuiManger.Instance.SetCacheVisible(false);
         Assert.False(UIHost.IsShown(panel));
+        Assert.False(NewUGuiManger.Instance.IsUiLayerAllShow());
         panel.CloseAndDestroy();
         Assert.Null(NewUGuiManger.Instance.GetUiByTagId(tag));
         Assert.NotSame(panel, NewUGui.CreateCS("common_fox/ui_alert.gui.xml", NewUGui.UILayer.UI, 0, tag, true));
