@@ -399,7 +399,7 @@ public class TargetInfoHud : IObserver<UserDatas>
             float p = max_hp == 0 ? 0 : (HP) / (hpRule);
             // Casting to int truncates the per-layer value. num can therefore differ slightly from
             // an exact float division.
-            int num = newHP / (int)hpRule;
+            int num = (int)hpRule == 0 ? 0 : newHP / (int)hpRule;
 
             // When health falls exactly on a layer boundary, show the lower layer as full instead
             // of the next layer as empty. Example: 16666 of 25000 gives num 2, HP about 0, so the
@@ -961,9 +961,9 @@ public class TargetInfoHud : IObserver<UserDatas>
 
             }
         }
-        AddBuffIcon(buff.IconName);
-
         buffList.Add(buff);
+
+        AddBuffIcon(buff.IconName);
     }
 
     /// <summary>
@@ -1031,7 +1031,7 @@ public class TargetInfoHud : IObserver<UserDatas>
         catch (System.Exception e)
         {
             // A bad icon name drops the last listed buff. This assumes AddBuffIcon was called for
-            // that entry, as BuffAdd does before adding it.
+            // that entry, as BuffAdd does after adding it.
             Debugger.LogError("buff icon id config error  buff count " + buffList.Count + " , message " + (e.Message));
             buffList.Remove(buffList[buffList.Count - 1]);
         }
