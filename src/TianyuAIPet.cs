@@ -167,7 +167,7 @@ public class TianyuAIPet : TianyuAIUnit
                 PlayerVisibleDataB2C myself = ZUnit.SyncInfo.VisibleInfo as PlayerVisibleDataB2C;
                 // The player's own pet is always shown. Other players' pets follow the show-others
                 // setting.
-                if (main.PlayerUUID == myself.BaseInfo.MasterUUId)
+                if (main == null || myself == null || main.PlayerUUID == myself.BaseInfo.MasterUUId)
                 {
                     ShowUnit(true);
                 }
