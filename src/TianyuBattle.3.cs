@@ -828,7 +828,7 @@ public partial class TianyuBattle
     /// <param name="playerId"></param>
     public void ReliveAni(int playerId)
     {
-        if (playerId == Actor.ObjectID)
+        if (Actor.PlayerUUID == playerId.ToString())
         {
             // 播放过death动画之后，会自动播放到剧情
             if (!Assets.Scripts.Setting.ProjectSetting.IsStartWithBattleRun)

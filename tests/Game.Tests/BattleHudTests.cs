@@ -295,4 +295,15 @@ public class BattleHudTests : WorldTest
         Assert.False(rescue.gameObject.activeSelf);
         Assert.Equal(new[] { "area.battleHandler.processHelpRelive" }, mRoutes);
     }
+
+    // G20: the actor's own revive closes its death panel.
+    [Fact]
+    public void ActorsReviveClosesTheDeathPanel()
+    {
+        LuaRecord("CloseUiByTag");
+        GameServer.Push("onRelivePush", new RelivePush { playerId = int.Parse(mBattle.Actor.PlayerUUID) });
+        Frames(1);
+
+        Assert.Contains("CloseUiByTag " + UITAG.GetTag("GameUiCommonDead"), LuaCalls());
+    }
 }
