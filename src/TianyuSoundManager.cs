@@ -608,6 +608,7 @@ public class TianyuSoundManager : SoundManager
     public void CleanVoice()
     {
         ReleaseClip(mVoiceSource);
+        RemoveDynamicMap(mCurrntVoiceName);
     }
 
     public void CleanResourceMap(bool cleanDynamic, bool cleanStatic)
