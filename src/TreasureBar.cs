@@ -165,8 +165,12 @@ public class TreasureBar : MonoBehaviour
             TianyuNetManage.Instance.NetClient.GameSocket.rewardTaskHandler.completeFindItemTaskRequest(DataMgr.Instance.UserData.TreasureId, delegate(PomeloException ex, pomelo.area.CompleteFindItemTaskResponse responce)
             {
 
-                // The stored treasure is cleared in the reply callback whether or not the
-                // exception argument is set, so a failed reply also clears it.
+                // The stored treasure is cleared in the reply callback only when the
+                // exception argument is not set, so a failed reply keeps it.
+                if (ex != null)
+                {
+                    return;
+                }
                 DataMgr.Instance.UserData.TreasureId = 0;
                 DataMgr.Instance.UserData.TreasurePoint = string.Empty;
 
