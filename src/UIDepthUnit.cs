@@ -46,12 +46,12 @@ public class UIDepthUnit
 
     public void SetDepth(int depth)
     {
-        // The depth argument is ignored; the stored target and depth are reapplied.
-        SetDepth(m_Target, m_Depth);
+        // The stored target is kept and the given depth is applied.
+        SetDepth(m_Target, depth);
     }
     public void SetDepth(GameObject go, int depth)
     {
-        SetDepth(m_Target, m_Depth, m_IsUI);
+        SetDepth(go, depth, m_IsUI);
     }
 
     public void SetDepth(GameObject go, int depth, bool isUI)
