@@ -236,12 +236,22 @@ public class UnitEffectMono : MonoBehaviour
     {
         this.delay = _delay;
         this.last = _last;
+        isStart = false;
+        isStop = false;
+        isUnload = false;
+        timeCount = 0f;
+        check_count = 0f;
         StartCoroutine(DoPlay());
     }
 
     public void Play(float _delay)
     {
         this.delay = _delay;
+        isStart = false;
+        isStop = false;
+        isUnload = false;
+        timeCount = 0f;
+        check_count = 0f;
         StartCoroutine(DoPlay());
     }
 
@@ -315,6 +325,7 @@ public class UnitEffectMono : MonoBehaviour
                 if (list[i] != null)
                 {
                     list[i].enabled = true;
+                    list[i].speed = 1;
                 }
             }
         }
@@ -604,7 +615,7 @@ public class UnitEffectMono : MonoBehaviour
                     // a looping Animator does not hold off removal.
                     float current_state_time = list[i].GetCurrentAnimatorStateInfo(0).normalizedTime;
                     //最后一个动画播放完毕了
-                    if (current_state_time < 1f)
+                    if (current_state_time < 1f && list[i].speed != 0)
                     {
                         return false;
                     }
