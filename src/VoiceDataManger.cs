@@ -38,21 +38,23 @@ public class VoiceDataManger
     {
         lock (QueueLocker)
         {
-            foreach (var item in QueueList)
+            var items = QueueList.ToArray();
+            QueueList.Clear();
+            foreach (var item in items)
             {
                 item.action(item.data);
 
             }
-            QueueList.Clear();
         }
         lock (QueueLockerDown)
         {
-            foreach (var item in QueueDownList)
+            var items = QueueDownList.ToArray();
+            QueueDownList.Clear();
+            foreach (var item in items)
             {
                 item.action(item.data);
 
             }
-            QueueDownList.Clear();
         }
     }
 
