@@ -287,7 +287,7 @@ public class VoiceSendAndDown
             memStream.Append(p.Value);
         }
         byte[] fs = Encoding.UTF8.GetBytes(memStream.ToString());
-        System.IO.Stream memStream2 = request.GetRequestStream();
+        System.IO.Stream memStream2 = request.EndGetRequestStream(asynchronousResult);
 
         memStream2.Write(fs, 0, fs.Length);
         // 上传文件
