@@ -60,7 +60,7 @@ public class BattleControllerTests : WorldTest
         return ((BattleLocal)battle.Battle).Zone;
     }
 
-    // E1: the Lua side's "Event.SeekPoint" walks the actor to the named point of the scene.
+    // The Lua side's "Event.SeekPoint" walks the actor to the named point of the scene.
     [Fact]
     public void SeekPointEventWalksThere()
     {
@@ -68,7 +68,7 @@ public class BattleControllerTests : WorldTest
         TestWorld.Until(() => Vector2.Distance(mCity.Actor.ZonePos, new Vector2(60, 90)) < 1);
     }
 
-    // E2: a dungeon's layer takes the drop settings of its scene type.
+    // A dungeon's layer takes the drop settings of its scene type.
     [Fact]
     public void LayerInitTakesTheDropSettings()
     {
@@ -79,7 +79,7 @@ public class BattleControllerTests : WorldTest
         Assert.Equal(3f, ItemDropUnitManager.Instance.SceneItemAdsorptionDistance);
     }
 
-    // E2: a decoration the zone switches on shows, and turns on the regions of its kind.
+    // A decoration the zone switches on shows, and turns on the regions of its kind.
     [Fact]
     public void DecorationSwitchesItsRegions()
     {
@@ -90,7 +90,7 @@ public class BattleControllerTests : WorldTest
         Assert.True(DataMgr.Instance.RegionManager.AllRegions().Find(r => r.Name == "monster_area").Enable);
     }
 
-    // E2: units entering and leaving the zone get and lose their views.
+    // Units entering and leaving the zone get and lose their views.
     [Fact]
     public void UnitsEnterAndLeave()
     {
@@ -104,7 +104,7 @@ public class BattleControllerTests : WorldTest
         Assert.Null(mCity.GetBattleObject(wolf.ID));
     }
 
-    // E3: the zone's alert shows; a chat goes only to whom it is for; after the battle's end,
+    // The zone's alert shows; a chat goes only to whom it is for; after the battle's end,
     // messages are dropped.
     [Theory]
     [InlineData(ChatMessageType.SCENE, "", 5, true)]
@@ -131,7 +131,7 @@ public class BattleControllerTests : WorldTest
         Assert.Equal(0.5f, Time.timeScale);
     }
 
-    // E4: script commands from the zone: a tip, and skill buttons shown or hidden by the story.
+    // Script commands from the zone: a tip, and skill buttons shown or hidden by the story.
     [Fact]
     public void ScriptCommandsFromTheZone()
     {
@@ -147,7 +147,7 @@ public class BattleControllerTests : WorldTest
         Assert.False(Shown("skill1"));
     }
 
-    // E5: the dungeon's time left runs down on the overlay from its 300 seconds.
+    // The dungeon's time left runs down on the overlay from its 300 seconds.
     [Fact]
     public void DungeonClockRunsDown()
     {
@@ -158,7 +158,7 @@ public class BattleControllerTests : WorldTest
         Assert.Equal(left, Text("sjs"));
     }
 
-    // E6: a long seek asks the zone to speed the actor up once it is under way, and to end it near
+    // A long seek asks the zone to speed the actor up once it is under way, and to end it near
     // the end.
     [Fact]
     public void LongSeekSpeedsUp()
@@ -169,7 +169,7 @@ public class BattleControllerTests : WorldTest
         Assert.Equal(new[] { AutoMoveSpeedUp.MoveSpeedState.Up, AutoMoveSpeedUp.MoveSpeedState.End }, speed.ConvertAll(s => s.State));
     }
 
-    // E7: the stick walks the actor, the skill keys cast, a skill costing more anger than the actor
+    // The stick walks the actor, the skill keys cast, a skill costing more anger than the actor
     // has is grayed.
     [Fact]
     public void ActorControl()
@@ -192,7 +192,7 @@ public class BattleControllerTests : WorldTest
         Assert.True(((UETextButton)UIHost.Find("skill1")).IsGray);
     }
 
-    // E10: a seek ends at its point; a stopped seek stops the actor where it is.
+    // A seek ends at its point; a stopped seek stops the actor where it is.
     [Fact]
     public void SeekEndsOrStops()
     {
@@ -210,7 +210,7 @@ public class BattleControllerTests : WorldTest
         Assert.Equal(60, mCity.Actor.Y, 0);
     }
 
-    // E11: a local fight starts auto battle when the setting asks for it (never in the city), for
+    // A local fight starts auto battle when the setting asks for it (never in the city), for
     // a role of the level that unlocks it.
     [Theory]
     [InlineData(1, true)]
@@ -225,7 +225,7 @@ public class BattleControllerTests : WorldTest
         Assert.Equal(guard, Actions<UnitGuardAction>(LocalZone(dungeon)).Exists(a => a.guard));
     }
 
-    // E12: the zone's script names: a guide for this player goes to the Lua side, one for another
+    // The zone's script names: a guide for this player goes to the Lua side, one for another
     // player does not; an end of guide ends it.
     [Theory]
     [InlineData("guide@me@guide12", "DoBattleNoviceGuide 12")]
@@ -238,7 +238,7 @@ public class BattleControllerTests : WorldTest
         Assert.Equal(call == null ? new string[0] : new[] { call }, TestWorld.LuaCalls());
     }
 
-    // E13: walking up to an NPC tells the Lua side and shows the talk button; the button talks.
+    // Walking up to an NPC tells the Lua side and shows the talk button; the button talks.
     [Fact]
     public void NearNpcOffersTalk()
     {
@@ -254,7 +254,7 @@ public class BattleControllerTests : WorldTest
         TestWorld.Until(() => Shown("bt_bag"));
     }
 
-    // E14: a tap on an NPC far away walks to it and, with the Lua side's leave, opens its panel; a
+    // A tap on an NPC far away walks to it and, with the Lua side's leave, opens its panel; a
     // tap on the ground walks there.
     [Fact]
     public void TapOnAnNpcWalksToItAndTalks()
@@ -284,7 +284,7 @@ public class BattleControllerTests : WorldTest
         Frames(1);
     }
 
-    // E15: a ladder target is of a force below 10, neither the actor's nor the actor's less 10.
+    // A ladder target is of a force below 10, neither the actor's nor the actor's less 10.
     [Theory]
     [InlineData(3, true)]
     [InlineData(0, false)]
@@ -298,7 +298,7 @@ public class BattleControllerTests : WorldTest
         Assert.Equal(target ? rival.ID : 0, mCity.Actor.Target.TargetId);
     }
 
-    // E15: watching another player's battle shows that player on the hero panel.
+    // Watching another player's battle shows that player on the hero panel.
     [Fact]
     public void WatchingShowsTheWatchedPlayer()
     {
@@ -311,7 +311,7 @@ public class BattleControllerTests : WorldTest
         TestWorld.Until(() => Text("xzmn1") == "Blademaster");
     }
 
-    // E16: the city shows the menu and the small map, a battle the skills; a win clears the
+    // The city shows the menu and the small map, a battle the skills; a win clears the
     // monsters and keeps the time at normal speed, a loss opens the loss panel.
     [Fact]
     public void CityAndBattleHuds()
@@ -332,7 +332,7 @@ public class BattleControllerTests : WorldTest
         Assert.Contains("OpenUI " + UITAG.GetTag("GateResult_Lose") + " 0", TestWorld.LuaCalls());
     }
 
-    // E17: the map's first dream camera takes the view at once, with its caption; at the end of its
+    // The map's first dream camera takes the view at once, with its caption; at the end of its
     // run the HUD comes back and the Lua side's novice guide goes on.
     [Fact]
     public void DreamCameraRunsItsPath()
@@ -359,7 +359,7 @@ public class BattleControllerTests : WorldTest
         GameSceneMgr.Instance.isDreamScene = false;
     }
 
-    // E18: the weapons of a sex and weapon type: a bow in the left hand, others in the right, none
+    // The weapons of a sex and weapon type: a bow in the left hand, others in the right, none
     // unarmed.
     [Theory]
     [InlineData(TianyuUnitBaseInfo.SexType.Female, TianyuUnitData.WeaponType.Bow, "lhand_buff /res/unit/weapon/female_bow.assetbundles")]

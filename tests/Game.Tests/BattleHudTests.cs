@@ -64,7 +64,7 @@ public class BattleHudTests : WorldTest
         return guard == null ? (bool?)null : guard.guard;
     }
 
-    // G9, G12: the overlay of a dungeon: exit, auto and auction buttons (its module open);
+    // The overlay of a dungeon: exit, auto and auction buttons (its module open);
     // the dungeon's time runs down on it as "mm:ss".
     [Fact]
     public void OverlayShowsItsButtonsAndTheTimeLeft()
@@ -81,7 +81,7 @@ public class BattleHudTests : WorldTest
         Assert.True(hourglass.activeSelf);
     }
 
-    // G9: the saved auto setting turns auto on at the start, except in team and PvP battles; the
+    // The saved auto setting turns auto on at the start, except in team and PvP battles; the
     // trial panel shows in a trial.
     [Theory]
     [InlineData(PublicConst.SceneType.Dungeon_Team, 1, false, false)]
@@ -101,7 +101,7 @@ public class BattleHudTests : WorldTest
         Assert.Equal(trial, UIHost.IsShown(Overlay.mRoot.GetUI("hero")));
     }
 
-    // G9: below the level of Auto_Lv the auto button gives way to its lock, whatever the setting.
+    // Below the level of Auto_Lv the auto button gives way to its lock, whatever the setting.
     [Fact]
     public void AutoBattleLockedBelowItsLevel()
     {
@@ -115,7 +115,7 @@ public class BattleHudTests : WorldTest
         Assert.Null(Guard());
     }
 
-    // G10: the auto button turns auto battle on and keeps the setting; the "hang" effect shows;
+    // The auto button turns auto battle on and keeps the setting; the "hang" effect shows;
     // in a team battle auto counts as enabled once chosen.
     [Fact]
     public void AutoButtonTurnsAutoBattleOnAndKeepsTheSetting()
@@ -137,7 +137,7 @@ public class BattleHudTests : WorldTest
         Assert.Equal(0, ProjectSetting.GetGameSetting(14));
     }
 
-    // G10: while the battle takes no orders the button springs back and the setting stays off.
+    // While the battle takes no orders the button springs back and the setting stays off.
     [Fact]
     public void AutoButtonSpringsBackWhileTheBattleTakesNoOrders()
     {
@@ -151,7 +151,7 @@ public class BattleHudTests : WorldTest
         Assert.Equal(0, ProjectSetting.GetGameSetting(14));
     }
 
-    // G11: the exit button asks first; confirmed, the team dungeon is left for the city.
+    // The exit button asks first; confirmed, the team dungeon is left for the city.
     [Fact]
     public void ExitAsksThenLeavesForTheCity()
     {
@@ -166,7 +166,7 @@ public class BattleHudTests : WorldTest
         TestWorld.Until(() => Entered(PublicConst.SceneType.MainCity, 10001));
     }
 
-    // G11, G12: a result shows the win panel, which fades out in 1.5 s and leaves the exit effect;
+    // A result shows the win panel, which fades out in 1.5 s and leaves the exit effect;
     // after a result the exit button leaves at once.
     [Fact]
     public void ResultFadesAndThenExitLeavesAtOnce()
@@ -186,7 +186,7 @@ public class BattleHudTests : WorldTest
         Assert.Equal(new[] { "area.teamDungeonHandler.leaveDungeon" }, mRoutes);
     }
 
-    // G12: the boss warning flashes and fades out in 3 s; the trial tip shows its text.
+    // The boss warning flashes and fades out in 3 s; the trial tip shows its text.
     [Fact]
     public void BossWarningFadesAndTrialTipShows()
     {
@@ -204,7 +204,7 @@ public class BattleHudTests : WorldTest
         Assert.False(UIHost.IsShown(warning));
     }
 
-    // G12: seconds as "mm:ss", minutes kept under an hour; none left shows the time-over text.
+    // Seconds as "mm:ss", minutes kept under an hour; none left shows the time-over text.
     [Theory]
     [InlineData(125, "02:05")]
     [InlineData(3700, "01:40")]
@@ -219,7 +219,7 @@ public class BattleHudTests : WorldTest
         Assert.Equal(text, ((UELabel)Overlay.mRoot.GetUI("sjs")).Text);
     }
 
-    // G12: the rainbow race time is "mm:ss:cc", red with a big countdown digit in its last 10 s.
+    // The rainbow race time is "mm:ss:cc", red with a big countdown digit in its last 10 s.
     [Fact]
     public void RaceTimeTurnsRedForTheLastTenSeconds()
     {
@@ -239,7 +239,7 @@ public class BattleHudTests : WorldTest
         Assert.False(Overlay.mRoot.GetUI("dao").Visible);
     }
 
-    // G8: the boss coming into view fills the target panel: name, level, "hp/max(p%)", its buffs;
+    // The boss coming into view fills the target panel: name, level, "hp/max(p%)", its buffs;
     // a blow eases the bar down.
     [Fact]
     public void BossInViewShowsTheTargetPanel()
@@ -261,7 +261,7 @@ public class BattleHudTests : WorldTest
         TestWorld.Until(() => Text("gvh") == "1500/3000(50%)");
     }
 
-    // G8: the text rounds the percent up; below zero shows 0, above the maximum stays at 100%.
+    // The text rounds the percent up; below zero shows 0, above the maximum stays at 100%.
     [Theory]
     [InlineData(37, 120, "37/120(31%)")]
     [InlineData(-5, 120, "0/120(0%)")]
@@ -273,7 +273,7 @@ public class BattleHudTests : WorldTest
         Assert.Equal(text, ((UELabel)TargetPanel.GetUI("gvh")).Text);
     }
 
-    // G20: in battle a dead teammate calling for help shows its rescue button; the actor's tap asks
+    // In battle a dead teammate calling for help shows its rescue button; the actor's tap asks
     // the server to revive it.
     [Fact]
     public void RescueButtonOfADeadTeammate()
@@ -296,7 +296,7 @@ public class BattleHudTests : WorldTest
         Assert.Equal(new[] { "area.battleHandler.processHelpRelive" }, mRoutes);
     }
 
-    // G20: the actor's own revive closes its death panel.
+    // The actor's own revive closes its death panel.
     [Fact]
     public void ActorsReviveClosesTheDeathPanel()
     {

@@ -31,7 +31,7 @@ public class BattleRulesTests : WorldTest
         return texts;
     }
 
-    // E8: the hero's bar closes a fifth of the gap to the real HP each frame.
+    // The hero's bar closes a fifth of the gap to the real HP each frame.
     [Fact]
     public void HeroBarEasesToTheRealHp()
     {
@@ -39,7 +39,7 @@ public class BattleRulesTests : WorldTest
             BarTexts("gvd1", 900, 100, 10));
     }
 
-    // E8: a step is at least 10 HP or 1 anger, and never past the real value.
+    // A step is at least 10 HP or 1 anger, and never past the real value.
     [Theory]
     [InlineData("gvd1", 988, 100, new[] { "990/1000", "988/1000", "988/1000" })]
     [InlineData("gvd2", 1000, 97, new[] { "99/100", "98/100", "97/100", "97/100" })]
@@ -48,7 +48,7 @@ public class BattleRulesTests : WorldTest
         Assert.Equal(texts, BarTexts(label, hp, mp, texts.Length));
     }
 
-    // E8: the combo ends once no hit came for the fault time; the best combo is kept.
+    // The combo ends once no hit came for the fault time; the best combo is kept.
     [Fact]
     public void ComboEndsAfterTheFaultTime()
     {
@@ -66,7 +66,7 @@ public class BattleRulesTests : WorldTest
         Assert.Equal(3, UserDatas.MaxCombo);
     }
 
-    // E9: a skill's slot is the server's index, else its place among the launch skills; none -1.
+    // A skill's slot is the server's index, else its place among the launch skills; none -1.
     [Theory]
     [InlineData(1001, 0)]
     [InlineData(1002, 1)]
@@ -78,7 +78,7 @@ public class BattleRulesTests : WorldTest
         Assert.Equal(slot, mBattle.getGuanZhanSkillIndex(mBattle.Actor, skill));
     }
 
-    // D11: leaving a battle asks the server to leave it the way its battle type needs.
+    // Leaving a battle asks the server to leave it the way its battle type needs.
     [Theory]
     [InlineData(PublicConst.SceneType.Dungeon_Team, "area.teamDungeonHandler.leaveDungeon")]
     [InlineData(PublicConst.SceneType.MoKu, "area.mokuDungeonHandler.leaveDungeon")]
@@ -97,7 +97,7 @@ public class BattleRulesTests : WorldTest
         Assert.True(TianyuNetManage.Instance.IsNet);
     }
 
-    // D14: the actor entering a transport region, within (W+H)/4 of its centre, asks to go. Wolf
+    // The actor entering a transport region, within (W+H)/4 of its centre, asks to go. Wolf
     // Valley is a dungeon by its scene data: the server runs it as one, under the battle HUD (skills,
     // no city menu), and leaving it goes back to the city.
     [Fact]
@@ -128,7 +128,7 @@ public class BattleRulesTests : WorldTest
             && TianyuBattle.Instance.Actor != null && GameSceneMgr.Instance.isLoadingComplate;
     }
 
-    // G21: a red point shows on its menu button; cleaning a child zeroes it and hides the dot.
+    // A red point shows on its menu button; cleaning a child zeroes it and hides the dot.
     [Fact]
     public void CleanedRedPointHidesTheMenuDot()
     {
@@ -146,7 +146,7 @@ public class BattleRulesTests : WorldTest
         Assert.Equal("7,", redPoints.GetAllRedPoint(bag));
     }
 
-    // F2: a locked sequence plays its clips in turn, on time or at a clip's end, then reports done.
+    // A locked sequence plays its clips in turn, on time or at a clip's end, then reports done.
     [Fact]
     public void AnimationSequencePlaysInTurn()
     {
@@ -178,7 +178,7 @@ public class BattleRulesTests : WorldTest
         Assert.True(actor.PlayAnim("n_run", true));
     }
 
-    // F2: a sequence replaced before its end reports that it did not finish.
+    // A sequence replaced before its end reports that it did not finish.
     [Fact]
     public void ReplacedSequenceReportsNotDone()
     {

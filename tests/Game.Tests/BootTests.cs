@@ -18,7 +18,7 @@ public class BootTests : WorldTest
         return ConfigMgr.Instance.GameCfg.GetTextByKey(GameConfig.Type.LocalText, key);
     }
 
-    // A1: the global object reads the word tables it is given, makes the battle factory and turns
+    // The global object reads the word tables it is given, makes the battle factory and turns
     // a tap on a node that takes no touches into the "tap inside" tip.
     [Fact]
     public void GlobalBootReadsTheWordsAndTipsOutsideTaps()
@@ -34,7 +34,7 @@ public class BootTests : WorldTest
         Assert.Equal(ConfigMgr.Instance.TxtCfg.GetTextByKey(TextConfig.Type.PUBLICCFG, "clickOut"), Text("lb_tip"));
     }
 
-    // A1: every third memory warning frees the bundles no one holds; the count then starts again.
+    // Every third memory warning frees the bundles no one holds; the count then starts again.
     [Theory]
     [InlineData(1, false)]
     [InlineData(2, true)]
@@ -57,7 +57,7 @@ public class BootTests : WorldTest
         Assert.Equal(freed, bundles.GetAssetBundle(bundle) == null);
     }
 
-    // A2: in the city the audio listener follows the scene camera.
+    // In the city the audio listener follows the scene camera.
     [Fact]
     public void ListenerFollowsTheSceneCamera()
     {
@@ -69,7 +69,7 @@ public class BootTests : WorldTest
         Assert.Equal(new Vector3(12, 30, -7), GameObject.Find("GameGlobal").GetComponent<AudioListener>().transform.position);
     }
 
-    // A2: notices run out their time only once the battle data is ready.
+    // Notices run out their time only once the battle data is ready.
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -85,7 +85,7 @@ public class BootTests : WorldTest
         Assert.Equal(!ready, UIHost.Find("lb_notify") != null);
     }
 
-    // A3: the updater inits the platform kit, reports the start, plays the logo once, then starts
+    // The updater inits the platform kit, reports the start, plays the logo once, then starts
     // the update screen.
     [Fact]
     public void StartUpPlaysTheLogoThenUpdates()
@@ -104,7 +104,7 @@ public class BootTests : WorldTest
         Assert.Single(mLogs.FindAll(l => l == "CheckLogicVersion"));
     }
 
-    // A4: the version check takes the service addresses of the settings and, with no client update
+    // The version check takes the service addresses of the settings and, with no client update
     // to make, goes on to the packs.
     [Fact]
     public void VersionCheckGoesOnToThePacks()
@@ -119,7 +119,7 @@ public class BootTests : WorldTest
         Assert.Equal(LocalText("UPDATE_CHECKUPDATE_COMPLETE"), UpdateUI.Instance.ShowText.text);
     }
 
-    // A4: a client update the service asks for goes to the platform kit, with no pack download.
+    // A client update the service asks for goes to the platform kit, with no pack download.
     [Fact]
     public void ClientUpdateGoesToTheKit()
     {
@@ -136,7 +136,7 @@ public class BootTests : WorldTest
         Assert.Null(UIHost.Find("lb_text"));
     }
 
-    // A4: a refused check shows the service's message and goes no further.
+    // A refused check shows the service's message and goes no further.
     [Fact]
     public void RefusedCheckShowsTheMessage()
     {
@@ -153,7 +153,7 @@ public class BootTests : WorldTest
         Assert.Null(UIHost.Find("lb_text"));
     }
 
-    // A4: with the service out of reach the check fails with a network alert; its OK checks again.
+    // With the service out of reach the check fails with a network alert; its OK checks again.
     [Fact]
     public void UnreachableServiceOffersAnotherCheck()
     {
@@ -168,7 +168,7 @@ public class BootTests : WorldTest
         Assert.StartsWith("Network: ", Text("lb_text"));
     }
 
-    // A5: the packs' size is asked about; once accepted they are fetched and unpacked, and the login
+    // The packs' size is asked about; once accepted they are fetched and unpacked, and the login
     // scene loaded. The updater asks the game's driver (PlatformMgr's disk space) for room.
     [Fact]
     public void AcceptedPacksLeadToTheLoginScene()
@@ -188,7 +188,7 @@ public class BootTests : WorldTest
         Assert.IsType<GameUpdateDriver>(typeof(MPQ.MPQDirver).GetField("Current", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
     }
 
-    // A5: declining the download quits.
+    // Declining the download quits.
     [Fact]
     public void DeclinedPacksQuit()
     {
@@ -201,7 +201,7 @@ public class BootTests : WorldTest
         Assert.True(UnityHost.QuitRequested);
     }
 
-    // A6: after the packs the battle templates load off the main thread and the flag says so.
+    // After the packs the battle templates load off the main thread and the flag says so.
     [Fact]
     public void BattleTemplatesLoadAfterThePacks()
     {
@@ -216,7 +216,7 @@ public class BootTests : WorldTest
         Assert.NotNull(TianyuBattleManager.Templates.GetBuff(81010));
     }
 
-    // A8: in the city the rest of the packs download in the background on a wired network, and
+    // In the city the rest of the packs download in the background on a wired network, and
     // every chapter is then had.
     [Fact]
     public void BackgroundDownloadFetchesEveryChapter()
@@ -230,7 +230,7 @@ public class BootTests : WorldTest
         Assert.False(InnerUpdateUI.Instance.isUpdating);
     }
 
-    // A8: the server's download push for a chapter past the start's asks first, in the words for
+    // The server's download push for a chapter past the start's asks first, in the words for
     // the rest of the game once the background download has had it all.
     [Fact]
     public void ChapterPushAsksFirst()
@@ -246,7 +246,7 @@ public class BootTests : WorldTest
         Assert.Equal(2, UpdateUI.chapterIndex);
     }
 
-    // A8: a new chapter accepted at the login runs the update screen again for its packs, then
+    // A new chapter accepted at the login runs the update screen again for its packs, then
     // the sign-in starts again.
     [Fact]
     public void AcceptedChapterRunsTheUpdateAgain()

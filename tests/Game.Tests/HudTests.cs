@@ -43,7 +43,7 @@ public class HudTests : WorldTest
         Frames(2);
     }
 
-    // G5, G1, G7: the battle scene's HUD: the hero (name, clock, network) and the joystick on the
+    // The battle scene's HUD: the hero (name, clock, network) and the joystick on the
     // HUD layer; the scene's own canvas drawn by the UI camera and fitted to the screen; all of it
     // hides and comes back.
     [Fact]
@@ -68,7 +68,7 @@ public class HudTests : WorldTest
         Assert.True(hud.Rocker.Visible);
     }
 
-    // G5: the red screen shows only while the hero's HP, as the zone sends it, is above 0 and
+    // The red screen shows only while the hero's HP, as the zone sends it, is above 0 and
     // below 10%.
     [Theory]
     [InlineData(50, true)]
@@ -84,7 +84,7 @@ public class HudTests : WorldTest
         Assert.Equal(shown, GameObject.Find("HongPing") != null);
     }
 
-    // G5, G7: the level, VIP and power pushes reach the hero panel; a new level fills the exp bar,
+    // The level, VIP and power pushes reach the hero panel; a new level fills the exp bar,
     // then plays the level-up, also when the new level starts with less exp than before.
     [Fact]
     public void LevelVipAndPowerPushes()
@@ -109,7 +109,7 @@ public class HudTests : WorldTest
         Assert.NotNull(GameObject.Find("ef_ui_expupdate(Clone)"));
     }
 
-    // G13: a gain at the same level moves the bar 0.05 a frame up to the new share; a drop jumps
+    // A gain at the same level moves the bar 0.05 a frame up to the new share; a drop jumps
     // to it; pending exp shows on its own bar.
     [Fact]
     public void ExpBarMovesByStepsAndJumpsBack()
@@ -135,7 +135,7 @@ public class HudTests : WorldTest
         Assert.Equal(0.15f, exp.mSimulateExp.fillAmount, 3);
     }
 
-    // G7: in a PvP scene the hero panel takes its PvP layout and the values go there.
+    // In a PvP scene the hero panel takes its PvP layout and the values go there.
     [Fact]
     public void PvpSceneUsesThePvpLayout()
     {
@@ -150,7 +150,7 @@ public class HudTests : WorldTest
         Assert.Equal(40, ((UEGauge)Hero.GetUI("xx3")).Value, 3);
     }
 
-    // G7: the actor's buffs line up on the hero panel, 24 px apart; a gone buff closes the row up.
+    // The actor's buffs line up on the hero panel, 24 px apart; a gone buff closes the row up.
     [Fact]
     public void ActorBuffsLineUp()
     {
@@ -165,7 +165,7 @@ public class HudTests : WorldTest
         Assert.Equal(new[] { 10006 }, HudManager.Instance.HeroInfo.buffList.Select(b => b.ID));
     }
 
-    // G7: the pet push shows the pet's head and level; its revive countdown runs a second at a time.
+    // The pet push shows the pet's head and level; its revive countdown runs a second at a time.
     [Fact]
     public void PetHeadAndReviveCountdown()
     {
@@ -182,7 +182,7 @@ public class HudTests : WorldTest
         Assert.False(UIHost.IsShown(Hero.GetUI("sxp")));
     }
 
-    // G7: the potions button asks the server for the potions in use and opens their list.
+    // The potions button asks the server for the potions in use and opens their list.
     [Fact]
     public void PotionsButtonOpensTheList()
     {
@@ -196,7 +196,7 @@ public class HudTests : WorldTest
         Assert.Single(mRoutes);
     }
 
-    // G16: a scene change shows the loading screen with a tip of the login texts and its percent,
+    // A scene change shows the loading screen with a tip of the login texts and its percent,
     // then hides it.
     [Fact]
     public void LoadingScreenShowsATipAndItsPercent()
@@ -212,7 +212,7 @@ public class HudTests : WorldTest
         Assert.StartsWith("Tip: ", LoadingUI.Instance.mTips.text);
     }
 
-    // G16: queued steps begin one a tick and each adds its share to the bar once it is over.
+    // Queued steps begin one a tick and each adds its share to the bar once it is over.
     [Fact]
     public void QueuedLoadingStepsAddTheirShare()
     {
@@ -257,7 +257,7 @@ public class HudTests : WorldTest
         }
     }
 
-    // G17: the battle HUD's zombie-match panel shows both counts and the time as "mm:ss"; an
+    // The battle HUD's zombie-match panel shows both counts and the time as "mm:ss"; an
     // effect stays for five seconds of match time.
     [Fact]
     public void ZombieHudShowsCountsTimeAndEffect()
@@ -281,7 +281,7 @@ public class HudTests : WorldTest
         Assert.Equal(0, hud.mRoot.GetUI("effect").Transform.childCount);
     }
 
-    // G18: while the actor seeks, its tip shows 80 px a step below the screen's middle; not in a
+    // While the actor seeks, its tip shows 80 px a step below the screen's middle; not in a
     // wedding seek; following the leader stops the seek.
     [Fact]
     public void SeekTipShowsWhileSeeking()
@@ -304,7 +304,7 @@ public class HudTests : WorldTest
         Assert.Equal(y, mBattle.Actor.Y, 1);
     }
 
-    // G19: an invitation opens a confirm; declining a dungeon invitation tells the server; the badge
+    // An invitation opens a confirm; declining a dungeon invitation tells the server; the badge
     // button shows the queued ones oldest first, and an answered one leaves the queue.
     [Fact]
     public void InvitationsConfirmAndQueue()
@@ -327,7 +327,7 @@ public class HudTests : WorldTest
         Assert.Equal(new[] { 8 }, MessageTip.Instance.mListData.Select(d => d.id));
     }
 
-    // G20: an NPC's talk bar sends the actor to it; a chest bar claims the treasure once; a label
+    // An NPC's talk bar sends the actor to it; a chest bar claims the treasure once; a label
     // follows its unit.
     [Fact]
     public void BarsOverUnits()
@@ -354,7 +354,7 @@ public class HudTests : WorldTest
         Assert.Equal("Merchant", label.GetComponent<UnityEngine.UI.Text>().text);
     }
 
-    // G22: a look-at event points the blinking arrows at the place from the actor, on the place's
+    // A look-at event points the blinking arrows at the place from the actor, on the place's
     // side; hidden a while, they come back; they go once the actor is within 5 of it.
     [Fact]
     public void ArrowsPointAtThePlace()

@@ -32,7 +32,7 @@ public class LoginDataTests : WorldTest
         + "7,1,2,102,2,1,South,1,127.0.0.1,13014,1,0,0,0,0,1,0,Z7,5|"
         + "3,1,3,201,3,0,East,1,127.0.0.1,13014,1,0,0,0,0,1,0,Z3,2|";
 
-    // A9: session data is made on demand; Clear forgets the role and red points, not the login.
+    // Session data is made on demand; Clear forgets the role and red points, not the login.
     [Fact]
     public void ClearKeepsTheLoginOnly()
     {
@@ -50,7 +50,7 @@ public class LoginDataTests : WorldTest
         Assert.Equal(0, data.RedPointManager.GetRedPoint(4, 1));
     }
 
-    // A9: a blank account or sign is stored, and who set it is logged.
+    // A blank account or sign is stored, and who set it is logged.
     [Theory]
     [InlineData(" ")]
     [InlineData(null)]
@@ -68,7 +68,7 @@ public class LoginDataTests : WorldTest
         Assert.Equal(blank, AccountData.Instance.Sign);
     }
 
-    // B3: the login state waits for a notice, else asks a new player to agree; other states do not.
+    // The login state waits for a notice, else asks a new player to agree; other states do not.
     [Theory]
     [InlineData(LoginController.State.Login, "{\"status\":1}", 0, true)]
     [InlineData(LoginController.State.Login, "{\"status\":1,\"sys_notice_state\":1}", 0, false)]
@@ -88,7 +88,7 @@ public class LoginDataTests : WorldTest
         Assert.Equal(asked, NewUGuiManger.Instance.GetUIByName("denglu_fox/ui_yonghuxieyi.gui.xml") != null);
     }
 
-    // B3: a player who agreed before signs in at once, with no agreement panel.
+    // A player who agreed before signs in at once, with no agreement panel.
     [Fact]
     public void AgreedPlayerSignsInAtOnce()
     {
@@ -103,7 +103,7 @@ public class LoginDataTests : WorldTest
         Assert.Contains("now to login..............", mLogs);
     }
 
-    // B8: servers parse from "f0,…,f18|…"; zones are keyed 0..n-1 by zone index, servers by sort.
+    // Servers parse from "f0,…,f18|…"; zones are keyed 0..n-1 by zone index, servers by sort.
     [Fact]
     public void ServerListGroupsZonesByIndex()
     {
@@ -120,7 +120,7 @@ public class LoginDataTests : WorldTest
         Assert.Equal("South", list.GetRecomServerOne().ServerName);
     }
 
-    // B8: a short entry falls in zone "no" of index 0, a bad state reads 0, blank entries are skipped.
+    // A short entry falls in zone "no" of index 0, a bad state reads 0, blank entries are skipped.
     [Fact]
     public void ServerListToleratesShortEntries()
     {
@@ -134,7 +134,7 @@ public class LoginDataTests : WorldTest
         Assert.Null(list.GetRecomServerOne());
     }
 
-    // B8: the start panel offers the server last entered, else the first recommended, with the
+    // The start panel offers the server last entered, else the first recommended, with the
     // light of its state.
     [Theory]
     [InlineData(0, 0, "South", "ib_yellowlight")]
@@ -155,7 +155,7 @@ public class LoginDataTests : WorldTest
         }
     }
 
-    // B7: the server list reply's role counts become rows (zone, server, roles).
+    // The server list reply's role counts become rows (zone, server, roles).
     [Fact]
     public void SignInCountsOwnRoles()
     {

@@ -19,7 +19,7 @@ public class LoginFlowTests : WorldTest
         return login;
     }
 
-    // B1: the login scene applies the sound switches, plays the login music, makes its menus (the
+    // The login scene applies the sound switches, plays the login music, makes its menus (the
     // start panel and the role screens hidden) and starts the sign-in.
     [Fact]
     public void LoginSceneStartsTheSignIn()
@@ -39,7 +39,7 @@ public class LoginFlowTests : WorldTest
         Assert.Null(UIHost.Find("gb"));
     }
 
-    // B1: a ping goes out when the count of calls reaches 1000, while the game server is connected.
+    // A ping goes out when the count of calls reaches 1000, while the game server is connected.
     [Fact]
     public void PingGoesOutAtTheThousandthCall()
     {
@@ -55,7 +55,7 @@ public class LoginFlowTests : WorldTest
         Assert.True(login.mTimeNum < 10);
     }
 
-    // B1: a lost game connection brings the "server break" alert; its OK starts the sign-in again.
+    // A lost game connection brings the "server break" alert; its OK starts the sign-in again.
     [Fact]
     public void LostConnectionRestartsTheSignIn()
     {
@@ -73,7 +73,7 @@ public class LoginFlowTests : WorldTest
         Assert.NotNull(UIHost.Find("zhuce"));
     }
 
-    // B2: going back from the start panel starts the sign-in again, the account kept.
+    // Going back from the start panel starts the sign-in again, the account kept.
     [Fact]
     public void BackFromTheStartPanelSignsInAgain()
     {
@@ -86,7 +86,7 @@ public class LoginFlowTests : WorldTest
         Assert.NotNull(UIHost.Find("denglu"));
     }
 
-    // B4: the agreement's confirm works once both boxes are ticked; it saves the agreement, closes
+    // The agreement's confirm works once both boxes are ticked; it saves the agreement, closes
     // and signs in through the platform kit.
     [Fact]
     public void AgreementNeedsBothBoxes()
@@ -105,7 +105,7 @@ public class LoginFlowTests : WorldTest
         Assert.Contains(mLogs, l => l.EndsWith(".login (no Android platform)"));
     }
 
-    // B5: registering a test account signs it in: the start panel offers the recommended server.
+    // Registering a test account signs it in: the start panel offers the recommended server.
     [Fact]
     public void RegisteringSignsIn()
     {
@@ -117,7 +117,7 @@ public class LoginFlowTests : WorldTest
         Assert.Null(UIHost.Find("zhuce"));
     }
 
-    // B5: the service's refusals show as a notice and the sign-in panel stays.
+    // The service's refusals show as a notice and the sign-in panel stays.
     [Theory]
     [InlineData("denglu", "secret1", "wrong account or password")]
     [InlineData("zhuce", "", "password required")]
@@ -134,7 +134,7 @@ public class LoginFlowTests : WorldTest
         Assert.NotNull(UIHost.Find("zhuce"));
     }
 
-    // B6: the sign-in result keeps the account, its token and the device info, and the server
+    // The sign-in result keeps the account, its token and the device info, and the server
     // list counts the roles the account has.
     [Fact]
     public void SignInResultKeepsTheAccount()
@@ -159,7 +159,7 @@ public class LoginFlowTests : WorldTest
         Assert.Equal("1", Text("ds2"));
     }
 
-    // B9: the start panel's button enters the default server once, however often it is tapped.
+    // The start panel's button enters the default server once, however often it is tapped.
     [Fact]
     public void StartEntersTheDefaultServerOnce()
     {
@@ -174,7 +174,7 @@ public class LoginFlowTests : WorldTest
         Assert.Equal(1, PlayerPrefs.GetInt("lastLoginZoneId"));
     }
 
-    // B9: switching account hands over to the platform kit and hides the server choice.
+    // Switching account hands over to the platform kit and hides the server choice.
     [Fact]
     public void ChangeAccountHandsOverToTheKit()
     {
@@ -187,7 +187,7 @@ public class LoginFlowTests : WorldTest
         Assert.Null(UIHost.Find("changeAccount"));
     }
 
-    // B10: the picker lists the zones and the first zone's servers with their marks and lights;
+    // The picker lists the zones and the first zone's servers with their marks and lights;
     // a zone button lists its own servers.
     [Fact]
     public void PickerListsZonesAndServers()
@@ -213,7 +213,7 @@ public class LoginFlowTests : WorldTest
         Assert.NotNull(UIHost.Find("cvs_frame/ib_graylight"));
     }
 
-    // B10: "my servers" lists only the servers where the account has roles.
+    // "my servers" lists only the servers where the account has roles.
     [Fact]
     public void MyServersListsOwnServers()
     {
@@ -226,7 +226,7 @@ public class LoginFlowTests : WorldTest
         Assert.Null(UIHost.Find("cvs_frame"));
     }
 
-    // B10: the list is fetched again after 200 updates of the picker, and its rows rebuilt.
+    // The list is fetched again after 200 updates of the picker, and its rows rebuilt.
     [Fact]
     public void PickerRefetchesTheList()
     {
@@ -242,7 +242,7 @@ public class LoginFlowTests : WorldTest
         Assert.Equal("青云", Text("cvs_frame#1/lb_severID"));
     }
 
-    // B11: a server under maintenance is refused with an alert and no connection.
+    // A server under maintenance is refused with an alert and no connection.
     [Fact]
     public void ServerUnderMaintenanceIsRefused()
     {
@@ -259,7 +259,7 @@ public class LoginFlowTests : WorldTest
         Assert.NotNull(UIHost.Find("bt_choosesever"));
     }
 
-    // B11: a server picked in the list is entered: it becomes the last login and, with no role
+    // A server picked in the list is entered: it becomes the last login and, with no role
     // there, role creation shows.
     [Fact]
     public void PickedServerIsEntered()
@@ -276,7 +276,7 @@ public class LoginFlowTests : WorldTest
         Assert.Null(UIHost.Find("sp_severs"));
     }
 
-    // B11: with the server gone the entry fails: the connection-lost alert, and the start button
+    // With the server gone the entry fails: the connection-lost alert, and the start button
     // works again.
     [Fact]
     public void FailedEntryAlertsAndAllowsAnotherTry()
@@ -294,7 +294,7 @@ public class LoginFlowTests : WorldTest
         TestWorld.Until(() => UIHost.Find("ccj") != null);
     }
 
-    // B12: the server's wait pushes show the queue; at count 0 the entry is asked again and the
+    // The server's wait pushes show the queue; at count 0 the entry is asked again and the
     // queue closes.
     [Fact]
     public void QueueShowsUntilTheTurnComes()
@@ -317,7 +317,7 @@ public class LoginFlowTests : WorldTest
         Assert.NotNull(UIHost.Find("ccj"));
     }
 
-    // B12: leaving the queue closes the game connection.
+    // Leaving the queue closes the game connection.
     [Fact]
     public void LeavingTheQueueClosesTheConnection()
     {
@@ -333,7 +333,7 @@ public class LoginFlowTests : WorldTest
         Assert.Null(UIHost.Find("rs"));
     }
 
-    // B13: a system notice of the version check shows the text of its last CDATA; OK closes it
+    // A system notice of the version check shows the text of its last CDATA; OK closes it
     // and leaves the login to the platform kit (no agreement is asked for after).
     [Theory]
     [InlineData("<![CDATA[Servers open at noon]]>")]
@@ -358,7 +358,7 @@ public class LoginFlowTests : WorldTest
         Assert.False(UnityHost.QuitRequested);
     }
 
-    // B13: a maintenance notice quits the game: its OK after a confirm, its close at once.
+    // A maintenance notice quits the game: its OK after a confirm, its close at once.
     [Theory]
     [InlineData("qd", true)]
     [InlineData("gb", false)]
@@ -384,7 +384,7 @@ public class LoginFlowTests : WorldTest
         UIHost.Click("gb");
     }
 
-    // B14: an account that must be activated gets the code panel; an empty code is not sent, a
+    // An account that must be activated gets the code panel; an empty code is not sent, a
     // typed one is sent for the account and the service's refusal shows: the panel stays for
     // another try and no sign-in follows.
     [Fact]
@@ -409,7 +409,7 @@ public class LoginFlowTests : WorldTest
         Assert.Null(UIHost.Find("bt_login"));
     }
 
-    // B14: the code panel's address opens as a web page; its close button closes it.
+    // The code panel's address opens as a web page; its close button closes it.
     [Fact]
     public void ActivationPanelOpensTheSiteAndCloses()
     {
@@ -423,7 +423,7 @@ public class LoginFlowTests : WorldTest
         Assert.Null(UIHost.Find("cxz2"));
     }
 
-    // B15: the title screen's prompt fades out and in every 1.5 s; a tap anywhere starts the game
+    // The title screen's prompt fades out and in every 1.5 s; a tap anywhere starts the game
     // and closes the screen.
     [Fact]
     public void TitleTapStartsTheGame()
@@ -444,7 +444,7 @@ public class LoginFlowTests : WorldTest
         Assert.Null(UIHost.Find("lb_dianjijinru"));
     }
 
-    // B15: with no one to start the game, a tap leaves the title screen up.
+    // With no one to start the game, a tap leaves the title screen up.
     [Fact]
     public void TitleTapWithoutListenerStays()
     {

@@ -31,7 +31,7 @@ public class MapTests : WorldTest
         return Panel.GetUI("wdc").AllChildren[0].AllChildren.Where(n => n.Name == "point" && n.Visible).ToList();
     }
 
-    // G14: the small map's button opens the map of the scene: its name, the places to go, a dot for
+    // The small map's button opens the map of the scene: its name, the places to go, a dot for
     // each unit where it stands; the world tab lists the cities and one takes the actor there.
     [Fact]
     public void MapShowsTheSceneAndTakesTheActorToACity()
@@ -55,7 +55,7 @@ public class MapTests : WorldTest
         TestWorld.Until(() => TianyuBattle.Instance != null && TianyuBattle.Instance.SceneData != null && TianyuBattle.Instance.SceneData.ID == 20001);
     }
 
-    // G14, G3: a place of the list walks the actor there; the back key closes the open map, which
+    // A place of the list walks the actor there; the back key closes the open map, which
     // gives the joystick back.
     [Fact]
     public void PlaceOfTheListWalksThereAndBackClosesTheMap()
@@ -70,7 +70,7 @@ public class MapTests : WorldTest
         Assert.Equal(100, mBattle.Actor.X, 1);
     }
 
-    // G15: a tap on the map seeks the scene point under it: the route is drawn a dot every 10 px
+    // A tap on the map seeks the scene point under it: the route is drawn a dot every 10 px
     // from the actor to it, the arrow on its last dot; passed dots go as the actor walks.
     [Theory]
     [InlineData(600, 320, 100)]
@@ -93,7 +93,7 @@ public class MapTests : WorldTest
         Assert.True(RouteDots().Count < dots.Count);
     }
 
-    // G15: a slanted leg gets dots 10 px apart along it; a leg under 10 px one dot at its end.
+    // A slanted leg gets dots 10 px apart along it; a leg under 10 px one dot at its end.
     [Fact]
     public void SlantedAndShortLegs()
     {

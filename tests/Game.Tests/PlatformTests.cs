@@ -33,7 +33,7 @@ public class PlatformTests : WorldTest
         UnityHost.Frame();
     }
 
-    // J1: the updater's start inits the kit: crash reports on, then the kit's init, and the object
+    // The updater's start inits the kit: crash reports on, then the kit's init, and the object
     // the native side calls back, kept across scenes.
     [Fact]
     public void StartInitsTheKit()
@@ -46,7 +46,7 @@ public class PlatformTests : WorldTest
         Assert.NotNull(GameObject.Find("(sdk_callback)"));
     }
 
-    // J1: the kit's init answer fills the device record; its update answer goes on to the packs.
+    // The kit's init answer fills the device record; its update answer goes on to the packs.
     [Fact]
     public void KitAnswersFillTheDeviceAndGoOn()
     {
@@ -62,7 +62,7 @@ public class PlatformTests : WorldTest
         Assert.StartsWith("Network: ", Text("lb_text"));
     }
 
-    // J2: the kit's sign-in with status 1 signs the account in and offers the servers.
+    // The kit's sign-in with status 1 signs the account in and offers the servers.
     [Fact]
     public void KitSignInOffersTheServers()
     {
@@ -76,7 +76,7 @@ public class PlatformTests : WorldTest
         Assert.Equal("青云", Text("lb_severname"));
     }
 
-    // J2: a sign-in of any other status is ignored.
+    // A sign-in of any other status is ignored.
     [Fact]
     public void KitSignInOfAnotherStatusIsIgnored()
     {
@@ -90,7 +90,7 @@ public class PlatformTests : WorldTest
         Assert.Null(UIHost.Find("lb_severname"));
     }
 
-    // J2: a switched account outside the game signs in at once.
+    // A switched account outside the game signs in at once.
     [Fact]
     public void SwitchedAccountSignsInAtOnce()
     {
@@ -102,7 +102,7 @@ public class PlatformTests : WorldTest
         Assert.Equal(100008, AccountData.Instance.Uid);
     }
 
-    // J2: a switched account in the game goes to the login state machine and the Lua side, and is
+    // A switched account in the game goes to the login state machine and the Lua side, and is
     // not signed in yet.
     [Fact]
     public void SwitchedAccountInTheGameWaits()
@@ -118,7 +118,7 @@ public class PlatformTests : WorldTest
         Assert.NotEqual(100008, AccountData.Instance.Uid);
     }
 
-    // J2: the kit's logout reaches the handler the game set on the wrapper.
+    // The kit's logout reaches the handler the game set on the wrapper.
     [Fact]
     public void KitLogoutReachesTheHandler()
     {
@@ -131,7 +131,7 @@ public class PlatformTests : WorldTest
         Assert.Equal(1, logouts);
     }
 
-    // J3: the order goes to the kit as JSON whose "extension" is the order id.
+    // The order goes to the kit as JSON whose "extension" is the order id.
     [Fact]
     public void PayHandsTheOrderToTheKit()
     {
@@ -145,7 +145,7 @@ public class PlatformTests : WorldTest
         Assert.Contains("\"extension\":\"42\"", order.toJSON());
     }
 
-    // J3: the kit's paid answer asks the server to credit the order; it is finished only when the
+    // The kit's paid answer asks the server to credit the order; it is finished only when the
     // server confirms it (by default the order is unpaid).
     [Theory]
     [InlineData(false)]
@@ -165,7 +165,7 @@ public class PlatformTests : WorldTest
         Assert.Equal(!confirmed, mLogs.Exists(l => l.StartsWith("order not paid")));
     }
 
-    // J3: with no order of this session, the one the kit echoes is credited; with neither, nothing.
+    // With no order of this session, the one the kit echoes is credited; with neither, nothing.
     [Theory]
     [InlineData(",\"extraPayData\":{\"orderId\":\"77\",\"price\":\"6.5\",\"roleId\":\"1001\",\"serverId\":\"1\"}", true)]
     [InlineData("", false)]
@@ -181,7 +181,7 @@ public class PlatformTests : WorldTest
         Assert.Equal(!credited, mLogs.Contains("last pay data is null. pay failed."));
     }
 
-    // J5: the back key, with no back support from the kit, asks whether to quit; OK quits.
+    // The back key, with no back support from the kit, asks whether to quit; OK quits.
     [Fact]
     public void BackKeyAsksToQuit()
     {
@@ -196,7 +196,7 @@ public class PlatformTests : WorldTest
         Assert.DoesNotContain(mLogs, l => l.StartsWith("SDKExtraGameData... {\"dataType\":5,"));
     }
 
-    // J5: in the game the back key first reports the exit to the kit; cancel stays.
+    // In the game the back key first reports the exit to the kit; cancel stays.
     [Fact]
     public void BackKeyInTheGameReportsTheExit()
     {
@@ -210,7 +210,7 @@ public class PlatformTests : WorldTest
         Assert.Null(UIHost.Find("lb_text"));
     }
 
-    // J6: a test build takes its identity from its settings, and its app id names no edition.
+    // A test build takes its identity from its settings, and its app id names no edition.
     [Fact]
     public void TestBuildIdentityComesFromTheSettings()
     {
@@ -224,7 +224,7 @@ public class PlatformTests : WorldTest
             || VersionController.isWelbevia() || VersionController.isQuavinorEn() || VersionController.isQuavinorCn());
     }
 
-    // J7: sharing and brightness pass to the kit, a web address opens, and the kit's scheme and
+    // Sharing and brightness pass to the kit, a web address opens, and the kit's scheme and
     // share answers go to the Lua side.
     [Fact]
     public void ServicesPassThrough()

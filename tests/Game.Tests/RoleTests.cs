@@ -65,7 +65,7 @@ public class RoleTests : WorldTest
         mRoutes.Clear();
     }
 
-    // C1: the select screen shows the roles (name, level and class) and previews the first; its
+    // The select screen shows the roles (name, level and class) and previews the first; its
     // button enters the game with it.
     [Fact]
     public void SelectShowsTheRolesAndEnters()
@@ -86,7 +86,7 @@ public class RoleTests : WorldTest
         Assert.Equal("Hero", DataMgr.Instance.UserData.Name);
     }
 
-    // C1: a slot tapped selects its role and previews it; tapped again it enters the game, once.
+    // A slot tapped selects its role and previews it; tapped again it enters the game, once.
     [Fact]
     public void SlotSelectsThenEntersOnce()
     {
@@ -105,7 +105,7 @@ public class RoleTests : WorldTest
         Assert.Single(mRoutes.FindAll(r => r == "connector.roleHandler.bindPlayer"));
     }
 
-    // C1, C2: an empty slot opens role creation; its back button returns to the select screen.
+    // An empty slot opens role creation; its back button returns to the select screen.
     [Fact]
     public void EmptySlotCreatesAndBackReturns()
     {
@@ -120,7 +120,7 @@ public class RoleTests : WorldTest
         Assert.Null(UIHost.Find("zhy"));
     }
 
-    // C1: going back from the select screen closes the game connection and signs in again.
+    // Going back from the select screen closes the game connection and signs in again.
     [Fact]
     public void BackFromSelectSignsInAgain()
     {
@@ -133,7 +133,7 @@ public class RoleTests : WorldTest
         Assert.Null(UIHost.Find("a1/ming"));
     }
 
-    // C2: role creation shows the login scene and, the server naming no class (99), one picked at
+    // Role creation shows the login scene and, the server naming no class (99), one picked at
     // random with its title, description and preview.
     [Fact]
     public void CreateMenuShowsAClass()
@@ -154,7 +154,7 @@ public class RoleTests : WorldTest
         Assert.Equal("role_0_" + (picked + 1) + "_3_1(Clone)", Model(Preview("1", 1)));
     }
 
-    // C2: going back from role creation with no role signs in again, the connection closed.
+    // Going back from role creation with no role signs in again, the connection closed.
     [Fact]
     public void BackFromCreationWithNoRoleSignsInAgain()
     {
@@ -167,7 +167,7 @@ public class RoleTests : WorldTest
         Assert.False(GameObject.Find("MapNode").transform.GetChild(0).gameObject.activeInHierarchy);
     }
 
-    // C3: a class and a sex tapped show the class's title and description and preview its model
+    // A class and a sex tapped show the class's title and description and preview its model
     // for that sex.
     [Fact]
     public void ClassAndSexChooseThePreview()
@@ -187,7 +187,7 @@ public class RoleTests : WorldTest
         Assert.False(((UEToggleButton)UIHost.Find("aa1/zyd")).IsChecked);
     }
 
-    // C3: the preview plays its show, then five idles, then the show again.
+    // The preview plays its show, then five idles, then the show again.
     [Fact]
     public void PreviewShowsThenIdlesFiveTimes()
     {
@@ -219,7 +219,7 @@ public class RoleTests : WorldTest
         Frames(5);
     }
 
-    // C4: the face, outfit and hair colour picked change the preview's parts and colour.
+    // The face, outfit and hair colour picked change the preview's parts and colour.
     [Fact]
     public void AppearanceChangesThePreview()
     {
@@ -239,7 +239,7 @@ public class RoleTests : WorldTest
         Assert.False(((UEToggleButton)UIHost.Find("txx1")).IsChecked);
     }
 
-    // C4: a drag over the model turns it.
+    // A drag over the model turns it.
     [Fact]
     public void DragTurnsTheModel()
     {
@@ -252,7 +252,7 @@ public class RoleTests : WorldTest
         Assert.NotEqual(before, model.localRotation);
     }
 
-    // C4: going back closes the panel, its preview and name, and shows the class choice again.
+    // Going back closes the panel, its preview and name, and shows the class choice again.
     [Fact]
     public void BackFromAppearanceShowsTheClasses()
     {
@@ -264,7 +264,7 @@ public class RoleTests : WorldTest
         Assert.Equal(LoginText("destop2"), Text("zhy"));
     }
 
-    // C5: the panel opens with a random name of the server's for the sex; "random" asks again.
+    // The panel opens with a random name of the server's for the sex; "random" asks again.
     [Fact]
     public void NameStartsRandom()
     {
@@ -279,7 +279,7 @@ public class RoleTests : WorldTest
         Assert.Equal(2, mRoutes.FindAll(r => r == "connector.roleHandler.getRandomName").Count);
     }
 
-    // C5: a typed name keeps its first six characters.
+    // A typed name keeps its first six characters.
     [Fact]
     public void NameKeepsSixCharacters()
     {
@@ -290,7 +290,7 @@ public class RoleTests : WorldTest
         Assert.Equal("Aldren", ((UETextInput)UIHost.Find("man")).Input.Text);
     }
 
-    // C5: the role is created with the name and looks chosen, and the game entered with it.
+    // The role is created with the name and looks chosen, and the game entered with it.
     [Fact]
     public void CreatedRoleEntersTheGame()
     {
@@ -308,7 +308,7 @@ public class RoleTests : WorldTest
         Assert.Contains(role.s2c_avatar_model_list, m => m.modelId == "/res/unit/role_0_3_3_2.assetbundles");
     }
 
-    // C5: a name the server refuses brings a new random name, and the panel stays.
+    // A name the server refuses brings a new random name, and the panel stays.
     [Fact]
     public void RefusedNameGetsANewOne()
     {
@@ -324,7 +324,7 @@ public class RoleTests : WorldTest
         Assert.Null(TianyuBattle.Instance);
     }
 
-    // C6: entering binds the role: its data, the platform kit's reports, the voice, the battle scene.
+    // Entering binds the role: its data, the platform kit's reports, the voice, the battle scene.
     [Fact]
     public void EnteringBindsTheRole()
     {
@@ -339,7 +339,7 @@ public class RoleTests : WorldTest
         Assert.Contains(mLogs, l => l.EndsWith("GCloudVoice init======1001"));
     }
 
-    // C6: a role the server will not bind brings the connection-lost alert and frees the select
+    // A role the server will not bind brings the connection-lost alert and frees the select
     // screen's button.
     [Fact]
     public void RefusedBindAlertsAndFreesTheButton()

@@ -34,7 +34,7 @@ public class SceneObjectTests
         return value;
     }
 
-    // J9: the PublicConst enums register as nested Lua tables of name = number, leaving the stack
+    // The PublicConst enums register as nested Lua tables of name = number, leaving the stack
     // as it was.
     [Fact]
     public void EnumsRegisterAsLuaTables()
@@ -53,7 +53,7 @@ public class SceneObjectTests
         }
     }
 
-    // J10: the map's scene animations play by index; an index past the list is ignored.
+    // The map's scene animations play by index; an index past the list is ignored.
     [Theory]
     [InlineData(1, 1)]
     [InlineData(2, -1)]
@@ -81,7 +81,7 @@ public class SceneObjectTests
         }
     }
 
-    // J11: the flash raises "_FlashAmount" on every renderer below at its speed up to its top, then
+    // The flash raises "_FlashAmount" on every renderer below at its speed up to its top, then
     // puts it back to 0.
     [Fact]
     public void FlashRisesThenResets()
@@ -109,7 +109,7 @@ public class SceneObjectTests
         Assert.Equal(0f, weapon.material.GetFloat("_FlashAmount"));
     }
 
-    // J12: a scene light casts hard shadows only when asked to, and is listed while it lives.
+    // A scene light casts hard shadows only when asked to, and is listed while it lives.
     [Theory]
     [InlineData(true, LightShadows.Hard)]
     [InlineData(false, LightShadows.None)]
@@ -129,7 +129,7 @@ public class SceneObjectTests
         Assert.DoesNotContain(light, LightControl.AllSceneLight);
     }
 
-    // J13: the path camera waits its delay at the start of its path, then runs along it in its time,
+    // The path camera waits its delay at the start of its path, then runs along it in its time,
     // looking at the look path.
     [Fact]
     public void PathCameraRunsAlongItsPath()
@@ -171,7 +171,7 @@ public class SceneObjectTests
         };
     }
 
-    // J15: a preview loads its body, then one part at a time, then loops its idle and calls back.
+    // A preview loads its body, then one part at a time, then loops its idle and calls back.
     [Fact]
     public void PreviewLoadsBodyThenOnePartAtATime()
     {
@@ -196,7 +196,7 @@ public class SceneObjectTests
         Assert.Equal("#5a3825", unit.RUnit.MatColor);
     }
 
-    // J15: a newer load of the same preview tells the earlier caller it was replaced.
+    // A newer load of the same preview tells the earlier caller it was replaced.
     [Fact]
     public void NewerLoadReplacesTheEarlier()
     {
@@ -210,7 +210,7 @@ public class SceneObjectTests
         Assert.Equal(new[] { "first False", "second role_0_1_3_2(Clone)" }, answers);
     }
 
-    // J15: a buff's effect is bound to the preview once, however often it is added, and removed.
+    // A buff's effect is bound to the preview once, however often it is added, and removed.
     [Fact]
     public void BuffEffectBindsOnce()
     {

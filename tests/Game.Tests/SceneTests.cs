@@ -26,7 +26,7 @@ public class SceneTests : WorldTest
         RecordRequests();
     }
 
-    // D1: the battle scene boots into the city: the net client of the city, the HUD with the role,
+    // The battle scene boots into the city: the net client of the city, the HUD with the role,
     // the loading screen gone, the Lua main script started (its gate dungeon 0 until set).
     [Fact]
     public void BattleSceneBootsIntoTheCity()
@@ -39,7 +39,7 @@ public class SceneTests : WorldTest
         Assert.Equal(0.0, luaFunction.Instance.doLuaFunction("GetOpenDungeonId"));
     }
 
-    // D2: the guild battle icon comes with its time left and goes on type 0; other types change nothing.
+    // The guild battle icon comes with its time left and goes on type 0; other types change nothing.
     [Fact]
     public void GuildBattleIconPush()
     {
@@ -57,7 +57,7 @@ public class SceneTests : WorldTest
         Assert.Null(UIHost.Find(tag));
     }
 
-    // D2: the prayer icon stays while prayers are left.
+    // The prayer icon stays while prayers are left.
     [Theory]
     [InlineData(2, true)]
     [InlineData(0, false)]
@@ -70,7 +70,7 @@ public class SceneTests : WorldTest
         Assert.Equal(shown, UIHost.Find(tag) != null);
     }
 
-    // D2: a red-point push lights the menu button's dot.
+    // A red-point push lights the menu button's dot.
     [Fact]
     public void RedPointPushLightsTheMenu()
     {
@@ -81,7 +81,7 @@ public class SceneTests : WorldTest
         Assert.True(UIHost.IsShown(UIHost.Find("bt_bag/hd")));
     }
 
-    // D3: the loading bar rises by 0.5% a frame (added up in floats, as the game does) until the
+    // The loading bar rises by 0.5% a frame (added up in floats, as the game does) until the
     // scene is in, then shows 100% and goes.
     [Fact]
     public void LoadingBarRisesAFrameAtATime()
@@ -105,7 +105,7 @@ public class SceneTests : WorldTest
         Assert.False(LoadingUI.Instance.Visible);
     }
 
-    // D4: a lost connection is taken up again: the wait indicator, then the scene reloaded online;
+    // A lost connection is taken up again: the wait indicator, then the scene reloaded online;
     // a second loss after that is noticed and taken up too.
     [Fact]
     public void LostConnectionReconnects()
@@ -124,7 +124,7 @@ public class SceneTests : WorldTest
         }
     }
 
-    // D4: with the server gone, ten tries fail, then an alert takes the player back to login.
+    // With the server gone, ten tries fail, then an alert takes the player back to login.
     [Fact]
     public void ServerGoneEndsInTheLoginScene()
     {
@@ -135,7 +135,7 @@ public class SceneTests : WorldTest
         TestWorld.Until(() => SceneManager.GetActiveScene().name == "Login");
     }
 
-    // D4: a GM kick leaves at once; a login elsewhere asks first.
+    // A GM kick leaves at once; a login elsewhere asks first.
     [Theory]
     [InlineData(1, false)]
     [InlineData(0, true)]
@@ -153,7 +153,7 @@ public class SceneTests : WorldTest
         TestWorld.Until(() => SceneManager.GetActiveScene().name == "Login");
     }
 
-    // D4: back from a pause at least the Lua side's HOLD_BACKGROUND_TIME long, the game leaves to
+    // Back from a pause at least the Lua side's HOLD_BACKGROUND_TIME long, the game leaves to
     // the login scene; a shorter one keeps it.
     [Theory]
     [InlineData("300", "BattleRun")]
@@ -174,7 +174,7 @@ public class SceneTests : WorldTest
         }
     }
 
-    // D5: the scene type decides whether the player may seek there.
+    // The scene type decides whether the player may seek there.
     [Theory]
     [InlineData(PublicConst.SceneType.MainCity, true)]
     [InlineData(PublicConst.SceneType.YeWaiPk, true)]
@@ -185,7 +185,7 @@ public class SceneTests : WorldTest
         Assert.Equal(canSeek, TianyuBattle.CanSeek);
     }
 
-    // D5: a world-map scene loads seamless under the ripple, and so does the scene after it; the
+    // A world-map scene loads seamless under the ripple, and so does the scene after it; the
     // next one shows the loading screen again.
     [Fact]
     public void WorldMapLoadsSeamless()
@@ -202,7 +202,7 @@ public class SceneTests : WorldTest
         Assert.Equal(new[] { false, false, true }, loadingScreen);
     }
 
-    // D5: a server move picks the day or night resource of the scene.
+    // A server move picks the day or night resource of the scene.
     [Theory]
     [InlineData(1, "day;night", "day")]
     [InlineData(0, "day;night", "night")]
@@ -215,7 +215,7 @@ public class SceneTests : WorldTest
         Assert.Equal(picked, DataMgr.Instance.UserData.specialSceneRes);
     }
 
-    // D6: entering the scene gives its line, shown on the small map.
+    // Entering the scene gives its line, shown on the small map.
     [Fact]
     public void EnterSceneGivesTheLine()
     {
@@ -223,7 +223,7 @@ public class SceneTests : WorldTest
         Assert.Equal("1", Text("lb_line"));
     }
 
-    // D6: a PvP scene reports ready first; the full set-up waits for everyone.
+    // A PvP scene reports ready first; the full set-up waits for everyone.
     [Fact]
     public void PvpWaitsForEveryoneReady()
     {
@@ -232,7 +232,7 @@ public class SceneTests : WorldTest
         Assert.Contains("area.pvpHandler.pvpPlayerReady", mRoutes);
     }
 
-    // D7: leaving the game tears the scene down and loads the login scene.
+    // Leaving the game tears the scene down and loads the login scene.
     [Fact]
     public void ExitGameGoesToLogin()
     {
@@ -243,7 +243,7 @@ public class SceneTests : WorldTest
         Assert.Null(UIHost.Find("xzmn1"));
     }
 
-    // D7: an update started in the battle scene tears it down there (xiaobao) for the update
+    // An update started in the battle scene tears it down there (xiaobao) for the update
     // screen, which then goes to the login scene.
     [Fact]
     public void UpdateInTheBattleSceneTearsItDown()
@@ -256,7 +256,7 @@ public class SceneTests : WorldTest
         TestWorld.Until(() => SceneManager.GetActiveScene().name == "Login" || UIHost.Click("bt_ok") && false);
     }
 
-    // D8: a battle record plays as a replay of its scene; a missing record only reports its status.
+    // A battle record plays as a replay of its scene; a missing record only reports its status.
     [Fact]
     public void BattleReplay()
     {
@@ -283,7 +283,7 @@ public class SceneTests : WorldTest
         File.Delete(path);
     }
 
-    // D9: the guild battle's pushes reach the Lua side: its time as "mm:ss", and the call back asks
+    // The guild battle's pushes reach the Lua side: its time as "mm:ss", and the call back asks
     // before entering the battle scene.
     [Fact]
     public void GuildBattlePushes()
@@ -302,7 +302,7 @@ public class SceneTests : WorldTest
         Assert.Equal("01:02:05", GateMgr.Instance.GetTimeString(3725));
     }
 
-    // D10: a gate region asks the Lua side's gate panel for its gate, at the dungeon Lua holds.
+    // A gate region asks the Lua side's gate panel for its gate, at the dungeon Lua holds.
     [Fact]
     public void GateRegionOpensTheGatePanel()
     {
@@ -311,7 +311,7 @@ public class SceneTests : WorldTest
         TestWorld.Until(() => TestWorld.LuaCalls().Contains("RequestGateInfo 1 1 1"));
     }
 
-    // D10: the gate panel's choice enters the gate's dungeon offline; a gate the server doesn't
+    // The gate panel's choice enters the gate's dungeon offline; a gate the server doesn't
     // know leaves the player in the city.
     [Theory]
     [InlineData(1, 20001, false)]
@@ -326,7 +326,7 @@ public class SceneTests : WorldTest
         Assert.False(LoadingUI.Instance.Visible);
     }
 
-    // D12: a team member's HP goes to the Lua side as a percentage, capped at 100; no max, no call.
+    // A team member's HP goes to the Lua side as a percentage, capped at 100; no max, no call.
     [Theory]
     [InlineData(350, 500, "UpdateTeamPlayer 2 70")]
     [InlineData(600, 500, "UpdateTeamPlayer 2 100")]
@@ -338,7 +338,7 @@ public class SceneTests : WorldTest
         Assert.Equal(call == null ? new string[0] : new[] { call }, TestWorld.LuaCalls());
     }
 
-    // D12: the Lua side loads a unit's model by template.
+    // The Lua side loads a unit's model by template.
     [Fact]
     public void LoadModelOfTemplate()
     {
@@ -349,7 +349,7 @@ public class SceneTests : WorldTest
         Assert.Equal("role_0_1", model.name.Replace("(Clone)", string.Empty));
     }
 
-    // D13: an event pushed into the scene stands there until it is removed.
+    // An event pushed into the scene stands there until it is removed.
     [Fact]
     public void SceneEventsComeAndGo()
     {
@@ -361,7 +361,7 @@ public class SceneTests : WorldTest
         Assert.Null(mCity.GetCGUnit(700));
     }
 
-    // D13: an NPC's event id picks the request it leads to.
+    // An NPC's event id picks the request it leads to.
     [Theory]
     [InlineData(50001, "area.eventActivityHandler.enterFight")]
     [InlineData(50002, "area.eventActivityHandler.treasureEvent")]
@@ -373,7 +373,7 @@ public class SceneTests : WorldTest
         TestWorld.Until(() => mRoutes.Contains(route));
     }
 
-    // D15: the offline battle starts the actor at the start region and pings the server every
+    // The offline battle starts the actor at the start region and pings the server every
     // 1000 frames.
     [Fact]
     public void OfflineBattleKeepsTheServerAwake()
@@ -386,7 +386,7 @@ public class SceneTests : WorldTest
         Assert.Equal(2, mRoutes.FindAll(route => route == "connector.entryHandler.ping").Count);
     }
 
-    // D15: a monster killed offline drops its share of the dungeon's gold for the actor; with a
+    // A monster killed offline drops its share of the dungeon's gold for the actor; with a
     // dark-matter unit (the Lua config names its template by scene) a dark-matter drop for it too.
     [Theory]
     [InlineData("0", 1)]

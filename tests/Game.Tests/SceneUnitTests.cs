@@ -61,7 +61,7 @@ public class SceneUnitTests : WorldTest
         return GameObject.Find(name) != null;
     }
 
-    // F1: a unit's view stands where the zone has it, with its model; a position that is not a
+    // A unit's view stands where the zone has it, with its model; a position that is not a
     // number is ignored.
     [Fact]
     public void UnitViewStandsWhereTheZoneHasIt()
@@ -74,7 +74,7 @@ public class SceneUnitTests : WorldTest
         Assert.Equal(mCity.ZonePos2NavPos(110, 50, 0), wolf.Position);
     }
 
-    // F1: a unit gone before its model came loads none; a dead one's body stays a while.
+    // A unit gone before its model came loads none; a dead one's body stays a while.
     [Fact]
     public void ViewsGoAsTheyShould()
     {
@@ -97,7 +97,7 @@ public class SceneUnitTests : WorldTest
         Assert.False(Exists(body));
     }
 
-    // F3: an avatar put on a unit shows instead of its model, the first one on top; taking it off
+    // An avatar put on a unit shows instead of its model, the first one on top; taking it off
     // shows the next, then the model again.
     [Fact]
     public void AvatarStack()
@@ -121,7 +121,7 @@ public class SceneUnitTests : WorldTest
         unit.Dispose();
     }
 
-    // F4: the view follows the zone object's moves each frame; a hit-stop holds offline only.
+    // The view follows the zone object's moves each frame; a hit-stop holds offline only.
     [Fact]
     public void ViewFollowsItsZoneObject()
     {
@@ -140,7 +140,7 @@ public class SceneUnitTests : WorldTest
         Assert.Equal(500, wolfOffline.m_currentStopFrameMs);
     }
 
-    // F5: a dropped item shows its pick ring while the actor stands on it; picked, it flies to the
+    // A dropped item shows its pick ring while the actor stands on it; picked, it flies to the
     // actor and goes.
     [Fact]
     public void DroppedItemIsPickedUp()
@@ -154,7 +154,7 @@ public class SceneUnitTests : WorldTest
         TestWorld.Until(() => mCity.GetBattleObject(900) == null);
     }
 
-    // F6: the monster the target panel shows casts: its cast bar shows the skill's name and time,
+    // The monster the target panel shows casts: its cast bar shows the skill's name and time,
     // and goes when the cast is over.
     [Fact]
     public void MonsterCastShowsOnTheTargetPanel()
@@ -170,7 +170,7 @@ public class SceneUnitTests : WorldTest
         Assert.Null(UIHost.Find("xxtk"));
     }
 
-    // F7: talking to an NPC opens what its function is (the task board after the talk camera, the
+    // Talking to an NPC opens what its function is (the task board after the talk camera, the
     // mall, the auction house).
     [Theory]
     [InlineData(10101, "OpenUI task/RewardTask")]
@@ -185,7 +185,7 @@ public class SceneUnitTests : WorldTest
         TestWorld.Until(() => UIHost.Find("bt_bag") != null);
     }
 
-    // F8: another player is built from his avatar parts; another's pet shows only when the setting
+    // Another player is built from his avatar parts; another's pet shows only when the setting
     // shows other players, one's own always.
     [Fact]
     public void OtherPlayerWearsHisLook()
@@ -210,7 +210,7 @@ public class SceneUnitTests : WorldTest
         Assert.Equal(shown, pet.IsShow);
     }
 
-    // F9: a cannon ball flies its arc: LaunchHeight·v + sin((1−v)π)·ParabolaHeight high, v the part
+    // A cannon ball flies its arc: LaunchHeight·v + sin((1−v)π)·ParabolaHeight high, v the part
     // of the way still to go.
     [Theory]
     [InlineData(50, 4.5)]
@@ -224,7 +224,7 @@ public class SceneUnitTests : WorldTest
         Assert.Equal(height, ball.Position.y, 1);
     }
 
-    // F10: a summon is built body first, then its head, then each equipment part; a story trigger
+    // A summon is built body first, then its head, then each equipment part; a story trigger
     // serves the story once its model is in.
     [Fact]
     public void SummonAndTrigger()
@@ -241,7 +241,7 @@ public class SceneUnitTests : WorldTest
         Assert.True(BattleStoryManager.GetInstance().PlayAnimation(trigger.ID, "n_show", null, 0, WrapMode.Once));
     }
 
-    // F11: a pooled effect plays for its particles' time (or the lifetime it is given), then calls
+    // A pooled effect plays for its particles' time (or the lifetime it is given), then calls
     // back and goes back to the pool.
     [Theory]
     [InlineData(0f, 1.5f)]

@@ -42,7 +42,7 @@ public class SdkTests : IDisposable
         return JsonDocument.Parse(mReport).RootElement;
     }
 
-    // J4: the report takes the role's data; types 1, 2, 98 and 99 override some of it.
+    // The report takes the role's data; types 1, 2, 98 and 99 override some of it.
     [Theory]
     [InlineData(3, "", "", "77", "Hero", "12", 300, null)]
     [InlineData(1, "", "", "null", "null", "1", 0, null)]
@@ -64,7 +64,7 @@ public class SdkTests : IDisposable
         Assert.Equal(extend, report.GetProperty("extend").GetString());
     }
 
-    // J4: a purchase report carries the order paid last, its price cut to whole units.
+    // A purchase report carries the order paid last, its price cut to whole units.
     [Fact]
     public void PurchaseReportTakesThePayOrder()
     {
@@ -79,7 +79,7 @@ public class SdkTests : IDisposable
         Assert.Equal("Gems", report.GetProperty("productName").GetString());
     }
 
-    // J8: keys missing from the device text become "default" or 0, in all three records.
+    // Keys missing from the device text become "default" or 0, in all three records.
     [Theory]
     [InlineData("connector")]
     [InlineData("role")]
@@ -102,7 +102,7 @@ public class SdkTests : IDisposable
         Assert.Equal("default", info.adid);
     }
 
-    // J8: text that is not JSON gives no record.
+    // Text that is not JSON gives no record.
     [Fact]
     public void DeviceInfoOfNoJsonIsNull()
     {

@@ -22,7 +22,7 @@ public class SoundTests
         return GameObject.Find("Voice_Source").GetComponent<AudioSource>().clip;
     }
 
-    // I3: a clip asked for again while it loads rides the one load, and every waiting play runs
+    // A clip asked for again while it loads rides the one load, and every waiting play runs
     // when it arrives.
     [Fact]
     public void RequestsWhileLoadingShareOneLoad()
@@ -40,7 +40,7 @@ public class SoundTests
         Assert.True(GameObject.Find("Voice_Source").GetComponent<AudioSource>().isPlaying);
     }
 
-    // I3: "bgm" and "uisound" clips are kept when the dynamic clips are cleaned.
+    // "bgm" and "uisound" clips are kept when the dynamic clips are cleaned.
     [Theory]
     [InlineData("/res/sound/static/uisound/click1.assetBundles", "click1")]
     [InlineData("/res/sound/dynamic/bgm/town1.assetBundles", "town1")]
@@ -61,7 +61,7 @@ public class SoundTests
         Assert.Equal(keptClip, VoiceClip().name);
     }
 
-    // I9: work queued by other threads runs on the main thread's next UpdateTask, uploads first,
+    // Work queued by other threads runs on the main thread's next UpdateTask, uploads first,
     // and only once.
     [Fact]
     public void QueuedWorkRunsOnTheMainThreadOnce()
@@ -91,7 +91,7 @@ public class SoundTests
         Assert.Equal(new[] { "up7True", "down3True" }, ran);
     }
 
-    // I1: a sound plays once at 0.6, flat, unless sound is off (setting 13 at 0).
+    // A sound plays once at 0.6, flat, unless sound is off (setting 13 at 0).
     [Theory]
     [InlineData(1, true)]
     [InlineData(0, false)]
@@ -111,7 +111,7 @@ public class SoundTests
         Assert.Equal(plays, source != null && source.GetComponent<AudioSource>().isPlaying && source.GetComponent<AudioSource>().volume == 0.6f);
     }
 
-    // I1: positional sounds take the ten 3D sources in turn, the eleventh the first again.
+    // Positional sounds take the ten 3D sources in turn, the eleventh the first again.
     [Fact]
     public void PositionalSoundsTakeTenSourcesInTurn()
     {
@@ -129,7 +129,7 @@ public class SoundTests
         Assert.Equal(new float[] { 11, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, sources.Select(s => s.transform.position.x));
     }
 
-    // I2, I1: background music from the zone fades the old track out over 2 s, unloads it and
+    // Background music from the zone fades the old track out over 2 s, unloads it and
     // plays the new one at 0.8; the same track again is skipped; a voice line from the zone plays
     // with the music down at 0.3; with music off a track is put in but not played.
     [Fact]

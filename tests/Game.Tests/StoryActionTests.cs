@@ -55,7 +55,7 @@ public class StoryActionTests : WorldTest
         return NewUGuiManger.Instance.GetUIByName(style.ToString());
     }
 
-    // H2: a dialogue takes the scene over (script mode, the actor stops) until it ends; the talk
+    // A dialogue takes the scene over (script mode, the actor stops) until it ends; the talk
     // waits for its Lua side and hides the bottom border meanwhile; the UI step brings it back.
     [Fact]
     public void DialogueTakesTheSceneOverUntilItEnds()
@@ -77,7 +77,7 @@ public class StoryActionTests : WorldTest
         Assert.False(Player.GetStoryIsRunnting());
     }
 
-    // H4: the actor's animation, a keyed effect for a time, a voice line and a story object's
+    // The actor's animation, a keyed effect for a time, a voice line and a story object's
     // walk; the walk ends the story when the object is there.
     [Fact]
     public void ActorEffectVoiceAndWalkSteps()
@@ -102,7 +102,7 @@ public class StoryActionTests : WorldTest
         Assert.Null(GameObject.Find("h4_glow"));
     }
 
-    // H4: a story object's animation starts once its model is in and the step ends when it has
+    // A story object's animation starts once its model is in and the step ends when it has
     // played once (1 s); a removed key takes its effect away.
     [Fact]
     public void AnimationWaitsForTheModelAndEndsWithIt()
@@ -119,7 +119,7 @@ public class StoryActionTests : WorldTest
         Assert.False(Player.GetStoryIsRunnting());
     }
 
-    // H6: a camera move ends when the camera gets there; a shake does not hold the story; a scene
+    // A camera move ends when the camera gets there; a shake does not hold the story; a scene
     // effect of the map shows for its time; a story key is kept with the player and moves its props.
     [Fact]
     public void CameraAndSceneSteps()
@@ -146,7 +146,7 @@ public class StoryActionTests : WorldTest
         Assert.False(Player.GetStoryIsRunnting());
     }
 
-    // H6: a scene camera waits for the map to have it, then is looked through for its time; the
+    // A scene camera waits for the map to have it, then is looked through for its time; the
     // reset step gives the battle camera back.
     [Fact]
     public void SceneCameraWaitsForTheMap()
@@ -169,7 +169,7 @@ public class StoryActionTests : WorldTest
         Assert.True(CameraManager.Instance.BattleCamera.gameObject.activeSelf);
     }
 
-    // H7: the black bars slide 60 px in from the screen's edges in 0.5 s, which ends the step, and
+    // The black bars slide 60 px in from the screen's edges in 0.5 s, which ends the step, and
     // slide out again; one border at a time; hiding none tells the designers and goes on.
     [Fact]
     public void BlackBordersSlideInAndOut()
@@ -197,7 +197,7 @@ public class StoryActionTests : WorldTest
         Assert.True(PopupBox.Instance.IsShow);
     }
 
-    // H7: the black screen fades in over 0.5 s, which ends the step, and out again; a second one
+    // The black screen fades in over 0.5 s, which ends the step, and out again; a second one
     // takes the first one's place.
     [Fact]
     public void BlackScreenFadesInAndOut()
@@ -219,7 +219,7 @@ public class StoryActionTests : WorldTest
         Assert.Null(Panel(StoryEngineBase.Style.BlackScreenAnimationUI));
     }
 
-    // H8: the scene's caption lines fade in one after another (1.5 s each), stay 1 s and fade out
+    // The scene's caption lines fade in one after another (1.5 s each), stay 1 s and fade out
     // with the whole caption; the step ends then.
     [Fact]
     public void CaptionLinesFadeInInTurn()
@@ -242,7 +242,7 @@ public class StoryActionTests : WorldTest
         Assert.Null(Panel(StoryEngineBase.Style.ScreenTextAnimationUI));
     }
 
-    // H8: as a step, the lines of the step and their sizes (34 and 40 when not given).
+    // As a step, the lines of the step and their sizes (34 and 40 when not given).
     [Fact]
     public void CaptionStepEndsWhenTheCaptionGoes()
     {
@@ -259,7 +259,7 @@ public class StoryActionTests : WorldTest
         Assert.True(caption.IsEnd());
     }
 
-    // H9: the border talk shows its text near the bottom with a blinking skip caption; a click ends
+    // The border talk shows its text near the bottom with a blinking skip caption; a click ends
     // the step and closes it.
     [Fact]
     public void BorderTalkEndsOnAClick()
@@ -283,7 +283,7 @@ public class StoryActionTests : WorldTest
         Assert.Null(Panel(StoryEngineBase.Style.BlackBorderTalk));
     }
 
-    // H9: with a close delay the story goes on at once, and a click closes the talk only once the
+    // With a close delay the story goes on at once, and a click closes the talk only once the
     // delay is over; the close step closes it any time.
     [Fact]
     public void BorderTalkWithADelay()

@@ -13,7 +13,7 @@ public class StoryTests
         DataMgr.Instance.Clear();
     }
 
-    // H1: a story's steps run in turn until each ends; the story is over when none is left.
+    // A story's steps run in turn until each ends; the story is over when none is left.
     [Fact]
     public void StoryRunsItsStepsAndEnds()
     {
@@ -39,7 +39,7 @@ public class StoryTests
         Assert.False(player.GetStoryIsRunnting());
     }
 
-    // H1: each step type has its own pool; a step taken again starts not ended.
+    // Each step type has its own pool; a step taken again starts not ended.
     [Fact]
     public void PoolsArePerTypeAndResetTheEnd()
     {
@@ -55,7 +55,7 @@ public class StoryTests
         Assert.False(again.IsEnd());
     }
 
-    // H3: names filled in, image and expression tags rewritten, other tags (a colour among them)
+    // Names filled in, image and expression tags rewritten, other tags (a colour among them)
     // kept, the text wrapped in its font size.
     [Fact]
     public void TalkRewritesItsText()
@@ -80,7 +80,7 @@ public class StoryTests
         Assert.Equal("my Cat", pet.name);
     }
 
-    // H5: a timed wait counts its milliseconds down as frames at 30 a second, with the NPC dialog
+    // A timed wait counts its milliseconds down as frames at 30 a second, with the NPC dialog
     // locked until it ends.
     [Theory]
     [InlineData(500f, 16)]
@@ -104,7 +104,7 @@ public class StoryTests
         Assert.True(npc.IsInteractive);
     }
 
-    // H5: under one frame the wait is for another step, or else for every running step.
+    // Under one frame the wait is for another step, or else for every running step.
     [Fact]
     public void ShortWaitWaitsForAStepOrForAll()
     {

@@ -16,7 +16,7 @@ public class UiManagerTests
         return go.GetComponent<Canvas>().sortingOrder;
     }
 
-    // G1: HUD, UI and Tip layers in that order, a depth band each; the scene's loading and update
+    // HUD, UI and Tip layers in that order, a depth band each; the scene's loading and update
     // screens move onto the Tip layer.
     [Fact]
     public void RootHasThreeLayersAndTakesTheSceneScreens()
@@ -31,7 +31,7 @@ public class UiManagerTests
         Assert.Equal(-1000, GameObject.Find("WaterLoadingNode").transform.localPosition.z);
     }
 
-    // G1: the 1136 x 640 design fits the screen by width on narrower screens, by height on wider
+    // The 1136 x 640 design fits the screen by width on narrower screens, by height on wider
     // ones; the margin it leaves is the stage offset.
     [Theory]
     [InlineData(1136, 640, 1, 0, 0, 1136, 640)]
@@ -50,7 +50,7 @@ public class UiManagerTests
         Assert.Equal(rootHeight, ui.NewRoot.height, 1);
     }
 
-    // G3, G4: UI-layer panels are stacked by order (10 apart, their mask just under), some by their
+    // UI-layer panels are stacked by order (10 apart, their mask just under), some by their
     // tag; depths relative to a panel add to its own, and 3D effects take it on their renderers.
     [Fact]
     public void PanelDepthsByOrderOrTag()
@@ -78,7 +78,7 @@ public class UiManagerTests
         Assert.Equal(5, effect.transform.GetChild(0).gameObject.layer);
     }
 
-    // G3: a cached panel is made once for its tag; the scene change hides the cached panels. While a
+    // A cached panel is made once for its tag; the scene change hides the cached panels. While a
     // UI-layer panel is shown, even the only one, the scene is masked.
     [Fact]
     public void CachedPanelIsMadeOnce()

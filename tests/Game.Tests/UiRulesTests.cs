@@ -14,7 +14,7 @@ public class UiRulesTests
         TestWorld.UiRoot();
     }
 
-    // G2: each editor class of a layout becomes the game's widget; unknown ones a plain canvas.
+    // Each editor class of a layout becomes the game's widget; unknown ones a plain canvas.
     [Theory]
     [InlineData("UELabel", typeof(TYLabel), false)]
     [InlineData("UEButton", typeof(UETextButton), false)]
@@ -45,7 +45,7 @@ public class UiRulesTests
         }
     }
 
-    // G2: a label's outline follows the outline setting at its next change of text.
+    // A label's outline follows the outline setting at its next change of text.
     [Fact]
     public void LabelOutlineFollowsTheSettingOnNewText()
     {
@@ -64,7 +64,7 @@ public class UiRulesTests
         Assert.True(outline.enabled);
     }
 
-    // G6: the bar fills over CD seconds of ticks in ms and ends with ok, once.
+    // The bar fills over CD seconds of ticks in ms and ends with ok, once.
     [Fact]
     public void GatherBarFillsThenFiresOk()
     {
@@ -91,7 +91,7 @@ public class UiRulesTests
         Assert.False(bar.mRoot.Visible);
     }
 
-    // G6: a stop fires cancel, or ok, once; a bar with no CD never ends by itself.
+    // A stop fires cancel, or ok, once; a bar with no CD never ends by itself.
     [Theory]
     [InlineData(false, "cancel")]
     [InlineData(true, "ok")]
@@ -109,7 +109,7 @@ public class UiRulesTests
         Assert.Equal(new[] { fired }, calls);
     }
 
-    // G6: the bar type picks the bar, the ring or neither, and the click catcher.
+    // The bar type picks the bar, the ring or neither, and the click catcher.
     [Theory]
     [InlineData(JinDuTiao.JinDuType.Tiao, true, false, false)]
     [InlineData(JinDuTiao.JinDuType.Quan, false, true, false)]
@@ -126,7 +126,7 @@ public class UiRulesTests
         Assert.Equal(catchesClicks, bar.mRoot.GetUI("bgclick").Enable);
     }
 
-    // G21: counts per child tag; listeners hear the main tag's sum; the child list is "3,7,".
+    // Counts per child tag; listeners hear the main tag's sum; the child list is "3,7,".
     [Fact]
     public void RedPointsSumChildCounts()
     {
@@ -148,7 +148,7 @@ public class UiRulesTests
         redPoints.onRedPointUpdate = null;
     }
 
-    // J14: a soul chart row places its node and its line; rows past the end change nothing.
+    // A soul chart row places its node and its line; rows past the end change nothing.
     [Fact]
     public void SoulChartPlacesNodeAndLine()
     {

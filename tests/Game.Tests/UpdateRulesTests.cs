@@ -22,7 +22,7 @@ public class UpdateRulesTests
         Directory.CreateDirectory(ProjectSetting.StorageFolder + UpdateUI.UPDATE_SAVE_PATH);
     }
 
-    // A7: the packs to fetch are all with a negative chapter, else those of chapters up to it
+    // The packs to fetch are all with a negative chapter, else those of chapters up to it
     // (the CDN lists three 289-byte packs of chapters 0, 1 and 2).
     [Theory]
     [InlineData(-1, 867)]
@@ -35,7 +35,7 @@ public class UpdateRulesTests
         Assert.Equal(bytes, UpdateUI.CheckNeedUpdate(mUpdate.mVersionUrl));
     }
 
-    // A7: the background download fetches every chapter, whatever the start chapter.
+    // The background download fetches every chapter, whatever the start chapter.
     [Fact]
     public void BackgroundDownloadCountsEveryChapter()
     {
@@ -44,7 +44,7 @@ public class UpdateRulesTests
         Assert.Equal(867, InnerUpdateUI.Instance.CheckNeedUpdate(mUpdate.mVersionUrl));
     }
 
-    // A7: a chapter asked for is new when past the current one, or -1 (all) unless all is had.
+    // A chapter asked for is new when past the current one, or -1 (all) unless all is had.
     [Theory]
     [InlineData(2, 3, 3)]
     [InlineData(2, -1, -1)]
@@ -61,7 +61,7 @@ public class UpdateRulesTests
         Assert.Equal(after, PlayerPrefs.GetInt("chapterIndex"));
     }
 
-    // A7: the next version shown is read from the saved pack list: "…\x_abcd12345678.y …" gives
+    // The next version shown is read from the saved pack list: "…\x_abcd12345678.y …" gives
     // 12345678, an empty list 1.0.0.
     [Theory]
     [InlineData("res\\base_pack20240101.mpq.z 289 0\nres\\wild_pack20240102.mpq.z 289 2", "20240102")]

@@ -26,7 +26,7 @@ public class VoiceTests : WorldTest
         return AccountService.Running.Reports.Where(r => r.Key == "/chat/report").Select(r => r.Value).ToArray();
     }
 
-    // I4: entering the game starts the voice engine for the role, which applies for its message key.
+    // Entering the game starts the voice engine for the role, which applies for its message key.
     [Fact]
     public void EngineStartsForTheRole()
     {
@@ -34,7 +34,7 @@ public class VoiceTests : WorldTest
         Assert.True(Logged("OnApplyMessageKeyComplete" + gcloud_voice.IGCloudVoice.GCloudVoiceCompleteCode.GV_ON_MESSAGE_KEY_APPLIED_SUCC));
     }
 
-    // I5: a text message goes to the chat monitoring service with the role and the channel.
+    // A text message goes to the chat monitoring service with the role and the channel.
     [Fact]
     public void TextChatIsReported()
     {
@@ -48,7 +48,7 @@ public class VoiceTests : WorldTest
         Assert.Equal(DataMgr.Instance.UserData.RoleID.ToString(), report["roleId"]);
     }
 
-    // I5: a voice message is uploaded, turned into text, then sent as that text with its file.
+    // A voice message is uploaded, turned into text, then sent as that text with its file.
     [Fact]
     public void VoiceChatIsUploadedThenSentAsText()
     {
@@ -61,7 +61,7 @@ public class VoiceTests : WorldTest
         Assert.False(string.IsNullOrEmpty(GCloudVoiceMgr.Instance.FileID));
     }
 
-    // I6: a voice clip is downloaded as "yuyinxia.wav" and then played.
+    // A voice clip is downloaded as "yuyinxia.wav" and then played.
     [Fact]
     public void VoiceClipIsDownloadedThenPlayed()
     {
@@ -75,7 +75,7 @@ public class VoiceTests : WorldTest
         Assert.True(Logged("OnPlayRecordFilComplete filepath=" + file));
     }
 
-    // I7, I8: the server's voice push makes the Android bridge; the team room is then joined in
+    // The server's voice push makes the Android bridge; the team room is then joined in
     // real time and left again through it.
     [Fact]
     public void TeamRoomIsJoinedAndLeft()
