@@ -184,11 +184,11 @@ public class MessageTip
         RemoveAnswered(TipType.Message_Team, id);
         if (okOrCancel)
         {
-            // Declining a team invite sends nothing.
             luaFunction.Instance.doLuaFunction("AgreeGateInvite", id);
         }
         else
         {
+            // Declining a team invite sends nothing.
         }
     }
     // 序章请求
