@@ -267,7 +267,7 @@ public class BattleClose
 		// This arms Dou() so the scale pulse plays once per battle.
 		mIsDou = true;
 
-		// Battle types None, Local_Fam and NET_PVP skip the whole setup. In those types the
+		// Battle types MainCity, Local_Fam and NET_PVP skip the whole setup. In those types the
 		// overlay keeps whatever visibility it had before.
 		if(BattleClientData.Instance.BattleType != BattleClientType.MainCity && 
 			BattleClientData.Instance.BattleType != BattleClientType.Local_Fam &&
@@ -578,8 +578,8 @@ public class BattleClose
 		mLabel_ShiLian = mRoot.GetUI("shiliantip") as UELabel;
 		//小屏幕适配
 		if(mLabel_ShiLian != null)
-			mLabel_ShiLian.Transform.localPosition = new Vector3(mLabel_ShiLian.Transform.localPosition.x - (NewUGuiManger.Instance.ScreenWidth-1136f)/2f, 
-			                                                     mLabel_ShiLian.Transform.localPosition.y - (NewUGuiManger.Instance.ScreenHeight-640f), 
+			mLabel_ShiLian.Transform.localPosition = new Vector3(mLabel_ShiLian.Transform.localPosition.x - (NewUGuiManger.Instance.ScreenWidth-NewUGuiManger.SCREEN_WIDTH)/2f, 
+			                                                     mLabel_ShiLian.Transform.localPosition.y - (NewUGuiManger.Instance.ScreenHeight-NewUGuiManger.SCREEN_HEIGHT), 
 			                                                     mLabel_ShiLian.Transform.localPosition.z);
 
 		InitRich();
@@ -601,7 +601,7 @@ public class BattleClose
 		mCanvas_CaiHong_Tip.AddChild(mRichText);
 		
 		//小屏幕适配
-		float offsetY = NewUGuiManger.Instance.ScreenHeight-640f;
+		float offsetY = NewUGuiManger.Instance.ScreenHeight-NewUGuiManger.SCREEN_HEIGHT;
 		mCanvas_CaiHong_Tip.Position2D = new Vector2(mCanvas_CaiHong_Tip.Position2D.x, mCanvas_CaiHong_Tip.Position2D.y + offsetY);
 	}
 	
@@ -773,8 +773,8 @@ public class BattleClose
 				string s = "mm:ss";
 				// time is in seconds here. For example, 125 gives "02:05". Minutes wrap at 60, so
 				// 3700 s shows "01:40".
-				s = s.Replace("mm", ((int)(time / 60) % 60).ToString("d2"));
-				s = s.Replace("ss", ((int)(time) % 60).ToString("d2"));
+				s = s.Replace("mm", ((time / 60) % 60).ToString("d2"));
+				s = s.Replace("ss", (time % 60).ToString("d2"));
 				
 				mCanvas_Time.Visible = true;
 				mLabel_time.Text = s;
@@ -871,8 +871,8 @@ public class BattleClose
 	{
 		// The layout is authored for 1136x640. For example, on a 1280x720 screen w = 144 and h =
 		// 80, so the canvas moves 72 left and 40 up.
-		float w = NewUGuiManger.Instance.ScreenWidth-1136f;
-		float h = NewUGuiManger.Instance.ScreenHeight-640f;
+		float w = NewUGuiManger.Instance.ScreenWidth-NewUGuiManger.SCREEN_WIDTH;
+		float h = NewUGuiManger.Instance.ScreenHeight-NewUGuiManger.SCREEN_HEIGHT;
 		mCanvas_Effect.Position2D = new Vector2(mCanvas_Effect.Position2D.x - w/2f, mCanvas_Effect.Position2D.y+h/2f);
 		mCanvas_Effect.Visible = false;
 	}
@@ -886,7 +886,7 @@ public class BattleClose
 		FadeAction action = new FadeAction();
 		action.Duration = 3;
 		action.TargetAlpha = 0;
-		action.ActionFinishCallBack = (aaa)=>{
+		action.ActionFinishCallBack = (sender)=>{
 			mCanvas_Effect.Visible = false;
 		};
 		mCanvas_Effect.AddAction(action);
@@ -1022,7 +1022,7 @@ public class BattleClose
 		FadeAction action = new FadeAction();
 		action.Duration = 1.5f;
 		action.TargetAlpha = 0;
-		action.ActionFinishCallBack = (aaa)=>{
+		action.ActionFinishCallBack = (sender)=>{
 				ClearResult();
 				if(mEffect_Close != null)
 				{
@@ -1092,11 +1092,11 @@ public class BattleClose
 		string time = "mm:ss:cc";
 		// The input is in milliseconds. For example, t = 75000 gives 75000 / 60 / 1000 = 1 minute
 		// and 75000 / 1000 % 60 = 15 seconds.
-		time = time.Replace("mm", ((int)(t / 60 / 1000) % 60).ToString("d2"));
-		time = time.Replace("ss", ((int)(t / 1000) % 60).ToString("d2"));
+		time = time.Replace("mm", ((t / 60 / 1000) % 60).ToString("d2"));
+		time = time.Replace("ss", ((t / 1000) % 60).ToString("d2"));
 		// The "cc" field is t % 60 of the raw millisecond count, not hundredths of a second. For
 		// example, t = 12345 gives 00:12:45, because 12345 % 60 = 45.
-		time = time.Replace("cc", ((int)(t) % 60).ToString("d2"));
+		time = time.Replace("cc", (t % 60).ToString("d2"));
 		mCanvas_CaiHong_Time.Visible = true;
 		// Above 10000 ms the text is white and no countdown digit shows. At or below that the text
 		// turns red and the big 0-9 digit animation runs.
@@ -1116,7 +1116,7 @@ public class BattleClose
 				mLabel_CaiHong_Time.Text = "00:00:00";
 			}
 			mLabel_CaiHong_Time.FontColor = Color.red;
-			ShowCaiHongDao((int)t/1000);
+			ShowCaiHongDao(t/1000);
 		}
 	}
 	
@@ -1204,7 +1204,7 @@ public class BattleClose
 	{
 		JinBiCanvas = mRoot.GetUI("dxp1") as UECanvas;
 		JinBiJinDu  = mRoot.GetUI("dxp2") as UEGauge;
-		float offsetY = NewUGuiManger.Instance.ScreenHeight-640f;
+		float offsetY = NewUGuiManger.Instance.ScreenHeight-NewUGuiManger.SCREEN_HEIGHT;
 		JinBiCanvas.Position2D = new Vector2(JinBiCanvas.Position2D.x, JinBiCanvas.Position2D.y + offsetY);
 		JinBiCanvas.Visible = false;
 	}
@@ -1263,8 +1263,8 @@ public class BattleClose
 	{
 		string time = "mm:ss";
 		// Boss time is in milliseconds. For example, 90500 gives "01:30".
-		time = time.Replace("mm", ((int)(t / 1000 / 60) % 60).ToString("d2"));
-		time = time.Replace("ss", ((int)(t / 1000) % 60).ToString("d2"));
+		time = time.Replace("mm", ((t / 1000 / 60) % 60).ToString("d2"));
+		time = time.Replace("ss", ((t / 1000) % 60).ToString("d2"));
 		mLabel_Boss_Time.Text = time;
 	}
 
@@ -1399,7 +1399,6 @@ public class BattleClose
 	{
 		mCanvas_ShiLian.Visible = true;
 		string tip = (string)luaFunction.Instance.doLuaFunction("getTextFormLua", "textConfig/AllText", "hero_count");
-		string newText = string.Format(tip, curNum, maxNum);
-		mLabel_Count.Text = newText;
+		mLabel_Count.Text = string.Format(tip, curNum, maxNum);
 	}
 }

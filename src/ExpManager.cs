@@ -107,8 +107,7 @@ public class ExpManager : MonoBehaviour
     public void initExp()
     {
         // Uses the cached EXP and MAXEXP, so the bar shows 0 when no maximum has been stored yet.
-        float percent = getPercent();
-        setExp(percent);
+        setExp(getPercent());
     }
 
     public void deleteUpAction(bool delete)
@@ -138,12 +137,12 @@ public class ExpManager : MonoBehaviour
         // to 0 and adopts the new level.
         if(lastLevel < cLevel)
         {
-            float oldPercent = 1;
+            float full = 1;
             m_fOldPercent += 0.5f; 
             setExp(m_fOldPercent);
             // Once full, m_iLastLevel is set to cLevel, so later frames take the same-level branch
             // and animate up to the new percent.
-            if (m_fOldPercent >= oldPercent)
+            if (m_fOldPercent >= full)
             {
                 m_fOldPercent = 0;
                 m_iLastLevel = cLevel;
@@ -182,7 +181,7 @@ public class ExpManager : MonoBehaviour
         if (TianyuBattle.Instance != null && TianyuBattle.Instance.Actor != null)
         {
             m_iUpdateActionObj = TianyuBattle.Instance.PlayEffectAnimation("/res/effect/ui/ef_ui_levelup.assetbundles",
-                (TianyuAIUnit)TianyuBattle.Instance.Actor,delegate(AnimationInfo sender) {
+                TianyuBattle.Instance.Actor,delegate(AnimationInfo sender) {
                     Debugger.Log("do out callback");
                     if (TianyuBattle.Instance != null)
                     {
@@ -217,7 +216,7 @@ public class ExpManager : MonoBehaviour
             gameobj.transform.localPosition = new Vector3(-10, 308, 0);
             updateActionObj = gameobj;
 
-            UIDepthUnit.SetLayer(gameobj, 5);
+            UIDepthUnit.SetLayer(gameobj, (int)PublicConst.LayerSetting.UI);
         }, null);
     }
 
@@ -243,7 +242,7 @@ public class ExpManager : MonoBehaviour
             gameobj.transform.parent = this.gameObject.transform;
             gameobj.transform.localScale = new Vector3(1, 1, 1);
             gameobj.transform.localPosition = new Vector3(-10, posy, 0);
-            UIDepthUnit.SetLayer(gameobj, 5);
+            UIDepthUnit.SetLayer(gameobj, (int)PublicConst.LayerSetting.UI);
             updateActionObj_2 = gameobj;
         }, null);
     }
@@ -301,7 +300,7 @@ public class ExpManager : MonoBehaviour
         float maxExp = DataMgr.Instance.UserData.TryToGetIntAttribute(UserDatas.NotiFyStatus.MAXEXP, 0);
         // No zero guard here: a MAXEXP of 0 yields infinity or NaN, and setExp clamps only values
         // of 1 or more.
-        float percent = (float)cExp / (float)maxExp;
+        float percent = (float)cExp / maxExp;
         setExp(percent);
     }
 
@@ -377,7 +376,7 @@ public class ExpManager : MonoBehaviour
         float percent = 0f;
         if (maxExp > 0)
         {
-            percent = (float)exp / (float)maxExp;
+            percent = exp / maxExp;
         }
         return percent;
     }

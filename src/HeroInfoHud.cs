@@ -398,8 +398,9 @@ public class HeroInfoHud : IObserver<UserDatas>
     /// <param name="isCity"></param>
     public void ChangeHeadCanvas(bool isCity)
     {
-        // Only the layout for the current scene is turned on here; the other one keeps whatever
-        // visibility it already had.
+        // In a city the normal layout is shown and the PvP layout is hidden. In other scenes only
+        // the layout for the current scene is turned on; the other one keeps whatever visibility
+        // it already had.
         mRoot.Visible = true;
         if (isCity)
         {
@@ -548,12 +549,10 @@ public class HeroInfoHud : IObserver<UserDatas>
         {
             return;
         }
-        float curPercent = newHP;
-        float allPercent = maxHP;
         // A zero maximum gives an empty bar instead of dividing by zero, and the clamp keeps
         // overheal or negative values within 0–100. For example, 150/100 shows a full bar while
         // the label still reads "150/100".
-        float percent = allPercent == 0 ? 0 : curPercent / allPercent;
+        float percent = maxHP == 0 ? 0 : (float)newHP / maxHP;
         percent = Math.Max(Math.Min(1.0f, percent), 0.0f);
         mHP.Value = percent * 100.0f;
         if (mHPLabel == null)
@@ -586,9 +585,7 @@ public class HeroInfoHud : IObserver<UserDatas>
         {
             return;
         }
-        float curPercent = newAnger;
-        float allPercent = maxAnger;
-        float percent = allPercent == 0 ? 0 : curPercent / allPercent;
+        float percent = maxAnger == 0 ? 0 : (float)newAnger / maxAnger;
         percent = Math.Max(Math.Min(1.0f, percent), 0.0f);
         mAnger.Value = percent * 100.0f;
         mAngerLabel.Text = newAnger + "/" + maxAnger;
@@ -992,9 +989,7 @@ public class HeroInfoHud : IObserver<UserDatas>
         {
             return;
         }
-        float curPercent = newHP;
-        float allPercent = maxHP;
-        float percent = allPercent == 0 ? 0 : curPercent / allPercent;
+        float percent = maxHP == 0 ? 0 : (float)newHP / maxHP;
         percent = Math.Max(Math.Min(1.0f, percent), 0.0f);
         mPetHp.Value = percent * 100.0f;
         if (mPetHpTxt == null)

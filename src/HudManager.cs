@@ -701,8 +701,8 @@ public class JinDuTiao {
 	private GameObject mExRotate;
 	private UELabel mExTxt;
 
-	private float mCDCount = 0;
-	private float mCDIndex = 0;
+	private float mTotalMs = 0;
+	private float mElapsedMs = 0;
 	private bool mIsShow = false;
 
 	private JinDuInfo mInfo;
@@ -762,13 +762,13 @@ public class JinDuTiao {
 	/// </summary>
 	public void Update(int delta)
 	{
-		if (mIsShow && mCDCount > 0) 
+		if (mIsShow && mTotalMs > 0) 
 		{
-			mCDIndex += delta;
+			mElapsedMs += delta;
 			// Completion goes through Clear(true), so the OK callback fires exactly once and the
 			// state is reset in the same frame. The progress callback is not called with 1 on that
 			// frame.
-			if(mCDIndex >= mCDCount)
+			if(mElapsedMs >= mTotalMs)
 			{
                 Clear(true);
 			}
@@ -786,15 +786,15 @@ public class JinDuTiao {
 					}
 				}
 
-				mTiao.Value = (mCDIndex / mCDCount)*100;
-				mExProgress.Graphics.fillAmount = mCDIndex / mCDCount;
+				mTiao.Value = (mElapsedMs / mTotalMs)*100;
+				mExProgress.Graphics.fillAmount = mElapsedMs / mTotalMs;
 				// The marker turns with the remaining fraction. At half time the angle is (1 -
 				// 0.5) * 360 = 180 degrees, and near the end it approaches 0.
-				mExRotate.transform.eulerAngles = new Vector3 (0f, 0f, (1f - mCDIndex / mCDCount) * 360);
+				mExRotate.transform.eulerAngles = new Vector3 (0f, 0f, (1f - mElapsedMs / mTotalMs) * 360);
 
                 if (mInfo != null && mInfo.JPro != null)
                 {
-                    mInfo.JPro(mCDIndex / mCDCount);
+                    mInfo.JPro(mElapsedMs / mTotalMs);
                 }
 			}
 		}
@@ -818,7 +818,7 @@ public class JinDuTiao {
 		mExProgress.Graphics.type = UnityEngine.UI.Image.Type.Filled;
 		// The radial fill is set up in code, so the ring fills through 360 degrees no matter how
 		// the layout file defines the image.
-		mExProgress.Graphics.fillOrigin = 2;
+		mExProgress.Graphics.fillOrigin = (int)UnityEngine.UI.Image.Origin360.Top;
 		mExProgress.Graphics.fillMethod = UnityEngine.UI.Image.FillMethod.Radial360;
 
 		mExRotate = new GameObject ("mExRotate");
@@ -848,8 +848,8 @@ public class JinDuTiao {
 
 		mInfo = null;
 
-		mCDCount = 0;
-		mCDIndex = 0;
+		mTotalMs = 0;
+		mElapsedMs = 0;
 		mHideTime = 0;
 
 		//update
@@ -900,7 +900,7 @@ public class JinDuTiao {
 
 		// CD is given in seconds and stored in milliseconds, so delta passed to Update must also
 		// be in milliseconds. A CD of 3 gives a total of 3000.
-		mCDCount = mInfo.CD * 1000;
+		mTotalMs = mInfo.CD * 1000;
 
 		mTip.Text = mInfo.Desc;
 		mExTxt.Text = mInfo.Desc;

@@ -117,9 +117,9 @@ public class JiangShiHud
 
         string path = EFFECT_PATH + effect;
 
-        string fileEvent = Path.GetFileNameWithoutExtension(path);
+        string assetName = Path.GetFileNameWithoutExtension(path);
         mLoader.Load(path,
-            fileEvent,
+            assetName,
             delegate(GameObject obj, System.Object da)
             {
                 mEffect_Obj = obj;

@@ -31,8 +31,8 @@ public class LookAtTarget : MonoBehaviour
     void Start()
     {
         UIRoot.SetActive(false);
-        Pos_Zuo = new Vector3(-100, UIRoot.transform.localPosition.y, UIRoot.transform.localPosition.z);
-        Pos_You = new Vector3(100, UIRoot.transform.localPosition.y, UIRoot.transform.localPosition.z);
+        Pos_Zuo = new Vector3(-SHOWOFFX, UIRoot.transform.localPosition.y, UIRoot.transform.localPosition.z);
+        Pos_You = new Vector3(SHOWOFFX, UIRoot.transform.localPosition.y, UIRoot.transform.localPosition.z);
     }
 
     // Update is called once per frame
@@ -154,18 +154,18 @@ public class LookAtTarget : MonoBehaviour
         {
             // Measured from the actor's head position (Y minus body height) to the target; the
             // sign of x picks the side the arrow is shown on and flips the angle.
-            Vector2 vv = new Vector2(mActor.X, mActor.Y - mActor.Info.BodyHeight) - mTargetPos;
-            float aw = Vector2.Angle(Vector2.up, vv);
-            if (vv.x < 0)
+            Vector2 fromTarget = new Vector2(mActor.X, mActor.Y - mActor.Info.BodyHeight) - mTargetPos;
+            float angle = Vector2.Angle(Vector2.up, fromTarget);
+            if (fromTarget.x < 0)
             {
-                aw = -aw;
+                angle = -angle;
                 UIRoot.transform.localPosition = Pos_You;
             }
             else
             {
                 UIRoot.transform.localPosition = Pos_Zuo;
             }
-            UIZhuan.transform.localEulerAngles = new Vector3(0, 0, aw);
+            UIZhuan.transform.localEulerAngles = new Vector3(0, 0, angle);
         }
         else if (mIsShow)
         {

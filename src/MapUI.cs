@@ -396,7 +396,7 @@ public class MapUI
             HudManager.Instance.VisibleRocker(false);
             xml.Transform.SetAsLastSibling();
             //如果打开了界面默认要置顶
-            NewUGuiManger.Instance.mNowOpenUi.Add(((NewUGui)xml));
+            NewUGuiManger.Instance.mNowOpenUi.Add(xml);
         }
         else
         {
@@ -411,7 +411,7 @@ public class MapUI
                 //检测一下关闭地图时如果是播放剧情的话，需要继续播放
                 TianyuBattle.Instance.CloseUIDoStory();
             }
-            NewUGuiManger.Instance.mNowOpenUi.Remove(((NewUGui)xml));
+            NewUGuiManger.Instance.mNowOpenUi.Remove(xml);
         }
     }
     /// <summary>
@@ -500,20 +500,20 @@ public class MapUI
                 // because of the break below. It is left out if any attribute is "notmap".
                 if (abilityData is CommonAI.Zone.ZoneEditor.SceneTransportAbilityData || abilityData is CommonAI.Zone.ZoneEditor.UnitTransportAbilityData || abilityData is TianyuCommon.Plugins.OpenGateAbilityData)
                 {
-                    bool istrue = true;
+                    bool showOnMap = true;
                     if (region.Attributes != null && region.Attributes.Length > 0)
                     {
                         foreach (string str in region.Attributes)
                         {
                             if (str.Equals("notmap"))
                             {
-                                istrue = false;
+                                showOnMap = false;
                                 break;
                             }
 
                         }
                     }
-                    if (istrue)
+                    if (showOnMap)
                     {
                         _mAutoSeekList.Add(region);
                     }
@@ -531,8 +531,8 @@ public class MapUI
             // display name.
             if (strs != null && strs.Length > 1)
             {
-                string name = strs[1];
-                if (name == "type2")
+                string kind = strs[1];
+                if (kind == "type2")
                 {
                     _mAutoSeekList.Add(pointData);
                 }
@@ -639,19 +639,19 @@ public class MapUI
         foreach (CommonAI.Zone.ZoneEditor.RegionData region in regions)
         {
             System.Collections.Generic.List<CommonAI.Zone.ZoneEditor.RegionAbilityData> abilityList = region.Abilities;
-            bool istrue = false;
+            bool showOnMap = false;
             foreach (CommonAI.Zone.ZoneEditor.RegionAbilityData abilityData in abilityList)
             {
                 if (abilityData is CommonAI.Zone.ZoneEditor.SceneTransportAbilityData || abilityData is CommonAI.Zone.ZoneEditor.UnitTransportAbilityData || abilityData is TianyuCommon.Plugins.OpenGateAbilityData)
                 {
-                    istrue = true;
+                    showOnMap = true;
                     if (region.Attributes != null && region.Attributes.Length > 0)
                     {
                         foreach (string str in region.Attributes)
                         {
                             if (str.Equals("notmap"))
                             {
-                                istrue = false;
+                                showOnMap = false;
                                 break;
                             }
 
@@ -660,7 +660,7 @@ public class MapUI
                     break;
                 }
             }
-            if (istrue)
+            if (showOnMap)
             {
                 CommonUnity3D.UGUIEditor.UI.UEImageBox pointNode = __GetSmallMapPointFromRegion();
                 if (pointNode != null)
@@ -706,9 +706,9 @@ public class MapUI
             if (strs != null && strs.Length > 1)
             {
                 string showName = strs[0];
-                string name = strs[1];
+                string kind = strs[1];
 
-                if (name == "type2")
+                if (kind == "type2")
                 {
 
                     CommonUnity3D.UGUIEditor.UI.UEImageBox pointNode = mTransNode1.Clone() as CommonUnity3D.UGUIEditor.UI.UEImageBox;
@@ -812,10 +812,10 @@ public class MapUI
             // Dots are placed at whole multiples of the spacing from p1, so any remainder is left
             // undrawn. Example: a distance of 35 with a spacing of 10 gives 3 dots, at 10, 20 and
             // 30.
-            int perter = (int)(distance / space);
+            int dotCount = (int)(distance / space);
             if (p2.x == p1.x)
             {
-                for (int i = 1; i <= perter; i++)
+                for (int i = 1; i <= dotCount; i++)
                 {
                     // The pool grows by one dot as it nears its end, so the index read below never
                     // runs past cacheSeekPointList. Dots in use are always the first
@@ -838,12 +838,11 @@ public class MapUI
                     float x = 0;
                     float h = space * i * y;
                     // Subtracting half the dot size centres the 5x5 dot on the computed point.
-                    UnityEngine.Vector2 tepPos = new UnityEngine.Vector2(p1.x + x, p1.y + h) - pointImage.Size2D / 2.0f;
-                    pointImage.Position2D = tepPos;
+                    pointImage.Position2D = new UnityEngine.Vector2(p1.x + x, p1.y + h) - pointImage.Size2D / 2.0f;
                     seekPointList.Add(pointImage);
                     // The arrow follows the last dot of each segment, so after the whole path it
                     // rests on the final dot.
-                    if (i == perter)
+                    if (i == dotCount)
                     {
 
                         ShowArrow(true);
@@ -860,7 +859,7 @@ public class MapUI
                 float b = p1.y + p2.y - (p2.x + p1.x) * a;
                 int m = a >= 0 ? 1 : -1;
                 int c = p1.x < p2.x ? 1 : -1;
-                for (int i = 1; i <= perter; i++)
+                for (int i = 1; i <= dotCount; i++)
                 {
                     if (seekPointList.Count + i >= cacheSeekPointList.Count)
                     {
@@ -881,11 +880,10 @@ public class MapUI
                     // c follows the direction along x and m follows the sign of the slope.
                     // Together they keep the dots moving from p1 toward p2 on the flipped y axis.
                     float y = UnityEngine.Mathf.Sqrt(space * space * a * a / (a * a + 1)) * (-i * c * m);
-                    UnityEngine.Vector2 tepPos = new UnityEngine.Vector2(p1.x + x, p1.y + y) - pointImage.Size2D / 2.0f;
-                    pointImage.Position2D = tepPos;
+                    pointImage.Position2D = new UnityEngine.Vector2(p1.x + x, p1.y + y) - pointImage.Size2D / 2.0f;
                     seekPointList.Add(pointImage);
 
-                    if (i == perter)
+                    if (i == dotCount)
                     {
                         ShowArrow(true);
                         SetArrowPosition(pointImage.Transform.position);
@@ -1254,12 +1252,11 @@ public class MapUI
                 // Markers that show a flag image (ShowQi) are not rotated.
                 if (!unit.ShowQi)
                 {
-                    float ox = unit.Direction;
                     // Direction is in radians and is turned into degrees (57.29578 per radian). It
                     // is negated because the map y axis is flipped, then offset by -90 to suit the
                     // marker art. Example: a direction of 0 gives -90 degrees.
-                    float u = -ox * 57.29578f - 90;
-                    _mUnitPointList[uid].Transform.localEulerAngles = new UnityEngine.Vector3(0, 0, u);
+                    float angle = -unit.Direction * 57.29578f - 90;
+                    _mUnitPointList[uid].Transform.localEulerAngles = new UnityEngine.Vector3(0, 0, angle);
                 }
                 //根据两点之间的距离删除多余的寻路点
                 if (seekPointList.Count >= 2)

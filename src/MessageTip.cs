@@ -236,8 +236,8 @@ public class MessageTip
         if( mListData.Count > 0 )
         {
             // Oldest first: shows the head of the queue, removes it and refreshes the badge.
-            PushData go = mListData[0];
-            showPopupBox(go.type, go.tip, go.id);
+            PushData head = mListData[0];
+            showPopupBox(head.type, head.tip, head.id);
             mListData.RemoveAt(0);
             updateSubscript();
         }

@@ -48,8 +48,8 @@ public class NewUGuiManger : UIEditor
 
     public List<NewUGui> mNowOpenUi = new List<NewUGui>();
     private const int UICACHE_MAX = 30;
-    public float ScreenWidth = 1136;
-    public float ScreenHeight = 640;
+    public float ScreenWidth = SCREEN_WIDTH;
+    public float ScreenHeight = SCREEN_HEIGHT;
     public float ScaleSize = 1.0f; // 屏幕和设计尺寸的比例
     public int[] UICount = new int[3];
 
@@ -299,7 +299,7 @@ public class NewUGuiManger : UIEditor
         // Wide roots scale by width and the others by height, so the node grows with the extra
         // stage space. With a root width of 1280, scale is about 1.127, and a 1136x640 node
         // becomes about 1280x721.
-        float scale = NewRoot.width > 1136 ? NewRoot.width / 1136 : NewRoot.height / 640;
+        float scale = NewRoot.width > SCREEN_WIDTH ? NewRoot.width / SCREEN_WIDTH : NewRoot.height / SCREEN_HEIGHT;
         float w = ue.Width * scale;
         float h = ue.Height * scale;
         // Offsetting by half the scaled size centres the node on its parent's origin.
@@ -387,9 +387,9 @@ public class NewUGuiManger : UIEditor
 
         // The depth bases 1, 10001 and 20001 keep the three layers apart. Panel depths of
         // CountIndex*10 stay below the next base until CountIndex passes 1000.
-        UIDepthUnit.SetDepthHandler(mHUDLayer.UnityObject, 1, true, 5);
-        UIDepthUnit.SetDepthHandler(mUILayer.UnityObject, 10001, true, 5);
-        UIDepthUnit.SetDepthHandler(mTipLayer.UnityObject, 20001, true, 5);
+        UIDepthUnit.SetDepthHandler(mHUDLayer.UnityObject, 1, true, PublicConst.LayerSetting.UI);
+        UIDepthUnit.SetDepthHandler(mUILayer.UnityObject, 10001, true, PublicConst.LayerSetting.UI);
+        UIDepthUnit.SetDepthHandler(mTipLayer.UnityObject, 20001, true, PublicConst.LayerSetting.UI);
     }
     /// <summary>
     /// 安全区域处理
@@ -433,28 +433,28 @@ public class NewUGuiManger : UIEditor
         if (screen > realScreen)
         {
             scaler.matchWidthOrHeight = 0;    //小屏，缩放高
-            ScaleSize = Screen.width / 1136F; // 与UGUI设计尺寸的比
-            ScreenHeight = 1136 / realScreen;  //这时候的高度就不是那么准确了
+            ScaleSize = Screen.width / (float)SCREEN_WIDTH; // 与UGUI设计尺寸的比
+            ScreenHeight = SCREEN_WIDTH / realScreen;  //这时候的高度就不是那么准确了
             mStageOffsetX = 0f;
             // This is half the extra design-space height, spread over top and bottom. For
             // 2048x1536, ScaleSize is 2048/1136 ≈ 1.803, so the height is about 852 and the offset
             // is (852 - 640) / 2 ≈ 106.
-            mStageOffsetY = (Screen.height / ScaleSize - 640F) * 0.5f;
+            mStageOffsetY = (Screen.height / ScaleSize - SCREEN_HEIGHT) * 0.5f;
             //左上角和右下角的坐标
-            mRoot = new Rect(0, 0, 1136, Screen.height / ScaleSize);
+            mRoot = new Rect(0, 0, SCREEN_WIDTH, Screen.height / ScaleSize);
         }
         else
         {
             scaler.matchWidthOrHeight = 1;  //大屏，缩放宽
-            ScaleSize = Screen.height / 640F;
-            ScreenWidth = 640 * realScreen;  //按照设计尺寸算，那么宽度就发生了变化。。 比如1920*1080的设备，比例是1.77777，那么当高*1.777时，必然宽度超过1136
+            ScaleSize = Screen.height / (float)SCREEN_HEIGHT;
+            ScreenWidth = SCREEN_HEIGHT * realScreen;  //按照设计尺寸算，那么宽度就发生了变化。。 比如1920*1080的设备，比例是1.77777，那么当高*1.777时，必然宽度超过1136
             // For 1920x1080 the ratio is about 1.778, so this branch runs. ScaleSize is 1080/640 =
             // 1.6875, the width is about 1137.8, and the offset is about 0.9 on each side.
-            mStageOffsetX = (Screen.width / ScaleSize - 1136F) * 0.5f;
+            mStageOffsetX = (Screen.width / ScaleSize - SCREEN_WIDTH) * 0.5f;
             mStageOffsetY = 0f;
             // mRoot always keeps one design axis at exactly 1136 or 640. The other axis grows to
             // cover the real aspect ratio.
-            mRoot = new Rect(0, 0, Screen.width / ScaleSize, 640);
+            mRoot = new Rect(0, 0, Screen.width / ScaleSize, SCREEN_HEIGHT);
         }
     }
 
@@ -500,7 +500,7 @@ public class NewUGuiManger : UIEditor
     {
         mAllMenuList.Add(ui);
         LayerAddChild(ui, layer);
-        if ((int)layer == (int)NewUGui.UILayer.UI)
+        if (layer == NewUGui.UILayer.UI)
         {
             mUiLayerList.Add(ui);
         }
@@ -743,8 +743,7 @@ public class NewUGuiManger : UIEditor
     }
     public NewUGui GetUiByTagName(string uiName)
     {
-        int tag = UITAG.GetTag(uiName);
-        return GetUiByTagId(tag);
+        return GetUiByTagId(UITAG.GetTag(uiName));
     }
     public NewUGui GetUiByTagId(int tag)
     {

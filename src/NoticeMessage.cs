@@ -85,9 +85,9 @@ public class NoticeMessage
 				Application.Quit();
             };
         }
-        UETextButton tempBtn = mRoot.GetUI("qd") as UETextButton;
-        if (tempBtn != null) {
-            tempBtn.event_PointerClick = (DisplayNode sender, PointerEventData eventData) => {
+        UETextButton confirmBtn = mRoot.GetUI("qd") as UETextButton;
+        if (confirmBtn != null) {
+            confirmBtn.event_PointerClick = (DisplayNode sender, PointerEventData eventData) => {
 				//提示退出
 				if(NoticeState)
 				{

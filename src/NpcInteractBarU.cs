@@ -82,8 +82,7 @@ public class NpcInteractBarU : MonoBehaviour
             if ( referenceObject != null)
             {
                 GameObject newObject = (GameObject)Instantiate(referenceObject, new Vector3(1000, 1000, 0), Quaternion.identity);
-                NpcInteractBarU npcInfoBar = InitInteractInfoBar(newObject, parent, offset, npcFunId);
-                return npcInfoBar;
+                return InitInteractInfoBar(newObject, parent, offset, npcFunId);
             }
         }
         return null;
@@ -170,11 +169,7 @@ public class NpcInteractBarU : MonoBehaviour
 
     static Vector3 ScreenPointToNGUIInScreenWithoutAnchor(Vector3 screenPoint)
     {
-        Vector3 worldPoint = Vector3.zero;
-
-        worldPoint = uiCamera.ScreenToWorldPoint(screenPoint);
-
-        return worldPoint;
+        return uiCamera.ScreenToWorldPoint(screenPoint);
     }
 
     public void SetName(string name)

@@ -95,8 +95,7 @@ public class SOSInteractBarU : MonoBehaviour
                 // The far-off spawn position keeps the copy out of view until Update first places
                 // it over the unit.
                 GameObject copy = (GameObject)GameObject.Instantiate(obj, new Vector3(1000.0f, 1000.0f, 0.0f), Quaternion.identity);
-                var ret = InitInteractInfoBar(copy, parent, offset, isActor);
-                return ret;
+                return InitInteractInfoBar(copy, parent, offset, isActor);
             }
         }
 
@@ -153,16 +152,16 @@ public class SOSInteractBarU : MonoBehaviour
             // Offset z is applied along the bar's own up axis above the parent's position, not as
             // a world-space offset.
             Vector3 pos = Camera.main.WorldToScreenPoint(parent.position + transform.up * offset.z);
-            Vector3 ddd = ScreenPointToNGUIInScreenWithoutAnchor(pos);
+            Vector3 barPos = ScreenPointToNGUIInScreenWithoutAnchor(pos);
 
             // 头顶血条位置计算，头顶血条独立计算，没有考虑camera
-            ddd = new Vector3(ddd.x, ddd.y, 0);
+            barPos = new Vector3(barPos.x, barPos.y, 0);
             // The transform is written only when the projected point moves, which skips redundant
             // layout work on still frames.
-            if (!lastPos.Equals(ddd))
+            if (!lastPos.Equals(barPos))
             {
-                lastPos = ddd;
-                this.transform.position = ddd;
+                lastPos = barPos;
+                this.transform.position = barPos;
             }
         }
     }
@@ -180,9 +179,7 @@ public class SOSInteractBarU : MonoBehaviour
 
     private static Vector3 ScreenPointToNGUIInScreenWithoutAnchor(Vector3 screenPoint)
     {
-        Vector3 tempPoint = Vector3.zero;
-        tempPoint = uiCamera.ScreenToWorldPoint(screenPoint);
-        return tempPoint;
+        return uiCamera.ScreenToWorldPoint(screenPoint);
     }
 
     /// <summary>

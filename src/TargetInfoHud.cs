@@ -27,9 +27,9 @@ public class TargetInfoHud : IObserver<UserDatas>
         }
 
         /// <summary>
-        /// delta is an int, and runTime is compared against 0.5 and 0.8. Any positive delta
-        /// therefore makes runTime at least 1 on the first call, so the scale branch is only
-        /// reached if delta is zero, and the fade branch runs from the first call.
+        /// runTime is an int, but it is compared against 0.5 and 0.8. No int is both at least 0.5
+        /// and below 0.8, so the scale branch is never reached. The fade branch runs once runTime
+        /// is 1 or more, which with a positive delta is from the first call.
         /// </summary>
         public void OnUpdate(int delta)
         {
@@ -402,7 +402,7 @@ public class TargetInfoHud : IObserver<UserDatas>
             int num = (int)hpRule == 0 ? 0 : newHP / (int)hpRule;
 
             // When health falls exactly on a layer boundary, show the lower layer as full instead
-            // of the next layer as empty. Example: 16666 of 25000 gives num 2, HP about 0, so the
+            // of the next layer as empty. Example: 16667 of 25000 gives num 2, HP about 0, so the
             // result is p 1 and num 1.
             if (HP < 1 && newHP != 0 && num > 0)
             {
@@ -414,13 +414,13 @@ public class TargetInfoHud : IObserver<UserDatas>
             {
                 // Atlas tile indices 43 to 47 form the layer art. The background uses the layer's
                 // tile and the fill uses the tile below it, both clamped into that range.
-                int _index = 43 + num;
-                int _lastIndex = _index - 1;
+                int bgTile = 43 + num;
+                int fillTile = bgTile - 1;
 
                 mLastHpNum = num;
 
-                _index = _index < 43 ? 43 : _index > 47 ? 47 : _index;
-                _lastIndex = _lastIndex < 43 ? 43 : _lastIndex > 46 ? 46 : _lastIndex;
+                bgTile = bgTile < 43 ? 43 : bgTile > 47 ? 47 : bgTile;
+                fillTile = fillTile < 43 ? 43 : fillTile > 46 ? 46 : fillTile;
 
                 //当层数小于0时，补底
                 if (num <= 0)
@@ -434,7 +434,7 @@ public class TargetInfoHud : IObserver<UserDatas>
                 else
                 {
                     CommonUI.Gemo.Rectangle2D rect = new CommonUI.Gemo.Rectangle2D();
-                    UnityImage image = NewUGuiManger.Instance.ParseAtlasTile(string.Format("#zhujiemian_fox/output/zhujiemian.xml|zjm_cbb|{0}", _lastIndex), out rect);
+                    UnityImage image = NewUGuiManger.Instance.ParseAtlasTile(string.Format("#zhujiemian_fox/output/zhujiemian.xml|zjm_cbb|{0}", fillTile), out rect);
                     UILayout layout = UILayout.CreateUILayoutImage(CommonUI.Data.UILayoutStyle.IMAGE_STYLE_SIMPLE, image, 1, rect);
 
                     mHP.Layout = layout;
@@ -451,7 +451,7 @@ public class TargetInfoHud : IObserver<UserDatas>
                 }
 
                 CommonUI.Gemo.Rectangle2D bkRect = new CommonUI.Gemo.Rectangle2D();
-                UnityImage bkImage = NewUGuiManger.Instance.ParseAtlasTile(string.Format("#zhujiemian_fox/output/zhujiemian.xml|zjm_cbb|{0}", _index), out bkRect);
+                UnityImage bkImage = NewUGuiManger.Instance.ParseAtlasTile(string.Format("#zhujiemian_fox/output/zhujiemian.xml|zjm_cbb|{0}", bgTile), out bkRect);
                 UILayout bkLayout = UILayout.CreateUILayoutImage(CommonUI.Data.UILayoutStyle.IMAGE_STYLE_SIMPLE, bkImage, 1, bkRect);
 
                 if (isPlayer)
@@ -578,14 +578,14 @@ public class TargetInfoHud : IObserver<UserDatas>
         float max = HPShowRule(maxHP);
 
         //从左往右算 layout所占的长度百分比
-        float per = (float)((float)(old % max) / max);
+        float per = old % max / max;
 
         // The strip starts at the right end of the filled portion, computed from the bar's width
         // and position.
-        float posX = ((float)mHP.Size2D.x) * (1 - per) + mHP.Position2D.x;
-        float posY = mHP.Position2D.y + ((float)mHP.Position2D.y / 6);
+        float posX = mHP.Size2D.x * (1 - per) + mHP.Position2D.x;
+        float posY = mHP.Position2D.y + (mHP.Position2D.y / 6);
         float hpLen = mHP.Size2D.x * per;
-        float hpHeight = (float)mHP.Size2D.y / 2;
+        float hpHeight = mHP.Size2D.y / 2;
 
         UEImageBox uiHP = new UEImageBox();
         uiHP.Name = "hp canvas";
@@ -1126,9 +1126,7 @@ public class TargetInfoHud : IObserver<UserDatas>
                         // Remaining seconds equal the total life times the uncovered fraction.
                         // Example: 10000 ms at a CDPercent of 0.25 gives 7.
                         int sec = (int)(((buffTemp.LifeTimeMS / 1000) * (1 - state.CDPercent)));
-                        string str = "<font anchor='2'>" + PublicConst.formatBuffTime(sec) + "</font>";
-
-                        time.XmlText = str;
+                        time.XmlText = "<font anchor='2'>" + PublicConst.formatBuffTime(sec) + "</font>";
 
                         break;
                     }

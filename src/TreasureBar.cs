@@ -73,8 +73,7 @@ public class TreasureBar : MonoBehaviour
             if (obj != null)
             {
                 GameObject copy = (GameObject)GameObject.Instantiate(obj, new Vector3(1000.0f, 1000.0f, 0.0f), Quaternion.identity);
-                var ret = InitInteractInfoBar(copy, parent, offset);
-                return ret;
+                return InitInteractInfoBar(copy, parent, offset);
             }
         }
 
@@ -114,23 +113,21 @@ public class TreasureBar : MonoBehaviour
         if (parent != null && Camera.main != null && transform != null)
         {
             Vector3 pos = Camera.main.WorldToScreenPoint(parent.position + transform.up * offset.z);
-            Vector3 ddd = ScreenPointToNGUIInScreenWithoutAnchor(pos);
+            Vector3 uiPos = ScreenPointToNGUIInScreenWithoutAnchor(pos);
 
             // 头顶血条位置计算，头顶血条独立计算，没有考虑camera
-            ddd = new Vector3(ddd.x, ddd.y, 0);
-            if (!lastPos.Equals(ddd))
+            uiPos = new Vector3(uiPos.x, uiPos.y, 0);
+            if (!lastPos.Equals(uiPos))
             {
-                lastPos = ddd;
-                transform.position = ddd;
+                lastPos = uiPos;
+                transform.position = uiPos;
             }
         }
     }
 
     private static Vector3 ScreenPointToNGUIInScreenWithoutAnchor(Vector3 screenPoint)
     {
-        Vector3 tempPoint = Vector3.zero;
-        tempPoint = uiCamera.ScreenToWorldPoint(screenPoint);
-        return tempPoint;
+        return uiCamera.ScreenToWorldPoint(screenPoint);
     }
 
 

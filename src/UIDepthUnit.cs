@@ -80,7 +80,7 @@ public class UIDepthUnit
     /// <summary>
     /// Layer 5 is Unity's built-in UI layer.
     /// </summary>
-    public static void SetDepthHandler(GameObject go, int depth, bool isUI, int layer = 5)
+    public static void SetDepthHandler(GameObject go, int depth, bool isUI, int layer = (int)PublicConst.LayerSetting.UI)
     {
         try
         {

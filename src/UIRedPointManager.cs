@@ -173,7 +173,7 @@ public class UIRedPointManager
     public void UpdateUITag(int mainTag, int childTag, int num)
     {
         // Creates the main entry if needed, so the lookup in Invoke always finds it.
-        RedPointCell cellData = GetUITag(mainTag);
+        RedPointCell cellData = GetOrAddCell(mainTag);
         if (cellData != null)
         {
             cellData.UpdateChild(childTag, num);
@@ -194,14 +194,14 @@ public class UIRedPointManager
     }
 
     //返回指定的跟红点
-    private RedPointCell GetUITag(int tag)
+    private RedPointCell GetOrAddCell(int tag)
     {
         //如果父红点不存在
-        RedPointCell fatherTag;
+        RedPointCell cell;
         if (!mRedPointMap.ContainsKey(tag))
         {
-            fatherTag = new RedPointCell();
-            mRedPointMap.Add(tag, fatherTag);
+            cell = new RedPointCell();
+            mRedPointMap.Add(tag, cell);
         }
        
         return mRedPointMap[tag];

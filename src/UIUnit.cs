@@ -97,14 +97,14 @@ public class UIUnit
         string fileColor = string.Empty;
         AvatarHelp.InitParts(mAvatarList, ref fileName, ref fileColor, ref this.mEquipLoads);
 
-        var tmp = BattleFactory.Instance.CreateDisplayCell(null, "DisplayCell") as RenderUnit;
-        this.mRUnit = tmp;
+        var unit = BattleFactory.Instance.CreateDisplayCell(null, "DisplayCell") as RenderUnit;
+        this.mRUnit = unit;
         BattleFactory.Instance.GameObjectAdapter.Load(fileName, Path.GetFileNameWithoutExtension(fileName),
             delegate (bool succ, AssetObjectExt aoe)
             {
                 // Checks the captured unit rather than the field, because a newer LoadAvatar may
                 // have replaced the field.
-                if (tmp.IsDisposed)
+                if (unit.IsDisposed)
                 {
                     BattleFactory.Instance.GameObjectAdapter.Unload(ref aoe);
                     return;
@@ -113,8 +113,8 @@ public class UIUnit
 
                 if (succ)
                 {
-                    tmp.SetModel(aoe);
-                    tmp.SetMatColor(fileColor);
+                    unit.SetModel(aoe);
+                    unit.SetMatColor(fileColor);
                 }
 
                 // 初始化所有配饰
