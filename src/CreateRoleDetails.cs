@@ -100,10 +100,10 @@ public class CreateRoleDetails
 
     private void InitCompment()
     {
-        UETextButton mBtnReturn = this.mRoot.GetUI("bt_return") as UETextButton;
-        if (null != mBtnReturn)
+        UETextButton returnBtn = this.mRoot.GetUI("bt_return") as UETextButton;
+        if (null != returnBtn)
         {
-            mBtnReturn.event_PointerClick = delegate (DisplayNode sender, PointerEventData node) {
+            returnBtn.event_PointerClick = delegate (DisplayNode sender, PointerEventData node) {
                 // The name is cleared and the 3D model released before the panel is destroyed and
                 // the role-selection screen reopens.
                 nameInput1.Input.Text = string.Empty;
@@ -120,17 +120,17 @@ public class CreateRoleDetails
         {
             
             Head[i - 1] = this.mRoot.GetUI("tou" + i) as UEImageBox;
-            UEToggleButton mBtnhead = this.mRoot.GetUI("txx" + i) as UEToggleButton;
-            mBtnhead.IsChecked = false;
+            UEToggleButton headBtn = this.mRoot.GetUI("txx" + i) as UEToggleButton;
+            headBtn.IsChecked = false;
             if (i.Equals(1))
             {
-                mLastTou = mBtnhead;
+                mLastTou = headBtn;
                 mLastTou.IsChecked = true;
             }
 
-            mBtnhead.UserTag = i - 1;
+            headBtn.UserTag = i - 1;
             
-            mBtnhead.event_PointerClick = delegate (DisplayNode sender, PointerEventData node1)
+            headBtn.event_PointerClick = delegate (DisplayNode sender, PointerEventData node1)
             {
                 // Only one face toggle stays checked: the last one is unchecked before the clicked
                 // one is checked.
@@ -155,12 +155,12 @@ public class CreateRoleDetails
         {
             pifu[i - 1] = this.mRoot.GetUI("pifu" + i) as UEImageBox;
             wuqi[i - 1] = this.mRoot.GetUI("wuqi" + i) as UEImageBox;
-            UEToggleButton mBtnpifu = this.mRoot.GetUI("szs" + i) as UEToggleButton;
-            mBtnpifu.IsChecked = false;
+            UEToggleButton pifuBtn = this.mRoot.GetUI("szs" + i) as UEToggleButton;
+            pifuBtn.IsChecked = false;
 
-            mBtnpifu.UserTag = i - 1;
+            pifuBtn.UserTag = i - 1;
 
-            mBtnpifu.event_PointerClick = delegate (DisplayNode sender, PointerEventData node1)
+            pifuBtn.event_PointerClick = delegate (DisplayNode sender, PointerEventData node1)
             {
                 mLastPifu.IsChecked = false;
                 UEToggleButton temButton = sender as UEToggleButton;
@@ -173,7 +173,7 @@ public class CreateRoleDetails
 
             if (i.Equals(1))
             {
-                mLastPifu = mBtnpifu;
+                mLastPifu = pifuBtn;
                 mLastPifu.IsChecked = true;
             }
         }
@@ -182,16 +182,16 @@ public class CreateRoleDetails
         for (int i = 1; i < 10; i++)
         {
             mColorImg[(i - 1)] = this.mRoot.GetUI("yanse" + i) as UEImageBox;
-            UEToggleButton mBtnColor = this.mRoot.GetUI("fxs" + i) as UEToggleButton;
-            mBtnColor.IsChecked = false;
+            UEToggleButton colorBtn = this.mRoot.GetUI("fxs" + i) as UEToggleButton;
+            colorBtn.IsChecked = false;
             if (i.Equals(1))
             {
-                mLastColor = mBtnColor;
+                mLastColor = colorBtn;
                 mLastColor.IsChecked = true;
             }
 
-            mBtnColor.UserTag = i - 1;
-            mBtnColor.event_PointerClick = delegate (DisplayNode sender, PointerEventData node1)
+            colorBtn.UserTag = i - 1;
+            colorBtn.event_PointerClick = delegate (DisplayNode sender, PointerEventData node1)
             {
                 mLastColor.IsChecked = false;
                 UEToggleButton temButton = sender as UEToggleButton;
@@ -205,10 +205,10 @@ public class CreateRoleDetails
             
         }
 
-        UETextButton mBtnRandom = this.mRoot.GetUI("sz") as UETextButton;
-        if (null != mBtnRandom)
+        UETextButton randomBtn = this.mRoot.GetUI("sz") as UETextButton;
+        if (null != randomBtn)
         {
-            mBtnRandom.event_PointerClick = DoRandomName;
+            randomBtn.event_PointerClick = DoRandomName;
         }
 
         nameInput1 = this.mRoot.GetUI("man") as UETextInput;
@@ -232,10 +232,10 @@ public class CreateRoleDetails
             nameInput1.Input.Text = randName;
         };
 
-        UETextButton mBtnCreat = this.mRoot.GetUI("ccj") as UETextButton;
-        if (null != mBtnCreat)
+        UETextButton createBtn = this.mRoot.GetUI("ccj") as UETextButton;
+        if (null != createBtn)
         {
-            mBtnCreat.event_PointerClick = delegate (DisplayNode sender, PointerEventData node)
+            createBtn.event_PointerClick = delegate (DisplayNode sender, PointerEventData node)
             {
                 DoCreateRole();
             };
@@ -243,19 +243,19 @@ public class CreateRoleDetails
 
         // The transparent area over the model takes the drags; a clear layout keeps it invisible
         // but still hit-testable.
-        UEImageBox mbtnmove = this.mRoot.GetUI("drw") as UEImageBox;
-        mbtnmove.Layout = UILayout.CreateUILayoutColor(Color.clear, Color.clear);
+        UEImageBox moveBtn = this.mRoot.GetUI("drw") as UEImageBox;
+        moveBtn.Layout = UILayout.CreateUILayoutColor(Color.clear, Color.clear);
 
-        mbtnmove.Enable = true;
-        mbtnmove.IsInteractive = true;
+        moveBtn.Enable = true;
+        moveBtn.IsInteractive = true;
 
-        mbtnmove.event_PointerDown = delegate (DisplayNode sender, PointerEventData touch)
+        moveBtn.event_PointerDown = delegate (DisplayNode sender, PointerEventData touch)
         {
             
             lastX = (int)(touch.position.x);
         };
 
-        mbtnmove.event_PointerMove = delegate (DisplayNode sender, PointerEventData touch)
+        moveBtn.event_PointerMove = delegate (DisplayNode sender, PointerEventData touch)
         {
             // Rotation follows the mouse's horizontal axis scaled by frame time; the x saved on
             // pointer-down is not used here.
@@ -296,10 +296,10 @@ public class CreateRoleDetails
                     if (j == 0)
                     {
                         num = touIndx;
-                        CreatePlayerAvatarInfoNew tou= new CreatePlayerAvatarInfoNew();
-                        tou.pos = s2c_create_role_model_list[i].model_list[j].pos;
-                        tou.id = s2c_create_role_model_list[i].model_list[j].model_config[num].model_id;
-                        info.Add(tou);
+                        CreatePlayerAvatarInfoNew facePart= new CreatePlayerAvatarInfoNew();
+                        facePart.pos = s2c_create_role_model_list[i].model_list[j].pos;
+                        facePart.id = s2c_create_role_model_list[i].model_list[j].model_config[num].model_id;
+                        info.Add(facePart);
                     }
                     else if (j == 1)
                     {
@@ -308,10 +308,10 @@ public class CreateRoleDetails
                     else if(j == 2)
                     {
                         num = pifuIndex;
-                        CreatePlayerAvatarInfoNew pifu = new CreatePlayerAvatarInfoNew();
-                        pifu.pos = s2c_create_role_model_list[i].model_list[j].pos;
-                        pifu.id = s2c_create_role_model_list[i].model_list[j].model_config[num].model_id;
-                        info.Add(pifu);
+                        CreatePlayerAvatarInfoNew outfitPart = new CreatePlayerAvatarInfoNew();
+                        outfitPart.pos = s2c_create_role_model_list[i].model_list[j].pos;
+                        outfitPart.id = s2c_create_role_model_list[i].model_list[j].model_config[num].model_id;
+                        info.Add(outfitPart);
                     }
 
                     tempinfo.FileName = s2c_create_role_model_list[i].model_list[j].model_config[num].model_route;
@@ -434,7 +434,7 @@ public class CreateRoleDetails
         {
             Debug.Log("GetCreateRoleData--");
             DataMgr.Instance.UserData.CreateTime = result.s2c_player.createTime;
-            SdkController.Instance.SubmitGameData(2, randName, result.s2c_player.rid + "");
+            SdkController.Instance.SubmitGameData(SDK.SDKExtraGameData.TYPE_CREATE_ROLE, randName, result.s2c_player.rid + "");
             LoginController.Instance.OnEnterScene(result.s2c_player.rid+"", result.s2c_player.createTime);
 
         }, delegate (PomeloException exception)

@@ -162,23 +162,19 @@ public class CreateRoleMenu : LoadingInterface
             Rectangle2D rect;
             UEImageBox img = mRoot.GetUI(weaponNode[i], "touda") as UEImageBox;
             UnityImage img1 = NewUGuiManger.Instance.ParseAtlasTile("#atlas_login_fox/output/denglu_ui.xml|denglu_cbb|" + tubiao[i], out rect);
-            UILayout uiLayout = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, img1, 1, rect);
-            img.Layout = uiLayout;
+            img.Layout = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, img1, 1, rect);
             Rectangle2D rect2;
             UEImageBox imgtou = mRoot.GetUI(weaponNode[i], "toux") as UEImageBox;
             UnityImage imgState = NewUGuiManger.Instance.ParseAtlasTile("#atlas_login_fox/output/denglu_ui.xml|denglu_cbb|" + baishi[i], out rect2);
-            UILayout uiLayoutState = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, imgState, 1, rect2);
-            imgtou.Layout = uiLayoutState;
+            imgtou.Layout = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, imgState, 1, rect2);
             Rectangle2D rect3;
             UEImageBox imgda = mRoot.GetUI(weaponNode[i], "zhida") as UEImageBox;
             UnityImage imgda1 = NewUGuiManger.Instance.ParseAtlasTile("#atlas_login_fox/output/denglu_ui.xml|denglu_cbb|" + dalife[i], out rect3);
-            UILayout uiLayoutda = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, imgda1, 1, rect3);
-            imgda.Layout = uiLayoutda;
+            imgda.Layout = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, imgda1, 1, rect3);
             Rectangle2D rect4;
             UEImageBox imgxiao = mRoot.GetUI(weaponNode[i], "zhix") as UEImageBox;
             UnityImage imgxiao1 = NewUGuiManger.Instance.ParseAtlasTile("#atlas_login_fox/output/denglu_ui.xml|denglu_cbb|" + xiaolife[i], out rect4);
-            UILayout uiLayoutxiao = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, imgxiao1, 1, rect4);
-            imgxiao.Layout = uiLayoutxiao;
+            imgxiao.Layout = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, imgxiao1, 1, rect4);
 
             imgtou.Visible = false;
             imgxiao.Visible = false;
@@ -234,7 +230,7 @@ public class CreateRoleMenu : LoadingInterface
                 {
                     // The toggle index is the sex: 0 or 1, taken from UserTag. mSex, mTouId and
                     // nowIndex are all kept equal to it.
-                    int tank = sender.UserTag;
+                    int sex = sender.UserTag;
                     for (int j = 0; j < 2; j++)
                     {
                         // This hides only the current class's two models before the chosen sex's
@@ -243,7 +239,7 @@ public class CreateRoleMenu : LoadingInterface
                         {
                             modelObj[nowWeapoIndex, j].SetActive(false);
                         }
-                        if (j == tank)
+                        if (j == sex)
                         {
                             btTou[j].IsChecked = true;
                             mSex = j % 2;
@@ -280,14 +276,14 @@ public class CreateRoleMenu : LoadingInterface
         // cannot fire after a switch and play the wrong voice.
         btTou[0].RemoveAllAction();
         btTou[1].RemoveAllAction();
-        DelayAction dt = new DelayAction();
+        DelayAction delay = new DelayAction();
         // The delay is looked up by [class, sex], so the voice starts partway into the show
         // animation. For example, class index 1 male waits 3.25 s and female waits 1.66 s. Row 4
         // of soundYanchi is 0,0 and is never reached here, because nowWeapoIndex stays between 0
         // and 3.
-        dt.Duration = soundYanchi[nowWeapoIndex, nowIndex];
-        dt.ActionFinishCallBack += playCreatSound;
-        btTou[nowIndex].AddAction(dt);
+        delay.Duration = soundYanchi[nowWeapoIndex, nowIndex];
+        delay.ActionFinishCallBack += playCreatSound;
+        btTou[nowIndex].AddAction(delay);
     }
     public void playCreatSound(IActionCompment sender)
     {
@@ -368,8 +364,8 @@ public class CreateRoleMenu : LoadingInterface
         senceNode.SetActive(show);
         mRoot.Visible = show;
         firstRand = 1;
-        // This refreshes only after update has made the random first pick (loadIndex 9). Before
-        // that, the models are still loading and there is no selection to redraw yet.
+        // This refreshes only after update has made the random first pick (loadIndex 9). loadModel
+        // is never called, so loadIndex never reaches 8 or 9 and this never runs.
         if (loadIndex == 9)
         {
             setSexInfo(nowWeapoIndex);
@@ -390,7 +386,7 @@ public class CreateRoleMenu : LoadingInterface
     }
     private void loadSenceModel()
     {
-        SceneLoader loader = new SceneLoader(SceneFileName, LoadMapCB, false, false);
+        new SceneLoader(SceneFileName, LoadMapCB, false, false);
     }
     private void LoadMapCB(string name, UnityEngine.Object o, object userdata, bool isLoadOK)
     {
@@ -492,12 +488,12 @@ public class CreateRoleMenu : LoadingInterface
         LightmapParam[] paraList = scene.GetComponentsInChildren<LightmapParam>(true);
         for (int i = 0; i < paraList.Length; i++)
         {
-            // This assumes every LightmapParam object also has a Renderer. Without one, temp is
-            // null and the next line throws.
-            Renderer temp = paraList[i].gameObject.GetComponent<Renderer>() as Renderer;
-            temp.gameObject.isStatic = true;
-            temp.lightmapIndex = paraList[i].lightmapIndex;
-            temp.lightmapScaleOffset = paraList[i].lightmapScaleOffset;
+            // This assumes every LightmapParam object also has a Renderer. Without one, renderer
+            // is null and the next line throws.
+            Renderer renderer = paraList[i].gameObject.GetComponent<Renderer>();
+            renderer.gameObject.isStatic = true;
+            renderer.lightmapIndex = paraList[i].lightmapIndex;
+            renderer.lightmapScaleOffset = paraList[i].lightmapScaleOffset;
         }
     }
     private void LoadNav(GameObject root, string filename)
@@ -520,10 +516,10 @@ public class CreateRoleMenu : LoadingInterface
                 // parts of the collision object get a MeshCollider and layer 14.
                 foreach (Transform t in obj.GetComponentInChildren<Transform>())
                 {
-                    MeshCollider coll = t.gameObject.GetComponent<MeshCollider>() as MeshCollider;
+                    MeshCollider coll = t.gameObject.GetComponent<MeshCollider>();
                     if (coll == null)
                     {
-                        coll = t.gameObject.AddComponent<MeshCollider>() as MeshCollider;
+                        coll = t.gameObject.AddComponent<MeshCollider>();
                     }
                     coll.gameObject.layer = obj.layer;
                 }
@@ -547,12 +543,11 @@ public class CreateRoleMenu : LoadingInterface
             }
         }
     }
-    private void loadShow(string str, int index, int sex)
+    private void loadShow(string path, int index, int sex)
     {
-        string filename = str;
-        string mapName = Path.GetFileNameWithoutExtension(filename);
+        string mapName = Path.GetFileNameWithoutExtension(path);
 
-        new UnitLoader(filename, mapName, delegate(GameObject gameobj, object obj, bool isOK)
+        new UnitLoader(path, mapName, delegate(GameObject gameobj, object obj, bool isOK)
         {
             // Every part of the preview is put on layer 8, including all children, so it renders
             // under whichever camera or culling mask selects that layer.
@@ -575,9 +570,9 @@ public class CreateRoleMenu : LoadingInterface
             modelObjShow[index, sex].SetActive(false);
         }, null, true);
     }
-    private void loadModel(int index1, int index)
+    private void loadModel(int classIndex, int sex)
     {
-        string filename = modelStr[index1, index];
+        string filename = modelStr[classIndex, sex];
         string mapName = Path.GetFileNameWithoutExtension(filename);
 
         new UnitLoader(filename, mapName, delegate(GameObject gameobj, object obj, bool isOK)
@@ -592,14 +587,14 @@ public class CreateRoleMenu : LoadingInterface
             gameobj.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
             gameobj.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
 
-            modelObj[index1, index] = gameobj;
+            modelObj[classIndex, sex] = gameobj;
             // Weapons are attached only once the body exists, because the weapon bone lookup walks
             // this model's transforms.
-            loadWenpon(index1, index);
+            loadWenpon(classIndex, sex);
             // This counts finished body loads toward the eight needed for update's first random
             // pick. A load that never calls back keeps that pick from ever happening.
             loadIndex++;
-            modelObj[index1, index].SetActive(false);
+            modelObj[classIndex, sex].SetActive(false);
         }, null, true);
     }
 
@@ -611,9 +606,9 @@ public class CreateRoleMenu : LoadingInterface
         }
 
         string nodeName = null;
-        Transform temL = null;
-        Transform temR = null;
-        Transform temB = null;
+        Transform leftBone = null;
+        Transform rightBone = null;
+        Transform backBone = null;
         Transform[] childrenT = modelObj[index, renID].GetComponentsInChildren<Transform>();
         foreach (Transform t in childrenT)
         {
@@ -622,7 +617,7 @@ public class CreateRoleMenu : LoadingInterface
             // weapon exists only for class index 3.
             if (nodeName == weaponLnode[index])
             {
-                temL = t;
+                leftBone = t;
                 string weaponPath = weaponL[index];
                 string mapName = Path.GetFileNameWithoutExtension(weaponPath);
                 new UnitLoader(weaponPath, mapName, delegate(GameObject gameobj, object obj, bool isOK)
@@ -634,7 +629,7 @@ public class CreateRoleMenu : LoadingInterface
                     }
                     // The weapon follows its bone, and a zero local position puts it at the bone
                     // origin.
-                    gameobj.transform.parent = temL;
+                    gameobj.transform.parent = leftBone;
                     gameobj.transform.localPosition = new UnityEngine.Vector3(0, 0, 0);
                     gameobj.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
                     gameobj.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
@@ -642,7 +637,7 @@ public class CreateRoleMenu : LoadingInterface
             }
             else if (nodeName == weaponRnode[index])
             {
-                temR = t;
+                rightBone = t;
                 string weaponPath = weaponR[index];
                 string mapName = Path.GetFileNameWithoutExtension(weaponPath);
                 new UnitLoader(weaponPath, mapName, delegate(GameObject gameobj, object obj, bool isOK)
@@ -652,7 +647,7 @@ public class CreateRoleMenu : LoadingInterface
                     {
                         childrenT1[i].gameObject.layer = 8;
                     }
-                    gameobj.transform.parent = temR;
+                    gameobj.transform.parent = rightBone;
                     gameobj.transform.localPosition = new UnityEngine.Vector3(0, 0, 0);
                     gameobj.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
                     gameobj.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
@@ -660,7 +655,7 @@ public class CreateRoleMenu : LoadingInterface
             }
             else if (nodeName == "Rear_Weapon" && index == 3)
             {
-                temB = t;
+                backBone = t;
                 string weaponPath3 = "/res/unit/weapon_gc_04.assetBundles";
                 string mapName3 = Path.GetFileNameWithoutExtension(weaponPath3);
                 new UnitLoader(weaponPath3, mapName3, delegate(GameObject gameobj, object obj, bool isOK)
@@ -670,7 +665,7 @@ public class CreateRoleMenu : LoadingInterface
                     {
                         childrenT1[i].gameObject.layer = 8;
                     }
-                    gameobj.transform.parent = temB;
+                    gameobj.transform.parent = backBone;
                     gameobj.transform.localPosition = new UnityEngine.Vector3(0, 0, 0);
                     gameobj.transform.localScale = new UnityEngine.Vector3(1f, 1f, 1f);
                     gameobj.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
@@ -737,14 +732,12 @@ public class CreateRoleMenu : LoadingInterface
         UEImageBox imgld = mRoot.GetUI("ld") as UEImageBox;
         Rectangle2D rect1;
         UnityImage imgState = NewUGuiManger.Instance.ParseAtlasTile("#atlas_login_fox/output/denglu_ui.xml|denglu_tx|" + tubiao[weaponIndex], out rect1);
-        UILayout uiLayoutState = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, imgState, 1, rect1);
-        imgld.Layout = uiLayoutState;
+        imgld.Layout = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, imgState, 1, rect1);
 
         UEImageBox imgzz = mRoot.GetUI("zzt") as UEImageBox;
         Rectangle2D rect2;
         UnityImage imgzzt = NewUGuiManger.Instance.ParseAtlasTile("#atlas_login_fox/output/denglu_ui.xml|denglu_tx|" + tubiao1[weaponIndex], out rect2);
-        UILayout uiLayoutzz = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, imgzzt, 1, rect2);
-        imgzz.Layout = uiLayoutzz;
+        imgzz.Layout = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_ALL, imgzzt, 1, rect2);
         setColor(mSex);
         setAvatarData(mSex, mCurSelPro);
     }
@@ -866,11 +859,11 @@ public class CreateRoleMenu : LoadingInterface
     //循环动作
     public void update()
     {
-        // loadModel is the only place that raises loadIndex, and it is not called in this class,
-        // so loadIndex reaches 8 only if something outside calls loadModel eight times. That is
-        // one preview model per class and sex pair, 4 × 2 = 8. The first update after that picks a
-        // random class and sex once. Setting loadIndex to 9 stops this branch from running again,
-        // and setShow checks for 9 before it refreshes the sex panel.
+        // loadModel is the only place that raises loadIndex, and loadModel is never called, so
+        // loadIndex never reaches 8 and this branch never runs. Eight would be one preview model
+        // per class and sex pair, 4 × 2 = 8, and the first update after that would pick a random
+        // class and sex once. Setting loadIndex to 9 stops this branch from running again, and
+        // setShow checks for 9 before it refreshes the sex panel.
         if (loadIndex == 8)
         {
             int weaponIndex = UnityEngine.Random.Range(0, 4);

@@ -127,12 +127,11 @@ public class EnterGameMenu
     // Shift left and up by half the size gained so the scaled canvas stays centred. A 1136-wide
     // canvas at 1.174 grows by about 198, so x moves back about 99.
     topCanvas.Position2D = new Vector2(topCanvas.Position2D.x - ((saveWidth*scaleValue-saveWidth)*0.5f),topCanvas.Position2D.y - (((saveHeight*scaleValue-saveHeight)*0.5f)));
-		UEImageBox imageCanvs = mRoot.GetUI("bgimg") as UEImageBox; 
+		UEImageBox bgImage = mRoot.GetUI("bgimg") as UEImageBox; 
     UnityImage img = GameUtil.CreateUnityImage("loginbg_" + PublicConst.Channel, "/big_picture/", ".png");
     if(img != null)
     {
-      UILayout layoutDialogStr = UILayout.CreateUILayoutImage(UILayoutStyle.IMAGE_STYLE_CENTER_TOP_2, img, 1, null);
-      imageCanvs.Layout = layoutDialogStr;
+      bgImage.Layout = UILayout.CreateUILayoutImage(UILayoutStyle.IMAGE_STYLE_CENTER_TOP_2, img, 1, null);
     }
 
 		this.startBtn = (mRoot.GetUI("bt_login") as UETextButton);
@@ -159,8 +158,7 @@ public class EnterGameMenu
 
     UECanvas node = mRoot.GetUI("tsxz1") as UECanvas;
     NewUGuiManger.Instance.InitAnchorLayer(node, 4);
-    topCanvas = mRoot.GetUI("tsxz1") as UECanvas;
-    topCanvas.Position2D = new Vector2(topCanvas.Position2D.x + NewUGuiManger.Instance.StageOffsetX, topCanvas.Position2D.y + NewUGuiManger.Instance.StageOffsetY);
+    node.Position2D = new Vector2(node.Position2D.x + NewUGuiManger.Instance.StageOffsetX, node.Position2D.y + NewUGuiManger.Instance.StageOffsetY);
 
 			if (this.tb_changeAccount == null)
 		{

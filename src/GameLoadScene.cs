@@ -34,7 +34,8 @@ public class GameLoadScene
 
     private void LoadConfig(string configPath)
     {
-        // The file is opened for reading only, and the stream is never closed here.
+        // FileMode.Open with no FileAccess opens the file for reading and writing, and the stream
+        // is never closed here.
         FileStream fs = new FileStream(configPath, FileMode.Open);
         SceneData data = SceneDataParser.ParserSceneDataByBinary(fs);
         if (data != null)
@@ -43,9 +44,9 @@ public class GameLoadScene
         }
     }
 
-    void LoadCommonRes(List<string> mList)
+    void LoadCommonRes(List<string> resList)
     {
-        int count = mList.Count;
+        int count = resList.Count;
         for (int i = 0; i < count; i++)
         {
             

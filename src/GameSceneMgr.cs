@@ -453,9 +453,8 @@ public class GameSceneMgr : ITianyuNetObserver
     /// Downloads a gzip battle record and plays it as a local replay. The status text is always
     /// passed to the action, even when it is not a 200.
     /// </summary>
-    public void StartBattleReplay(string str, Action<string> _action)
+    public void StartBattleReplay(string path, Action<string> _action)
     {
-        string path = str;
         Debugger.LogError("url="+path);
         if (!string.IsNullOrEmpty(path))
         {

@@ -104,7 +104,8 @@ public class GameUpdater : MonoBehaviour
     {
         Debug.Log("-----------开始播放LOGO视频--------------");
         // On mobile this call pauses Unity until the movie ends or the user taps. The yield then
-        // finishes one frame before the callback runs.
+        // waits until the end of the current frame, and the callback runs right after it in that
+        // same frame.
         Handheld.PlayFullScreenMovie("logo.mp4", Color.black, FullScreenMovieControlMode.CancelOnInput);
         yield return new WaitForEndOfFrame();
         Debug.Log("-----------结束播放LOGO视频--------------");

@@ -64,15 +64,15 @@ public class InnerUpdateUI : MPQUpdaterListener
                 {
                     // The size is computed synchronously before the prompt appears.
                     long needDownSize = CheckNeedUpdate(UpdateUI.Instance.mVersionUrl);
-                    float needDownSizeMB = needDownSize / 1048576f;
-                    string getTips = ConfigMgr.Instance.GameCfg.GetTextByKey(GameConfig.Type.LocalText, "CUR_DOWNLOAD");
-                    string needDown = string.Format(getTips, PlatformMgr.PluginGetNetworkStatus(), needDownSizeMB, "M");
+                    float shownSize = needDownSize / 1048576f;
+                    string tipFormat = ConfigMgr.Instance.GameCfg.GetTextByKey(GameConfig.Type.LocalText, "CUR_DOWNLOAD");
+                    string needDown = string.Format(tipFormat, PlatformMgr.PluginGetNetworkStatus(), shownSize, "M");
                     // Sizes under 1 MB are shown in K, e.g. 524288 bytes is 0.5 M and is shown as
                     // 512 K.
-                    if (needDownSizeMB < 1)
+                    if (shownSize < 1)
                     {
-                        needDownSizeMB = (needDownSize / 1024f);
-                        needDown = string.Format(getTips, PlatformMgr.PluginGetNetworkStatus(), needDownSizeMB, "K");
+                        shownSize = (needDownSize / 1024f);
+                        needDown = string.Format(tipFormat, PlatformMgr.PluginGetNetworkStatus(), shownSize, "K");
                     }
                     PopupBox.Instance.ShowUpdateConfirm(needDown,
                     () =>
@@ -298,7 +298,7 @@ public class InnerUpdateUI : MPQUpdaterListener
         // NaN or infinity.
         if (updater != null)
         {
-            mUpdatePercent = (float)((float)updater.CurrentDownloadBytes / (float)updater.TotalDownloadBytes);
+            mUpdatePercent = (float)updater.CurrentDownloadBytes / (float)updater.TotalDownloadBytes;
             updater.Update();
         }
     }

@@ -69,7 +69,7 @@ public class LoadingUI : MonoBehaviour
 
     private int mMangerCount = 0;
 
-    private bool bFirst;
+    private bool mUiInited;
 
     public void Init()
     {
@@ -217,9 +217,9 @@ public class LoadingUI : MonoBehaviour
         if (UnityBGImage != null)
         {
             Sprite BGImage = CommonUnity3D.UGUI.UIUtils.CreateSprite(UnityBGImage, new Rect(0, 0, UnityBGImage.Width, UnityBGImage.Height), new Vector2(0.5f, 0.5f));
-            var mBGImage = mBackground.GetComponent<Image>();
-            mBGImage.sprite = BGImage;
-            mBGImage.material = UnityBGImage.TextureMaterial;
+            var bgImage = mBackground.GetComponent<Image>();
+            bgImage.sprite = BGImage;
+            bgImage.material = UnityBGImage.TextureMaterial;
         }
 
         // int.Parse throws if the count text is not a number. The random number runs from 1 to
@@ -229,15 +229,14 @@ public class LoadingUI : MonoBehaviour
             string totalNumStr = ConfigMgr.Instance.TxtCfg.GetTextByKey(TextConfig.Type.LOGIN, "LoadingTip_Num");
             int totalNum = int.Parse(totalNumStr);
             int randomNum = UnityEngine.Random.Range(1, totalNum + 1);
-            string tipStr = ConfigMgr.Instance.TxtCfg.GetTextByKey(TextConfig.Type.LOGIN, "LoadingTip_" + randomNum);
-            mTips.text = tipStr;
+            mTips.text = ConfigMgr.Instance.TxtCfg.GetTextByKey(TextConfig.Type.LOGIN, "LoadingTip_" + randomNum);
         }
     }
 
     public void InitUI()
     {
         ReLoadbg();
-        bFirst = true;
+        mUiInited = true;
     }
 
     public void Release()
@@ -258,9 +257,7 @@ public class LoadingUI : MonoBehaviour
             {
                 if (mLoadManager.Count > 0)
                 {
-                    List<LoadingInterface>.Enumerator loadMgr = mLoadManager.GetEnumerator();
-                    loadMgr.MoveNext();
-                    LoadingInterface pLoad = loadMgr.Current;
+                    LoadingInterface pLoad = mLoadManager[0];
 
                     if (pLoad != null)
                     {
@@ -361,7 +358,7 @@ public class LoadingUI : MonoBehaviour
                 {
                     initEffect();
                 }
-                else if (bFirst)
+                else if (mUiInited)
                 {
                     ReLoadbg();
                 }

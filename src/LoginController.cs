@@ -149,8 +149,7 @@ public class LoginController : MonoBehaviour
 
     private void AutoLogin()
     {
-        string s = UpdateNotice.Instance.YHTContent;
-        UpdateVersionMessage msg = TianyuHttpMsgUtils.ParseJsonString<UpdateVersionMessage>(s);
+        UpdateVersionMessage msg = TianyuHttpMsgUtils.ParseJsonString<UpdateVersionMessage>(UpdateNotice.Instance.YHTContent);
         if (msg != null)
         {
             //提醒
@@ -462,14 +461,14 @@ public class LoginController : MonoBehaviour
 
                 // The second callback means the player was queued. The wait push can fire many
                 // times, and entryRequest is only sent once the count reaches zero.
-                TianyuNetManage.Instance.NetClient.GameSocket.entryHandler.onEnterWaitPush((ex) =>
+                TianyuNetManage.Instance.NetClient.GameSocket.entryHandler.onEnterWaitPush((push) =>
                 {
                     paidui.setShow(true);
                     enterGame.setCan(true);
-                    paidui.setInfo(ex.wait_count.ToString(), ex.wait_time.ToString());
+                    paidui.setInfo(push.wait_count.ToString(), push.wait_time.ToString());
                     // wait_count 0 means it is this client's turn. It must then send a fresh
                     // entryRequest with the same credentials it captured when it first tried.
-                    if (ex.wait_count == 0)
+                    if (push.wait_count == 0)
                     {
                         Debugger.Log("OnEnterGame...." + PublicConst.Channel);
                         PlayerDeviceInfo info = DeviceHelper.parseDeviceInfo(SDKWrapper.Instance.GetDeviceStr());
@@ -818,8 +817,8 @@ public class LoginController : MonoBehaviour
         closeAll();
         RealeaModle();
         AssetBoundleLoader.CleanCache();
-        AsyncOperation mAsync = SceneManager.LoadSceneAsync("BattleRun");
-        yield return mAsync;
+        AsyncOperation loading = SceneManager.LoadSceneAsync("BattleRun");
+        yield return loading;
         isLoad = 1;
         CommonUnity3D.MFUnity.LoadUtil.MFUnityAssetBundleManager.GetInstance().UnloadUnusedAssets();
         SdkController.Instance.SubmitGameData(SDKEvent.SDKStartLoadLevel, string.Empty, string.Empty);

@@ -56,8 +56,8 @@ public class LoginOfficial{
 		UETextButton loginEC = mRoot.GetUI ("denglu") as UETextButton;
 		loginEC.event_PointerClick = OnLoginBtnClick;
 
-		UEImageBox img_mask = (UEImageBox)mRoot.GetUI("img_mask");
-		NewUGuiManger.Instance.setFullNode(img_mask);
+		UEImageBox mask = (UEImageBox)mRoot.GetUI("img_mask");
+		NewUGuiManger.Instance.setFullNode(mask);
 		//帐号输入框
 		mAccountInput = mRoot.GetUI ("yonghumingshurukuang") as UETextInput;
 		//密码输入框
@@ -68,12 +68,10 @@ public class LoginOfficial{
 		mPasswordInput.Input.Text = pas;
 		mAccountInput.Input.contentType = UnityEngine.UI.InputField.ContentType.Alphanumeric;
 		mPasswordInput.Input.contentType = UnityEngine.UI.InputField.ContentType.Password;
-		UEImageBox mask = mRoot.GetUI("img_mask") as UEImageBox;
-		var logoSpr = GameUtil.CreateUnityImage("loginbg_" + PublicConst.Channel, "/big_picture/", ".png");
-		if (logoSpr!=null)
+		var bgImage = GameUtil.CreateUnityImage("loginbg_" + PublicConst.Channel, "/big_picture/", ".png");
+		if (bgImage!=null)
 		{
-			UILayout tempLayout = UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_TO_FIT, logoSpr, 1, null);
-			mask.Layout=tempLayout;			
+			mask.Layout=UILayout.CreateUILayoutImage(UILayoutStyle.SCALE_TO_FIT, bgImage, 1, null);			
 		}
 
 
@@ -196,19 +194,19 @@ public class LoginOfficial{
 						if(!string.IsNullOrEmpty(serverInfo[i]))
 						{
 							string[] oneServer = serverInfo[i].Split(',');
-							byte[] outputb = Convert.FromBase64String(oneServer[1]);
-							string orgStr = System.Text.Encoding.Default.GetString(outputb);
-							Hashtable hash = (Hashtable)XUPorterJSON.MiniJSON.jsonDecode(orgStr);
+							byte[] bytes = Convert.FromBase64String(oneServer[1]);
+							string json = System.Text.Encoding.Default.GetString(bytes);
+							Hashtable hash = (Hashtable)XUPorterJSON.MiniJSON.jsonDecode(json);
 							if(hash!=null)
 							{
-								ArrayList myAList = (ArrayList)hash["loginInfo"];
-								if(myAList!=null)
+								ArrayList loginInfos = (ArrayList)hash["loginInfo"];
+								if(loginInfos!=null)
 								{
-									for(int j=0;j<myAList.Count;j++)
+									for(int j=0;j<loginInfos.Count;j++)
 									{
 										ServerInfo newServer = new ServerInfo(string.Empty);
 										newServer.ZoneId = int.Parse(oneServer[0]);
-										Hashtable oneServerAttrTable = myAList[j] as Hashtable;
+										Hashtable oneServerAttrTable = loginInfos[j] as Hashtable;
 										newServer.ServerId = int.Parse(oneServerAttrTable["id"].ToString());
 										newServer.PlayrNum = int.Parse(oneServerAttrTable["count"].ToString());
 										serverList.malreadyServerList.Add(newServer);

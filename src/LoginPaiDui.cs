@@ -23,9 +23,7 @@ public class LoginPaiDui:LoadingInterface
 	
 	public static LoginPaiDui Create()
 	{
-		LoginPaiDui ins = new LoginPaiDui ();
-
-		return ins;
+		return new LoginPaiDui ();
 	}
 	
 	protected bool OnInit()

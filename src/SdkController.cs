@@ -69,7 +69,7 @@ public class SdkController : MonoBehaviour
     // starts.
     if (TianyuBattle.Instance != null)
     {
-      Instance.SubmitGameData(5, string.Empty, string.Empty);
+      Instance.SubmitGameData(SDKExtraGameData.TYPE_EXIT_GAME, string.Empty, string.Empty);
     }
 
     // When the SDK has its own exit flow it takes over. Otherwise a localized confirm quits only
@@ -97,13 +97,13 @@ public class SdkController : MonoBehaviour
     {
       if (_instance == null)
       {
-        GameObject InitMagMgr = GameObject.Find("sdkController");
-        if (InitMagMgr == null)
+        GameObject sdkObject = GameObject.Find("sdkController");
+        if (sdkObject == null)
         {
-          InitMagMgr = new GameObject("sdkController");
-          GameObject.DontDestroyOnLoad(InitMagMgr);
+          sdkObject = new GameObject("sdkController");
+          GameObject.DontDestroyOnLoad(sdkObject);
         }
-        _instance = InitMagMgr.AddComponent<SdkController>();
+        _instance = sdkObject.AddComponent<SdkController>();
       }
       return _instance;
     }
@@ -198,8 +198,7 @@ public class SdkController : MonoBehaviour
 
   public int GetDefualtShareUrl()
   {
-    int nPlat = SDKWrapper.Instance.GetDefualtShareUrl();
-    return nPlat;
+    return SDKWrapper.Instance.GetDefualtShareUrl();
   }
 
   public void ShowSystemPopup(string message, string title, string cancelText, string confirmText)
@@ -258,21 +257,21 @@ public class SdkController : MonoBehaviour
     }
 
     // Type 2 takes role id and name from the arguments and forces level 1 and money 0.
-    if (dataType == 2)
+    if (dataType == SDKExtraGameData.TYPE_CREATE_ROLE)
     {
       gamedata.roleID = rid;
       gamedata.roleName = name;
       gamedata.roleLevel = "1";
       gamedata.moneyNum = 0;
     } 
-    else if (dataType == 1)
+    else if (dataType == SDKExtraGameData.TYPE_SELECT_SERVER)
     {
       gamedata.roleID = "null";
       gamedata.roleLevel = "1";
       gamedata.roleName = "null";
       gamedata.moneyNum = 0;
     }
-    else if (dataType == 10)
+    else if (dataType == SDKExtraGameData.TYPE_PURECHASE)
     {
       // Type 10 reads PayParams, so pay must run first. The price is truncated to int, e.g. 6.99
       // becomes 6.
@@ -281,12 +280,12 @@ public class SdkController : MonoBehaviour
       gamedata.productId = PayParams.productId;
       gamedata.productName = PayParams.productName;
     }
-    else if(dataType == 99)
+    else if(dataType == SDKExtraGameData.TYPE_OTHER)
     {
       // Types 99 and 98 carry the name argument in extend.
       gamedata.extend = name;
     }
-    else if(dataType == 98)
+    else if(dataType == SDKExtraGameData.TYPE_ISOPENBUT)
     {
       gamedata.extend = name;
     }

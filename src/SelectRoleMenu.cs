@@ -31,7 +31,7 @@ public class SelectRoleMenu : LoadingInterface
     int mSelectIndex;
     public NewUGui mRoot;
 
-    UIComponent[] weaponNode = new UIComponent[5];//那个界面组件
+    UIComponent[] slotNodes = new UIComponent[5];//那个界面组件
     GameObject[] modelObj = new GameObject[5];//那个模型obj
     GameObject[,] modelObjShow = new GameObject[4, 2];//显示隐藏的
 
@@ -39,7 +39,7 @@ public class SelectRoleMenu : LoadingInterface
     string[,] weaponShow = new string[5, 4];// 武器UI资源路径
     string playNow = "n_show1";
 
-    private int nowWeapoIndex;
+    private int selectedSlot;
     private int mSex = 0;
     private int nowIndex;
 
@@ -77,8 +77,7 @@ public class SelectRoleMenu : LoadingInterface
     }
     public static SelectRoleMenu Create(List<PlayerBasic> playerList)
     {
-        SelectRoleMenu obj = new SelectRoleMenu(playerList);
-        return obj;
+        return new SelectRoleMenu(playerList);
     }
 
     protected bool OnInit()
@@ -115,9 +114,9 @@ public class SelectRoleMenu : LoadingInterface
         // arrays stay unused.
         for (int i = 0; i < 4; i++)
         {
-            weaponNode[i] = mRoot.GetUI("a" + (i + 1));
+            slotNodes[i] = mRoot.GetUI("a" + (i + 1));
 
-            UEToggleButton an1 = mRoot.GetUI(weaponNode[i], "an1") as UEToggleButton;
+            UEToggleButton an1 = mRoot.GetUI(slotNodes[i], "an1") as UEToggleButton;
             an1.IsChecked = false;
             // UserTag holds the 1-based slot number; the click handler subtracts 1 to index
             // mPlayerList.
@@ -134,7 +133,7 @@ public class SelectRoleMenu : LoadingInterface
                     // setCan(true) is called, so one click sends only one EnterScene.
                     if (EnterScene != null && bCan)
                     {
-                        EnterScene(mPlayerList[nowWeapoIndex].rid.ToString(), mPlayerList[nowWeapoIndex].createTime);
+                        EnterScene(mPlayerList[selectedSlot].rid.ToString(), mPlayerList[selectedSlot].createTime);
                         denglu.IsInteractive = false;
                         // The toggle is forced back to checked so the slot still looks selected
                         // after the enter click.
@@ -146,17 +145,17 @@ public class SelectRoleMenu : LoadingInterface
                 {
                     bCan = true;
                     denglu.IsInteractive = true;
-                    nowWeapoIndex = sender.UserTag - 1;
+                    selectedSlot = sender.UserTag - 1;
                     // weapon_type is 1-based on PlayerBasic and is kept 0-based here, e.g.
                     // weapon_type 3 gives nowIndex 2.
-                    nowIndex = mPlayerList[nowWeapoIndex].weapon_type - 1;
-                    mSex = mPlayerList[nowWeapoIndex].gender;
+                    nowIndex = mPlayerList[selectedSlot].weapon_type - 1;
+                    mSex = mPlayerList[selectedSlot].gender;
                     setIsChecked();
-                    loadNewModel(mPlayerList[nowWeapoIndex]);
+                    loadNewModel(mPlayerList[selectedSlot]);
                 }
             };
 
-            UETextButton jss = mRoot.GetUI(weaponNode[i], "jss") as UETextButton;
+            UETextButton jss = mRoot.GetUI(slotNodes[i], "jss") as UETextButton;
             jss.UserTag = i + 1;
             jss.event_PointerClick = delegate(DisplayNode sender, UnityEngine.EventSystems.PointerEventData node1)
             {
@@ -169,9 +168,9 @@ public class SelectRoleMenu : LoadingInterface
 
             if (EnterScene != null)
             {
-                // Enters with whichever slot nowWeapoIndex points at; reshUI sets it to 0, so
+                // Enters with whichever slot selectedSlot points at; reshUI sets it to 0, so
                 // mPlayerList must have been set before this button can be clicked.
-                EnterScene(mPlayerList[nowWeapoIndex].rid.ToString(), mPlayerList[nowWeapoIndex].createTime);
+                EnterScene(mPlayerList[selectedSlot].rid.ToString(), mPlayerList[selectedSlot].createTime);
                 denglu.IsInteractive = false;               //只能点一次
                 LoginController.Instance.isInSelectRoleUI = false;
             }
@@ -203,7 +202,7 @@ public class SelectRoleMenu : LoadingInterface
         LoginController.Instance.isInSelectRoleUI = true;
         mRoot.mRoot.Visible = true;
         mPlayerList = playerList;
-        nowWeapoIndex = 0;
+        selectedSlot = 0;
         mSex = mPlayerList[0].gender;
         nowIndex = mPlayerList[0].weapon_type - 1;
         loadNewModel(mPlayerList[0]);
@@ -228,14 +227,14 @@ public class SelectRoleMenu : LoadingInterface
         }
         for (int ii = 0; ii < 4; ii++)
         {
-            UEToggleButton an1 = mRoot.GetUI(weaponNode[ii], "an1") as UEToggleButton;
-            UEImageBox tou = mRoot.GetUI(weaponNode[ii], "tou") as UEImageBox;
-            UEImageBox toux = mRoot.GetUI(weaponNode[ii], "toux") as UEImageBox;
-            UELabel ming = mRoot.GetUI(weaponNode[ii], "ming") as UELabel;
-            UELabel mingx = mRoot.GetUI(weaponNode[ii], "mingx") as UELabel;
-            UELabel zhi = mRoot.GetUI(weaponNode[ii], "zhi") as UELabel;
-            UELabel zhix = mRoot.GetUI(weaponNode[ii], "zhix") as UELabel;
-            UETextButton jss = mRoot.GetUI(weaponNode[ii], "jss") as UETextButton;
+            UEToggleButton an1 = mRoot.GetUI(slotNodes[ii], "an1") as UEToggleButton;
+            UEImageBox tou = mRoot.GetUI(slotNodes[ii], "tou") as UEImageBox;
+            UEImageBox toux = mRoot.GetUI(slotNodes[ii], "toux") as UEImageBox;
+            UELabel ming = mRoot.GetUI(slotNodes[ii], "ming") as UELabel;
+            UELabel mingx = mRoot.GetUI(slotNodes[ii], "mingx") as UELabel;
+            UELabel zhi = mRoot.GetUI(slotNodes[ii], "zhi") as UELabel;
+            UELabel zhix = mRoot.GetUI(slotNodes[ii], "zhix") as UELabel;
+            UETextButton jss = mRoot.GetUI(slotNodes[ii], "jss") as UETextButton;
             jss.Visible = true;
             an1.Visible = false;
             toux.Visible = false;
@@ -263,7 +262,7 @@ public class SelectRoleMenu : LoadingInterface
                 zhi.Text = "Lv" + mPlayerList[ii].level + weaponType[mPlayerList[ii].weapon_type - 1];
                 zhix.Text = "Lv" + mPlayerList[ii].level + weaponType[mPlayerList[ii].weapon_type - 1] ;
                 jss.Visible = false;
-                if (ii == nowWeapoIndex)
+                if (ii == selectedSlot)
                 {
                     an1.IsChecked = true;
                     toux.Visible = false;
@@ -337,7 +336,7 @@ public class SelectRoleMenu : LoadingInterface
             this.mRoot.mRoot.Visible = show;
         }
         if (show)
-        { loadNewModel(mPlayerList[nowWeapoIndex]); }
+        { loadNewModel(mPlayerList[selectedSlot]); }
         else
         { UIUnitMgr.Instance.ClearAvatar("99"); }
     }

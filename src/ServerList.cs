@@ -115,13 +115,13 @@ public class ServerList
     /// </summary>
     public void AddZoneList()
     {
-        List<ServerInfo> mList = mServerList;
-        // Keeps one server per distinct ZoneIndex, so mList has one representative per zone. The
-        // comparer compares only ZoneIndex.
-        mList = mList.Distinct(new List_User_DistinctBy_userId()).ToList();
-        mList.Sort(SortZone);
+        List<ServerInfo> zoneHeads = mServerList;
+        // Keeps one server per distinct ZoneIndex, so zoneHeads has one representative per zone.
+        // The comparer compares only ZoneIndex.
+        zoneHeads = zoneHeads.Distinct(new List_User_DistinctBy_userId()).ToList();
+        zoneHeads.Sort(SortZone);
 
-        for (int i = 0; i < mList.Count; i++)
+        for (int i = 0; i < zoneHeads.Count; i++)
         {
             // Zone keys are positions 0..n-1 in the sorted order, not ZoneId values. For example,
             // ZoneIndex values {5, 2} give key 0 for zone 2 and key 1 for zone 5.
@@ -129,11 +129,11 @@ public class ServerList
             mZoneIdList.Add(i);
         }
 
-        for (int i = 0; i < mList.Count; i++)
+        for (int i = 0; i < zoneHeads.Count; i++)
         {
             for (int j2 = 0; j2 < mServerList.Count; j2++)
             {
-                if (mList[i].ZoneIndex==mServerList[j2].ZoneIndex)
+                if (zoneHeads[i].ZoneIndex==mServerList[j2].ZoneIndex)
                 {
                     mZoneList[i].Add(mServerList[j2]);
                 }
@@ -141,7 +141,7 @@ public class ServerList
             }
         }
 
-        for (int i = 0; i < mList.Count; i++)
+        for (int i = 0; i < zoneHeads.Count; i++)
         {
             mZoneList[i].Sort(SortServerInfo);
         }
@@ -178,12 +178,12 @@ public class ServerList
     {
         for (int i = 0; i < mZoneList.Count; i++)
         {
-            List<ServerInfo> mList = mZoneList[i];
-            for (int j = 0; j < mList.Count; j++)
+            List<ServerInfo> zoneServers = mZoneList[i];
+            for (int j = 0; j < zoneServers.Count; j++)
             {
-                if (mList[j].ZoneId == zoneId && mList[j].ServerId == serverId)
+                if (zoneServers[j].ZoneId == zoneId && zoneServers[j].ServerId == serverId)
                 {
-                    return mList[j];
+                    return zoneServers[j];
                 }
             }
         }

@@ -134,8 +134,8 @@ using CommonUnity3D.UGUIAction;
 
 		void SetButtonText(string name,string str)
 		{
-			UETextButton mButton = this.mRoot.GetUI (name) as UETextButton;
-			mButton.Text = str;
+			UETextButton button = this.mRoot.GetUI (name) as UETextButton;
+			button.Text = str;
 		}
 		void SetVisibleUENode(string name,bool show)
 		{
@@ -236,18 +236,18 @@ using CommonUnity3D.UGUIAction;
 		//显示列表中有人的区服
 		void getAlerdeyPlayer()
 		{
-			List<ServerInfo> newMCurrentZone = new List<ServerInfo>();
+			List<ServerInfo> ownServers = new List<ServerInfo>();
 			for (int i = 0; i < this.mServerList.malreadyServerList.Count; i++) {
 				for (int j = 0; j < this.mServerList.mServerList.Count; j++) {
 					//two situation machain :the zone && server have the same id
 					if (this.mServerList.malreadyServerList [i].ZoneId == this.mServerList.mServerList [j].ZoneId
 					    && this.mServerList.malreadyServerList [i].ServerId == this.mServerList.mServerList [j].ServerId) {
 						this.mServerList.mServerList [j].PlayrNum = this.mServerList.malreadyServerList [i].PlayrNum;
-						newMCurrentZone.Add (this.mServerList.mServerList [j]);
+						ownServers.Add (this.mServerList.mServerList [j]);
 					}
 				}
 			}
-			mCurrentZone = newMCurrentZone;
+			mCurrentZone = ownServers;
 		}
 
 
@@ -304,7 +304,7 @@ using CommonUnity3D.UGUIAction;
 				// value shows no light.
 				greenlight.Visible = mCurrentZone[i].ServerState == 1;
 				redlight.Visible = mCurrentZone[i].ServerState == 3;
-				graylight.Visible = mCurrentZone[i].ServerState == 0;
+				graylight.Visible = mCurrentZone[i].ServerState == (int)ServerState.StopWork;
 				yellowlight.Visible = mCurrentZone[i].ServerState == 2;
 				
 				UEImageBox IB_people = Canvas.FindChildByEditName("ds1",true) as UEImageBox;

@@ -62,17 +62,15 @@
 
 			mEnterLabel.AddAction(fadeAction);
 
-			UEImageBox imgbox = (UEImageBox)this.mRoot.GetUI("bg");
-			NewUGuiManger.Instance.setFullNode(imgbox);
+			UEImageBox bg = (UEImageBox)this.mRoot.GetUI("bg");
+			NewUGuiManger.Instance.setFullNode(bg);
 			//get the right picture through the channel
-			UEImageBox mBg = this.mRoot.GetUI ("bg") as UEImageBox;
 			// The background image name depends on the channel. If no image loads, the layout from
 			// the GUI file stays.
 			UnityImage img = GameUtil.CreateUnityImage("loginbg_" + PublicConst.Channel, "/big_picture/", ".png");
 			if (img != null)
 			{
-				CommonUnity3D.UGUIEditor.UILayout imgUILayout = CommonUnity3D.UGUIEditor.UILayout.CreateUILayoutImage(UILayoutStyle.IMAGE_STYLE_BACK_TOP, img, 1, null);
-				mBg.Layout = imgUILayout;
+				bg.Layout = CommonUnity3D.UGUIEditor.UILayout.CreateUILayoutImage(UILayoutStyle.IMAGE_STYLE_BACK_TOP, img, 1, null);
 			}
 		}
 		

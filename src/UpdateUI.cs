@@ -57,7 +57,7 @@ public class UpdateUI : MonoBehaviour, MPQUpdaterListener
     //热更事件
     public int mMPQUpdaterEvent = 0;
 
-    //Mpauldater重试次数
+    //MPQUpdater重试次数
     private int ReupdateCount = 0;
 
     private static UpdateUI mInstance = null;
@@ -142,7 +142,7 @@ public class UpdateUI : MonoBehaviour, MPQUpdaterListener
                 updateStart();
                 break;
             case LoadStateType.Over:
-                SdkController.Instance.SubmitGameData(7, string.Empty, string.Empty);
+                SdkController.Instance.SubmitGameData(SDK.SDKExtraGameData.TYPE_INSTALL_FINISH, string.Empty, string.Empty);
                 break;
             default:
                 break;
@@ -583,7 +583,7 @@ public class UpdateUI : MonoBehaviour, MPQUpdaterListener
     #endregion
 
     #region visiable info;
-    private void VisibleInfos(bool var)
+    private void VisibleInfos(bool visible)
     {
         if (ProgressObject == null || CurVersion == null
             || NextVersion == null || DownloadPercent == null || DownloadBytes == null || ShowText == null)
@@ -591,12 +591,12 @@ public class UpdateUI : MonoBehaviour, MPQUpdaterListener
             return;
         }
 
-        ProgressObject.gameObject.SetActive(var);
-        CurVersion.gameObject.SetActive(var);
-        NextVersion.gameObject.SetActive(var);
-        DownloadPercent.gameObject.SetActive(var);
-        DownloadBytes.gameObject.SetActive(var);
-        ShowText.gameObject.SetActive(var);
+        ProgressObject.gameObject.SetActive(visible);
+        CurVersion.gameObject.SetActive(visible);
+        NextVersion.gameObject.SetActive(visible);
+        DownloadPercent.gameObject.SetActive(visible);
+        DownloadBytes.gameObject.SetActive(visible);
+        ShowText.gameObject.SetActive(visible);
 
     }
 
@@ -604,8 +604,8 @@ public class UpdateUI : MonoBehaviour, MPQUpdaterListener
     {
         // TotalUnzipBytes of zero gives NaN or infinity, which Convert.ToInt32 rejects with an
         // exception.
-        float a = (float)this.updater.CurrentUnzipBytes / (float)this.updater.TotalUnzipBytes;
-        int decompressBar = Convert.ToInt32(a * 100f);
+        float unzipRatio = (float)this.updater.CurrentUnzipBytes / (float)this.updater.TotalUnzipBytes;
+        int decompressBar = Convert.ToInt32(unzipRatio * 100f);
         string unziping = ConfigMgr.Instance.GameCfg.GetTextByKey(GameConfig.Type.LocalText, "EXTRACTING");
         Debugger.Log("UnZip" + decompressBar);
         ShowText.text = unziping + decompressBar.ToString() + "%";
@@ -614,15 +614,15 @@ public class UpdateUI : MonoBehaviour, MPQUpdaterListener
     private void UpdateShowInfos()
     {
         // A zero total gives NaN here, and Convert.ToInt32 below throws on it.
-        float a = (float)this.updater.CurrentDownloadBytes / (float)this.updater.TotalDownloadBytes;
+        float downloadRatio = (float)this.updater.CurrentDownloadBytes / (float)this.updater.TotalDownloadBytes;
         if (ProgressObject != null)
         {
-            this.ProgressObject.value = a;
+            this.ProgressObject.value = downloadRatio;
         }
         if (DownloadPercent != null)
         {
             string downStr = ConfigMgr.Instance.GameCfg.GetTextByKey(GameConfig.Type.LocalText, "DOWNLOADING1");
-            int downBar = Convert.ToInt32(a * 100f);
+            int downBar = Convert.ToInt32(downloadRatio * 100f);
             DownloadPercent.text = downStr + downBar.ToString() + "%";
         }
         if (DownloadBytes != null)
@@ -797,8 +797,8 @@ public class UpdateUI : MonoBehaviour, MPQUpdaterListener
         GameGlobal.Instance.initShader();
         // The screen hides only after the Login scene has finished loading, so it covers the
         // switch.
-        AsyncOperation mAsync = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Login");
-        yield return mAsync;
+        AsyncOperation loading = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Login");
+        yield return loading;
         this.gameObject.SetActive(false); ;
     }
 
