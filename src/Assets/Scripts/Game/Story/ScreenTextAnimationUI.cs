@@ -76,10 +76,10 @@ namespace Assets.Scripts.Game.Story
         /// </summary>
         private void ShowText()
         {
-            var a = GetText();
-            if (a != null)
+            var line = GetText();
+            if (line != null)
             {
-                DoAlphaAction(a);
+                DoAlphaAction(line);
             }
             else
             {
@@ -143,9 +143,9 @@ namespace Assets.Scripts.Game.Story
         {
             if (NodeList != null && NodeList.Count > 0)
             {
-                var a = NodeList[0];
-                NodeList.Remove(a);
-                return a;
+                var first = NodeList[0];
+                NodeList.Remove(first);
+                return first;
             }
             return null;
         }

@@ -208,7 +208,7 @@ namespace Assets.Scripts.Game.Story.Action
 
 
 
-        public override void OnUpdate(StoryPlayer unit)
+        public override void OnUpdate(StoryPlayer sp)
         {
             switch (_type)
             {
@@ -224,7 +224,7 @@ namespace Assets.Scripts.Game.Story.Action
                     if (_action.IsEnd()) SetComplete();
                     break;
                 case All:
-                    if (unit.GetRunningActionCount() == 0)
+                    if (sp.GetRunningActionCount() == 0)
                         SetComplete();
                     break;
                 default:

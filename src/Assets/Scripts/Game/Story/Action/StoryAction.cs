@@ -21,18 +21,18 @@ namespace Assets.Scripts.Game.Story.Action
         private static Dictionary<string, ObjectPool<StoryAction>> gActionPools = new Dictionary<string, ObjectPool<StoryAction>>();
         public static T PopStoryAction<T>() where T : StoryAction, new()
         {
-            ObjectPool<StoryAction> pools;
-            if (!gActionPools.TryGetValue(typeof(T).ToString(),out pools))
+            ObjectPool<StoryAction> pool;
+            if (!gActionPools.TryGetValue(typeof(T).ToString(),out pool))
             {
-                pools = new ObjectPool<StoryAction>();
-                gActionPools.Add(typeof(T).ToString(), pools);
+                pool = new ObjectPool<StoryAction>();
+                gActionPools.Add(typeof(T).ToString(), pool);
             }
             // An empty pool gets a fresh instance first, so Pop never returns null.
-            if (pools.Count() == 0)
+            if (pool.Count() == 0)
             {
-                pools.Enqueue(new T());
+                pool.Enqueue(new T());
             }
-            T act = pools.Dequeue() as T;
+            T act = pool.Dequeue() as T;
             // Reset only clears _isEnded. Subclass fields keep values from the previous use until
             // overwritten.
             act.Reset();
@@ -45,14 +45,14 @@ namespace Assets.Scripts.Game.Story.Action
         /// </summary>
         public static void PushStroyAction(ref StoryAction act)
         {
-            ObjectPool<StoryAction> pools;
-            if (!gActionPools.TryGetValue(act.GetType().ToString(), out pools))
+            ObjectPool<StoryAction> pool;
+            if (!gActionPools.TryGetValue(act.GetType().ToString(), out pool))
             {
-                pools = new ObjectPool<StoryAction>();
-                gActionPools.Add(act.GetType().ToString(), pools);
+                pool = new ObjectPool<StoryAction>();
+                gActionPools.Add(act.GetType().ToString(), pool);
             }
 
-            pools.Enqueue(act);
+            pool.Enqueue(act);
             act = null;
         }
 
@@ -161,16 +161,16 @@ namespace Assets.Scripts.Game.Story.Action
                     {
                         continue;
                     }
-                    string name = m.Value.Substring(2, indexP - 2);
-                    string path = m.Value.Substring(indexP + 1, m.Value.LastIndexOf('>') - indexP - 1);
-                    content = content.Replace(m.Value, String.Format(_staticPattern, name, path));
+                    string imageName = m.Value.Substring(2, indexP - 2);
+                    string index = m.Value.Substring(indexP + 1, m.Value.LastIndexOf('>') - indexP - 1);
+                    content = content.Replace(m.Value, String.Format(_staticPattern, imageName, index));
                 }
                 else if (m.Value.Contains("@"))
                 {
                     int indexP = m.Value.IndexOf('_');
-                    string name = m.Value.Substring(2, indexP - 2);
+                    string imageName = m.Value.Substring(2, indexP - 2);
                     string index = m.Value.Substring(indexP + 1, m.Value.LastIndexOf('>') - indexP - 1);
-                    content = content.Replace(m.Value, String.Format(_dynamicPattern, name, index));
+                    content = content.Replace(m.Value, String.Format(_dynamicPattern, imageName, index));
                 }
             }
             // The whole text is wrapped; fontSize 0 still emits size='0'.
@@ -184,10 +184,10 @@ namespace Assets.Scripts.Game.Story.Action
         private void SetBorderFrameVisible(bool flag)
         {
             // 故事引擎条幅UI
-            BlackBorderAnimationUI NewUI = NewUGuiManger.Instance.GetUIByName(StoryEngineBase.Style.BlackBorderAnimationUI.ToString()) as BlackBorderAnimationUI;
-            if (NewUI != null)
+            BlackBorderAnimationUI borderUI = NewUGuiManger.Instance.GetUIByName(StoryEngineBase.Style.BlackBorderAnimationUI.ToString()) as BlackBorderAnimationUI;
+            if (borderUI != null)
             {
-                NewUI.SetBottomVisible(flag);
+                borderUI.SetBottomVisible(flag);
             }
         }
     }
@@ -211,10 +211,10 @@ namespace Assets.Scripts.Game.Story.Action
                 talkUI.stop();
             }
 
-            BlackBorderAnimationUI NewUI = NewUGuiManger.Instance.GetUIByName(StoryEngineBase.Style.BlackBorderAnimationUI.ToString()) as BlackBorderAnimationUI;
-            if (NewUI != null)
+            BlackBorderAnimationUI borderUI = NewUGuiManger.Instance.GetUIByName(StoryEngineBase.Style.BlackBorderAnimationUI.ToString()) as BlackBorderAnimationUI;
+            if (borderUI != null)
             {
-                NewUI.SetBottomVisible(true);
+                borderUI.SetBottomVisible(true);
             }
             SetComplete();
         }
