@@ -129,8 +129,7 @@ public class GCloudVoiceMgr
     {
         FileName = Application.persistentDataPath + "/" + fileName;
 
-        bool aduioOpen = PlatformVoiceMgr.getAduioOpen();
-        if (aduioOpen)
+        if (PlatformVoiceMgr.getAduioOpen())
         {
             Debug.Log("StartRecording========="+FileName);
 
@@ -150,14 +149,14 @@ public class GCloudVoiceMgr
     public int getTime()
     {
         // One-element arrays act as output slots that GetFileParam fills.
-        int[] iserial = new int[] { 0 };
+        int[] fileBytes = new int[] { 0 };
         float[] time = new float[] { 0 };
-        int ret = m_voiceengine.GetFileParam(FileName, iserial, time);
+        int ret = m_voiceengine.GetFileParam(FileName, fileBytes, time);
         Debug.Log("getTime---------------------" + ret);
         Debug.Log("time---------------------" + time[0]);
         FileName = string.Empty;
 
-        if (ret == 0)
+        if (ret == (int)GCloudVoiceErr.GCLOUD_VOICE_SUCC)
         {
             return (int)time[0];
         }

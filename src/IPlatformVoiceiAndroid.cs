@@ -7,20 +7,20 @@ public class IPlatformVoiceiAndroid : IPlatformVoice
     /// Every non-empty method forwards to the static method of the same or similar name on this
     /// Java class.
     /// </summary>
-    private AndroidJavaClass mjo = new AndroidJavaClass("com.branoren.fox.Record");
+    private AndroidJavaClass mRecordClass = new AndroidJavaClass("com.branoren.fox.Record");
     public void initVocie(string identifier, string sign, string account_type, string sdk_appid)
     {
-        mjo.CallStatic("initVoice", identifier, sign, account_type, sdk_appid);
+        mRecordClass.CallStatic("initVoice", identifier, sign, account_type, sdk_appid);
     }
 
     public void initRealtimeVocie()
     {
-        mjo.CallStatic("initRealtimeVocie");
+        mRecordClass.CallStatic("initRealtimeVocie");
     }
 
     public void endOfSpeech()
     {
-        mjo.CallStatic("stopRecord");
+        mRecordClass.CallStatic("stopRecord");
     }
 
     public string onResults()
@@ -34,7 +34,7 @@ public class IPlatformVoiceiAndroid : IPlatformVoice
 
     public void onBeginOfSpeech()
     {
-        mjo.CallStatic("startRecord");
+        mRecordClass.CallStatic("startRecord");
     }
 
     public void onVolumeChanged(int voume)
@@ -43,7 +43,7 @@ public class IPlatformVoiceiAndroid : IPlatformVoice
 
     public void saveVoiceData(byte[] pdata, int len, string key)
     {
-        mjo.CallStatic("saveVoiceData", pdata, len, key);
+        mRecordClass.CallStatic("saveVoiceData", pdata, len, key);
     }
 
     public string getVoiceData(out int time,out byte[] data)
@@ -51,8 +51,8 @@ public class IPlatformVoiceiAndroid : IPlatformVoice
         // Attaches the calling thread to the JVM before the static calls, because uploadRead
         // reaches this from a worker thread.
         AndroidJNI.AttachCurrentThread();
-        time = mjo.CallStatic<int>("getVoiceTime");
-        data = mjo.CallStatic<byte[]>("getVoiceData");
+        time = mRecordClass.CallStatic<int>("getVoiceTime");
+        data = mRecordClass.CallStatic<byte[]>("getVoiceData");
         AndroidJNI.DetachCurrentThread();
         // The tag is fixed. The duration and clip bytes come back only through the out parameters.
         return "#yuyin";
@@ -60,42 +60,42 @@ public class IPlatformVoiceiAndroid : IPlatformVoice
 
     public void joinChanne(int roomID)
     {
-        mjo.CallStatic("joinChanne", roomID);
+        mRecordClass.CallStatic("joinChanne", roomID);
     }
 
     public void leaveChannel()
     {
-        mjo.CallStatic("leaveChannel");
+        mRecordClass.CallStatic("leaveChannel");
     }
 
     public void muteLocalAudio(bool mute)
     {
-        mjo.CallStatic("muteLocalAudio", mute);
+        mRecordClass.CallStatic("muteLocalAudio", mute);
     }
 
     public void muteAllRemoteAudio(bool mute)
     {
-        mjo.CallStatic("muteAllRemoteAudio", mute);
+        mRecordClass.CallStatic("muteAllRemoteAudio", mute);
     }
 
     public void sendMessage(string context)
     {
-        mjo.CallStatic("sendMessage", context);
+        mRecordClass.CallStatic("sendMessage", context);
     }
 
     public bool getAduioOpen()
     {
-        return mjo.CallStatic<bool>("getAduioOpen");
+        return mRecordClass.CallStatic<bool>("getAduioOpen");
     }
 
     public bool checkPermission()
     {
-        return mjo.CallStatic<bool>("checkPermission");
+        return mRecordClass.CallStatic<bool>("checkPermission");
     }
 
     public void openRecordAudio()
     {
-        mjo.CallStatic("openRecordAudio");
+        mRecordClass.CallStatic("openRecordAudio");
     }
 
     public void setAVAudioSession()

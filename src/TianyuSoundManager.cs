@@ -336,11 +336,11 @@ public class TianyuSoundManager : SoundManager
     }
 
 
-    private AudioSource checkIsPlaying()
+    private AudioSource NextPositionalSource()
     {
         AudioSource audios = null;
-        // Despite the name, this does not check whether the slot is playing; it takes the next
-        // slot round-robin, so an eleventh overlapping sound reuses the oldest source.
+        // This takes the next slot round-robin without checking whether it is playing, so an
+        // eleventh overlapping sound reuses the oldest source.
         m3dClipSource.TryGetValue(playNowIndex, out audios);
 
         if (audios != null)
@@ -370,14 +370,14 @@ public class TianyuSoundManager : SoundManager
             return;
         }
 
-        AudioSource audios = checkIsPlaying();
+        AudioSource source = NextPositionalSource();
 
-        if (audios != null)
+        if (source != null)
         {
-            audios.transform.position = pos;
+            source.transform.position = pos;
 
 
-            audios.PlayOneShot(ac);
+            source.PlayOneShot(ac);
         }
 
 

@@ -88,62 +88,61 @@ public class VoiceSendAndDown
     private void HttpUploadFileByWWW(Object data)
     {
         SendData sendData = data as SendData;
-        var memStream = new StringBuilder();
+        var textPart = new StringBuilder();
         StringBuilder builer = new StringBuilder();
 
-        Dictionary<string, string> data1 = new Dictionary<string, string>();
+        Dictionary<string, string> serverData = new Dictionary<string, string>();
         Int32 time = 0;
         byte[] voicedata;
         PlatformVoiceMgr.getVoiceData(out time, out voicedata);
 
 
-        data1.Add("toName", sendData.mFaName);
-        data1.Add("attach", sendData.mAttch);
-        data1.Add("toRid", sendData.mToRid + string.Empty);
-        data1.Add("sound", time + string.Empty);
-        string str = SDKMiniJSON.Json.Serialize(data1);
+        serverData.Add("toName", sendData.mFaName);
+        serverData.Add("attach", sendData.mAttch);
+        serverData.Add("toRid", sendData.mToRid + string.Empty);
+        serverData.Add("sound", time + string.Empty);
         // Dictionary.Add throws on a duplicate key. So mArg must not already hold serverData, and
         // each SendData can be sent only once.
-        sendData.mArg.Add("serverData", str);
+        sendData.mArg.Add("serverData", SDKMiniJSON.Json.Serialize(serverData));
 
         // 以文本格式上传参数
         foreach (var p in sendData.mArg)
         {
-            memStream.Append("\r\n").Append("--").Append(BOUNDARY).Append("\r\n");
-            memStream.Append("Content-Disposition: form-data; name=\"" + p.Key + "\"\r\n\r\n");
-            memStream.Append(p.Value);
+            textPart.Append("\r\n").Append("--").Append(BOUNDARY).Append("\r\n");
+            textPart.Append("Content-Disposition: form-data; name=\"" + p.Key + "\"\r\n\r\n");
+            textPart.Append(p.Value);
         }
 
         #region 上传文件
         if (sendData.mIsVoice > 0)
         {
-            memStream.Append("\r\n").Append("--").Append(BOUNDARY).Append("\r\n");
-            memStream.Append(string.Format("Content-Disposition:form-data;name=\"file\";filename=\"{0}\"\r\nContent-Type:application/octet-stream\r\n\r\n", "test"));
+            textPart.Append("\r\n").Append("--").Append(BOUNDARY).Append("\r\n");
+            textPart.Append(string.Format("Content-Disposition:form-data;name=\"file\";filename=\"{0}\"\r\nContent-Type:application/octet-stream\r\n\r\n", "test"));
         }
         #endregion
 
         // 结束边界
-        byte[] fs = Encoding.UTF8.GetBytes(memStream.ToString());
+        byte[] fs = Encoding.UTF8.GetBytes(textPart.ToString());
         byte[] footer = Encoding.UTF8.GetBytes("\r\n--" + BOUNDARY + "--\r\n");
 
         // The text head, clip bytes and footer are copied back to back. For example, a 300-byte
         // head and a 4000-byte clip give 4300 bytes plus the footer length.
-        byte[] chars = new byte[fs.Length + voicedata.Length + footer.Length];
-        Array.Copy(fs, 0, chars, 0, fs.Length);
-        Array.Copy(voicedata, 0, chars, fs.Length, voicedata.Length);
-        Array.Copy(footer, 0, chars, fs.Length + voicedata.Length, footer.Length);
+        byte[] body = new byte[fs.Length + voicedata.Length + footer.Length];
+        Array.Copy(fs, 0, body, 0, fs.Length);
+        Array.Copy(voicedata, 0, body, fs.Length, voicedata.Length);
+        Array.Copy(footer, 0, body, fs.Length + voicedata.Length, footer.Length);
 
-        Debugger.Log("==================chars4====="+chars.Length);
+        Debugger.Log("==================chars4====="+body.Length);
 
-        AlltollHttpRequest.Request(sendData.mUrl, null, chars, Headers, (result) =>
+        AlltollHttpRequest.Request(sendData.mUrl, null, body, Headers, (result) =>
         {
             Debugger.Log("HttpUploadFile===============" + result.text);
-            SimpleJson.JsonObject jdd = (SimpleJson.JsonObject)SimpleJson.SimpleJson.DeserializeObject(result.text);
-            Object o;
-            jdd.TryGetValue("status", out o);
+            SimpleJson.JsonObject reply = (SimpleJson.JsonObject)SimpleJson.SimpleJson.DeserializeObject(result.text);
+            Object status;
+            reply.TryGetValue("status", out status);
             // status is null when the reply lacks it. The response runs later from UpdateTask, not
             // inside this callback.
-            VoiceDataManger.AddTask(new VoiceDataManger.QueueTask() { action = sendData.mResponse, data = o });
+            VoiceDataManger.AddTask(new VoiceDataManger.QueueTask() { action = sendData.mResponse, data = status });
 
 
         }, (result, a, b) => {
@@ -168,10 +167,10 @@ public class VoiceSendAndDown
         client.Request.ContentType = "multipart/form-data;charset=utf-8;boundary=" + BOUNDARY;
 
 
-        var memStream = new StringBuilder();
+        var textPart = new StringBuilder();
         StringBuilder builer = new StringBuilder();
 
-        Dictionary<string, string> data1 = new Dictionary<string, string>();
+        Dictionary<string, string> serverData = new Dictionary<string, string>();
 
         Int32 time = 0;
         byte[] voicedata;
@@ -186,31 +185,30 @@ public class VoiceSendAndDown
         // sound always takes the GCloud recorded time, replacing the time from getVoiceData, even
         // for text.
         time = GCloudVoiceMgr.Instance.getTime();
-        data1.Add("toName", sendData.mFaName);
-        data1.Add("attach", sendData.mAttch);
-        data1.Add("toRid", sendData.mToRid + string.Empty);
-        data1.Add("sound", time + string.Empty);
-        string str = SDKMiniJSON.Json.Serialize(data1);
-        sendData.mArg.Add("serverData", str);
+        serverData.Add("toName", sendData.mFaName);
+        serverData.Add("attach", sendData.mAttch);
+        serverData.Add("toRid", sendData.mToRid + string.Empty);
+        serverData.Add("sound", time + string.Empty);
+        sendData.mArg.Add("serverData", SDKMiniJSON.Json.Serialize(serverData));
 
         foreach (var p in sendData.mArg)
         {
             
-            memStream.Append("\r\n").Append("--").Append(BOUNDARY).Append("\r\n");
-            memStream.Append("Content-Disposition: form-data; name=\"" + p.Key + "\"\r\n\r\n");
-            memStream.Append(p.Value);
+            textPart.Append("\r\n").Append("--").Append(BOUNDARY).Append("\r\n");
+            textPart.Append("Content-Disposition: form-data; name=\"" + p.Key + "\"\r\n\r\n");
+            textPart.Append(p.Value);
         }
 
         #region 上传文件
         if (sendData.mIsVoice > 0)
         {
-            memStream.Append("\r\n").Append("--").Append(BOUNDARY).Append("\r\n");
-            memStream.Append(string.Format("Content-Disposition:form-data;name=\"file\";filename=\"{0}\"\r\nContent-Type:application/octet-stream\r\n\r\n", "test"));
+            textPart.Append("\r\n").Append("--").Append(BOUNDARY).Append("\r\n");
+            textPart.Append(string.Format("Content-Disposition:form-data;name=\"file\";filename=\"{0}\"\r\nContent-Type:application/octet-stream\r\n\r\n", "test"));
         }
         #endregion
 
         // 结束边界
-        byte[] fs = Encoding.UTF8.GetBytes(memStream.ToString());
+        byte[] fs = Encoding.UTF8.GetBytes(textPart.ToString());
         byte[] footer = Encoding.UTF8.GetBytes("\r\n--" + BOUNDARY + "--\r\n");
         client.Request.Content = new byte[fs.Length + voicedata.Length + footer.Length];
         Array.Copy(fs, 0, client.Request.Content, 0, fs.Length);
@@ -230,9 +228,9 @@ public class VoiceSendAndDown
                     string result = Encoding.UTF8.GetString(downdata);
                     Debugger.Log("HttpUploadFile===============" + result);
                     Dictionary<string, object> dict = SDKMiniJSON.Json.Deserialize(result) as Dictionary<string, object>;
-                    object ss =  null;
-                    dict.TryGetValue("status", out ss);
-                    VoiceDataManger.AddTask(new VoiceDataManger.QueueTask() { action = sendData.mResponse, data = ss });
+                    object status =  null;
+                    dict.TryGetValue("status", out status);
+                    VoiceDataManger.AddTask(new VoiceDataManger.QueueTask() { action = sendData.mResponse, data = status });
                     return;
                 }
                 else
@@ -263,45 +261,44 @@ public class VoiceSendAndDown
 
         byte[] footer = Encoding.UTF8.GetBytes("\r\n--" + BOUNDARY + "\r\n");
         byte[] footer1 = Encoding.UTF8.GetBytes("\r\n--" + BOUNDARY + "--\r\n");
-        var memStream = new StringBuilder();
+        var textPart = new StringBuilder();
         StringBuilder builer = new StringBuilder();
 
-        Dictionary<string, string> data1 = new Dictionary<string, string>();
+        Dictionary<string, string> serverData = new Dictionary<string, string>();
         Int32 time = 0;
         byte[] voicedata;
         PlatformVoiceMgr.getVoiceData(out time, out voicedata);
 
 
-        data1.Add("toName", sendData.mFaName);
-        data1.Add("attach", sendData.mAttch);
-        data1.Add("toRid", sendData.mToRid + string.Empty);
-        data1.Add("sound", time + string.Empty);
-        string str = SDKMiniJSON.Json.Serialize(data1);
-        sendData.mArg.Add("serverData", str);
+        serverData.Add("toName", sendData.mFaName);
+        serverData.Add("attach", sendData.mAttch);
+        serverData.Add("toRid", sendData.mToRid + string.Empty);
+        serverData.Add("sound", time + string.Empty);
+        sendData.mArg.Add("serverData", SDKMiniJSON.Json.Serialize(serverData));
 
         // 以文本格式上传参数
         foreach (var p in sendData.mArg)
         {
-            memStream.Append("\r\n").Append("--").Append(BOUNDARY).Append("\r\n");
-            memStream.Append("Content-Disposition: form-data; name=\"" + p.Key + "\"\r\n\r\n");
-            memStream.Append(p.Value);
+            textPart.Append("\r\n").Append("--").Append(BOUNDARY).Append("\r\n");
+            textPart.Append("Content-Disposition: form-data; name=\"" + p.Key + "\"\r\n\r\n");
+            textPart.Append(p.Value);
         }
-        byte[] fs = Encoding.UTF8.GetBytes(memStream.ToString());
-        System.IO.Stream memStream2 = request.EndGetRequestStream(asynchronousResult);
+        byte[] fs = Encoding.UTF8.GetBytes(textPart.ToString());
+        System.IO.Stream requestStream = request.EndGetRequestStream(asynchronousResult);
 
-        memStream2.Write(fs, 0, fs.Length);
+        requestStream.Write(fs, 0, fs.Length);
         // 上传文件
         if (voicedata != null && voicedata.Length > 0)
         {
             builer.Append("\r\n").Append("--").Append(BOUNDARY).Append("\r\n");
             builer.Append(string.Format("Content-Disposition:form-data;name=\"file\";filename=\"{0}\"\r\nContent-Type:application/octet-stream\r\n\r\n", "test"));
             byte[] st = Encoding.UTF8.GetBytes(builer.ToString());
-            memStream2.Write(st, 0, st.Length);
-            memStream2.Write(voicedata, 0, voicedata.Length);
+            requestStream.Write(st, 0, st.Length);
+            requestStream.Write(voicedata, 0, voicedata.Length);
         }
         // 结束边界
-        memStream2.Write(footer1, 0, footer1.Length);
-        memStream2.Close();
+        requestStream.Write(footer1, 0, footer1.Length);
+        requestStream.Close();
 
         // 获取响应结果
         System.Net.HttpWebResponse response = request.GetResponse() as System.Net.HttpWebResponse;
@@ -310,9 +307,9 @@ public class VoiceSendAndDown
         string retString = myStreamReader.ReadToEnd();
         Debugger.Log("HttpUploadFile===============" + retString);
         Dictionary<string, object> dict = SDKMiniJSON.Json.Deserialize(retString) as Dictionary<string, object>;
-        object zz = null;
-        dict.TryGetValue("status", out zz);
-        VoiceDataManger.AddTask(new VoiceDataManger.QueueTask() { action = sendData.mResponse, data = zz });
+        object status = null;
+        dict.TryGetValue("status", out status);
+        VoiceDataManger.AddTask(new VoiceDataManger.QueueTask() { action = sendData.mResponse, data = status });
         myResponseStream.Close();
         response.Close();
         request.Abort();
@@ -351,27 +348,27 @@ public class VoiceSendAndDown
     }
     public void sendToYiHaoTong(int chanle, string context, string faName, string attch, int isVoice, int toRid, byte[] data, Action<Object> response)
     {
-        Dictionary<string, string> data1 = new Dictionary<string, string>();
-        data1.Add("appid", PublicConst.Appid + string.Empty);
+        Dictionary<string, string> fields = new Dictionary<string, string>();
+        fields.Add("appid", PublicConst.Appid + string.Empty);
         // serverId example: appid 7 and zone 3 give "7__3_", followed by the server IP, "_" and
         // the port.
         string key = PublicConst.Appid + "__" + PlayerPrefs.GetInt("lastLoginZoneId") + "_" + AccountData.Instance.CurSrvInfo.ServerIp + "_" + AccountData.Instance.CurSrvInfo.ServerPort;
-        data1.Add("serverId", key);
-        data1.Add("realServerId", "0");
-        data1.Add("channel", chanle + string.Empty);
-        data1.Add("account", AccountData.Instance.Uid + string.Empty);
-        data1.Add("myRoleId", DataMgr.Instance.UserData.RoleID + string.Empty);
+        fields.Add("serverId", key);
+        fields.Add("realServerId", "0");
+        fields.Add("channel", chanle + string.Empty);
+        fields.Add("account", AccountData.Instance.Uid + string.Empty);
+        fields.Add("myRoleId", DataMgr.Instance.UserData.RoleID + string.Empty);
         // chatType 0 marks voice and 1 marks text.
         int chatype = 1;
         if (isVoice >= 1)
         {
             chatype = 0;
         }
-        data1.Add("chatType", chatype + string.Empty);
-        data1.Add("chatContent", context + string.Empty);
-        data1.Add("isContainLink", "1");
-        data1.Add("isContainFace", "1");
-        SendData sendData = new SendData(StreamingGameConfig.Instance.GetConfigVaule(StreamingGameConfig.key_yuyin_address), data1, faName, attch, toRid, isVoice, response);
+        fields.Add("chatType", chatype + string.Empty);
+        fields.Add("chatContent", context + string.Empty);
+        fields.Add("isContainLink", "1");
+        fields.Add("isContainFace", "1");
+        SendData sendData = new SendData(StreamingGameConfig.Instance.GetConfigVaule(StreamingGameConfig.key_yuyin_address), fields, faName, attch, toRid, isVoice, response);
         // The post runs on a new thread so the caller is not blocked. The reply arrives through
         // VoiceDataManger.
         Thread s1 = new Thread(new ParameterizedThreadStart(uploadRead));
@@ -450,7 +447,7 @@ public class VoiceSendAndDown
     /// <summary>
     /// Starts the GCloud download of key into yuyinxia.wav.
     /// </summary>
-    public static void downVoiceFile(string key,Action<byte[]> data)
+    public static void downVoiceFile(string key,Action<byte[]> onDownloaded)
     {
         Debugger.Log("downVoiceFile-----------------------" + key);
         GCloudVoiceMgr.Instance.DownloadRecordedFile(key, "yuyinxia.wav");
