@@ -565,11 +565,9 @@ public class AssetCellUnit : System.IDisposable {
 
     public void ShowEffect(bool bShow)
     {
-        RenderUnit pCell = RUnit;
-        if (pCell != null)
+        if (RUnit != null)
         {
-            GameObject display = DisplayRoot;
-            Transform[] components = display.GetComponentsInChildren<Transform>(true);
+            Transform[] components = DisplayRoot.GetComponentsInChildren<Transform>(true);
             foreach (Transform v in components)
             {
                 AssetObject obj = v.gameObject.GetComponent<AssetObject>();
@@ -624,13 +622,13 @@ public class AssetCellUnit : System.IDisposable {
     public void RemoveBuff(int bufTemplateId) {
         if (BuffEffects == null)
             return;
-        int effectStop = -1;
+        int effectId = -1;
         // The repeat cache entry is dropped before the effect stops so a later lookup cannot
         // return the stopped object.
-        if (BuffEffects.TryGetValue(bufTemplateId,out effectStop)) {
-            Debugger.Log("remove buf id=" + bufTemplateId + " effectStop=" + effectStop);
-            RemoveRepearEffect(EffectBuff.GetBuffObject(effectStop));
-            EffectBuff.StopBuffEffect(effectStop);
+        if (BuffEffects.TryGetValue(bufTemplateId,out effectId)) {
+            Debugger.Log("remove buf id=" + bufTemplateId + " effectStop=" + effectId);
+            RemoveRepearEffect(EffectBuff.GetBuffObject(effectId));
+            EffectBuff.StopBuffEffect(effectId);
             BuffEffects.RemoveByKey(bufTemplateId);
         }
 
@@ -682,9 +680,9 @@ public class AssetCellUnit : System.IDisposable {
     {
         // Keys are copied first because removing from the map while enumerating it would throw.
         // Only the first entry with this object is removed.
-        List<String> _lCollKeys = new List<string>();
-        _lCollKeys.AddRange(RepeatEffectManager.Keys);
-        foreach (var v in _lCollKeys)
+        List<String> keys = new List<string>();
+        keys.AddRange(RepeatEffectManager.Keys);
+        foreach (var v in keys)
         {
             if (RepeatEffectManager[v].mObject == effectobj)
             {
@@ -732,9 +730,9 @@ public class AssetCellUnit : System.IDisposable {
     {
         // Only forgets the cached entries; the effect objects themselves are not stopped or
         // destroyed here.
-        List<String> _lCollKeys = new List<string>();
-        _lCollKeys.AddRange(RepeatEffectManager.Keys);
-        foreach (var v in _lCollKeys)
+        List<String> keys = new List<string>();
+        keys.AddRange(RepeatEffectManager.Keys);
+        foreach (var v in keys)
         {
             RepeatEffectManager.RemoveByKey(v);
         }

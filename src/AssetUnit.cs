@@ -118,10 +118,10 @@ public class AssetUnit : AssetCellUnit
         {
             Avatar info = new Avatar();
             mAvatarStack.Add(info);
+            // Without a comparer, the newest avatar sits at the end and the first one added
+            // stays on top.
             if (mAvatarComparer != null)
             {
-                // Without a comparer, the newest avatar sits at the end and the first one added
-                // stays on top.
                 mAvatarStack.Sort(mAvatarComparer);
             }
             BattleFactory.Instance.GameObjectAdapter.Load(assetBundleName, assetName, delegate(bool succ, AssetObjectExt aoe){
@@ -315,9 +315,9 @@ public class AssetUnit : AssetCellUnit
         {
           if (!string.IsNullOrEmpty(eff.Name))
           {
-            var buff = BattleFactory.Instance.CreateDisplayCell(Owner.DummyRoot, "DisplayCell") as RenderUnit;
-            mBindEffects.Add(buff);
-            buff.SetModel(eff.Name, Path.GetFileNameWithoutExtension(eff.Name), false);
+            var effect = BattleFactory.Instance.CreateDisplayCell(Owner.DummyRoot, "DisplayCell") as RenderUnit;
+            mBindEffects.Add(effect);
+            effect.SetModel(eff.Name, Path.GetFileNameWithoutExtension(eff.Name), false);
           }
         }
         

@@ -49,10 +49,10 @@ public class BattleClientLocal : TianyuBattle
             UnitInfo actor = InitUnit();
             if(actor!=null)
             {
-                List<TianyuTimeBuffTemplate> timeL = (actor.Properties as TianyuUnitProperties).ServerData.TimeBuffList;
-                if(timeL!=null)
+                List<TianyuTimeBuffTemplate> timeBuffs = (actor.Properties as TianyuUnitProperties).ServerData.TimeBuffList;
+                if(timeBuffs!=null)
                 {
-                    foreach (var item in timeL)
+                    foreach (var item in timeBuffs)
                     {
                         // Timed buffs are given a very large remaining time so they do not expire
                         // during the offline fight.
@@ -174,11 +174,11 @@ public class BattleClientLocal : TianyuBattle
         {
             Battle.BeginUpdate(delta);
             Battle.Update();
-            BattleLocal bm = Battle as BattleLocal;
-            if (bm != null && bm.Zone != null)
+            BattleLocal localBattle = Battle as BattleLocal;
+            if (localBattle != null && localBattle.Zone != null)
             {
-                bm.Zone.Update(delta);
-                BattleClientTarget.Instance.DoTime(bm.Zone.PassTimeSEC);
+                localBattle.Zone.Update(delta);
+                BattleClientTarget.Instance.DoTime(localBattle.Zone.PassTimeSEC);
             }
         }
     }

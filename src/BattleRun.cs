@@ -228,14 +228,14 @@ public class BattleRun : MonoBehaviour {
             UpdateUI.Instance.DownloadPush();
 
             //============= 拉设备信息并推给服务器保存 =================
-            pomelo.area.PlayerDeviceInfoP p = DeviceHelper.parseDeviceInfoP(SDK.SDKWrapper.Instance.GetDeviceStr());
-            TianyuNetManage.Instance.NetClient.LoginHandler.EnterGameRequest(p, (pomelo.area.EnterGameResponse response) =>
+            pomelo.area.PlayerDeviceInfoP deviceInfo = DeviceHelper.parseDeviceInfoP(SDK.SDKWrapper.Instance.GetDeviceStr());
+            TianyuNetManage.Instance.NetClient.LoginHandler.EnterGameRequest(deviceInfo, (pomelo.area.EnterGameResponse response) =>
             {
                 Debugger.Log("======EnterGameResponse=======");
             },
-            (PomeloException erroraction) =>
+            (PomeloException ex) =>
             {
-                Debugger.LogError(erroraction.Message + "\n" + erroraction.StackTrace);
+                Debugger.LogError(ex.Message + "\n" + ex.StackTrace);
             });
 
             
@@ -866,10 +866,10 @@ public class BattleRun : MonoBehaviour {
         // Connects with a 120000 ms timeout. If the result holds an s2c_code key, the connect
         // counts as failed and goes back through PopupReconnectNotice, which counts it as another
         // attempt.
-        TianyuNetManage.Instance.NetClient.GameSocket.connect(AccountData.Instance.GameServerIp, Convert.ToInt32(AccountData.Instance.GameServerPort), 120000, (result1) => {
-            Debugger.Log("==connect==" + result1.ToString());
+        TianyuNetManage.Instance.NetClient.GameSocket.connect(AccountData.Instance.GameServerIp, AccountData.Instance.GameServerPort, 120000, (result) => {
+            Debugger.Log("==connect==" + result.ToString());
             object value;
-            if (result1.TryGetValue("s2c_code", out value))
+            if (result.TryGetValue("s2c_code", out value))
             {
                 Debugger.Log("=======s2c_code error========");
                 PopupReconnectNotice();
@@ -879,9 +879,9 @@ public class BattleRun : MonoBehaviour {
             // Cleared as soon as the socket connects, before the server accepts the reconnect.
             // This keeps UpdateClient from showing the data error while the rebind is pending.
             mNeedReConnect = false;
-            TianyuNetManage.Instance.NetClient.LoginHandler.ReconnectServer(AccountData.Instance.Uid.ToString(), AccountData.Instance.Sign, AccountData.Instance.CurSrvInfo.LogicId, (action) =>
+            TianyuNetManage.Instance.NetClient.LoginHandler.ReconnectServer(AccountData.Instance.Uid.ToString(), AccountData.Instance.Sign, AccountData.Instance.CurSrvInfo.LogicId, (response) =>
             {
-                OnReconnectServer(action);
+                OnReconnectServer(response);
             },
             (error) =>
             {
@@ -1209,26 +1209,26 @@ public class BattleRun : MonoBehaviour {
     }
 
     bool isGameFocus = true;
-    DateTime nowDateTime;
+    DateTime focusLostTime;
     void OnApplicationFocus(bool isFocus)
     {
         if (isFocus)
         {
             // Only a real focus regain after a recorded loss is timed. A focus-true event at
-            // startup finds isGameFocus already true and does nothing, so the unset nowDateTime is
-            // never used.
+            // startup finds isGameFocus already true and does nothing, so the unset focusLostTime
+            // is never used.
             if (isGameFocus == false)
             {
                 isGameFocus = true;
-                TimeSpan timeSpan = DateTime.UtcNow - nowDateTime;
-                String sendTime = luaFunction.Instance.getLuaString("textConfig/System", "HOLD_BACKGROUND_TIME");
-                if (sendTime != null)
+                TimeSpan timeSpan = DateTime.UtcNow - focusLostTime;
+                String maxAwaySeconds = luaFunction.Instance.getLuaString("textConfig/System", "HOLD_BACKGROUND_TIME");
+                if (maxAwaySeconds != null)
                 {
                     // Seconds spent unfocused are compared with a threshold read from Lua text
                     // config. If the config string is null the check is skipped. float.Parse
                     // throws on a non-numeric value. Example: a threshold of "300" with 301.5
                     // seconds away exits the game.
-                    if (timeSpan.TotalSeconds >= float.Parse(sendTime))
+                    if (timeSpan.TotalSeconds >= float.Parse(maxAwaySeconds))
                     {
                         GameSceneMgr.Instance.ExitGame();
                     }
@@ -1240,7 +1240,7 @@ public class BattleRun : MonoBehaviour {
             isGameFocus = false;
             // Stores the moment focus was lost in UTC, so a local clock or time zone change cannot
             // shift the measured background time.
-            nowDateTime = DateTime.UtcNow;
+            focusLostTime = DateTime.UtcNow;
         }
     }
     #endregion

@@ -134,14 +134,14 @@ public class GamePlayMgr
 
     public void DoNPCEvent(uint objectID, int eventId)
     {
-        TianyuAIUnit actor = TianyuBattle.Instance.GetBattleObject(objectID) as TianyuAIUnit;
+        TianyuAIUnit npc = TianyuBattle.Instance.GetBattleObject(objectID) as TianyuAIUnit;
 
-        if (actor == null)
+        if (npc == null)
         {
             return;
         }
 
-        mRequestUnitId = actor.ObjectID;
+        mRequestUnitId = npc.ObjectID;
         mRequestEventId = eventId;
 
         if (eventId == 50001 || eventId == 50002 || eventId == 60001)
@@ -154,7 +154,7 @@ public class GamePlayMgr
         {
             GotoUI.GotoUiWithTag(UITAG.GetTag("GameUINpcTalk"), 0);
 
-            luaFunction.Instance.doLuaFunction("RefreshNpcTalk", actor.Info.Name, actor.Info.ID, eventId);
+            luaFunction.Instance.doLuaFunction("RefreshNpcTalk", npc.Info.Name, npc.Info.ID, eventId);
         }
         else if (eventId == 60003 || eventId == 50003)
         {

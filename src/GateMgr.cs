@@ -101,14 +101,14 @@ public class GateMgr {
     /// Any running seek is stopped first. The current script UI is closed before the gate UI opens,
     /// and the selection is set before gate info is requested.
     /// </summary>
-    public void RequestGateUI(int mType, int mId, int mSub, int id) {
+    public void RequestGateUI(int gateType, int chapterId, int subChapterId, int dungeonId) {
         if (TianyuBattle.Instance != null) {
             TianyuBattle.Instance.StopSeek(true);
         }
         luaFunction.Instance.doLuaFunction("Close");
         GotoUI.GotoUiWithTag(UITAG.GetTag("GameUIGateLocal"));
-        luaFunction.Instance.doLuaFunction("UpdateGateSelect", id);
-        luaFunction.Instance.doLuaFunction("RequestGateInfo", mType, mId, mSub);
+        luaFunction.Instance.doLuaFunction("UpdateGateSelect", dungeonId);
+        luaFunction.Instance.doLuaFunction("RequestGateInfo", gateType, chapterId, subChapterId);
     }
 
     /// <summary>
@@ -461,12 +461,12 @@ public class GateMgr {
     public static GameObject getObjonPart(string partname, GameObject gameobj) {
         GameObject o = null;
         if (gameobj != null) {
-            Transform[] an2 = gameobj.GetComponentsInChildren<Transform>();
+            Transform[] transforms = gameobj.GetComponentsInChildren<Transform>();
             string name = null;
-            for (int i = 0; i < an2.Length; i++) {
-                name = an2[i].name;
+            for (int i = 0; i < transforms.Length; i++) {
+                name = transforms[i].name;
                 if (name == partname) {
-                    o = an2[i].gameObject;
+                    o = transforms[i].gameObject;
 
                     break;
                 }
@@ -671,11 +671,11 @@ public class GateMgr {
     /// t is in seconds. For example, 3725 gives "01:02:05". Hours also wrap at 60.
     /// </summary>
     public string GetTimeString(int t) {
-        string name = "hh:mm:ss";
-        name = name.Replace("hh", ((t / 60 / 60) % 60).ToString("d2"));
-        name = name.Replace("mm", ((t / 60) % 60).ToString("d2"));
-        name = name.Replace("ss", ((t) % 60).ToString("d2"));
-        return name;
+        string text = "hh:mm:ss";
+        text = text.Replace("hh", ((t / 60 / 60) % 60).ToString("d2"));
+        text = text.Replace("mm", ((t / 60) % 60).ToString("d2"));
+        text = text.Replace("ss", ((t) % 60).ToString("d2"));
+        return text;
     }
     public void SetPetTalk(string cont) {
         if (TianyuBattle.Instance != null) {

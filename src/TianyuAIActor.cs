@@ -183,9 +183,9 @@ public class TianyuAIActor : TianyuAIUnit
 
     public void HideWeapon()
     {
-        foreach (string dummy in mWeaponParts)
+        foreach (string partName in mWeaponParts)
         {
-            RUnit.DetachPart(dummy);
+            RUnit.DetachPart(partName);
         }
         mWeaponParts.Clear();
     }

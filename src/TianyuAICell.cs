@@ -223,10 +223,10 @@ public class TianyuAIItem:TianyuAICell
         mShowing = false;
         if(mShowPick)
         {
-            var tip = this.ZItem.Info.Properties as TianyuItemProperties;
-            mItemIcon = tip.ItemIcon;
-            mItemWidth = tip.ItemWidth;
-            mItemHeight = tip.ItemHeight;
+            var props = this.ZItem.Info.Properties as TianyuItemProperties;
+            mItemIcon = props.ItemIcon;
+            mItemWidth = props.ItemWidth;
+            mItemHeight = props.ItemHeight;
         }
         
         LoadTask loadTask = AddQueueLoad(false);
@@ -336,9 +336,8 @@ public class TianyuAIItem:TianyuAICell
         // Moving deltaTime/time of the offset each frame keeps the speed at about Speed units per
         // second, e.g. 0.02 s covers 0.2 units. When deltaTime exceeds time the step passes the
         // target point.
-        Vector3 truePos = (Time.deltaTime / time) * offset;
-        var tp = this.ObjectRoot.transform.position + truePos;
-        this.SetPosition(tp, 0f);
+        Vector3 step = (Time.deltaTime / time) * offset;
+        this.SetPosition(this.ObjectRoot.transform.position + step, 0f);
     }
 
     public void JudgePick()
@@ -645,25 +644,25 @@ public class TianyuAIMonster : TianyuAIUnit
 
     protected override void ShowSkillTime(int skillId)
     {
-        TianyuAIUnit player = BattleScene.lastShowInfounit;
+        TianyuAIUnit shownUnit = BattleScene.lastShowInfounit;
         // Cast timing is shown only for the unit whose info is currently displayed, and not when
         // the project starts directly in a battle run.
-        if (!Assets.Scripts.Setting.ProjectSetting.IsStartWithBattleRun && (player != null && player.ObjectID == this.ObjectID))
+        if (!Assets.Scripts.Setting.ProjectSetting.IsStartWithBattleRun && (shownUnit != null && shownUnit.ObjectID == this.ObjectID))
         {
             //先找到技能的名称
             string skillName = luaFunction.Instance.getLuaString("textConfig/skillSing", "SKILL_NAME_" + skillId);
             skillName = skillName == null ? string.Empty : skillName;
-            string goalKey = "SKILL_SING_" + skillId.ToString(); //这个就是要找的时间
-            string goalKey0 = "SKILL_DO_" + skillId.ToString(); //这个就是要找的时间
+            string singKey = "SKILL_SING_" + skillId.ToString(); //这个就是要找的时间
+            string doKey = "SKILL_DO_" + skillId.ToString(); //这个就是要找的时间
 
             bool isCanShutDown = true;
             string configIsCanShutDown = luaFunction.Instance.getLuaString("textConfig/skillSing", "SKILL_SHUTDOWN_" + skillId);
-            int temp = 0;
+            int shutdown = 0;
             // A shutdown value of 1 marks the cast as one that cannot be interrupted; a missing or
             // non-numeric value leaves it interruptible.
-            if (configIsCanShutDown != null && !configIsCanShutDown.Equals(string.Empty) && int.TryParse(configIsCanShutDown, out temp))
+            if (configIsCanShutDown != null && !configIsCanShutDown.Equals(string.Empty) && int.TryParse(configIsCanShutDown, out shutdown))
             {
-                if (temp == 1)
+                if (shutdown == 1)
                 {
                     isCanShutDown = false;
                 }
@@ -673,7 +672,7 @@ public class TianyuAIMonster : TianyuAIUnit
 
             HudManager.Instance.TargetInfo.ShowSkillSing(false, skillName);
 
-            string time = luaFunction.Instance.getLuaString("textConfig/skillSing", goalKey);
+            string time = luaFunction.Instance.getLuaString("textConfig/skillSing", singKey);
             if (time != null && !time.Equals(string.Empty))
             {
                 // int.Parse throws on non-numeric config text.
@@ -687,7 +686,7 @@ public class TianyuAIMonster : TianyuAIUnit
             }
 
 
-            time = luaFunction.Instance.getLuaString("textConfig/skillSing", goalKey0);
+            time = luaFunction.Instance.getLuaString("textConfig/skillSing", doKey);
             if (time != null && !time.Equals(string.Empty))
             {
                 int doingTotleTime = int.Parse(time);

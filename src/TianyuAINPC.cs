@@ -265,7 +265,7 @@ public class TianyuAINPC : TianyuAIUnit
                 c = 2;
             }
             string url = string.Format("/res/sound/units/npc/{0}_{1}.assetbundles", ZUnit.Info.ID, c);
-            bool m_bNeedTalk = false;
+            bool needTalk = false;
             // NPC values below 50001 open their UI here. Higher values are handed to GamePlayMgr
             // without a talk camera.
             if (prop.NPC < 50001)
@@ -276,7 +276,7 @@ public class TianyuAINPC : TianyuAIUnit
                     {
                         if (prop.isNeedTalkCamera)
                         {
-                            m_bNeedTalk = true;
+                            needTalk = true;
                             // When the talk camera is used, the UI opens from its callback, after
                             // the camera move.
                             CameraManager.Instance.NPCTalkCamera(ObjectID, false, () => { luaFunction.Instance.doLuaFunction("OpenUI", "task/RewardTask"); });
@@ -290,7 +290,7 @@ public class TianyuAINPC : TianyuAIUnit
                     {
                         if (prop.isNeedTalkCamera)
                         {
-                            m_bNeedTalk = true;
+                            needTalk = true;
                             CameraManager.Instance.NPCTalkCamera(ObjectID, false, () => { luaFunction.Instance.doLuaFunction("openSecondUi", "auctionHouseMain"); });
                         }
                         else
@@ -302,7 +302,7 @@ public class TianyuAINPC : TianyuAIUnit
                     {
                         if (prop.isNeedTalkCamera)
                         {
-                            m_bNeedTalk = true;
+                            needTalk = true;
                             CameraManager.Instance.NPCTalkCamera(ObjectID, false, () => { luaFunction.Instance.doLuaFunction("openSecondUi", "equip/Smithy"); });
                         }
                         else
@@ -314,7 +314,7 @@ public class TianyuAINPC : TianyuAIUnit
                     {
                         if (prop.isNeedTalkCamera)
                         {
-                            m_bNeedTalk = true;
+                            needTalk = true;
                             CameraManager.Instance.NPCTalkCamera(ObjectID, false, () => { luaFunction.Instance.doLuaFunction("OpenCommonMall", "mall/commonMallMain", prop.NPC); });
                         }
                         else
@@ -327,7 +327,7 @@ public class TianyuAINPC : TianyuAIUnit
                     {
                         if (prop.isNeedTalkCamera)
                         {
-                            m_bNeedTalk = true;
+                            needTalk = true;
                             CameraManager.Instance.NPCTalkCamera(ObjectID, true);
                         }
                         GotoUI.GotoUiWithTag(UITAG.GetTag("GameUINpcTalk"));
@@ -340,7 +340,7 @@ public class TianyuAINPC : TianyuAIUnit
                     {
                         if (prop.isNeedTalkCamera)
                         {
-                            m_bNeedTalk = true;
+                            needTalk = true;
                             CameraManager.Instance.NPCTalkCamera(ObjectID, false);
                         }
                     }
@@ -348,7 +348,7 @@ public class TianyuAINPC : TianyuAIUnit
                     {
                         if (prop.isNeedTalkCamera)
                         {
-                            m_bNeedTalk = true;
+                            needTalk = true;
                             CameraManager.Instance.NPCTalkCamera(ObjectID, true);
                         }
                     }
@@ -356,7 +356,7 @@ public class TianyuAINPC : TianyuAIUnit
                     luaFunction.Instance.doLuaFunction("RefreshNpcTalk", ZUnit.Info.Name, ZUnit.Info.ID, prop.NPC);
                 }
                 // This tells the scene whether a talk camera was started for this conversation.
-                BattleScene.StartNpcTalkNew(m_bNeedTalk);
+                BattleScene.StartNpcTalkNew(needTalk);
             }
             else
             {
@@ -414,7 +414,7 @@ public class TianyuAINPC : TianyuAIUnit
             mNpcShowTime = 10 * 1000;
             SeqAnimExt seqAnim = SeqAnimExt.CreateSeqAnim();
             AnimDataExt animData = SeqAnimExt.CreateAnimData();
-            animData.name = IDLEANI;
+            animData.name = SHOW_ANIM;
             animData.duration = GetAnimLength(animData.name);
             seqAnim.AddAnim(animData);
             seqAnim.OnFinish = new Action<bool>((isFinish) =>

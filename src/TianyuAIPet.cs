@@ -105,10 +105,10 @@ public class TianyuAIPet : TianyuAIUnit
 
             // The pet's box colliders are turned off while it lives and turned back on in
             // OnDispose.
-            BoxCollider[] collider = ObjectRoot.GetComponentsInChildren<BoxCollider>();
-            foreach (BoxCollider obj in collider)
+            BoxCollider[] colliders = ObjectRoot.GetComponentsInChildren<BoxCollider>();
+            foreach (BoxCollider box in colliders)
             {
-                obj.enabled = false;
+                box.enabled = false;
             }
 
             ShowPlayer();
@@ -119,10 +119,10 @@ public class TianyuAIPet : TianyuAIUnit
 
     protected override void OnDispose()
     {
-        BoxCollider[] collider = ObjectRoot.GetComponentsInChildren<BoxCollider>();
-        foreach (BoxCollider obj in collider)
+        BoxCollider[] colliders = ObjectRoot.GetComponentsInChildren<BoxCollider>();
+        foreach (BoxCollider box in colliders)
         {
-            obj.enabled = true;
+            box.enabled = true;
         }
         base.OnDispose();
     }
@@ -162,19 +162,19 @@ public class TianyuAIPet : TianyuAIUnit
                 SetLayer(LayerMask.NameToLayer("Default"));
                 ActionChange(ZUnit, ZUnit.CurrentState, null);
                 PlayerShow(true);
-                bool m_bIsShowOtherPlayers = ProjectSetting.GetGameSetting(7) == 1 ? true : false;
+                bool showOthers = ProjectSetting.GetGameSetting(7) == 1 ? true : false;
                 TianyuAIActor main = Actor;
-                PlayerVisibleDataB2C myself = ZUnit.SyncInfo.VisibleInfo as PlayerVisibleDataB2C;
+                PlayerVisibleDataB2C petInfo = ZUnit.SyncInfo.VisibleInfo as PlayerVisibleDataB2C;
                 // The player's own pet is always shown. Other players' pets follow the show-others
                 // setting.
-                if (main == null || myself == null || main.PlayerUUID == myself.BaseInfo.MasterUUId)
+                if (main == null || petInfo == null || main.PlayerUUID == petInfo.BaseInfo.MasterUUId)
                 {
                     ShowUnit(true);
                 }
                 else
                 {
-                    ShowUnit(m_bIsShowOtherPlayers);
-                    ShowName(m_bIsShowOtherPlayers);
+                    ShowUnit(showOthers);
+                    ShowName(showOthers);
                 }
             }
         }

@@ -95,7 +95,8 @@ public class TianyuAIPlayer : TianyuAIUnit
         mEquipLoadIndex = 0;
         string fileName = string.Empty;
         string color = string.Empty;
-        // This assumes the visible info is PlayerVisibleDataB2C. Any other type yields null here.
+        // This assumes the visible info is PlayerVisibleDataB2C. For any other type the as cast
+        // gives null and reading AvatarList throws a NullReferenceException.
         List<TianyuAvatarInfo> avatarList = (SyncInfo.VisibleInfo as PlayerVisibleDataB2C).AvatarList;
 
         InitAvatarList(avatarList);

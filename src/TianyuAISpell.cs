@@ -76,9 +76,9 @@ public class TianyuAISpell : TianyuAICell
         if (!string.IsNullOrEmpty(this.ZSpell.Info.FileName)) {
             // The model loads asynchronously, so OnModelLoaded may run after this object has
             // already been disposed.
-            LoadTask lt = this.AddQueueLoad(true);
-            lt.AddLoad(this.ZSpell.Info.FileName, Path.GetFileNameWithoutExtension(this.ZSpell.Info.FileName), (_b, _aoe) => {
-                this.OnModelLoaded(_b, _aoe);
+            LoadTask loadTask = this.AddQueueLoad(true);
+            loadTask.AddLoad(this.ZSpell.Info.FileName, Path.GetFileNameWithoutExtension(this.ZSpell.Info.FileName), (success, aoe) => {
+                this.OnModelLoaded(success, aoe);
             });
         }
     }
@@ -187,10 +187,8 @@ public class TianyuAISpell : TianyuAICell
             return;
         }
 
-        GameObject gLauncherNode = LauncherUnit.GetDummyNode("chest_buff").gameObject;
-        GameObject gTargetNode = TargetUnit.GetDummyNode("chest_buff").gameObject;
-        Transform launcherNode = gLauncherNode.transform;
-        Transform targetNode = gTargetNode.transform;
+        Transform launcherNode = LauncherUnit.GetDummyNode("chest_buff").transform;
+        Transform targetNode = TargetUnit.GetDummyNode("chest_buff").transform;
         DampingJoint dj = ObjectRoot.transform.GetComponentInChildren<DampingJoint>();
         if (dj != null) {
             dj.Hook(launcherNode, targetNode);

@@ -44,28 +44,28 @@ public class TianyuAISummon : TianyuAIUnit
         {
             mEquipLoads.Clear();
             mEquipLoadIndex = 0;
-            string LoadModelFile = string.Empty;
-            string path = string.Empty;
+            string bodyFile = string.Empty;
+            string bodyColor = string.Empty;
 
             // 初始化avatar
             InitAvatarList(infoList);
 
             // 设置头像素材
-            AvatarHelp.InitParts(infoList, ref LoadModelFile, ref path, ref mEquipLoads);
+            AvatarHelp.InitParts(infoList, ref bodyFile, ref bodyColor, ref mEquipLoads);
 
             // 头像必须在身体后面初始化，替换颜色时依赖其平行的身体的SkinnedMeshRenderer
-            if (!string.IsNullOrEmpty(LoadModelFile))
+            if (!string.IsNullOrEmpty(bodyFile))
             {
                 // The head is queued on the same task after the body, because its colour
                 // replacement needs the body's SkinnedMeshRenderer.
                 LoadTask lt = AddQueueLoad(false);
-                lt.AddLoad(LoadModelFile, Path.GetFileNameWithoutExtension(LoadModelFile), (_b, _aoe) =>
+                lt.AddLoad(bodyFile, Path.GetFileNameWithoutExtension(bodyFile), (_b, _aoe) =>
                 {
                     this.OnModelLoaded(_b, _aoe);
                 });
 
                 // 设置默认颜色
-                RUnit.SetMatColor(path);
+                RUnit.SetMatColor(bodyColor);
 
                 // 取出头像
                 AttachLoadInfo uHeadEquipInfo = null;

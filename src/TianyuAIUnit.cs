@@ -50,7 +50,7 @@ public class TianyuAIUnit : TianyuAICell, IUnit
     public OnMapPointCallBack OnPositonChange;
 
     /// <summary>The idle show animation (NPCs play it now and then).</summary>
-    protected const string IDLEANI = "n_show";
+    protected const string SHOW_ANIM = "n_show";
     protected const string IDLE_ANIM = "n_idle";
     protected const string RUN_ANIM = "n_run";
     protected const string DEAD_ANIM = "n_dead";

@@ -112,23 +112,23 @@ public partial class TianyuBattle
     {
         try
         {
-            foreach (TianyuAICell actor in this.mBattleObjects.Values)
+            foreach (TianyuAICell cell in this.mBattleObjects.Values)
             {
                 // Actors are skipped on purpose; only other units and spells change visibility.
-                if (actor is TianyuAIActor)
+                if (cell is TianyuAIActor)
                 {
                 }
-                else if (actor is TianyuAIUnit)
+                else if (cell is TianyuAIUnit)
                 {
-                    TianyuAIUnit ai = actor as TianyuAIUnit;
+                    TianyuAIUnit ai = cell as TianyuAIUnit;
                     if (ai != null)
                     {
                         ai.ShowUnit(flag);
                     }
                 }
-                else if (actor is TianyuAISpell)
+                else if (cell is TianyuAISpell)
                 {
-                    TianyuAISpell ai = actor as TianyuAISpell;
+                    TianyuAISpell ai = cell as TianyuAISpell;
                     ai.ShowSpell(flag);
                 }
             }
@@ -883,7 +883,7 @@ public partial class TianyuBattle
         {
             string key = this.curDreamCamera.name;
             // Takes everything after the first seven characters of the camera node name as the
-            // dream id; for "Camera01" that is "01", parsed as 1. A name without a number there
+            // dream id; for "Camera01" that is "1", parsed as 1. A name without a number there
             // makes int.Parse throw.
             int dreamId = int.Parse(key.Substring(7));
             int lintNum = int.Parse(luaFunction.Instance.getLuaString("textConfig/ScreenText", "TEXT_DREAM_LINE_" + dreamId));

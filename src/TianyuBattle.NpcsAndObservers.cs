@@ -650,8 +650,7 @@ public partial class TianyuBattle
 	{
 		if (this == null)
 			return;
-		GameObject effect = obj;
-		mSceceEffect = effect;
+		mSceceEffect = obj;
 		if (Camera.main != null)
 		{
 			mSceceEffect.transform.SetParent (Camera.main.transform);

@@ -893,8 +893,7 @@ public partial class TianyuBattle
             return false;
         }
 
-        bool condition = Convert.ToBoolean(luaFunction.Instance.doLuaFunction("CheckNpcTalk", NpcId));
-        return condition;
+        return Convert.ToBoolean(luaFunction.Instance.doLuaFunction("CheckNpcTalk", NpcId));
     }
 
     public void DoShowStory(string NpcId)
@@ -981,32 +980,32 @@ public partial class TianyuBattle
         }
         // Y is flipped, so the angle is measured in a Y-down zone space. For example, a target at
         // dx=-1, dy=0 gives atan(0) + 180 = 180 degrees. Vertical cases avoid dividing by zero.
-        Vector2 faceSize = new Vector2(unit.X - Actor.X, Actor.Y - unit.Y);
-        float tan = 0f;
-        if (faceSize.x != 0f)
+        Vector2 offset = new Vector2(unit.X - Actor.X, Actor.Y - unit.Y);
+        float angle = 0f;
+        if (offset.x != 0f)
         {
-            tan = Mathf.Atan(faceSize.y / faceSize.x);
-            tan *= Mathf.Rad2Deg;
-            if (faceSize.x < 0)
+            angle = Mathf.Atan(offset.y / offset.x);
+            angle *= Mathf.Rad2Deg;
+            if (offset.x < 0)
             {
-                tan += 180.0f;
+                angle += 180.0f;
             }
 
         }
         else
         {
-            if (faceSize.y > 0f)
+            if (offset.y > 0f)
             {
-                tan = 90.0f;
+                angle = 90.0f;
             }
             else
             {
-                tan = -90.0f;
+                angle = -90.0f;
             }
         }
-        tan *= Mathf.Deg2Rad;
+        angle *= Mathf.Deg2Rad;
         // The negated angle is passed to SetDirection, mapping the flipped angle back.
-        Actor.SetDirection(-tan, false);
+        Actor.SetDirection(-angle, false);
     }
 
 

@@ -77,14 +77,13 @@ public partial class TianyuBattle
         mMoveAgent = new MoveAgent(mSceneData.TemplateID, new MoveAgent.UpdateAction(EndActorPosition));
         OverBattle(false);
         var c = TianyuBattleSystem.Instance.Templates.Templates.ExtConfig as TianyuConfig;
-        var sceneProp2 = mSceneData.Properties as TianyuSceneProperties;
         // Every matching scene type overwrites the drop settings, so the last matching entry in
         // the config wins.
-        if (sceneProp2 != null && c.SceneDropConfigList != null)
+        if (sceneProp != null && c.SceneDropConfigList != null)
         {
             foreach (var scd in c.SceneDropConfigList)
             {
-                if (sceneProp2.mSceneType == scd.mSceneType)
+                if (sceneProp.mSceneType == scd.mSceneType)
                 {
                     ItemDropUnitManager.Instance.SceneItemDropDuration = scd.mSceneItemDropDuration;
                     ItemDropUnitManager.Instance.SceneMoneyDropDuration = scd.mSceneMoneyDropDuration;
@@ -153,11 +152,11 @@ public partial class TianyuBattle
                 ObjectEvent evt = msg as ObjectEvent;
                 // The battle-wide handler runs before the per-object cell, and it also runs for
                 // objects that have no cell.
-                DoObjectEvent_unitary(msg as ObjectEvent);
+                DoObjectEvent_unitary(evt);
                 TianyuAICell cell;
                 if (mBattleObjects.TryGetValue(evt.object_id, out cell))
                 {
-                    cell.DoObjectEvent(msg as ObjectEvent);
+                    cell.DoObjectEvent(evt);
                 }
             }
         }
@@ -805,9 +804,9 @@ public partial class TianyuBattle
     /// The server-sent index wins. Otherwise slots follow launch order starting at 1, and only
     /// TST_NORMAL skills move the counter. The base skill maps to 0, and -1 means not found.
     /// </summary>
-    public int getGuanZhanSkillIndex(TianyuAIActor Actor, int skillid)
+    public int getGuanZhanSkillIndex(TianyuAIActor viewed, int skillid)
     {
-        var tianyuUnitSkillInfo = Actor.Properties.ServerData.Skills;
+        var tianyuUnitSkillInfo = viewed.Properties.ServerData.Skills;
         if (tianyuUnitSkillInfo == null || tianyuUnitSkillInfo.UnitSkills.Count == 0)
             return -1;
         var sks = tianyuUnitSkillInfo.UnitSkills;
@@ -817,11 +816,11 @@ public partial class TianyuBattle
             if (sk.SkillID == skillid)
                 return sk.SkillIndex;
         }
-        var launchSkill = Actor.Info.Skills;
+        var launchSkill = viewed.Info.Skills;
         int index = 1;
         foreach (var lsk in launchSkill)
         {
-            var template = Actor.Templates.getSkill(lsk.SkillID); ;
+            var template = viewed.Templates.getSkill(lsk.SkillID); ;
             if (lsk.SkillID == skillid)
                 return index;
             if ((template.Properties as TianyuSkillProperties).SkillType == GameSkill.TianyuSkillType.TST_NORMAL)
@@ -829,7 +828,7 @@ public partial class TianyuBattle
                 index++;
             }
         }
-        if (Actor.BaseSkillId == skillid)
+        if (viewed.BaseSkillId == skillid)
         {
             return 0;
         }

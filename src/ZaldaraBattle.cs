@@ -532,13 +532,13 @@ public partial class TianyuBattle
             string s = message.Substring(11);
             string[] arrs = s.Split(':');
             string effName = arrs[0];
-            int playtype = int.Parse(arrs[1]);
-            float showTime = float.Parse(arrs[2]);
-            float llayerZ = float.Parse(arrs[3]);
+            int timeMS = int.Parse(arrs[1]);
+            float xPer = float.Parse(arrs[2]);
+            float yPer = float.Parse(arrs[3]);
             string playerId = arrs[4];
 
             if (playerId.Equals(string.Empty) || Actor.PlayerUUID.Equals(playerId))
-                Instance.PlayEditorUIEff(effName, playtype, showTime, llayerZ);
+                Instance.PlayEditorUIEff(effName, timeMS, xPer, yPer);
         }
         else if (mSc.InitMessage(message))
         {
@@ -605,9 +605,9 @@ public partial class TianyuBattle
                                 break;
                             case 2:
                                 btevent.TalkContent = (string)luaFunction.Instance.doLuaFunction("getTextFormLua", "textConfig/AllText", "qipao_fennu");
-                                TianyuAICell _IUnit;
-                                if (GetAllUnits().TryGetValue(btevent.TalkUnit, out _IUnit))
-                                    _IUnit.BianHong(mSc.Parameter[2] / 1000);
+                                TianyuAICell talker;
+                                if (GetAllUnits().TryGetValue(btevent.TalkUnit, out talker))
+                                    talker.BianHong(mSc.Parameter[2] / 1000);
                                 break;
                             case 3:
                                 btevent.TalkContent = (string)luaFunction.Instance.doLuaFunction("getTextFormLua", "textConfig/AllText", "qipao_hujiu");
