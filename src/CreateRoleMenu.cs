@@ -15,7 +15,6 @@ using Pomelo.DotNetClient;
 using pomelo.connector;
 using ResourceManager;
 using TianyuCommon.Plugins;
-using CommonUnity3D.UGUIAction;
 using Assets.Scripts.Game.GameMenu.Login;
 public class CreateRoleMenu : LoadingInterface
 {

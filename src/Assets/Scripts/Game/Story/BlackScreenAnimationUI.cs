@@ -3,7 +3,6 @@ using CommonUnity3D.UGUI;
 using CommonUnity3D.UGUIAction;
 using CommonUnity3D.UGUIEditor.UI;
 using UnityEngine.UI;
-using CommonUnity3D.UGUIEditor.UI;
 using UnityEngine.EventSystems;
 using CommonUI_Unity3D.Impl;
 using Assets.Scripts.Game.Story.Action;
