@@ -44,12 +44,12 @@ public class AssetUnit : AssetCellUnit
     }
     
     /// <summary>
-    /// With avatars present, every cached dummy is re-pointed at the matching node on the top
-    /// avatar's model, so effects follow the model that is actually shown.
+    /// Once the top avatar's model is loaded, every cached dummy is re-pointed at the matching node
+    /// on it, so effects follow the model that is actually shown.
     /// </summary>
     protected override void CorrectDummyNode()
     {
-        if (mAvatarStack.Count == 0)
+        if (mAvatarStack.Count == 0 || mAvatarStack[0].DisplayCell == null)
         {
           base.CorrectDummyNode();
           return;
@@ -140,6 +140,14 @@ public class AssetUnit : AssetCellUnit
                     // last anim keeps the new model in step with the state before the swap.
                     if (mAvatarStack[0] == info)
                     {
+                        // An avatar shown before this one sorted above it is hidden under it.
+                        foreach (Avatar other in mAvatarStack)
+                        {
+                            if (other != info && other.DisplayCell != null)
+                            {
+                                other.DisplayCell.activeSelf = false;
+                            }
+                        }
                         this.RUnit.activeSelf = false;
                         CorrectDummyNode();
                         // 播放动作
@@ -173,10 +181,11 @@ public class AssetUnit : AssetCellUnit
         }
         mAvatarStack.Remove(info);
         // Removing the top avatar hands control to the next one, or back to the base model when
-        // the stack empties, and rebinds dummy nodes first so effects attach to the visible model.
+        // the stack empties or the next one's model is still loading, and rebinds dummy nodes
+        // first so effects attach to the visible model.
         if (index == 0)
         {
-            if (mAvatarStack.Count > 0)
+            if (mAvatarStack.Count > 0 && mAvatarStack[0].DisplayCell != null)
             {
                 this.CorrectDummyNode();
                 mAvatarStack[0].DisplayCell.activeSelf = true;

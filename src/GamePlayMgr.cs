@@ -58,7 +58,11 @@ public class GamePlayMgr
 
     public void RemoveEvent(int id)
     {
-        TianyuBattle.Instance.RemoveCGUnit((uint)id,false);
+        // As in AddEvent, a push that arrives while no battle scene exists is dropped.
+        if (TianyuBattle.Instance != null)
+        {
+            TianyuBattle.Instance.RemoveCGUnit((uint)id,false);
+        }
     }
 
     private void OnGamePlayAddNotify(SceneEventPush msg)
@@ -548,6 +552,10 @@ public class GamePlayMgr
 
     private void OnChangeBuffNotify(ChangeUnitBuffPush msg)
     {
+        if (TianyuBattle.Instance == null)
+        {
+            return;
+        }
         TianyuAICell tempTarg = TianyuBattle.Instance.GetBattleObject((uint)msg.unit_id);
         // A unit can be both a battle object and a CG unit, so the buff change is applied to each
         // that matches the id.

@@ -519,7 +519,7 @@ public class HudManager : DisplayNode
 
     /// <summary>
     /// Leaves the joystick, skill bar and other scene components in place. Only the panels built by
-    /// initlastUGUI are dropped.
+    /// initlastUGUI are released.
     /// </summary>
     public void ReleaseUGui() 
     {
@@ -543,10 +543,22 @@ public class HudManager : DisplayNode
             SmallMap = null;
         }
 
+        if (MainMenuInfo != null)
+        {
+            MainMenuInfo.Release();
+        }
         MainMenuInfo = null;
 
+        if (CloseHud != null)
+        {
+            CloseHud.Dispose();
+        }
         CloseHud = null;
 
+        if (JinDuHud != null)
+        {
+            JinDuHud.mRoot.CloseAndDestroy();
+        }
         JinDuHud = null;
     }
 

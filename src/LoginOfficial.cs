@@ -170,7 +170,7 @@ public class LoginOfficial{
 		int logicVersion = PublicConst.LogicVersion;
 
 		PlayerPrefs.SetString ("QZLRaccount", mAccountInput.Text);
-		PlayerPrefs.SetString ("QZLRpassword", mPasswordInput.Text);
+		PlayerPrefs.DeleteKey ("QZLRpassword");
 
 		AccountData.Instance.Account = msg.channelName;
 		AccountData.Instance.Uid = msg.username;

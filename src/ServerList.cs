@@ -298,13 +298,13 @@ public class ServerInfo
         ServerSort = int.Parse(arrInfo[10]);
         isRecommend = int.Parse(arrInfo[15]);
 
-        // Zone name and index are read only when there are more than 17 fields; otherwise the
-        // server falls into zone index 0 under the name "no".
+        // The zone name is read only when there are more than 17 fields, and the index only when
+        // there are more than 18; otherwise the server falls into zone index 0 under the name "no".
         if (arrInfo.Length > 17)
         {
             ZoneName = arrInfo[17];
             int iZoneIndex = 0;
-            bool bZone = int.TryParse(arrInfo[18], out iZoneIndex);
+            bool bZone = arrInfo.Length > 18 && int.TryParse(arrInfo[18], out iZoneIndex);
             if (bZone)
             {
                 ZoneIndex = iZoneIndex;

@@ -382,8 +382,8 @@ public class TianyuAIItem:TianyuAICell
             {
                 mTalkBar.setNpc(this);
                 mTalkBar.gameObject.transform.localScale = Vector3.one;
+                this.mTalkBar.Visible = false;
             }
-            this.mTalkBar.Visible = false;
         }
     }
 

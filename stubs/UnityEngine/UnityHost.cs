@@ -453,6 +453,11 @@ namespace UnityEngine
         {
             values[key] = value;
         }
+
+        public static void DeleteKey(string key)
+        {
+            values.Remove(key);
+        }
     }
 
     public enum LogType

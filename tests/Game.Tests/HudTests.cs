@@ -68,6 +68,19 @@ public class HudTests : WorldTest
         Assert.True(hud.Rocker.Visible);
     }
 
+    // Rebuilt HUD panels replace the main menu, close panel and progress bar: the old ones go.
+    [Fact]
+    public void RebuiltPanelsReplaceTheOldOnes()
+    {
+        NewUGui[] old = { Panel("kung_fox/ui_zjm_menu.gui.xml"), Panel("fuben_fox/ui_fuben_close.gui.xml"), Panel("kung_fox/ui_caijitiao.gui.xml") };
+
+        HudManager.Instance.ReleaseUGui();
+        HudManager.Instance.initlastUGUI();
+
+        Assert.All(old, panel => Assert.True(panel.IsDisposed));
+        Assert.False(Panel("kung_fox/ui_zjm_menu.gui.xml").IsDisposed);
+    }
+
     // The red screen shows only while the hero's HP, as the zone sends it, is above 0 and
     // below 10%.
     [Theory]

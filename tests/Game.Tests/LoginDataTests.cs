@@ -120,7 +120,8 @@ public class LoginDataTests : WorldTest
         Assert.Equal("South", list.GetRecomServerOne().ServerName);
     }
 
-    // A short entry falls in zone "no" of index 0, a bad state reads 0, blank entries are skipped.
+    // A short entry falls in zone "no" of index 0, a bad state reads 0, blank entries are skipped;
+    // an entry with a zone name but no index keeps the name.
     [Fact]
     public void ServerListToleratesShortEntries()
     {
@@ -132,6 +133,7 @@ public class LoginDataTests : WorldTest
         Assert.Equal(0, west.ZoneIndex);
         Assert.Equal(0, west.ServerState);
         Assert.Null(list.GetRecomServerOne());
+        Assert.Equal("Z9", new ServerInfo("1,1,5,105,1,0,Far,1,127.0.0.1,13015,1,0,0,0,0,0,0,Z9").ZoneName);
     }
 
     // The start panel offers the server last entered, else the first recommended, with the
@@ -193,6 +195,7 @@ public class LoginDataTests : WorldTest
         signedIn = null;
         controller.OnGameStart();
         controller.login.LoginSuccess = list => signedIn = list;
+        ((UETextInput)controller.login.mRoot.GetUI("mimashurukuang")).Input.Text = "secret1";
         Click(controller.login.mRoot.GetUI("denglu"));
         TestWorld.Until(() => signedIn != null);
 

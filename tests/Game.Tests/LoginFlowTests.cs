@@ -134,8 +134,8 @@ public class LoginFlowTests : WorldTest
         Assert.NotNull(UIHost.Find("zhuce"));
     }
 
-    // The sign-in result keeps the account, its token and the device info, and the server
-    // list counts the roles the account has.
+    // The sign-in result keeps the account (not its password), its token and the device info,
+    // and the server list counts the roles the account has.
     [Fact]
     public void SignInResultKeepsTheAccount()
     {
@@ -153,6 +153,7 @@ public class LoginFlowTests : WorldTest
         Assert.Equal(100001, AccountData.Instance.Uid);
         Assert.Equal(32, AccountData.Instance.Sign.Length);
         Assert.Equal("player1", PlayerPrefs.GetString("QZLRaccount"));
+        Assert.False(PlayerPrefs.HasKey("QZLRpassword"));
         Assert.Equal("1", TianyuNetManage.Instance.NetClient.LoginHandler.device["appid"]);
         UIHost.Click("fwk");
         Frames(2);

@@ -359,6 +359,17 @@ public class SceneTests : WorldTest
         GameServer.Push("onRemoveSceneEventPush", new RemoveSceneEventPush { id = 700 });
         Frames(1);
         Assert.Null(mCity.GetCGUnit(700));
+
+        // A removal or buff change that comes once the scene is gone is dropped, as an addition is.
+        GameSceneMgr.Instance.ExitGame();
+        Frames(2);
+        mLogs.Clear();
+        GameServer.Push("onRemoveSceneEventPush", new RemoveSceneEventPush { id = 700 });
+        Frames(2);
+        GameServer.Push("onChangeUnitBuffPush", new ChangeUnitBuffPush { unit_id = 700, buff_id = 10006, enable = 1 });
+        Frames(2);
+        Assert.Null(TianyuBattle.Instance);
+        Assert.DoesNotContain(mLogs, l => l.Contains("NullReferenceException"));
     }
 
     // An NPC's event id picks the request it leads to.

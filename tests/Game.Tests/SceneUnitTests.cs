@@ -97,8 +97,8 @@ public class SceneUnitTests : WorldTest
         Assert.False(Exists(body));
     }
 
-    // An avatar put on a unit shows instead of its model, the first one on top; taking it off
-    // shows the next, then the model again.
+    // An avatar put on a unit shows instead of its model, the first one on top unless a
+    // comparer sorts them; taking it off shows the next, then the model again.
     [Fact]
     public void AvatarStack()
     {
@@ -118,6 +118,24 @@ public class SceneUnitTests : WorldTest
         unit.RemoveAvatar(king);
         Frames(1);
         Assert.False(Exists("monster_wolfking(Clone)"));
+
+        // The top one taken off while the next still loads: the next shows once it has loaded.
+        wolf = unit.AddAvatar("/res/unit/monster_wolf.assetbundles", "monster_wolf");
+        king = unit.AddAvatar("/res/unit/monster_wolfking.assetbundles", "monster_wolfking");
+        unit.RemoveAvatar(wolf);
+        Frames(2);
+        Assert.True(Exists("monster_wolfking(Clone)"));
+        unit.RemoveAvatar(king);
+
+        // A comparer may sort a newer avatar on top: the one shown before hides under it.
+        unit.AvatarComparer = Comparer<AssetUnit.Avatar>.Create((a, b) => (a.Tag == null ? 0 : 1) - (b.Tag == null ? 0 : 1));
+        wolf = unit.AddAvatar("/res/unit/monster_wolf.assetbundles", "monster_wolf");
+        wolf.Tag = 1;
+        Frames(2);
+        unit.AddAvatar("/res/unit/monster_wolfking.assetbundles", "monster_wolfking");
+        Frames(2);
+        Assert.True(Exists("monster_wolfking(Clone)"));
+        Assert.False(Exists("monster_wolf(Clone)"));
         unit.Dispose();
     }
 
